@@ -1,0 +1,10 @@
+using UnityEngine;
+using AssemblyCSharp;
+
+
+/// <summary>
+/// Set of prefabs defining achievement stats, the user may edit these prefabs
+/// </summary>
+public class AchievementStatSet : AutoPrefabSet<AchievementStat>
+{
+}

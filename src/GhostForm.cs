@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class GhostForm : MonoBehaviour
+{
+	public FlockAnimator FlockAnimator;
+	/// <summary>
+	/// Sets the flock's base color; does nothing when no FlockAnimator is assigned.
+	/// </summary>
+	public void InitializeFlock(Color color)
+	{
+		if (this.FlockAnimator != null)
+		{
+			this.FlockAnimator.SetBaseColor(color);
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+using AssemblyCSharp;
+
+public class Pet : Follower
+{
+	public AppSettings.BackerFlag BackerFlagOnly;
+	public override bool IsPet
+	{
+		get
+		{
+			return true;
+		}
+	}
+	public override bool Transfer(Archive archive)
+	{
+		if (!base.Transfer(archive))
+		{
+			return false;
+		}
+		// Archives before FollowerRecruits stored these fields only for pets. Newer versions go
+		// through base.Transfer, so each archive transfers them once.
+		if (archive.Version < SaveGameVersion.FollowerRecruits)
+		{
+			archive.TransferDateTime(ref this.m_addedToRosterTime);
+			bool flag = base.TestStatus(Actor.Status.Dead);
+			archive.TransferBool(ref flag);
+			base.SetStatus(Actor.Status.Dead, flag);
+			archive.TransferBool(ref this.m_restartRecoveryOnTownLoad);
+		}
+		return true;
+	}
+	protected override AutoSavedLocalizedTextSet getNames()
+	{
+		return QuestManager.Instance.AllFollowerPetNames;
+	}
+}
