@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// App-wide services and switches that outlive any one game.
+/// </summary>
+public class AppServices : MonoBehaviour
+{
+    public bool CheatsEnabled;
+    public bool DebugUIVisible;
+    public bool FeedbackReminderEnabled;
+    public int FeedbackReminderEveryDungeonCount;
+
+    public static AppServices Instance { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    /// <summary>
+    /// The folder the player's saves and records live in.
+    /// </summary>
+    public static string GetPersistantSaveDataFolder()
+    {
+        return Application.persistentDataPath;
+    }
+}

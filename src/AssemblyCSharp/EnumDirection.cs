@@ -1,0 +1,10 @@
+namespace AssemblyCSharp
+{
+	/// <summary>
+	/// The order an enumeration walks a collection in.
+	/// </summary>
+	public enum EnumDirection
+	{
+		Forward,
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using AssemblyCSharp;
+
+/// <summary>
+/// The app's root object: it owns the systems that live for the whole run, whatever game is in play.
+/// </summary>
+public class Director : MonoBehaviour
+{
+    public PickerManager PickerManagerPrefab;
+    public LocalizationManager LocalizationManagerPrefab;
+
+    public static Director Instance { get; private set; }
+
+    public PickerManager PickerManager { get; private set; }
+    public LocalizationManager LocalizationManager { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+        PickerManager = PickerManager.Instantiate(transform, PickerManagerPrefab);
+        LocalizationManager = PrefabSystem.InstanceSystem(LocalizationManagerPrefab, gameObject);
+    }
+}

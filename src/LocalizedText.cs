@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A piece of display text, kept as a prefab so every use of the same text shares one object.
+/// </summary>
+public class LocalizedText : MonoBehaviour
+{
+    public enum TranslateFlag
+    {
+        None,
+    }
+
+    public string Text;
+
+    public string Translate(TranslateFlag flags = TranslateFlag.None)
+    {
+        return Text;
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the engine's Camera: an orthographic camera that keeps its settings and maps world points to the fixed screen; nothing is drawn.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+
+        /// <summary>The first enabled camera tagged MainCamera, or null.</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera camera in (Camera[])FindObjectsOfType(typeof(Camera)))
+                {
+                    if (camera.enabled && camera.tag == "MainCamera")
+                    {
+                        return camera;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>Pixels from the bottom-left corner; z is the depth in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = position - transform.position;
+            float halfHeight = orthographicSize;
+            float halfWidth = orthographicSize * Screen.width / Screen.height;
+            return new Vector3((local.x / halfWidth + 1f) * 0.5f * Screen.width, (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
+        }
+    }
+}
