@@ -8,16 +8,19 @@ public class Director : MonoBehaviour
 {
     public PickerManager PickerManagerPrefab;
     public LocalizationManager LocalizationManagerPrefab;
+    public EventScheduler EventSchedulerPrefab;
 
     public static Director Instance { get; private set; }
 
     public PickerManager PickerManager { get; private set; }
     public LocalizationManager LocalizationManager { get; private set; }
+    public EventScheduler EventScheduler { get; private set; }
 
     void Awake()
     {
         Instance = this;
         PickerManager = PickerManager.Instantiate(transform, PickerManagerPrefab);
         LocalizationManager = PrefabSystem.InstanceSystem(LocalizationManagerPrefab, gameObject);
+        EventScheduler = PrefabSystem.InstanceSystem(EventSchedulerPrefab, gameObject);
     }
 }
