@@ -12,9 +12,12 @@ public class AppServices : MonoBehaviour
 
     public static AppServices Instance { get; private set; }
 
+    public AppSettings Settings { get; private set; }
+
     void Awake()
     {
         Instance = this;
+        Settings = new AppSettings();
     }
 
     /// <summary>

@@ -15,6 +15,13 @@ public class Director : MonoBehaviour
     public PickerManager PickerManager { get; private set; }
     public LocalizationManager LocalizationManager { get; private set; }
     public EventScheduler EventScheduler { get; private set; }
+    public AnalyticsManager AnalyticsManager { get; private set; }
+    public MemoryManager MemoryManager { get; private set; }
+
+    /// <summary>
+    /// Built on the first frame, once every boot object has woken.
+    /// </summary>
+    public ArchiveComponentStore ComponentStore { get; private set; }
 
     void Awake()
     {
@@ -22,5 +29,12 @@ public class Director : MonoBehaviour
         PickerManager = PickerManager.Instantiate(transform, PickerManagerPrefab);
         LocalizationManager = PrefabSystem.InstanceSystem(LocalizationManagerPrefab, gameObject);
         EventScheduler = PrefabSystem.InstanceSystem(EventSchedulerPrefab, gameObject);
+        AnalyticsManager = gameObject.AddComponent<AnalyticsManager>();
+        MemoryManager = gameObject.AddComponent<MemoryManager>();
+    }
+
+    void Start()
+    {
+        ComponentStore = new ArchiveComponentStore();
     }
 }

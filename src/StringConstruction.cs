@@ -8,6 +8,7 @@ public static class StringConstruction
         Hours,
         Minutes,
         Seconds,
+        Value,
     }
 
     public static string Replace(Token token, string value, string text)

@@ -176,7 +176,9 @@ namespace AssemblyCSharp
 
 		private bool doLoadSummary(GameArchive archive)
 		{
-			m_header.Transfer (archive);
+			if (!m_header.Transfer (archive)) {
+				return false;
+			}
 				
 			// The markers sit after the game data, so only the header records where they start.
 			if (m_header.SaveMarkersDataPos == Archive.PositionInvalid) {

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +11,20 @@ using Xunit;
 /// </summary>
 static class Boot
 {
-    public static void Scene()
+    /// <summary>
+    /// addToScene runs before the first frame, so what it makes is in the scene the component
+    /// store is built from.
+    /// </summary>
+    public static void Scene(Action addToScene = null)
     {
         PlayerLoop.Reset();
+        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
         BootScene.Build();
+        if (addToScene != null)
+        {
+            addToScene();
+        }
         PlayerLoop.RunFrame();
     }
 

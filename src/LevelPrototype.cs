@@ -1,0 +1,26 @@
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// The kind of a level: how it is built, named and coloured.
+/// </summary>
+public class LevelPrototype : ArchivePrefabComponent
+{
+    public bool IsTown;
+    public bool IsDungeon;
+    public string SceneName;
+    public CellSetColorsSet CellSetColors;
+    public LocalizedText LevelNameOverride;
+    /// <summary>
+    /// Floor text with a {Value} token for the floor number.
+    /// </summary>
+    public LocalizedText FloorText;
+    public Gateway EntranceGatewayPrefabOverride;
+    public Gateway ExitGatewayPrefabOverride;
+
+    public string LocalizeFloorText(int floor)
+    {
+        string number = floor.ToIntDisplayString();
+        return (FloorText != null) ? StringConstruction.Replace(StringConstruction.Token.Value, number, FloorText.Translate()) : number;
+    }
+}

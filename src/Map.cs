@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A grid map of cells.
+/// </summary>
+public class Map : MapBase
+{
+    public CellSet DefaultCellSet;
+}

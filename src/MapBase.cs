@@ -1,0 +1,35 @@
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// The map being played: the place the level's actors and cells live in.
+/// </summary>
+public class MapBase : MonoBehaviour
+{
+    /// <summary>
+    /// Identifies a level's map for the whole game. Invalid (0) stands for none.
+    /// </summary>
+    public enum MapId : ulong
+    {
+        Invalid = 0,
+    }
+
+    /// <summary>
+    /// The current map, or null when none is in play.
+    /// </summary>
+    public static MapBase Instance { get; protected set; }
+
+    public Level Level { get; protected set; }
+
+    public LevelSpec LevelSpec { get; protected set; }
+
+    public MapId Id { get { return (Level != null) ? Level.MapId : MapId.Invalid; } }
+
+    /// <summary>
+    /// Saves or loads the map's own contents; the player is null on load.
+    /// </summary>
+    public virtual bool Transfer(Player player, LevelSpec levelSpec, Archive archive)
+    {
+        return true;
+    }
+}
