@@ -51,7 +51,7 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
     /// null.
     /// </summary>
     LevelChain selectLevelChainPrefabInLocation(LocationTheme locationThemePrefab) {
-        Picker<LevelChain> picker = PickerManager.Instance.NewPicker(Game.Instance.Random);
+        Picker<LevelChain> picker = PickerManager.Instance.NewPicker<LevelChain>(Game.Instance.Random, null);
 
         for( int i = 0; i < LevelChainPrefabs.Count; i++ ) {
             LevelChain levelChainPrefab = LevelChainPrefabs[i];

@@ -66,7 +66,7 @@ public class AutoQualitySet : AutoPrefabSet<Quality>
         Quality selectedPrefab = null;
 
         PickerManager pm = PickerManager.Instance;
-        Picker<Quality> qualityPicker = pm.NewPicker<Quality>(rand);
+        Picker<Quality> qualityPicker = pm.NewPicker<Quality>(rand, null);
         for (int qualityIndex = 0, numQualities = Count; qualityIndex < numQualities; ++qualityIndex)
         {
             Quality qualityPrefab = this[qualityIndex];

@@ -353,7 +353,7 @@ namespace AssemblyCSharp
 				return;
 			}
 			
-			m_openCellsAroundTarget = PickerManager.Instance.NewPicker<Cell>(map.Rand);
+			m_openCellsAroundTarget = PickerManager.Instance.NewPicker<Cell>(map.Rand, null);
 
 			foreach (var coordPair in Circle.FillEnumerate(centerCoord.X, centerCoord.Y, radius))
 			{
