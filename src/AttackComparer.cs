@@ -15,7 +15,7 @@ public class AttackComparer : PropertyComparer
 									 ResultCallback callback = null)
 	{
 		// if a specific damage type was specified, then process that normally
-		if (param0.GetPrefab<DamageType>() != null)
+		if (param0.Prefab as DamageType != null)
 		{
 			return (base.Compare (propertyDef, collectionA, collectionB, param0, param1, flags, callback));
 		}

@@ -17,6 +17,8 @@ public class Director : MonoBehaviour
     public EventScheduler EventScheduler { get; private set; }
     public AnalyticsManager AnalyticsManager { get; private set; }
     public MemoryManager MemoryManager { get; private set; }
+    public TweenManager TweenManager { get; private set; }
+    public FadableManager FadableManager { get; private set; }
 
     /// <summary>
     /// Built on the first frame, once every boot object has woken.
@@ -31,6 +33,8 @@ public class Director : MonoBehaviour
         EventScheduler = PrefabSystem.InstanceSystem(EventSchedulerPrefab, gameObject);
         AnalyticsManager = gameObject.AddComponent<AnalyticsManager>();
         MemoryManager = gameObject.AddComponent<MemoryManager>();
+        TweenManager = gameObject.AddComponent<TweenManager>();
+        FadableManager = gameObject.AddComponent<FadableManager>();
     }
 
     void Start()

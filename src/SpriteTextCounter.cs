@@ -82,7 +82,7 @@ public class SpriteTextCounter : SpriteTextEx
 		// Zero never gets a sign prefix.
 		if(DisplaySignPrefix && (m_currentCount != 0))
 		{
-			Text = (m_currentCount > 0)? "+" + text : "-" + text;
+			Text = (m_currentCount > 0)? "+" + text : text;
 		}
 		else
 		{

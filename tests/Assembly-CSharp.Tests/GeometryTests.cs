@@ -52,6 +52,39 @@ public class GeometryTests
     }
 
     [Fact]
+    public void FilledCirclesCoverEachCellOnce()
+    {
+        var plus = new List<IVector2>();
+        foreach (IVector2 cell in Circle.FillEnumerate(new IVector2(4, 4), 1))
+        {
+            plus.Add(cell);
+        }
+        Assert.Equal(5, plus.Count);
+        Assert.Contains(new IVector2(4, 3), plus);
+        Assert.Contains(new IVector2(5, 4), plus);
+        var center = new List<IVector2>();
+        foreach (IVector2 cell in Circle.FillEnumerate(7, -2, 0))
+        {
+            center.Add(cell);
+        }
+        Assert.Equal(new[] { new IVector2(7, -2) }, center);
+
+        var disc = new HashSet<IVector2>();
+        int count = 0;
+        foreach (IVector2 cell in Circle.FillEnumerate(0, 0, 3))
+        {
+            disc.Add(cell);
+            count++;
+            Assert.True(cell.X * cell.X + cell.Y * cell.Y <= 3 * 3 + 3);
+        }
+        Assert.Equal(count, disc.Count);
+        Assert.Contains(new IVector2(0, -3), disc);
+        Assert.Contains(new IVector2(-3, 0), disc);
+        Assert.Contains(new IVector2(2, 2), disc);
+        Assert.False(Circle.FillEnumerate(0, 0, -1).MoveNext());
+    }
+
+    [Fact]
     public void TriangleContainsInsidePointsOnlyAndRejectsDegenerateOnes()
     {
         var triangle = new Triangle2D(new Vector2(0, 0), new Vector2(4, 0), new Vector2(0, 4), true);

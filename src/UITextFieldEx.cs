@@ -1,0 +1,6 @@
+/// <summary>
+/// The game's text field: the kit field as is.
+/// </summary>
+public class UITextFieldEx : UITextField
+{
+}
