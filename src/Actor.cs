@@ -18,6 +18,11 @@ public class Actor : ArchivePrefabComponent
 
     public IID Id { get { return m_id; } }
 
+    /// <summary>
+    /// The map cell the actor stands on; null while it is not on a map.
+    /// </summary>
+    public Cell Cell { get; internal set; }
+
     public virtual void Awake()
     {
     }

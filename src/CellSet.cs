@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -19,5 +20,32 @@ public class CellSet : MonoBehaviour
         public Gateway NextGatewayPrefab;
     }
 
+    /// <summary>
+    /// An arch prefab and the door opening it fits, in the arch coordinates rooms ask for.
+    /// </summary>
+    [Serializable]
+    public class Arch
+    {
+        public int ArchX;
+        public int ArchY;
+        public Actor Prefab;
+    }
+
     public Gateways GatewaySet;
+    public List<Arch> Arches = new List<Arch>();
+
+    /// <summary>
+    /// The first arch prefab made for the given arch coordinates, or null when the set has none.
+    /// </summary>
+    public Actor SelectArch(int archX, int archY)
+    {
+        foreach (Arch arch in Arches)
+        {
+            if (arch.ArchX == archX && arch.ArchY == archY)
+            {
+                return arch.Prefab;
+            }
+        }
+        return null;
+    }
 }

@@ -127,7 +127,7 @@ public class CellularAutomataGenerator : MapGenerator
         }
         m_elements = new Element[m_width, m_height];
 
-        seedWalls(FloorInitialPercent, random);
+        seedWalls(100 - FloorInitialPercent, random);
         if (Parameters != null)
         {
             // Parameter sets run in list order, each NumGenerations times; zero or a negative

@@ -28,10 +28,9 @@ public class DirectionalWallSet : WallSet
     }
 
     /// <summary>
-    /// Static, so it is built once from the lists of whichever instance first calls
-    /// GetWallCollection. Every instance after that reuses those same lists.
+    /// Built from this instance's lists the first time it is asked for a wall collection.
     /// </summary>
-    private static CollectionLookup[] s_collectionLookup = null;
+    private CollectionLookup[] s_collectionLookup = null;
 
     /// <summary>
     /// One bit per side with a wall neighbour. Together they give a 4-bit mask from 0 to 15.

@@ -437,7 +437,7 @@ public class Level : MonoBehaviour
                 m_mapColors = CellSetColors.InstanceColors(selected, this);
                 // A saved mono colour is reapplied as it was. Otherwise a new one is chosen from
                 // the previous level's hue, or from -1 when that level has none.
-                if (m_hasRandomMonoColor)
+                if (m_mapColors != null && m_hasRandomMonoColor)
                 {
                     m_mapColors.SetMonoColor(m_randomMonoColor);
                 }

@@ -17,6 +17,14 @@ public class LevelPrototype : ArchivePrefabComponent
     public LocalizedText FloorText;
     public Gateway EntranceGatewayPrefabOverride;
     public Gateway ExitGatewayPrefabOverride;
+    /// <summary>
+    /// The map's size as a fraction (0..1) of its generator's largest.
+    /// </summary>
+    public float ParamSizePercent = 1f;
+    /// <summary>
+    /// The fraction (0..1) of its generator's feature slots, such as room slots, the map fills.
+    /// </summary>
+    public float ParamFeaturePercent = 0.5f;
 
     public string LocalizeFloorText(int floor)
     {

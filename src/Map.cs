@@ -1,9 +1,311 @@
 using UnityEngine;
 
 /// <summary>
-/// A grid map of cells.
+/// A grid map of cells. X grows eastward and Y southward from (0,0). Each cell is a GameObject
+/// under the map's GameObject, made when floor or wall is first added at its coordinate.
 /// </summary>
 public class Map : MapBase
 {
+    public enum AddFloorFlag
+    {
+        None,
+    }
+
+    [System.Flags]
+    public enum FindCellFlag
+    {
+        None = 0,
+        /// <summary>
+        /// The cell is floor with no actor on it.
+        /// </summary>
+        IsOpen = 1 << 0,
+    }
+
+    /// <summary>
+    /// The eight ways to step from a cell; the four straight ones come first. None is no step.
+    /// </summary>
+    public enum Direction
+    {
+        North,
+        East,
+        South,
+        West,
+        Northeast,
+        Southeast,
+        Southwest,
+        Northwest,
+        None,
+    }
+
+    /// <summary>
+    /// The step of each Direction, in enum order. North is (0, -1).
+    /// </summary>
+    private static readonly MapCoord[] s_directionCoords = new MapCoord[]
+    {
+        new MapCoord(0, -1),
+        new MapCoord(1, 0),
+        new MapCoord(0, 1),
+        new MapCoord(-1, 0),
+        new MapCoord(1, -1),
+        new MapCoord(1, 1),
+        new MapCoord(-1, 1),
+        new MapCoord(-1, -1),
+    };
+
     public CellSet DefaultCellSet;
+
+    private Cell[] m_cells = new Cell[0];
+    private int m_width;
+    private int m_height;
+    private MapCoord m_generatorStartCoord = MapCoord.Invalid;
+    private bool m_autoWall = true;
+
+    public int Width { get { return m_width; } }
+
+    public int Height { get { return m_height; } }
+
+    /// <summary>
+    /// The random the map's generation and play draw from.
+    /// </summary>
+    public System.Random Rand { get; private set; }
+
+    /// <summary>
+    /// The level's colours, or null before the level has chosen them.
+    /// </summary>
+    public CellSetColors ColorSet { get { return (Level != null) ? Level.MapColors : null; } }
+
+    public MapRect CellBounds { get { return new MapRect(new MapCoord(0, 0), new MapCoord(m_width - 1, m_height - 1)); } }
+
+    /// <summary>
+    /// Where the generator wants play to start; Invalid until a generator sets it.
+    /// </summary>
+    public MapCoord GeneratorStartCoord
+    {
+        get { return m_generatorStartCoord; }
+        set { m_generatorStartCoord = value; }
+    }
+
+    /// <summary>
+    /// While set, adding floor also walls in each of its eight neighbours that has no cell yet.
+    /// </summary>
+    public bool AutoWall
+    {
+        get { return m_autoWall; }
+        set { m_autoWall = value; }
+    }
+
+    /// <summary>
+    /// Binds the map to the level it is made for, that level's spec and the random it draws from.
+    /// Runs before a generator fills the map.
+    /// </summary>
+    public void Initialize(Level level, LevelSpec levelSpec, System.Random rand)
+    {
+        Level = level;
+        LevelSpec = levelSpec;
+        Rand = rand;
+    }
+
+    /// <summary>
+    /// Sizes the map and drops every cell it had. A size of 0 makes a map with no cells.
+    /// </summary>
+    public bool InitializeSize(int width, int height)
+    {
+        if (width < 0 || height < 0)
+        {
+            Debug.LogError("Invalid map size " + width + "x" + height);
+            return false;
+        }
+        foreach (Cell cell in m_cells)
+        {
+            if (cell != null)
+            {
+                Object.Destroy(cell.gameObject);
+            }
+        }
+        m_width = width;
+        m_height = height;
+        m_cells = new Cell[width * height];
+        return true;
+    }
+
+    /// <summary>
+    /// The cell at the coordinate, or null when it is outside the map or nothing was placed there.
+    /// </summary>
+    public Cell GetCell(int x, int y)
+    {
+        if (x < 0 || y < 0 || x >= m_width || y >= m_height)
+        {
+            return null;
+        }
+        return m_cells[y * m_width + x];
+    }
+
+    public int GetCellCount(Cell.Kind kind)
+    {
+        int count = 0;
+        foreach (Cell cell in m_cells)
+        {
+            if (cell != null && cell.CellKind == kind)
+            {
+                ++count;
+            }
+        }
+        return count;
+    }
+
+    public void AddFloor(int x, int y, AddFloorFlag flags)
+    {
+        AddFloor(x, y, null, Color.black, flags);
+    }
+
+    public void AddFloor(int x, int y, Color color, AddFloorFlag flags)
+    {
+        AddFloor(x, y, null, color, flags);
+    }
+
+    /// <summary>
+    /// Makes the cell floor, creating it if needed; an existing cell keeps its door. A null cell
+    /// set means the default one, and black means the level's floor colour.
+    /// </summary>
+    public void AddFloor(int x, int y, CellSet cellSet, Color color, AddFloorFlag flags)
+    {
+        Cell cell = getOrCreateCell(x, y);
+        if (cell == null)
+        {
+            return;
+        }
+        if (cellSet == null)
+        {
+            cellSet = DefaultCellSet;
+        }
+        if (color == Color.black)
+        {
+            CellSetColors colors = ColorSet;
+            color = (colors != null) ? colors.FloorColors : Color.white;
+        }
+        cell.Build(Cell.Kind.Floor, cellSet, color);
+
+        if (m_autoWall)
+        {
+            for (int ny = y - 1; ny <= y + 1; ++ny)
+            {
+                for (int nx = x - 1; nx <= x + 1; ++nx)
+                {
+                    if (nx >= 0 && ny >= 0 && nx < m_width && ny < m_height && GetCell(nx, ny) == null)
+                    {
+                        AddWall(nx, ny, cellSet);
+                    }
+                }
+            }
+        }
+    }
+
+    public void AddWall(int x, int y)
+    {
+        AddWall(x, y, null);
+    }
+
+    /// <summary>
+    /// Makes the cell wall, creating it if needed; a floor or door cell turns into wall. A null
+    /// cell set means the default one.
+    /// </summary>
+    public void AddWall(int x, int y, CellSet cellSet)
+    {
+        Cell cell = getOrCreateCell(x, y);
+        if (cell == null)
+        {
+            return;
+        }
+        cell.Build(Cell.Kind.Wall, (cellSet != null) ? cellSet : DefaultCellSet, Color.white);
+        cell.DoorDirection = Door.Direction.None;
+    }
+
+    private Cell getOrCreateCell(int x, int y)
+    {
+        if (x < 0 || y < 0 || x >= m_width || y >= m_height)
+        {
+            Debug.LogError("Cell (" + x + ", " + y + ") is outside map " + this);
+            return null;
+        }
+        int index = y * m_width + x;
+        Cell cell = m_cells[index];
+        if (cell == null)
+        {
+            GameObject cellObject = new GameObject();
+            cellObject.transform.SetParent(transform, false);
+            cell = cellObject.AddComponent<Cell>();
+            cell.Initialize(this, new MapCoord(x, y));
+            m_cells[index] = cell;
+        }
+        return cell;
+    }
+
+    /// <summary>
+    /// Instances the spec's prefab under the map and stands it on the cell at the coord. Returns
+    /// null, with an error, when there is no prefab or no cell there.
+    /// </summary>
+    public Actor CreateActorAtCoord(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None)
+    {
+        if (spec == null || spec.Prefab == null)
+        {
+            Debug.LogError("No actor prefab to create at " + coord);
+            return null;
+        }
+        Cell cell = GetCell(coord.X, coord.Y);
+        if (cell == null)
+        {
+            Debug.LogError("No cell at " + coord + " to create " + spec.Prefab);
+            return null;
+        }
+        Actor actor = Object.Instantiate(spec.Prefab, transform);
+        actor.transform.position = cell.transform.position;
+        cell.AddActor(actor);
+        return actor;
+    }
+
+    /// <summary>
+    /// True when the cell passes every test the flags ask for. The center is where a search
+    /// started.
+    /// </summary>
+    public static bool FilterFindCell(Cell cell, MapCoord center, FindCellFlag flags)
+    {
+        if (cell == null)
+        {
+            return false;
+        }
+        if ((flags & FindCellFlag.IsOpen) != 0 && !cell.IsOpen())
+        {
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The direction of a one-step delta, such as (1, -1) for Northeast; None, with an error, for
+    /// any other delta.
+    /// </summary>
+    public static Direction CoordDeltaToDirection(MapCoord delta)
+    {
+        for (int i = 0; i < s_directionCoords.Length; ++i)
+        {
+            if (s_directionCoords[i] == delta)
+            {
+                return (Direction)i;
+            }
+        }
+        Debug.LogError("Coord delta is not one step " + delta);
+        return Direction.None;
+    }
+
+    /// <summary>
+    /// The one-step delta of a direction; (0, 0) for None.
+    /// </summary>
+    public static MapCoord DirectionToCoord(Direction direction)
+    {
+        if (direction < Direction.North || direction >= Direction.None)
+        {
+            return new MapCoord(0, 0);
+        }
+        return s_directionCoords[(int)direction];
+    }
 }

@@ -14,6 +14,12 @@ public class MapBase : MonoBehaviour
         Invalid = 0,
     }
 
+    [System.Flags]
+    public enum CreateActorFlags
+    {
+        None = 0,
+    }
+
     /// <summary>
     /// The current map, or null when none is in play.
     /// </summary>

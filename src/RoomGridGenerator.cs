@@ -23,6 +23,7 @@ public class RoomGridGenerator : MapGenerator
     {
         // Spacing is clamped to at least 1. createRoom rejects rooms whose Min is below this
         // spacing.
+        m_rooms.Clear();
         m_roomSpacing =  Mathf.Max(1, RoomSpacingMin);
         if (RoomSpacingMin < 1)
         {

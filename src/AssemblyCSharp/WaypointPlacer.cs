@@ -110,6 +110,7 @@ namespace AssemblyCSharp
             if (!m_processedEntrance || (m_exit != null && !m_processedExit))
             {
                 Debug.LogErrorFormat("Waypoint placer could not flood fill from entrance {0} to exit {1}", m_entrance, m_exit);
+                releaseCells();
                 return false;
             }
 
@@ -128,24 +129,25 @@ namespace AssemblyCSharp
             {
             }            
 
-            // Release cells
-            {
-                MapRect bounds = m_map.CellBounds;
+            releaseCells();
+            return true;
+        }
 
-                for (int y = bounds.Min.Y; y <= bounds.Max.Y; ++y)
+        private void releaseCells()
+        {
+            MapRect bounds = m_map.CellBounds;
+
+            for (int y = bounds.Min.Y; y <= bounds.Max.Y; ++y)
+            {
+                for (int x = bounds.Min.X; x <= bounds.Max.X; ++x)
                 {
-                    for (int x = bounds.Min.X; x <= bounds.Max.X; ++x)
+                    Cell cell = m_map.GetCell(x, y);
+                    if (cell != null && cell.WaypointPlacerNode != null)
                     {
-                        Cell cell = m_map.GetCell(x, y);
-                        if (cell != null && cell.WaypointPlacerNode != null)
-                        {
-                            cell.WaypointPlacerNode = null;
-                        }
+                        cell.WaypointPlacerNode = null;
                     }
                 }
             }
-
-            return true;
         }
 
         private bool placeWaypoint(ref int numWaypointsRemaining)

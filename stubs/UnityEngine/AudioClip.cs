@@ -1,7 +1,9 @@
-// Stand-in for the engine's AudioClip: a sound asset; nothing is played.
+// Stand-in for the engine's AudioClip: a sound asset with a length; nothing is played.
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
+        /// <summary>Seconds.</summary>
+        public float length { get; set; }
     }
 }

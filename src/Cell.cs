@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// One square of a map: a component on its own GameObject under the map's GameObject. The map
+/// creates cells as floor or wall is added; a coordinate with nothing placed has no cell.
+/// </summary>
+public class Cell : MonoBehaviour
+{
+    public enum Kind
+    {
+        Invalid,
+        Floor,
+        Wall,
+    }
+
+    [Flags]
+    public enum Flags
+    {
+        None = 0,
+        /// <summary>
+        /// A floor cell on the ring just inside a closed room's walls.
+        /// </summary>
+        FloorBorder = 1 << 0,
+    }
+
+    [Flags]
+    public enum CanMoveToFlags
+    {
+        None = 0,
+        IgnoreDestructibles = 1 << 0,
+        AvoidTraps = 1 << 1,
+    }
+
+    private Map m_map;
+    private MapCoord m_coord = MapCoord.Invalid;
+    private Kind m_kind = Kind.Invalid;
+    private Flags m_flags;
+    private List<Actor> m_actors = new List<Actor>();
+
+    public Map Map { get { return m_map; } }
+
+    public MapCoord Coord { get { return m_coord; } }
+
+    public Kind CellKind
+    {
+        get { return m_kind; }
+        set { m_kind = value; }
+    }
+
+    public bool IsFloor { get { return m_kind == Kind.Floor; } }
+
+    /// <summary>
+    /// Which way the door in this cell opens and where its hinge is; None when the cell holds no
+    /// door. Corridors set it where they cross a room's wall ring.
+    /// </summary>
+    public Door.Direction DoorDirection { get; set; }
+
+    public Flags CellFlags { get { return m_flags; } }
+
+    /// <summary>
+    /// The art the cell is drawn from.
+    /// </summary>
+    public CellSet CellSet { get; private set; }
+
+    /// <summary>
+    /// The tint of the cell's art before lighting.
+    /// </summary>
+    public Color BaseColor { get; private set; }
+
+    /// <summary>
+    /// Set on floor cells only while a WaypointPlacer runs.
+    /// </summary>
+    public WaypointPlacer.Node WaypointPlacerNode { get; set; }
+
+    /// <summary>
+    /// Binds a new cell to its map and place. Only the map calls this, once.
+    /// </summary>
+    public void Initialize(Map map, MapCoord coord)
+    {
+        m_map = map;
+        m_coord = coord;
+        name = "Cell " + coord;
+        transform.localPosition = new Vector3(coord.X, -coord.Y, 0f);
+    }
+
+    /// <summary>
+    /// Makes the cell the given kind, drawn from the given art. Only the map calls this.
+    /// </summary>
+    public void Build(Kind kind, CellSet cellSet, Color baseColor)
+    {
+        m_kind = kind;
+        CellSet = cellSet;
+        BaseColor = baseColor;
+    }
+
+    public void SetFlags(Flags flags, bool on)
+    {
+        if (on)
+        {
+            m_flags |= flags;
+        }
+        else
+        {
+            m_flags &= ~flags;
+        }
+    }
+
+    public void ChangeBaseColor(Color color)
+    {
+        BaseColor = color;
+    }
+
+    /// <summary>
+    /// A floor cell with no actor on it.
+    /// </summary>
+    public bool IsOpen()
+    {
+        if (!IsFloor)
+        {
+            return false;
+        }
+        foreach (Actor actor in m_actors)
+        {
+            // A destroyed actor compares equal to null and no longer counts.
+            if (actor != null)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Records an actor the map has placed on this cell.
+    /// </summary>
+    public void AddActor(Actor actor)
+    {
+        m_actors.Add(actor);
+        actor.Cell = this;
+    }
+}

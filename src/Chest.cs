@@ -1,0 +1,6 @@
+/// <summary>
+/// A container standing on the map.
+/// </summary>
+public class Chest : Actor
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A light standing on the map.
+/// </summary>
+public class Torch : Actor
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A wall art piece placed on a wall cell.
+/// </summary>
+public class Wall : MonoBehaviour
+{
+}
