@@ -21,9 +21,22 @@ public static class BootScene
         director.LocalizationManagerPrefab = NewObject<LocalizationManager>("LocalizationManager", prefabs);
         director.LocalizationManagerPrefab.TimerFormatMS = NewText("TimerFormatMS", prefabs, "{Minutes}:{Seconds}");
         director.LocalizationManagerPrefab.TimerFormatHMS = NewText("TimerFormatHMS", prefabs, "{Hours}:{Minutes}:{Seconds}");
+        director.UISoundManagerPrefab = NewObject<UISoundManager>("UISoundManager", prefabs);
+        director.UISoundManagerPrefab.UISoundPrefab = NewObject<UISound>("UISound", prefabs);
         director.gameObject.SetActive(true);
 
+        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener));
+        camera.tag = "MainCamera";
+
         Game game = NewObject<Game>("Game", null);
+        DamageType melee = NewObject<DamageType>("Melee", prefabs);
+        melee.PrefabId = "damage-melee";
+        game.CombatManagerPrefab = NewObject<CombatManager>("CombatManager", prefabs);
+        game.CombatManagerPrefab.AllDamageTypePrefabs.Add(melee);
+        game.ProgressionManagerPrefab = NewObject<ProgressionManager>("ProgressionManager", prefabs);
+        game.PropertyManagerPrefab = NewObject<PropertyManager>("PropertyManager", prefabs);
+        game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
+        game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         game.gameObject.SetActive(true);
     }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Anything that stands on a map or in an inventory: the player, enemies, items.
 /// </summary>
-public class Actor : ArchivePrefabComponent
+public class Actor : PropertyKeyComponent, IPropertyOwner
 {
     /// <summary>
     /// Identifies one actor for the whole game. Invalid (0) stands for none.
@@ -23,8 +23,16 @@ public class Actor : ArchivePrefabComponent
     /// </summary>
     public Cell Cell { get; internal set; }
 
+    public override PropertyKeyComponentGroup.Enum PropertyGroupEnum
+    {
+        get { return PropertyKeyComponentGroup.Enum.Actor; }
+    }
+
+    public PropertyCollection Properties { get; private set; }
+
     public virtual void Awake()
     {
+        Properties = new PropertyCollection(this);
     }
 
     public virtual void Start()

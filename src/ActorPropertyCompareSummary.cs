@@ -71,7 +71,7 @@ public class ActorPropertyCompareSummary : PropertyCompareSummary
 	{
 		if (targetA == null || targetB == null || propertyDef == null || propertyDef.ComparerPrefab == null)
 		{
-			Debug.LogError("Invalid params for comparison of property {0}", propertyDef);
+			Debug.LogErrorFormat("Invalid params for comparison of property {0}", propertyDef);
 			return PropertyComparer.Comparison.Invalid;
 		}
 		

@@ -83,7 +83,7 @@ public class Cell : MonoBehaviour
         m_map = map;
         m_coord = coord;
         name = "Cell " + coord;
-        transform.localPosition = new Vector3(coord.X, -coord.Y, 0f);
+        transform.position = map.MapToWorld(coord);
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ public class Director : MonoBehaviour
     public PickerManager PickerManagerPrefab;
     public LocalizationManager LocalizationManagerPrefab;
     public EventScheduler EventSchedulerPrefab;
+    public UISoundManager UISoundManagerPrefab;
 
     public static Director Instance { get; private set; }
 
@@ -19,6 +20,10 @@ public class Director : MonoBehaviour
     public MemoryManager MemoryManager { get; private set; }
     public TweenManager TweenManager { get; private set; }
     public FadableManager FadableManager { get; private set; }
+    public TooltipManager TooltipManager { get; private set; }
+    public GameObjectPools GameObjectPools { get; private set; }
+    public PropertyKeyComponentManager PropertyKeyComponentManager { get; private set; }
+    public UISoundManager UISoundManager { get; private set; }
 
     /// <summary>
     /// Built on the first frame, once every boot object has woken.
@@ -35,6 +40,25 @@ public class Director : MonoBehaviour
         MemoryManager = gameObject.AddComponent<MemoryManager>();
         TweenManager = gameObject.AddComponent<TweenManager>();
         FadableManager = gameObject.AddComponent<FadableManager>();
+        TooltipManager = gameObject.AddComponent<TooltipManager>();
+        GameObjectPools = gameObject.AddComponent<GameObjectPools>();
+        PropertyKeyComponentManager = new PropertyKeyComponentManager();
+        UISoundManager = PrefabSystem.InstanceSystem(UISoundManagerPrefab, gameObject);
+    }
+
+    /// <summary>
+    /// The listener sounds are heard from: the first enabled one in the scene, or null.
+    /// </summary>
+    public AudioListener GetActiveAudioListener()
+    {
+        foreach (AudioListener listener in (AudioListener[])FindObjectsOfType(typeof(AudioListener)))
+        {
+            if (listener.enabled)
+            {
+                return listener;
+            }
+        }
+        return null;
     }
 
     void Start()

@@ -20,6 +20,11 @@ public class Game : MonoBehaviour
 
     private bool m_playing;
 
+    public PropertyDefinitionManager PropertyDefinitionManagerPrefab;
+    public PropertyManager PropertyManagerPrefab;
+    public ProgressionManager ProgressionManagerPrefab;
+    public CombatManager CombatManagerPrefab;
+
     /// <summary>
     /// The save file this game was last saved to or loaded from, and its slot (-1: none yet).
     /// </summary>
@@ -41,6 +46,11 @@ public class Game : MonoBehaviour
 
     public QuestManager QuestManager { get; private set; }
 
+    public PropertyDefinitionManager PropertyDefinitionManager { get; private set; }
+    public PropertyManager PropertyManager { get; private set; }
+    public ProgressionManager ProgressionManager { get; private set; }
+    public CombatManager CombatManager { get; private set; }
+
     /// <summary>
     /// Null until a manager for the actors exists.
     /// </summary>
@@ -57,6 +67,10 @@ public class Game : MonoBehaviour
         GameStats = new GameStats();
         LevelChains = new LevelChainCollection(this);
         QuestManager = gameObject.AddComponent<QuestManager>();
+        PropertyDefinitionManager = PrefabSystem.InstanceSystem(PropertyDefinitionManagerPrefab, gameObject);
+        PropertyManager = PrefabSystem.InstanceSystem(PropertyManagerPrefab, gameObject);
+        ProgressionManager = PrefabSystem.InstanceSystem(ProgressionManagerPrefab, gameObject);
+        CombatManager = PrefabSystem.InstanceSystem(CombatManagerPrefab, gameObject);
     }
 
     void Update()

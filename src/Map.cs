@@ -140,6 +140,19 @@ public class Map : MapBase
         return m_cells[y * m_width + x];
     }
 
+    public Cell GetCell(MapCoord coord)
+    {
+        return GetCell(coord.X, coord.Y);
+    }
+
+    /// <summary>
+    /// The world position of a cell's centre: one unit per cell, y growing southward.
+    /// </summary>
+    public Vector3 MapToWorld(MapCoord coord)
+    {
+        return transform.TransformPoint(new Vector3(coord.X, -coord.Y, 0f));
+    }
+
     public int GetCellCount(Cell.Kind kind)
     {
         int count = 0;

@@ -255,7 +255,7 @@ public class PropertyDefinition : MonoBehaviour
 		// Keys must fit in 12 bits, so 4095 is the largest accepted value.
 		if (paramKey >= (1 << s_paramBits))
 		{
-			Debug.LogError(string.Format("Param{0} exceeds the allowed {1} bits", param, s_paramBits));
+			Debug.LogError(string.Format("Param{0} exceeds the allowed {1} bits", paramIndex, s_paramBits));
 			paramKey = 0;
 			return false;
 		}

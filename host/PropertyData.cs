@@ -1,0 +1,143 @@
+// Stands in for the property definition prefabs of the engine's assets: the definitions the start reaches, built in code.
+using System;
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+public static class PropertyData
+{
+    /// <summary>
+    /// One definition: its value type, how children combine, its default and limits, whether it
+    /// is saved and notifies, its formula (for Formula values), and whether it takes a damage type.
+    /// </summary>
+    struct Row
+    {
+        public string Name;
+        public PropertyDefinition.ValueType Type;
+        public PropertyDefinition.AggregationType Aggregation;
+        public float Default;
+        public float Min;
+        public float Max;
+        public bool Saved;
+        public bool Notify;
+        public Type Formula;
+        public bool DamageTypeParam;
+
+        public Row(string name, PropertyDefinition.ValueType type, PropertyDefinition.AggregationType aggregation = PropertyDefinition.AggregationType.None,
+            bool saved = false, bool notify = false, float defaultValue = 0f, float min = 0f, float max = 0f, Type formula = null, bool damageTypeParam = false)
+        {
+            Name = name;
+            Type = type;
+            Aggregation = aggregation;
+            Default = defaultValue;
+            Min = min;
+            Max = max;
+            Saved = saved;
+            Notify = notify;
+            Formula = formula;
+            DamageTypeParam = damageTypeParam;
+        }
+    }
+
+    const PropertyDefinition.ValueType Int = PropertyDefinition.ValueType.Int;
+    const PropertyDefinition.ValueType Float = PropertyDefinition.ValueType.Float;
+    const PropertyDefinition.ValueType Bool = PropertyDefinition.ValueType.Bool;
+    const PropertyDefinition.ValueType Formula = PropertyDefinition.ValueType.Formula;
+    const PropertyDefinition.AggregationType Add = PropertyDefinition.AggregationType.Add;
+
+    static readonly Row[] s_rows =
+    {
+        new Row("ActionsRestricted", Int, Add),
+        new Row("AnimationsLocked", Int, Add),
+        new Row("Invulnerable", Int, Add),
+        new Row("ModifierCount", Int, Add),
+        new Row("MovementRestricted", Int, Add),
+        new Row("SkillTargetRestricted", Int, Add),
+        new Row("ModifierLastAppliedTurn", Int),
+        new Row("Generation", Int, saved: true),
+        new Row("Gold", Int, saved: true, notify: true),
+        new Row("Quantity", Int, saved: true, defaultValue: 1f),
+        new Row("QuestContent", Int, saved: true),
+        new Row("SpellPointsAvailable", Int, saved: true, notify: true),
+        new Row("AttributePointsAvailable", Int, saved: true, notify: true),
+        new Row("AttributeFinesseBase", Int, saved: true),
+        new Row("AttributePowerBase", Int, saved: true),
+        new Row("AttributeStaminaBase", Int, saved: true),
+        new Row("AttributeFinesseBonus", Int, Add),
+        new Row("AttributePowerBonus", Int, Add),
+        new Row("AttributeStaminaBonus", Int, Add),
+        new Row("ChargesMaxBase", Int, saved: true),
+        new Row("ChargesMaxBonus", Int, Add),
+        new Row("SeekTargetCountBase", Int, saved: true),
+        new Row("SeekTargetCountBonus", Int, Add),
+        new Row("RankBase", Int, saved: true, notify: true, defaultValue: 1f, min: 1f, max: 50f),
+        new Row("RankBonusEquipment", Int, Add),
+        new Row("RankBonusSpellFamily", Int, Add),
+        new Row("Rank", Formula, formula: typeof(RankFormula)),
+        new Row("QuestTargetIsActorName", Bool),
+        new Row("Health", Float, saved: true, notify: true),
+        new Row("HealthBonusOfRank", Float, Add),
+        new Row("HealthBonus", Formula, formula: typeof(HealthBonusFormula)),
+        new Row("AttackBase", Float, Add, damageTypeParam: true),
+        new Row("AttackBonusOfRank", Float, Add, damageTypeParam: true),
+        new Row("AttackBonusOfAttackBaseAllTypes", Float, Add, damageTypeParam: true),
+        new Row("AttackBonus", Formula, formula: typeof(AttackBonusFormula), damageTypeParam: true),
+        new Row("DefenseBase", Float),
+        new Row("DefenseBonusOfRank", Float, Add),
+        new Row("DefenseBonus", Formula, formula: typeof(DefenseBonusFormula)),
+        new Row("Defense", Formula, formula: typeof(DefenseFormula)),
+        new Row("MagicBonusOfRank", Float, Add),
+        new Row("MagicBonus", Formula, formula: typeof(MagicBonusFormula)),
+        new Row("BlockChanceBaseOfRank", Float),
+        new Row("BlockChanceBonusPercent", Float, Add),
+        new Row("BlockChanceBonus", Formula, formula: typeof(BlockChanceBonusFormula)),
+        new Row("BurningPercentOfMaxHealth", Float, Add),
+        new Row("ShieldPointsMultiplier", Float, defaultValue: 1f),
+        new Row("ShieldPointsPercentRemaining", Float, saved: true, defaultValue: 1f),
+        new Row("ShieldPointsMax", Formula, formula: typeof(ShieldPointsMaxFormula)),
+        new Row("ShieldPointsRemaining", Formula, formula: typeof(ShieldPointsRemainingFormula)),
+    };
+
+    /// <summary>
+    /// The definitions, each on its own GameObject under parent, gathered in an AutoPropertySet on
+    /// the holder. damageType is the sample prefab that damage-type params are checked against.
+    /// </summary>
+    public static AutoPropertySet Build(GameObject holder, DamageType damageType)
+    {
+        AutoPropertySet set = holder.AddComponent<AutoPropertySet>();
+        set.Set = new List<PropertyDefinition>();
+        foreach (Row row in s_rows)
+        {
+            GameObject gameObject = new GameObject(row.Name);
+            gameObject.transform.SetParent(holder.transform, false);
+            PropertyDefinition definition = gameObject.AddComponent<PropertyDefinition>();
+            definition.EnumString = row.Name;
+            definition.PropertyValueType = row.Type;
+            definition.Aggregation = row.Aggregation;
+            definition.Saved = row.Saved;
+            definition.NotifyListeners = row.Notify;
+            definition.DefaultIntValue = (int)row.Default;
+            definition.DefaultFloatValue = row.Default;
+            definition.IntMin = (int)row.Min;
+            definition.IntMax = (int)row.Max;
+            definition.FloatMin = row.Min;
+            definition.FloatMax = row.Max;
+            if (row.Formula != null)
+            {
+                definition.DefaultFormulaValue = (Formula)gameObject.AddComponent(row.Formula);
+                definition.DefaultFormulaValue.Result = (row.Formula == typeof(RankFormula)) ? AssemblyCSharp.Formula.ResultType.Int : AssemblyCSharp.Formula.ResultType.Float;
+            }
+            definition.ParameterDefinitions = new List<PropertyDefinition.ParameterDefinition>();
+            if (row.DamageTypeParam)
+            {
+                definition.ParamCount = 1;
+                PropertyDefinition.ParameterDefinition parameter = new PropertyDefinition.ParameterDefinition();
+                parameter.ParameterType = PropertyDefinition.ParamType.Prefab;
+                parameter.PrefabParamValue = damageType;
+                definition.ParameterDefinitions.Add(parameter);
+            }
+            set.Set.Add(definition);
+        }
+        return set;
+    }
+}

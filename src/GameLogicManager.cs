@@ -1,0 +1,23 @@
+using UnityEngine;
+using AssemblyCSharp;
+
+/// <summary>
+/// The root of the map in play: it owns the systems that live as long as that map does.
+/// </summary>
+public class GameLogicManager : MonoBehaviour
+{
+    public WorldSoundManager WorldSoundManagerPrefab;
+
+    /// <summary>
+    /// The current map's manager, or null between maps.
+    /// </summary>
+    public static GameLogicManager Instance { get; private set; }
+
+    public WorldSoundManager WorldSoundManager { get; private set; }
+
+    void Awake()
+    {
+        Instance = this;
+        WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+public class PropertyTests
+{
+    class Owner : IPropertyOwner, IPropertyListener
+    {
+        public List<PropertyChange> Changes = new List<PropertyChange>();
+        public List<int> Values = new List<int>();
+
+        public Owner()
+        {
+            Properties = new PropertyCollection(this);
+        }
+
+        public PropertyCollection Properties { get; private set; }
+
+        public void OnPropertyChanged(PropertyChange change)
+        {
+            Changes.Add(change);
+            Values.Add(change.Value.Int);
+        }
+    }
+
+    static DamageType melee()
+    {
+        return CombatManager.Instance.AllDamageTypePrefabs[0];
+    }
+
+    [Fact]
+    public void DefinitionsAreIndexedByNameAndBadOnesLeftOut()
+    {
+        Boot.Scene();
+        var holder = new GameObject("Definitions");
+        holder.SetActive(false);
+        PropertyDefinitionManager prefab = holder.AddComponent<PropertyDefinitionManager>();
+        prefab.PropertyDefinitions = holder.AddComponent<AutoPropertySet>();
+        prefab.PropertyDefinitions.Set = new List<PropertyDefinition>();
+        foreach (string name in new[] { "Gold", "NotAProperty", "Gold" })
+        {
+            PropertyDefinition definition = new GameObject(name).AddComponent<PropertyDefinition>();
+            definition.EnumString = name;
+            prefab.PropertyDefinitions.Set.Add(definition);
+        }
+
+        PropertyDefinitionManager manager = PrefabSystem.InstanceSystem(prefab, Game.Instance.gameObject);
+        Assert.Same(manager.PropertyDefinitions.Set[0], manager.GetDefinition(Property.Gold));
+        Assert.Equal(Property.Invalid, manager.PropertyDefinitions.Set[1].Enum);
+        Assert.Null(manager.GetDefinition(Property.Health));
+    }
+
+    [Fact]
+    public void TypedValuesAreClampedCheckedAndAnnouncedOnce()
+    {
+        Boot.Scene();
+        var owner = new Owner();
+        PropertyCollection properties = owner.Properties;
+
+        Assert.True(properties.SetInt(Property.RankBase, 80));
+        Assert.Equal(50, properties.GetInt(Property.RankBase));
+        Assert.False(properties.SetFloat(Property.RankBase, 2f));
+        Assert.False(properties.TryGetFloat(out float unused, Property.RankBase));
+
+        Assert.Equal(1, properties.GetInt(Property.Quantity));
+        Assert.False(properties.HasProperty(Property.Quantity));
+
+        owner.Changes.Clear();
+        owner.Values.Clear();
+        Assert.True(properties.SetInt(Property.Gold, 7));
+        Assert.True(properties.SetInt(Property.Gold, 7));
+        Assert.True(properties.SetInt(Property.Generation, 3));
+        Assert.Equal(new[] { 7 }, owner.Values);
+
+        Assert.True(properties.SetFloat(Property.AttackBase, 4f, new PropertyParam(melee())));
+        Assert.Equal(4f, properties.GetFloat(Property.AttackBase, new PropertyParam(melee())));
+        Assert.False(properties.SetFloat(Property.AttackBase, 4f));
+        Assert.False(properties.SetFloat(Property.Health, 4f, new PropertyParam(3)));
+
+        Assert.True(properties.Increment(Property.Invulnerable));
+        Assert.True(properties.Increment(Property.Invulnerable));
+        Assert.True(properties.Decrement(Property.Invulnerable));
+        Assert.Equal(1, properties.GetInt(Property.Invulnerable));
+        Assert.True(properties.Remove(Property.Invulnerable));
+        Assert.False(properties.Remove(Property.Invulnerable));
+    }
+
+    [Fact]
+    public void ChildValuesCountTowardsTheParent()
+    {
+        Boot.Scene();
+        var actor = new Owner();
+        var modifier = new Owner();
+        actor.Properties.SetInt(Property.MovementRestricted, 1);
+        modifier.Properties.SetInt(Property.MovementRestricted, 2);
+        modifier.Properties.SetInt(Property.Generation, 9);
+
+        Assert.True(actor.Properties.AddChild(modifier.Properties));
+        Assert.False(actor.Properties.AddChild(modifier.Properties));
+        Assert.Equal(3, actor.Properties.GetInt(Property.MovementRestricted));
+        Assert.Equal(9, actor.Properties.GetInt(Property.Generation));
+        actor.Properties.SetInt(Property.Generation, 4);
+        Assert.Equal(4, actor.Properties.GetInt(Property.Generation));
+
+        Assert.True(actor.Properties.RemoveChild(modifier.Properties));
+        Assert.Equal(1, actor.Properties.GetInt(Property.MovementRestricted));
+    }
+
+    [Fact]
+    public void FormulasDeriveStatsFromStoredValues()
+    {
+        Boot.Scene();
+        ProgressionManager progression = ProgressionManager.Instance;
+        var owner = new Owner();
+        PropertyCollection properties = owner.Properties;
+        Assert.False(properties.TryGetInt(out int noRank, Property.Rank) && noRank > 1);
+
+        properties.SetInt(Property.RankBase, 3);
+        Assert.Equal(3, properties.GetInt(Property.Rank));
+
+        properties.SetFloat(Property.HealthBonusOfRank, 50f);
+        Assert.Equal(progression.CalculateHealthByRank(3) / 2f, properties.GetFloat(Property.HealthBonus), 3);
+
+        properties.SetFloat(Property.DefenseBase, 5f);
+        Assert.Equal(5f, properties.GetFloat(Property.Defense), 3);
+        properties.SetFloat(Property.DefenseBonusOfRank, 0.5f);
+        Assert.Equal(5f + progression.GetDamageAtRank(3, 1f) * 0.5f, properties.GetFloat(Property.Defense), 3);
+
+        var param = new PropertyParam(melee());
+        properties.SetFloat(Property.AttackBase, 8f, param);
+        properties.SetFloat(Property.AttackBonusOfAttackBaseAllTypes, 0.25f, param);
+        Assert.Equal(2f, properties.GetFloat(Property.AttackBonus, param), 3);
+
+        properties.SetFloat(Property.ShieldPointsMultiplier, 2f);
+        properties.SetFloat(Property.ShieldPointsPercentRemaining, 0.25f);
+        Assert.Equal(progression.CalculateHealthByRank(3) * 2f * 0.25f, properties.GetFloat(Property.ShieldPointsRemaining), 3);
+    }
+
+    [Fact]
+    public void EquipmentAddsItsRankBonusWithinTheRankLimits()
+    {
+        Boot.Scene();
+        Equipment sword = new GameObject("Sword").AddComponent<Equipment>();
+        PropertyCollection properties = sword.Properties;
+        properties.SetInt(Property.RankBase, 49);
+        properties.SetInt(Property.RankBonusEquipment, 5);
+        Assert.Equal(50, properties.GetInt(Property.Rank));
+    }
+
+    [Fact]
+    public void StorageKeysPackTheEnumAndParams()
+    {
+        Boot.Scene();
+        PropertyDefinition attackBase = PropertyDefinitionManager.Instance.GetDefinition(Property.AttackBase);
+        int key;
+        Assert.True(PropertyDefinition.EncodeKey(attackBase, new PropertyParam(melee()), PropertyParam.Default, out key));
+        Assert.Equal((int)Property.AttackBase | (melee().PropertyKey << 8), key);
+        Assert.False(PropertyDefinition.EncodeKey(attackBase, PropertyParam.Default, PropertyParam.Default, out key));
+        Assert.False(PropertyDefinition.EncodeKey(attackBase, new PropertyParam(3), PropertyParam.Default, out key));
+        Assert.False(PropertyDefinition.EncodeKey(attackBase, new PropertyParam(melee()), new PropertyParam(1), out key));
+    }
+
+    [Fact]
+    public void OnlySavedValuesSurviveSaveAndLoad()
+    {
+        Boot.Scene();
+        var owner = new Owner();
+        owner.Properties.SetInt(Property.Gold, 12);
+        owner.Properties.SetFloat(Property.AttackBase, 3f, new PropertyParam(melee()));
+        owner.Properties.SetFloat(Property.Health, 42.5f);
+
+        var stream = new MemoryStream();
+        Assert.True(owner.Properties.Transfer(new Archive(Archive.Mode.Write, stream, ArchiveComponentStore.Instance, Archive.Flag.None), false));
+        stream.Position = 0;
+        var loaded = new Owner();
+        Assert.True(loaded.Properties.Transfer(new Archive(Archive.Mode.Read, stream, ArchiveComponentStore.Instance, Archive.Flag.None), true));
+
+        Assert.Equal(12, loaded.Properties.GetInt(Property.Gold));
+        Assert.Equal(42.5f, loaded.Properties.GetFloat(Property.Health));
+        Assert.False(loaded.Properties.HasProperty(Property.AttackBase, new PropertyParam(melee())));
+        Assert.Equal(new[] { 12, 0 }, loaded.Values);
+    }
+
+    [Fact]
+    public void ComparersRankTwoOwnersValues()
+    {
+        Boot.Scene();
+        var a = new Owner();
+        var b = new Owner();
+        PropertyDefinition gold = PropertyDefinitionManager.Instance.GetDefinition(Property.Gold);
+        PropertyComparer comparer = new GameObject("Comparer").AddComponent<PropertyComparer>();
+        a.Properties.SetInt(Property.Gold, 5);
+        b.Properties.SetInt(Property.Gold, 3);
+        Assert.Equal(PropertyComparer.Comparison.Higher, comparer.Compare(gold, a.Properties, b.Properties, PropertyParam.Default, PropertyParam.Default));
+        comparer.LowerValuesAreBetter = true;
+        Assert.Equal(PropertyComparer.Comparison.Lower, comparer.Compare(gold, a.Properties, b.Properties, PropertyParam.Default, PropertyParam.Default));
+        b.Properties.SetInt(Property.Gold, 5);
+        Assert.Equal(PropertyComparer.Comparison.Equal, comparer.Compare(gold, a.Properties, b.Properties, PropertyParam.Default, PropertyParam.Default));
+    }
+}
