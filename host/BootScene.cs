@@ -23,10 +23,22 @@ public static class BootScene
         director.LocalizationManagerPrefab.TimerFormatHMS = NewText("TimerFormatHMS", prefabs, "{Hours}:{Minutes}:{Seconds}");
         director.UISoundManagerPrefab = NewObject<UISoundManager>("UISoundManager", prefabs);
         director.UISoundManagerPrefab.UISoundPrefab = NewObject<UISound>("UISound", prefabs);
-        director.gameObject.SetActive(true);
+        director.InputManagerPrefab = NewObject<InputManager>("InputManager", prefabs);
+        director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.Escape, CommandId = Command.Id.Close });
+        director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.M, CommandId = Command.Id.Map });
+        CameraController cameraController = NewObject<CameraController>("CameraController", prefabs);
+        cameraController.ZoomMin = 3f;
+        cameraController.ZoomMax = 10f;
+        cameraController.ZoomIncrementMousewheel = 1f;
+        cameraController.ZoomEaseSpeedInSeconds = 0.25f;
+        director.InputManagerPrefab.CameraControllerPrefab = cameraController;
 
-        GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener));
-        camera.tag = "MainCamera";
+        new GameObject("EZUIManager").AddComponent<EZUIManager>();
+        director.CameraManager = new GameObject("Cameras").AddComponent<CameraManager>();
+        director.CameraManager.MainCamera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
+        director.CameraManager.MainCamera.tag = "MainCamera";
+        director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+        director.gameObject.SetActive(true);
 
         Game game = NewObject<Game>("Game", null);
         DamageType melee = NewObject<DamageType>("Melee", prefabs);

@@ -10,6 +10,11 @@ public class Director : MonoBehaviour
     public LocalizationManager LocalizationManagerPrefab;
     public EventScheduler EventSchedulerPrefab;
     public UISoundManager UISoundManagerPrefab;
+    public InputManager InputManagerPrefab;
+    /// <summary>
+    /// The boot scene's cameras.
+    /// </summary>
+    public CameraManager CameraManager;
 
     public static Director Instance { get; private set; }
 
@@ -24,6 +29,7 @@ public class Director : MonoBehaviour
     public GameObjectPools GameObjectPools { get; private set; }
     public PropertyKeyComponentManager PropertyKeyComponentManager { get; private set; }
     public UISoundManager UISoundManager { get; private set; }
+    public InputManager InputManager { get; private set; }
 
     /// <summary>
     /// Built on the first frame, once every boot object has woken.
@@ -44,6 +50,7 @@ public class Director : MonoBehaviour
         GameObjectPools = gameObject.AddComponent<GameObjectPools>();
         PropertyKeyComponentManager = new PropertyKeyComponentManager();
         UISoundManager = PrefabSystem.InstanceSystem(UISoundManagerPrefab, gameObject);
+        InputManager = PrefabSystem.InstanceSystem(InputManagerPrefab, gameObject);
     }
 
     /// <summary>

@@ -29,5 +29,14 @@ namespace UnityEngine
             float halfWidth = orthographicSize * Screen.width / Screen.height;
             return new Vector3((local.x / halfWidth + 1f) * 0.5f * Screen.width, (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
         }
+
+        /// <summary>The inverse of WorldToScreenPoint.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float halfHeight = orthographicSize;
+            float halfWidth = orthographicSize * Screen.width / Screen.height;
+            Vector3 local = new Vector3((position.x / Screen.width * 2f - 1f) * halfWidth, (position.y / Screen.height * 2f - 1f) * halfHeight, position.z);
+            return transform.position + local;
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.advance();
+            Input.BeginFrame();
             foreach (GameObject go in GameObject.s_live.ToArray())
             {
                 foreach (Component component in go.m_components.ToArray())
@@ -34,6 +35,7 @@ namespace UnityEngine
             }
             runPass("Update");
             runPass("LateUpdate");
+            Input.EndFrame();
             Object.processPendingDestroys();
         }
 
@@ -67,6 +69,7 @@ namespace UnityEngine
             GameObject.s_live.Clear();
             Object.resetAll();
             Time.reset();
+            Input.Reset();
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>
