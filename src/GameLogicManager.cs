@@ -7,6 +7,7 @@ using AssemblyCSharp;
 public class GameLogicManager : MonoBehaviour
 {
     public WorldSoundManager WorldSoundManagerPrefab;
+    public GameModeManager GameModeManagerPrefab;
 
     /// <summary>
     /// The current map's manager, or null between maps.
@@ -15,9 +16,13 @@ public class GameLogicManager : MonoBehaviour
 
     public WorldSoundManager WorldSoundManager { get; private set; }
 
+    public GameModeManager GameModeManager { get; private set; }
+
     void Awake()
     {
         Instance = this;
         WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
+        GameModeManager = PrefabSystem.InstanceSystem(GameModeManagerPrefab, gameObject);
+        GameModeManager.InitializeGameMode();
     }
 }
