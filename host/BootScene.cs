@@ -47,6 +47,8 @@ public static class BootScene
         game.CombatManagerPrefab.AllDamageTypePrefabs.Add(melee);
         game.ProgressionManagerPrefab = NewObject<ProgressionManager>("ProgressionManager", prefabs);
         game.PropertyManagerPrefab = NewObject<PropertyManager>("PropertyManager", prefabs);
+        game.ActorManagerPrefab = NewObject<ActorManager>("ActorManager", prefabs);
+        game.LootManagerPrefab = NewObject<LootManager>("LootManager", prefabs);
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         game.gameObject.SetActive(true);

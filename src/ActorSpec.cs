@@ -15,5 +15,13 @@ public class ActorSpec
     /// </summary>
     public System.Random Rand { get; set; }
 
+    /// <summary>
+    /// The new actor's base rank; 0 or less keeps the prefab's.
+    /// </summary>
     public int Rank { get; set; }
+
+    /// <summary>
+    /// How many times over the new actor was spawned from another; 0 for an original.
+    /// </summary>
+    public int Generation { get; set; }
 }

@@ -134,11 +134,18 @@ public class Cell : MonoBehaviour
     }
 
     /// <summary>
-    /// Records an actor the map has placed on this cell.
+    /// Records an actor stepping onto this cell. Only the actor calls this, as it moves.
     /// </summary>
     public void AddActor(Actor actor)
     {
         m_actors.Add(actor);
-        actor.Cell = this;
+    }
+
+    /// <summary>
+    /// Forgets an actor leaving this cell; false when it was not here. Only the actor calls this.
+    /// </summary>
+    public bool RemoveActor(Actor actor)
+    {
+        return m_actors.Remove(actor);
     }
 }

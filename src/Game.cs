@@ -24,6 +24,8 @@ public class Game : MonoBehaviour
     public PropertyManager PropertyManagerPrefab;
     public ProgressionManager ProgressionManagerPrefab;
     public CombatManager CombatManagerPrefab;
+    public ActorManager ActorManagerPrefab;
+    public LootManager LootManagerPrefab;
 
     /// <summary>
     /// The save file this game was last saved to or loaded from, and its slot (-1: none yet).
@@ -51,10 +53,8 @@ public class Game : MonoBehaviour
     public ProgressionManager ProgressionManager { get; private set; }
     public CombatManager CombatManager { get; private set; }
 
-    /// <summary>
-    /// Null until a manager for the actors exists.
-    /// </summary>
     public ActorManager ActorManager { get; private set; }
+    public LootManager LootManager { get; private set; }
 
     void Awake()
     {
@@ -71,6 +71,8 @@ public class Game : MonoBehaviour
         PropertyManager = PrefabSystem.InstanceSystem(PropertyManagerPrefab, gameObject);
         ProgressionManager = PrefabSystem.InstanceSystem(ProgressionManagerPrefab, gameObject);
         CombatManager = PrefabSystem.InstanceSystem(CombatManagerPrefab, gameObject);
+        ActorManager = PrefabSystem.InstanceSystem(ActorManagerPrefab, gameObject);
+        LootManager = PrefabSystem.InstanceSystem(LootManagerPrefab, gameObject);
     }
 
     void Update()
@@ -84,7 +86,7 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
-    /// Layout: settings, stats, level chains.
+    /// Layout: settings, stats, the actor id counter, level chains.
     /// </summary>
     public bool Transfer(GameArchive archive)
     {
@@ -93,7 +95,7 @@ public class Game : MonoBehaviour
             return false;
         }
         GameStats.Transfer(archive);
-        return LevelChains.Transfer(archive);
+        return ActorManager.Transfer(archive) && LevelChains.Transfer(archive);
     }
 
     /// <summary>

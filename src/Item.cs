@@ -1,7 +1,9 @@
 using AssemblyCSharp;
 
 /// <summary>
-/// An actor that can be picked up and carried: weapons, armour, potions, gold.
+/// An actor that can be picked up and carried: weapons, armour, potions, gold. Items from the same
+/// prefab that are not equipment stack in one inventory slot, their count held in the Quantity
+/// property.
 /// </summary>
 public class Item : Actor
 {

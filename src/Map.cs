@@ -254,8 +254,8 @@ public class Map : MapBase
     }
 
     /// <summary>
-    /// Instances the spec's prefab under the map and stands it on the cell at the coord. Returns
-    /// null, with an error, when there is no prefab or no cell there.
+    /// Instances the spec's prefab under the map, stands it on the cell at the coord and makes it
+    /// ready. Returns null, with an error, when there is no prefab or no cell there.
     /// </summary>
     public Actor CreateActorAtCoord(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None)
     {
@@ -270,10 +270,22 @@ public class Map : MapBase
             Debug.LogError("No cell at " + coord + " to create " + spec.Prefab);
             return null;
         }
-        Actor actor = Object.Instantiate(spec.Prefab, transform);
-        actor.transform.position = cell.transform.position;
-        cell.AddActor(actor);
+        Actor actor = Actor.Create(spec, this);
+        if (actor == null)
+        {
+            return null;
+        }
+        actor.ChangeMap(this, coord);
+        actor.OnReady(false);
         return actor;
+    }
+
+    /// <summary>
+    /// CreateActorAtCoord for a prefab of type T; null when the new actor is not a T.
+    /// </summary>
+    public T CreateActorAtCoord<T>(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None) where T : Actor
+    {
+        return CreateActorAtCoord(spec, coord, flags) as T;
     }
 
     /// <summary>

@@ -32,6 +32,20 @@ public class MapBase : MonoBehaviour
     public MapId Id { get { return (Level != null) ? Level.MapId : MapId.Invalid; } }
 
     /// <summary>
+    /// Instances the spec's prefab under the map, on no cell, and makes it ready. Returns null,
+    /// with an error, when the spec has no prefab.
+    /// </summary>
+    public Actor CreateActor(ActorSpec spec)
+    {
+        Actor actor = Actor.Create(spec, this);
+        if (actor != null)
+        {
+            actor.OnReady(false);
+        }
+        return actor;
+    }
+
+    /// <summary>
     /// Saves or loads the map's own contents; the player is null on load.
     /// </summary>
     public virtual bool Transfer(Player player, LevelSpec levelSpec, Archive archive)

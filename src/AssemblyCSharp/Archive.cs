@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -40,6 +41,7 @@ namespace AssemblyCSharp
 		private BinaryReader m_reader;
 		private BinaryWriter m_writer;
 		private ArchiveComponentStore m_componentStore;
+		private Dictionary<Actor.IID, Actor.IID> m_newActorIds = new Dictionary<Actor.IID, Actor.IID>();
 
 		public Archive(Archive.Mode mode, Stream stream, ArchiveComponentStore componentStore, Archive.Flag flags)
 		{
@@ -262,11 +264,32 @@ namespace AssemblyCSharp
 			return true;
 		}
 
+		/// <summary>
+		/// Under Flag.AssignNewActorIds a read gives each stored id a fresh one from the
+		/// ActorManager, the same one every time that id comes up in this archive, so references
+		/// between the loaded actors still match. Invalid stays Invalid.
+		/// </summary>
 		public void TransferActorId(ref Actor.IID value)
 		{
 			int id = (int)value;
 			TransferInt(ref id);
 			value = (Actor.IID)id;
+			if (IsRead() && (m_flags & Flag.AssignNewActorIds) != 0 && value != Actor.IID.Invalid)
+			{
+				Actor.IID newId;
+				if (!m_newActorIds.TryGetValue(value, out newId))
+				{
+					ActorManager actorManager = ActorManager.Instance;
+					if (actorManager == null)
+					{
+						Debug.LogErrorFormat("No actor manager to assign a new id for actor id {0}", id);
+						return;
+					}
+					newId = actorManager.NewActorId();
+					m_newActorIds.Add(value, newId);
+				}
+				value = newId;
+			}
 		}
 
 		public void TransferMapId(ref MapBase.MapId value)
