@@ -11,6 +11,7 @@ public static class BootScene
     {
         Transform prefabs = new GameObject("Prefabs").transform;
         prefabs.gameObject.SetActive(false);
+        Object.DontDestroyOnLoad(prefabs);
 
         AppServices appServices = NewObject<AppServices>("AppServices", null);
         appServices.gameObject.SetActive(true);
@@ -33,11 +34,14 @@ public static class BootScene
         cameraController.ZoomEaseSpeedInSeconds = 0.25f;
         director.InputManagerPrefab.CameraControllerPrefab = cameraController;
 
-        new GameObject("EZUIManager").AddComponent<EZUIManager>();
+        Object.DontDestroyOnLoad(new GameObject("EZUIManager").AddComponent<EZUIManager>());
         director.CameraManager = new GameObject("Cameras").AddComponent<CameraManager>();
+        Object.DontDestroyOnLoad(director.CameraManager);
         director.CameraManager.MainCamera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
         director.CameraManager.MainCamera.tag = "MainCamera";
         director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+        director.CameraManager.MainCamera.transform.SetParent(director.CameraManager.transform, false);
+        director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
         director.gameObject.SetActive(true);
 
         Game game = NewObject<Game>("Game", null);
@@ -51,6 +55,7 @@ public static class BootScene
         game.LootManagerPrefab = NewObject<LootManager>("LootManager", prefabs);
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
+        GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs));
         game.gameObject.SetActive(true);
     }
 
@@ -72,7 +77,7 @@ public static class BootScene
         return gameObject.AddComponent<T>();
     }
 
-    static LocalizedText NewText(string name, Transform parent, string text)
+    public static LocalizedText NewText(string name, Transform parent, string text)
     {
         LocalizedText localizedText = NewObject<LocalizedText>(name, parent);
         localizedText.Text = text;

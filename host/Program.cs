@@ -21,7 +21,8 @@ public static class Program
     /// </summary>
     public static int Run(string[] args, TextReader input)
     {
-        if (args.Length > 0)
+        string mode = (args.Length > 0) ? args[0] : null;
+        if (args.Length > 1 || (mode != null && mode != "gauntlet"))
         {
             Console.Error.WriteLine("Unknown mode: " + string.Join(" ", args));
             return 2;
@@ -30,6 +31,11 @@ public static class Program
         s_frames = 0;
         BootScene.Build();
         frames(1);
+        if (mode == "gauntlet")
+        {
+            Game.Instance.NewGame(AssemblyCSharp.GameSettings.Mode.Gauntlet);
+            frames(1);
+        }
         if (!Game.IsPlaying)
         {
             Debug.Log("At the title: no game in play.");

@@ -112,6 +112,7 @@ public static class PropertyData
             gameObject.transform.SetParent(holder.transform, false);
             PropertyDefinition definition = gameObject.AddComponent<PropertyDefinition>();
             definition.EnumString = row.Name;
+            definition.Enum = (Property)Enum.Parse(typeof(Property), row.Name);
             definition.PropertyValueType = row.Type;
             definition.Aggregation = row.Aggregation;
             definition.Saved = row.Saved;

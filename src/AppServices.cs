@@ -17,6 +17,7 @@ public class AppServices : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        DontDestroyOnLoad(gameObject);
         Settings = new AppSettings();
     }
 

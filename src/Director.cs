@@ -39,6 +39,7 @@ public class Director : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        DontDestroyOnLoad(gameObject);
         PickerManager = PickerManager.Instantiate(transform, PickerManagerPrefab);
         LocalizationManager = PrefabSystem.InstanceSystem(LocalizationManagerPrefab, gameObject);
         EventScheduler = PrefabSystem.InstanceSystem(EventSchedulerPrefab, gameObject);

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using AssemblyCSharp;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The game in play: its clock, its random source and the systems that live as long as it does.
@@ -24,6 +25,8 @@ public class Game : MonoBehaviour
     public PropertyManager PropertyManagerPrefab;
     public ProgressionManager ProgressionManagerPrefab;
     public CombatManager CombatManagerPrefab;
+    public GauntletManager GauntletManagerPrefab;
+    public Player PlayerPrefab;
     public ActorManager ActorManagerPrefab;
     public LootManager LootManagerPrefab;
 
@@ -52,6 +55,7 @@ public class Game : MonoBehaviour
     public PropertyManager PropertyManager { get; private set; }
     public ProgressionManager ProgressionManager { get; private set; }
     public CombatManager CombatManager { get; private set; }
+    public GauntletManager GauntletManager { get; private set; }
 
     public ActorManager ActorManager { get; private set; }
     public LootManager LootManager { get; private set; }
@@ -71,8 +75,97 @@ public class Game : MonoBehaviour
         PropertyManager = PrefabSystem.InstanceSystem(PropertyManagerPrefab, gameObject);
         ProgressionManager = PrefabSystem.InstanceSystem(ProgressionManagerPrefab, gameObject);
         CombatManager = PrefabSystem.InstanceSystem(CombatManagerPrefab, gameObject);
+        GauntletManager = PrefabSystem.InstanceSystem(GauntletManagerPrefab, gameObject);
+        DontDestroyOnLoad(gameObject);
         ActorManager = PrefabSystem.InstanceSystem(ActorManagerPrefab, gameObject);
         LootManager = PrefabSystem.InstanceSystem(LootManagerPrefab, gameObject);
+    }
+
+    /// <summary>
+    /// Starts a new game of the mode: fresh stats, a new player made from the player prefab, then
+    /// the mode's first map.
+    /// </summary>
+    public void NewGame(GameSettings.Mode mode)
+    {
+        Settings.SetGameMode(mode);
+        GameStats.Clear();
+        Player player = (Player)Actor.Create(new ActorSpec(PlayerPrefab), null);
+        player.transform.SetParent(transform, false);
+        player.OnReady(false);
+        Player.SetPlayer(Player.Index.One, player);
+        m_playing = true;
+        Debug.Log("New " + mode + " game");
+
+        if (mode == GameSettings.Mode.Gauntlet)
+        {
+            GauntletManager.NewGauntlet();
+        }
+    }
+
+    public Level GetLevelById(MapBase.MapId mapId)
+    {
+        return LevelChains.GetLevel(mapId);
+    }
+
+    /// <summary>
+    /// Leaves the current map for the one of the level the location names: the level's scene is
+    /// loaded, its map generated with the scene's generator, and the player put at its start. The
+    /// map is made anew on every visit. entranceActor and fadeSeconds (the screen fade) are not
+    /// used yet.
+    /// </summary>
+    public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
+    {
+        Level level = GetLevelById(location.MapId);
+        if (level == null)
+        {
+            Debug.LogError("No level for map " + location.MapId);
+            return;
+        }
+
+        // The player lives with the game between maps.
+        Player player = Player.GetPlayer(Player.Index.One);
+        if (player != null)
+        {
+            player.ChangeMap(null, MapCoord.Invalid);
+            player.transform.SetParent(transform, false);
+        }
+
+        SceneManager.LoadScene(level.Scene);
+        Map map = FindObjectOfType<Map>();
+        MapGenerator generator = (map != null) ? map.GetComponent<MapGenerator>() : null;
+        if (generator == null)
+        {
+            Debug.LogError("Scene " + level.Scene + " has no map generator");
+            return;
+        }
+
+        LevelSpec levelSpec = level.LevelChain.GetLevelInChainPrototype(level.LevelChainIndex);
+        bool firstVisit = !level.HasVisited;
+        map.Initialize(level, levelSpec, new System.Random(Random.Next()));
+        level.SelectOptions(map.Rand, levelSpec);
+        bool generated = generator.Generate(map, map.Rand, player);
+        level.OnGenerateComplete(generated);
+        if (!generated)
+        {
+            return;
+        }
+        level.SetVisited();
+        if (player != null)
+        {
+            player.ChangeMap(map, map.GeneratorStartCoord);
+        }
+        Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, map.GeneratorStartCoord);
+
+        GameModeManager gameModeManager = GameModeManager.Instance;
+        if (gameModeManager != null)
+        {
+            if (firstVisit)
+            {
+                gameModeManager.OnBeginFirstPlay(map, player);
+            }
+            gameModeManager.OnBeginPlay(map, player);
+            gameModeManager.OnMapReady(map, player);
+        }
     }
 
     void Update()

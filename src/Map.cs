@@ -100,6 +100,7 @@ public class Map : MapBase
     /// </summary>
     public void Initialize(Level level, LevelSpec levelSpec, System.Random rand)
     {
+        Instance = this;
         Level = level;
         LevelSpec = levelSpec;
         Rand = rand;

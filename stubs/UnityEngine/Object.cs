@@ -328,8 +328,14 @@ namespace UnityEngine
         }
 
         /// <summary>No-op: there are no scene loads.</summary>
+        /// <summary>Keeps the target's root object when a scene is loaded.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
+            GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;
+            if (gameObject != null)
+            {
+                SceneManagement.SceneManager.s_kept.Add(gameObject.transform.root.gameObject);
+            }
         }
     }
 }

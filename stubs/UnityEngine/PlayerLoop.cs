@@ -70,6 +70,7 @@ namespace UnityEngine
             Object.resetAll();
             Time.reset();
             Input.Reset();
+            SceneManagement.SceneManager.Reset();
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>

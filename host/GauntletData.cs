@@ -1,0 +1,132 @@
+// Stands in for the gauntlet's prefab assets (player, location themes, level chains, level prototypes) and the dungeon scene they load, built in code.
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GauntletData
+{
+    const string kCaveScene = "Cave";
+
+    /// <summary>
+    /// The player prefab and the gauntlet's chains under prefabs, the gauntlet manager prefab on
+    /// the game, and the cave scene registered for the chains' levels to load.
+    /// </summary>
+    public static void Build(Game game, Transform prefabs, CellSetColors colors)
+    {
+        game.PlayerPrefab = player(prefabs, game.PropertyDefinitionManagerPrefab.PropertyDefinitions);
+
+        LevelPrototype cave = NewPrefab<LevelPrototype>("Cave", prefabs);
+        cave.SceneName = kCaveScene;
+        cave.IsDungeon = true;
+        cave.ParamSizePercent = 0.6f;
+        cave.FloorText = BootScene.NewText("FloorText", prefabs, "Floor {Value}");
+        cave.CellSetColors = cave.gameObject.AddComponent<CellSetColorsSet>();
+        cave.CellSetColors.Set = new List<CellSetColors> { colors };
+
+        LocationTheme crypt = NewPrefab<LocationTheme>("Crypt", prefabs);
+        LocationTheme mines = NewPrefab<LocationTheme>("Mines", prefabs);
+        GauntletManager gauntlet = NewPrefab<GauntletManager>("GauntletManager", prefabs);
+        gauntlet.FirstLocationThemePrefab = crypt;
+        gauntlet.NumLocationsBetweenBosses = 3;
+        gauntlet.LevelChainPrefabs = new List<LevelChain>
+        {
+            chain("Crypt Depths", crypt, cave, 3, prefabs),
+            chain("Old Mines", mines, cave, 3, prefabs),
+        };
+        gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, cave, 1, prefabs) };
+        game.GauntletManagerPrefab = gauntlet;
+
+        SceneManager.Register(kCaveScene, buildCaveScene);
+    }
+
+    static T NewPrefab<T>(string name, Transform prefabs) where T : Component
+    {
+        GameObject gameObject = new GameObject(name);
+        gameObject.transform.SetParent(prefabs, false);
+        T component = gameObject.AddComponent<T>();
+        ArchivePrefabComponent archivePrefab = component as ArchivePrefabComponent;
+        if (archivePrefab != null)
+        {
+            archivePrefab.PrefabId = name;
+        }
+        return component;
+    }
+
+    static Player player(Transform prefabs, AutoPropertySet definitions)
+    {
+        Player player = NewPrefab<Player>("Player", prefabs);
+        player.InventoryPrototypes = new List<InventoryPrototype>
+        {
+            inventory(Inventory.Id.General1, 12, true, false, prefabs),
+            inventory(Inventory.Id.Body, 1, true, true, prefabs),
+            inventory(Inventory.Id.HandWeapon, 1, true, true, prefabs),
+        };
+        player.InitialProperties = player.gameObject.AddComponent<PropertyCollectionPrototype>();
+        player.InitialProperties.InitialValues = new List<PropertyInitialValue>
+        {
+            initialValue(definitions, Property.RankBase, 1),
+            initialValue(definitions, Property.Health, 100),
+        };
+        return player;
+    }
+
+    static InventoryPrototype inventory(Inventory.Id id, int capacity, bool onPerson, bool isEquipment, Transform prefabs)
+    {
+        InventoryPrototype prototype = NewPrefab<InventoryPrototype>("Inventory" + id, prefabs);
+        prototype.Id = id;
+        prototype.Capacity = capacity;
+        prototype.OnPerson = onPerson;
+        prototype.IsEquipment = isEquipment;
+        return prototype;
+    }
+
+    static PropertyInitialValue initialValue(AutoPropertySet definitions, Property property, float value)
+    {
+        PropertyInitialValue initial = new PropertyInitialValue();
+        initial.Definition = definitions.Set.Find(definition => definition.EnumString == property.ToString());
+        initial.IntValueMin = (int)value;
+        initial.FloatValueMin = value;
+        return initial;
+    }
+
+    static LevelChain chain(string name, LocationTheme theme, LevelPrototype prototype, int depth, Transform prefabs)
+    {
+        LevelChain chain = NewPrefab<LevelChain>(name, prefabs);
+        chain.LocationThemePrefab = theme;
+        chain.DisplayName = BootScene.NewText(name + " Name", prefabs, name);
+        for (int i = 0; i < depth; i++)
+        {
+            LevelSpec spec = new GameObject("Level " + (i + 1)).AddComponent<LevelSpec>();
+            spec.transform.SetParent(chain.transform, false);
+            spec.LevelPrototype = prototype;
+            chain.LevelSpecs.Add(spec);
+        }
+        return chain;
+    }
+
+    /// <summary>
+    /// The cave scene: a map with its cave generator, and the map's game logic.
+    /// </summary>
+    static void buildCaveScene()
+    {
+        Map map = new GameObject("Map").AddComponent<Map>();
+        CellularAutomataGenerator generator = map.gameObject.AddComponent<CellularAutomataGenerator>();
+        generator.Parameters = new List<CellularAutomataGenerator.GenerationParams>
+        {
+            new CellularAutomataGenerator.GenerationParams(),
+            new CellularAutomataGenerator.GenerationParams { R1Cutoff = 5, R2Cutoff = -1, NumGenerations = 3 },
+        };
+
+        GameObject logic = new GameObject("GameLogic");
+        logic.SetActive(false);
+        GameObject prototypes = new GameObject("ScenePrefabs");
+        prototypes.transform.SetParent(logic.transform, false);
+        prototypes.SetActive(false);
+        GameLogicManager gameLogic = logic.AddComponent<GameLogicManager>();
+        gameLogic.WorldSoundManagerPrefab = NewPrefab<WorldSoundManager>("WorldSoundManager", prototypes.transform);
+        gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
+        gameLogic.GameModeManagerPrefab = NewPrefab<GameModeManager>("GameModeManager", prototypes.transform);
+        logic.SetActive(true);
+    }
+}
