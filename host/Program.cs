@@ -22,7 +22,10 @@ public static class Program
     public static int Run(string[] args, TextReader input)
     {
         string mode = (args.Length > 0) ? args[0] : null;
-        if (args.Length > 1 || (mode != null && mode != "gauntlet"))
+        int slot = 0;
+        bool known = (mode == null && args.Length == 0) || (mode == "gauntlet" && args.Length == 1) ||
+            (mode == "continue" && args.Length == 2 && int.TryParse(args[1], out slot));
+        if (!known)
         {
             Console.Error.WriteLine("Unknown mode: " + string.Join(" ", args));
             return 2;
@@ -35,6 +38,10 @@ public static class Program
         {
             Game.Instance.NewGame(AssemblyCSharp.GameSettings.Mode.Gauntlet);
             frames(1);
+        }
+        else if (mode == "continue" && !Game.Instance.Load(slot))
+        {
+            return 1;
         }
         if (!Game.IsPlaying)
         {
@@ -51,6 +58,7 @@ public static class Program
         }
 
         frames(1);
+        PlayerLoop.Quit();
         Debug.Log("Stopped after " + s_frames + " frames.");
         return 0;
     }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using AssemblyCSharp;
 using UnityEngine.SceneManagement;
@@ -35,6 +36,11 @@ public class Game : MonoBehaviour
     /// </summary>
     private SaveGame m_saveGame;
     private int m_saveSlot = -1;
+
+    /// <summary>
+    /// The map the player is on, saved so a load returns there.
+    /// </summary>
+    private MapBase.MapId m_currentMapId;
 
     public System.Random Random { get; private set; }
 
@@ -150,6 +156,7 @@ public class Game : MonoBehaviour
             return;
         }
         level.SetVisited();
+        m_currentMapId = level.MapId;
         if (player != null)
         {
             player.ChangeMap(map, map.GeneratorStartCoord);
@@ -179,7 +186,9 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
-    /// Layout: settings, stats, the actor id counter, level chains.
+    /// Layout: settings, stats, the gauntlet's counters, the actor id counter, level chains, the
+    /// map the player is on, whether a player is in play, the player. On read the player replaces
+    /// the one in play.
     /// </summary>
     public bool Transfer(GameArchive archive)
     {
@@ -188,7 +197,66 @@ public class Game : MonoBehaviour
             return false;
         }
         GameStats.Transfer(archive);
-        return ActorManager.Transfer(archive) && LevelChains.Transfer(archive);
+        if (!GauntletManager.Transfer(archive) || !ActorManager.Transfer(archive) || !LevelChains.Transfer(archive))
+        {
+            return false;
+        }
+        archive.TransferMapId(ref m_currentMapId);
+
+        Player player = Player.GetPlayer(Player.Index.One);
+        bool hasPlayer = player != null;
+        archive.TransferBool(ref hasPlayer);
+        if (archive.IsRead() && player != null)
+        {
+            player.Destroy();
+            player = null;
+        }
+        if (!hasPlayer)
+        {
+            return true;
+        }
+        if (!archive.TransferPlayer(ref player, true))
+        {
+            return false;
+        }
+        if (archive.IsRead())
+        {
+            player.transform.SetParent(transform, false);
+            Player.SetPlayer(Player.Index.One, player);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Loads the game saved in the slot and enters the map the player was on.
+    /// </summary>
+    public bool Load(int slot)
+    {
+        SaveGame saveGame = new SaveGame(slot, Path.Combine(SaveGame.GetSaveGameFolder(), SaveGame.GetSaveGameFilename(slot)), null, false);
+        if (!saveGame.LoadSummary() || !saveGame.Transfer(Archive.Mode.Read, this))
+        {
+            Debug.LogError("Unable to load the game in slot " + slot);
+            return false;
+        }
+        m_saveGame = saveGame;
+        m_saveSlot = slot;
+        m_playing = true;
+        Debug.Log("Loaded " + saveGame.Filename);
+        StartLocation location = StartLocation.Create(m_currentMapId);
+        location.ArriveAtLastPlayerCoord = true;
+        GotoMap(location);
+        return true;
+    }
+
+    /// <summary>
+    /// A game in play is saved when the app quits.
+    /// </summary>
+    void OnApplicationQuit()
+    {
+        if (IsPlaying)
+        {
+            Save();
+        }
     }
 
     /// <summary>
@@ -205,6 +273,11 @@ public class Game : MonoBehaviour
             saveGame.Markers.SetCurrentLevelDetails(map.Level);
         }
         saveGame.Markers.SetPermaDead(false);
+        Player player = Player.GetPlayer(Player.Index.One);
+        if (player != null)
+        {
+            saveGame.Markers.SetPlayerName(player.TranslateDisplayName());
+        }
         GameStats.SweepCurrentSessionTime();
 
         if (!saveGame.Transfer(Archive.Mode.Write, this))

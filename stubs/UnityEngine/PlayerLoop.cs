@@ -74,6 +74,19 @@ namespace UnityEngine
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>
+        /// <summary>Sends OnApplicationQuit to every live behaviour, as the player does when it quits.</summary>
+        public static void Quit()
+        {
+            foreach (GameObject go in GameObject.s_live.ToArray())
+            {
+                foreach (Component component in go.m_components.ToArray())
+                {
+                    if (component is Behaviour behaviour && !behaviour.m_destroyed)
+                        sendMessage(behaviour, "OnApplicationQuit", null, false);
+                }
+            }
+        }
+
         public static void SendApplicationPause(bool paused)
         {
             foreach (GameObject go in GameObject.s_live.ToArray())

@@ -1,0 +1,61 @@
+using System.IO;
+using AssemblyCSharp;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GauntletTests
+{
+    static LevelChain currentChain()
+    {
+        return MapBase.Instance.Level.LevelChain;
+    }
+
+    [Fact]
+    public void ANewGauntletEntersTheFirstChainAndContinueReturnsToIt()
+    {
+        PlayerLoop.Reset();
+        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+        System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
+        Assert.Equal(0, Program.Run(new[] { "gauntlet" }, new StringReader("wait 5\n")));
+        Assert.True(Game.IsPlaying);
+        LevelChain chain = currentChain();
+        Assert.Equal(1, MapBase.Instance.Level.Rank);
+        Assert.Equal(0, MapBase.Instance.Level.LevelChainIndex);
+        Assert.Equal("Crypt", chain.LocationThemePrefab.name);
+        Player player = Player.GetPlayer(Player.Index.One);
+        Assert.Equal(((Map)MapBase.Instance).GeneratorStartCoord, player.Coord);
+        Assert.True(player.Cell.IsFloor);
+        string chainName = chain.DisplayName.Translate();
+        Actor.IID playerId = player.Id;
+
+        Assert.Single(Directory.GetFiles(SaveGame.GetSaveGameFolder()));
+        PlayerLoop.Reset();
+        Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("")));
+        Assert.Equal(chainName, currentChain().DisplayName.Translate());
+        Assert.Equal(playerId, Player.GetPlayer(Player.Index.One).Id);
+        Assert.NotNull(Player.GetPlayer(Player.Index.One).Cell);
+        Assert.Equal(1, Program.Run(new[] { "continue", "7" }, new StringReader("")));
+    }
+
+    [Fact]
+    public void NextChainsTakeThePlayersRankPlusTheAdvantageWithABossEveryThird()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        Player player = Player.GetPlayer(Player.Index.One);
+        player.Properties.SetInt(Property.RankBase, 4);
+        GauntletManager gauntlet = GauntletManager.Instance;
+
+        LevelChain second = gauntlet.CreateNextLevelChain(player);
+        Assert.Equal(4, second.RootLevel.Rank);
+        Assert.Contains(second.LevelChainPrefab, gauntlet.LevelChainPrefabs);
+
+        LevelChain third = gauntlet.CreateNextLevelChain(player);
+        Assert.Contains(third.LevelChainPrefab, gauntlet.LevelChainPrefabs);
+        // Three standard chains so far, so the next is the boss chain.
+        LevelChain boss = gauntlet.CreateNextLevelChain(player);
+        Assert.Contains(boss.LevelChainPrefab, gauntlet.BossLevelChainPrefabs);
+        Assert.Equal(3, Game.Instance.LevelChains.EnumerateLevelChains().Count(c => gauntlet.LevelChainPrefabs.Contains(c.LevelChainPrefab)));
+    }
+}
