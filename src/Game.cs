@@ -115,9 +115,9 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// Leaves the current map for the one of the level the location names: the level's scene is
-    /// loaded, its map generated with the scene's generator, and the player put at its start. The
-    /// map is made anew on every visit. entranceActor and fadeSeconds (the screen fade) are not
-    /// used yet.
+    /// loaded, its map generated with the scene's generator (from its saved seed when the save holds
+    /// it), and the player put at its start, or where the player last stood when the location asks.
+    /// entranceActor and fadeSeconds (the screen fade) are not used yet.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
     {
@@ -135,6 +135,7 @@ public class Game : MonoBehaviour
             player.ChangeMap(null, MapCoord.Invalid);
             player.transform.SetParent(transform, false);
         }
+        MapCoord arriveAt = MapCoord.Invalid;
 
         SceneManager.LoadScene(level.Scene);
         Map map = FindObjectOfType<Map>();
@@ -147,8 +148,18 @@ public class Game : MonoBehaviour
 
         LevelSpec levelSpec = level.LevelChain.GetLevelInChainPrototype(level.LevelChainIndex);
         bool firstVisit = !level.HasVisited;
-        map.Initialize(level, levelSpec, new System.Random(Random.Next()));
-        level.SelectOptions(map.Rand, levelSpec);
+        map.Initialize(level, levelSpec, Random.Next());
+        // A map saved before is made again from its saved seed.
+        if (m_saveGame != null && m_saveGame.Markers.GetMapDataMarker(level.MapId).IsValid() && m_saveGame.LoadMap(map))
+        {
+            MapCoord savedPlayerCoord = map.SavedPlayerCoord;
+            map.Initialize(level, levelSpec, map.Seed);
+            if (location.ArriveAtLastPlayerCoord)
+            {
+                arriveAt = savedPlayerCoord;
+            }
+        }
+        level.SelectOptions(new System.Random(map.Seed), levelSpec);
         bool generated = generator.Generate(map, map.Rand, player);
         level.OnGenerateComplete(generated);
         if (!generated)
@@ -157,11 +168,15 @@ public class Game : MonoBehaviour
         }
         level.SetVisited();
         m_currentMapId = level.MapId;
+        if (arriveAt == MapCoord.Invalid)
+        {
+            arriveAt = map.GeneratorStartCoord;
+        }
         if (player != null)
         {
-            player.ChangeMap(map, map.GeneratorStartCoord);
+            player.ChangeMap(map, arriveAt);
         }
-        Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, map.GeneratorStartCoord);
+        Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt);
 
         GameModeManager gameModeManager = GameModeManager.Instance;
         if (gameModeManager != null)

@@ -1,3 +1,4 @@
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
@@ -98,6 +99,45 @@ public class Map : MapBase
     /// Binds the map to the level it is made for, that level's spec and the random it draws from.
     /// Runs before a generator fills the map.
     /// </summary>
+    /// <summary>
+    /// The seed the map's random was made from, so the same map can be generated again.
+    /// </summary>
+    public int Seed { get; private set; }
+
+    /// <summary>
+    /// Where the player stood when the map was last saved; Invalid when not saved.
+    /// </summary>
+    public MapCoord SavedPlayerCoord { get; private set; }
+
+    /// <summary>
+    /// The map is saved as the seed it is generated from and the player's coordinate on it.
+    /// </summary>
+    public override bool Transfer(Player player, LevelSpec levelSpec, Archive archive)
+    {
+        int seed = Seed;
+        archive.TransferInt(ref seed);
+        int x = (player != null) ? player.Coord.X : SavedPlayerCoord.X;
+        int y = (player != null) ? player.Coord.Y : SavedPlayerCoord.Y;
+        archive.TransferInt(ref x);
+        archive.TransferInt(ref y);
+        if (archive.IsRead())
+        {
+            Seed = seed;
+            SavedPlayerCoord = new MapCoord(x, y);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Binds the map to its level; its random is made from seed.
+    /// </summary>
+    public void Initialize(Level level, LevelSpec levelSpec, int seed)
+    {
+        Seed = seed;
+        SavedPlayerCoord = MapCoord.Invalid;
+        Initialize(level, levelSpec, new System.Random(seed));
+    }
+
     public void Initialize(Level level, LevelSpec levelSpec, System.Random rand)
     {
         Instance = this;

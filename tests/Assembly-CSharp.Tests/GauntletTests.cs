@@ -28,13 +28,16 @@ public class GauntletTests
         Assert.True(player.Cell.IsFloor);
         string chainName = chain.DisplayName.Translate();
         Actor.IID playerId = player.Id;
+        MapCoord coord = player.Coord;
+        int floor = ((Map)MapBase.Instance).GetCellCount(Cell.Kind.Floor);
 
         Assert.Single(Directory.GetFiles(SaveGame.GetSaveGameFolder()));
         PlayerLoop.Reset();
         Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("")));
         Assert.Equal(chainName, currentChain().DisplayName.Translate());
         Assert.Equal(playerId, Player.GetPlayer(Player.Index.One).Id);
-        Assert.NotNull(Player.GetPlayer(Player.Index.One).Cell);
+        Assert.Equal(coord, Player.GetPlayer(Player.Index.One).Coord);
+        Assert.Equal(floor, ((Map)MapBase.Instance).GetCellCount(Cell.Kind.Floor));
         Assert.Equal(1, Program.Run(new[] { "continue", "7" }, new StringReader("")));
     }
 
