@@ -49,12 +49,7 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
     private string m_typeInText;
     private Tween.TweenCallback m_onTypeInComplete;
 
-    private Tween.IID m_pulseTweenId;
-    private Color m_pulseBaseColor;
-    private Color m_pulseColor;
-    private float m_pulseHalfCycleSeconds;
-    private bool m_pulseTowardColor;
-    private bool m_pulseStopping;
+    private ColorPulse m_pulse;
 
     public void SetTextAlignment(TextAlignment textAlignment)
     {
@@ -193,20 +188,11 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
     /// </summary>
     public void PulseColorEnable(Color color, float seconds)
     {
-        if (m_pulseTweenId != Tween.IID.Invalid)
+        if (m_pulse == null)
         {
-            TweenManager.Instance.Kill(ref m_pulseTweenId);
-            setPulse(0f);
+            m_pulse = new ColorPulse(() => Color, SetColor);
         }
-        else
-        {
-            m_pulseBaseColor = Color;
-        }
-
-        m_pulseColor = color;
-        m_pulseHalfCycleSeconds = seconds;
-        m_pulseStopping = false;
-        startPulse(true);
+        m_pulse.Start(color, seconds);
     }
 
     /// <summary>
@@ -215,17 +201,9 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
     /// </summary>
     public void PulseColorDisable(bool immediate)
     {
-        if (m_pulseTweenId == Tween.IID.Invalid)
-            return;
-
-        if (immediate)
+        if (m_pulse != null)
         {
-            TweenManager.Instance.Kill(ref m_pulseTweenId);
-            setPulse(0f);
-        }
-        else
-        {
-            m_pulseStopping = true;
+            m_pulse.Stop(immediate);
         }
     }
 
@@ -251,46 +229,5 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
         m_typeInText = null;
         if (onComplete != null)
             onComplete(tween, null);
-    }
-
-    private void startPulse(bool towardColor)
-    {
-        m_pulseTowardColor = towardColor;
-        Tween.Settings settings = new Tween.Settings();
-        settings.ValueStart = towardColor ? 0f : 1f;
-        settings.ValueEnd = towardColor ? 1f : 0f;
-        settings.DurationInSeconds = m_pulseHalfCycleSeconds;
-        settings.OnUpdate = onPulseUpdate;
-        settings.OnComplete = onPulseComplete;
-        m_pulseTweenId = TweenManager.Instance.StartTween(settings);
-    }
-
-    private void onPulseUpdate(Tween tween, object param)
-    {
-        setPulse(tween.Value);
-    }
-
-    private void onPulseComplete(Tween tween, object param)
-    {
-        m_pulseTweenId = Tween.IID.Invalid;
-        if (m_pulseStopping && !m_pulseTowardColor)
-        {
-            m_pulseStopping = false;
-            return;
-        }
-        startPulse(!m_pulseTowardColor);
-    }
-
-    /// <summary>
-    /// 0 is the colour from before the pulse, 1 the pulse colour; alpha is left as it is.
-    /// </summary>
-    private void setPulse(float amount)
-    {
-        Color color = Color;
-        float baseAmount = 1f - amount;
-        color.r = m_pulseBaseColor.r * baseAmount + m_pulseColor.r * amount;
-        color.g = m_pulseBaseColor.g * baseAmount + m_pulseColor.g * amount;
-        color.b = m_pulseBaseColor.b * baseAmount + m_pulseColor.b * amount;
-        SetColor(color);
     }
 }

@@ -10,10 +10,7 @@ public class UIButtonEx : UIButton
     private const float kPulseHalfCycleSeconds = 0.5f;
     private static readonly Color s_pulseColor = Color.yellow;
 
-    private Tween.IID m_pulseTweenId;
-    private Color m_pulseBaseColor;
-    private bool m_pulseTowardHighlight;
-    private bool m_pulseStopping;
+    private ColorPulse m_pulse;
 
     public void FadableSetAlpha(float alpha)
     {
@@ -29,67 +26,21 @@ public class UIButtonEx : UIButton
     /// </summary>
     public void EnablePulse(bool enabled, bool immediate = false)
     {
-        if (enabled)
+        if (m_pulse == null)
         {
-            m_pulseStopping = false;
-            if (m_pulseTweenId == Tween.IID.Invalid)
-            {
-                m_pulseBaseColor = Color;
-                startPulse(true);
-            }
+            m_pulse = new ColorPulse(() => Color, SetColor);
         }
-        else if (m_pulseTweenId != Tween.IID.Invalid)
+        if (!enabled)
         {
-            if (immediate)
-            {
-                TweenManager.Instance.Kill(ref m_pulseTweenId);
-                setPulse(0f);
-            }
-            else
-            {
-                m_pulseStopping = true;
-            }
+            m_pulse.Stop(immediate);
         }
-    }
-
-    private void startPulse(bool towardHighlight)
-    {
-        m_pulseTowardHighlight = towardHighlight;
-        Tween.Settings settings = new Tween.Settings();
-        settings.ValueStart = towardHighlight ? 0f : 1f;
-        settings.ValueEnd = towardHighlight ? 1f : 0f;
-        settings.DurationInSeconds = kPulseHalfCycleSeconds;
-        settings.OnUpdate = onPulseUpdate;
-        settings.OnComplete = onPulseComplete;
-        m_pulseTweenId = TweenManager.Instance.StartTween(settings);
-    }
-
-    private void onPulseUpdate(Tween tween, object param)
-    {
-        setPulse(tween.Value);
-    }
-
-    private void onPulseComplete(Tween tween, object param)
-    {
-        m_pulseTweenId = Tween.IID.Invalid;
-        if (m_pulseStopping && !m_pulseTowardHighlight)
+        else if (m_pulse.IsRunning)
         {
-            m_pulseStopping = false;
-            return;
+            m_pulse.Continue();
         }
-        startPulse(!m_pulseTowardHighlight);
-    }
-
-    /// <summary>
-    /// 0 is the base colour, 1 the highlight; alpha is left as it is.
-    /// </summary>
-    private void setPulse(float amount)
-    {
-        Color color = Color;
-        float baseAmount = 1f - amount;
-        color.r = m_pulseBaseColor.r * baseAmount + s_pulseColor.r * amount;
-        color.g = m_pulseBaseColor.g * baseAmount + s_pulseColor.g * amount;
-        color.b = m_pulseBaseColor.b * baseAmount + s_pulseColor.b * amount;
-        SetColor(color);
+        else
+        {
+            m_pulse.Start(s_pulseColor, kPulseHalfCycleSeconds);
+        }
     }
 }

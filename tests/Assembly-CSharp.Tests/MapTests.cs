@@ -189,6 +189,23 @@ public class MapTests
     }
 
     [Fact]
+    public void DebugAndTownMapsStartWhereTheirGeneratorsSay()
+    {
+        boot();
+        Map debug = newMap(1f, 1);
+        DebugDungeonGenerator generator = new GameObject("Debug").AddComponent<DebugDungeonGenerator>();
+        generator.EnemyPrefab = prefab<Actor>("Enemy");
+        Assert.True(generator.Generate(debug, new System.Random(1), null));
+        Assert.Equal(new MapCoord(5, 5), debug.GeneratorStartCoord);
+        Assert.False(debug.GetCell(1, 1).IsOpen());
+
+        Map town = newMap(1f, 1);
+        Assert.True(new GameObject("Town").AddComponent<TownGenerator>().Generate(town, new System.Random(1), null));
+        Assert.Equal(0, town.Width);
+        Assert.Equal(new MapCoord(0, 0), town.GeneratorStartCoord);
+    }
+
+    [Fact]
     public void EachWallSetPicksFromItsOwnPieces()
     {
         boot();
