@@ -109,6 +109,8 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
 
         // The first chain always starts at rank 1, whatever the player's rank.
         LevelChain levelChain = instanceLevelChain(levelChainPrefab, 1);
+        if( levelChain == null )
+            return;
 
         StartLocation startLocation = StartLocation.Create(levelChain.RootLevel.MapId);
         Game.Instance.GotoMap(startLocation);
