@@ -37,8 +37,6 @@ public class Tooltip : MonoBehaviour, IFadable
     private Color m_currentColor;
     private SpriteTextEx.TextAlignment m_textAlignment = SpriteTextEx.TextAlignment.Left;
     private PackedSpriteEx m_background;
-    private float m_width;
-    private float m_height;
     private float m_alpha = 1f;
 
     /// <summary>
@@ -52,27 +50,6 @@ public class Tooltip : MonoBehaviour, IFadable
     public int NumLines
     {
         get { return m_lines.Count; }
-    }
-
-    /// <summary>
-    /// Width of the window, margins included, as of the last Size.
-    /// </summary>
-    public float Width
-    {
-        get { return m_width; }
-    }
-
-    /// <summary>
-    /// Height of the window, margins included, as of the last Size.
-    /// </summary>
-    public float Height
-    {
-        get { return m_height; }
-    }
-
-    public PackedSpriteEx Background
-    {
-        get { return m_background; }
     }
 
     /// <summary>
@@ -184,11 +161,11 @@ public class Tooltip : MonoBehaviour, IFadable
             }
         }
 
-        m_width = contentWidth + margin * 2f;
-        m_height = -y + margin;
-        m_background.width = m_width;
-        m_background.height = m_height;
-        m_background.transform.localPosition = new Vector3(m_width * 0.5f, -m_height * 0.5f, 0f);
+        float width = contentWidth + margin * 2f;
+        float height = -y + margin;
+        m_background.width = width;
+        m_background.height = height;
+        m_background.transform.localPosition = new Vector3(width * 0.5f, -height * 0.5f, 0f);
     }
 
     /// <summary>

@@ -13,14 +13,6 @@ public class TooltipHandler : MonoBehaviour
     private Tooltip m_tooltip;
 
     /// <summary>
-    /// The tooltip on show, or null.
-    /// </summary>
-    public Tooltip ShownTooltip
-    {
-        get { return m_tooltip; }
-    }
-
-    /// <summary>
     /// Does nothing while a tooltip is on show. A tooltip that loadTooltip leaves empty is
     /// destroyed, not shown.
     /// </summary>

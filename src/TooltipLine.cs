@@ -19,7 +19,6 @@ public class TooltipLine : MonoBehaviour, IFadable
     private PropertyIcon m_prefixIcon;
     private List<PropertyIcon> m_propertyIcons = new List<PropertyIcon>();
     private List<PropertyIcon> m_tagIcons = new List<PropertyIcon>();
-    private List<int> m_newEnchantmentTags = new List<int>();
     private float m_alpha = 1f;
 
     /// <summary>
@@ -41,32 +40,6 @@ public class TooltipLine : MonoBehaviour, IFadable
     public Tooltip.Alignment? LineAlignment
     {
         get { return m_lineAlignment; }
-    }
-
-    public PropertyIcon ComparisonIcon
-    {
-        get { return m_comparisonIcon; }
-    }
-
-    public PropertyIcon PrefixIcon
-    {
-        get { return m_prefixIcon; }
-    }
-
-    /// <summary>
-    /// The icons added by AddPropertyIcon, in order.
-    /// </summary>
-    public IList<PropertyIcon> PropertyIcons
-    {
-        get { return m_propertyIcons.AsReadOnly(); }
-    }
-
-    /// <summary>
-    /// The argument of each AppendNewEnchantmentTag, in order.
-    /// </summary>
-    public IList<int> NewEnchantmentTags
-    {
-        get { return m_newEnchantmentTags.AsReadOnly(); }
     }
 
     /// <summary>
@@ -138,13 +111,12 @@ public class TooltipLine : MonoBehaviour, IFadable
 
     /// <summary>
     /// Marks the line as showing a new enchantment: the manager's NewEnchantmentTagPrefab is put
-    /// IconSpacing after the line's right end (nothing is shown when it is null) and the argument
-    /// is kept in NewEnchantmentTags. PropertyTooltip passes none, DefenseTooltip 1 and
-    /// AttackTooltip BaseItem.NewAttackProperty; the tag looks the same whatever it is.
+    /// IconSpacing after the line's right end (nothing is shown when it is null). PropertyTooltip
+    /// passes no argument, DefenseTooltip 1 and AttackTooltip BaseItem.NewAttackProperty; the tag
+    /// looks the same whatever it is.
     /// </summary>
     public void AppendNewEnchantmentTag(int tag = 0)
     {
-        m_newEnchantmentTags.Add(tag);
         PropertyIcon icon = addIcon(m_manager.NewEnchantmentTagPrefab, GetLocalBounds().max.x + m_manager.IconSpacing);
         if (icon != null)
         {
