@@ -1,4 +1,5 @@
 // Stands in for the engine's boot scene and the prefab assets it reaches: builds them in code, as GameObjects with components and field values.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class BootScene
@@ -14,6 +15,8 @@ public static class BootScene
         Object.DontDestroyOnLoad(prefabs);
 
         AppServices appServices = NewObject<AppServices>("AppServices", null);
+        appServices.CrashReporterPrefab = NewObject<CrashReporter>("CrashReporter", prefabs);
+        appServices.CrashReporterPrefab.HockeyApp = appServices.CrashReporterPrefab.gameObject.AddComponent<HockeyApp>();
         appServices.gameObject.SetActive(true);
 
         Director director = NewObject<Director>("Director", null);
@@ -22,6 +25,7 @@ public static class BootScene
         director.LocalizationManagerPrefab = NewObject<LocalizationManager>("LocalizationManager", prefabs);
         director.LocalizationManagerPrefab.TimerFormatMS = NewText("TimerFormatMS", prefabs, "{Minutes}:{Seconds}");
         director.LocalizationManagerPrefab.TimerFormatHMS = NewText("TimerFormatHMS", prefabs, "{Hours}:{Minutes}:{Seconds}");
+        director.LocalizationManagerPrefab.Close = NewText("Close", prefabs, "Close");
         director.UISoundManagerPrefab = NewObject<UISoundManager>("UISoundManager", prefabs);
         director.UISoundManagerPrefab.UISoundPrefab = NewObject<UISound>("UISound", prefabs);
         director.InputManagerPrefab = NewObject<InputManager>("InputManager", prefabs);
@@ -33,6 +37,16 @@ public static class BootScene
         cameraController.ZoomIncrementMousewheel = 1f;
         cameraController.ZoomEaseSpeedInSeconds = 0.25f;
         director.InputManagerPrefab.CameraControllerPrefab = cameraController;
+
+        director.FontManagerPrefab = NewObject<FontManager>("FontManager", prefabs);
+        director.FontManagerPrefab.FontLargePrefab = NewFont("FontLarge", prefabs);
+        director.FontManagerPrefab.FontDebugPrefab = NewFont("FontDebug", prefabs);
+        director.BugUIPrefab = NewBugUI(prefabs);
+        director.MessageBoxPrefab = NewObject<MessageBox>("MessageBox", prefabs);
+        director.MessageBoxPrefab.Text = NewObject<SpriteTextEx>("Text", director.MessageBoxPrefab.transform);
+        director.MessageBoxPrefab.Text.maxWidth = 20f;
+        director.MessageBoxPrefab.ButtonYes = NewButton("ButtonYes", director.MessageBoxPrefab, "OnYes", "OK");
+        director.MessageBoxPrefab.ButtonNo = NewButton("ButtonNo", director.MessageBoxPrefab, "OnNo", "No");
 
         Object.DontDestroyOnLoad(new GameObject("EZUIManager").AddComponent<EZUIManager>());
         director.CameraManager = new GameObject("Cameras").AddComponent<CameraManager>();
@@ -75,6 +89,45 @@ public static class BootScene
             gameObject.SetActive(false);
         }
         return gameObject.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// The feedback form, hidden until shown; its submit button calls OnSubmit.
+    /// </summary>
+    static BugUI NewBugUI(Transform prefabs)
+    {
+        BugUI bugUI = NewObject<BugUI>("BugUI", prefabs);
+        bugUI.gameObject.SetActive(false);
+        bugUI.EditDescription = NewObject<UITextFieldEx>("EditDescription", bugUI.transform);
+        bugUI.EditName = NewObject<UITextFieldEx>("EditName", bugUI.transform);
+        bugUI.EditEmail = NewObject<UITextFieldEx>("EditEmail", bugUI.transform);
+        bugUI.ButtonSubmit = NewButton("ButtonSubmit", bugUI, "OnSubmit", "Send");
+        bugUI.EnterText = NewText("EnterText", prefabs, "Describe what happened.");
+        bugUI.ReportCreationOk = NewText("ReportCreationOk", prefabs, "Thank you, your report was filed.");
+        bugUI.ReportCreationError = NewText("ReportCreationError", prefabs, "Your report could not be filed.");
+        bugUI.ButtonTextSendFeedback = NewText("ButtonTextSendFeedback", prefabs, "Send feedback");
+        bugUI.FeedbackReminders = NewObject<AutoLocalizedTextSet>("FeedbackReminders", prefabs);
+        bugUI.FeedbackReminders.Set = new List<LocalizedText> { NewText("FeedbackReminder", prefabs, "Found a bug or have an idea? Tell us.") };
+        return bugUI;
+    }
+
+    /// <summary>
+    /// A button under the script's object that calls the script's method by name when clicked.
+    /// </summary>
+    static UIButtonEx NewButton(string name, MonoBehaviour script, string method, string text)
+    {
+        UIButtonEx button = NewObject<UIButtonEx>(name, script.transform);
+        button.scriptWithMethodToInvoke = script;
+        button.methodToInvoke = method;
+        button.Text = text;
+        return button;
+    }
+
+    static GameFont NewFont(string name, Transform parent)
+    {
+        GameFont font = NewObject<GameFont>(name, parent);
+        font.TextAsset = new TextAsset { name = name };
+        return font;
     }
 
     public static LocalizedText NewText(string name, Transform parent, string text)

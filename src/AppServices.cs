@@ -1,4 +1,5 @@
 using UnityEngine;
+using AssemblyCSharp;
 
 /// <summary>
 /// App-wide services and switches that outlive any one game.
@@ -9,16 +10,19 @@ public class AppServices : MonoBehaviour
     public bool DebugUIVisible;
     public bool FeedbackReminderEnabled;
     public int FeedbackReminderEveryDungeonCount;
+    public CrashReporter CrashReporterPrefab;
 
     public static AppServices Instance { get; private set; }
 
     public AppSettings Settings { get; private set; }
+    public CrashReporter CrashReporter { get; private set; }
 
     void Awake()
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
         Settings = new AppSettings();
+        CrashReporter = PrefabSystem.InstanceSystem(CrashReporterPrefab, gameObject);
     }
 
     /// <summary>

@@ -22,4 +22,16 @@ public class AppSettings
         Debug.Log("HD set: " + reason);
         m_hd = true;
     }
+
+    /// <summary>
+    /// The contact last entered in the feedback form, offered again the next time it opens.
+    /// </summary>
+    public string FeedbackName { get; private set; }
+    public string FeedbackEmail { get; private set; }
+
+    public void SetFeedbackContact(string name, string email)
+    {
+        FeedbackName = name;
+        FeedbackEmail = email;
+    }
 }

@@ -11,6 +11,12 @@ public class Director : MonoBehaviour
     public EventScheduler EventSchedulerPrefab;
     public UISoundManager UISoundManagerPrefab;
     public InputManager InputManagerPrefab;
+    public FontManager FontManagerPrefab;
+    public BugUI BugUIPrefab;
+    /// <summary>
+    /// MessageBox.Show makes a box from it for each message.
+    /// </summary>
+    public MessageBox MessageBoxPrefab;
     /// <summary>
     /// The boot scene's cameras.
     /// </summary>
@@ -30,6 +36,8 @@ public class Director : MonoBehaviour
     public PropertyKeyComponentManager PropertyKeyComponentManager { get; private set; }
     public UISoundManager UISoundManager { get; private set; }
     public InputManager InputManager { get; private set; }
+    public FontManager FontManager { get; private set; }
+    public BugUI BugUI { get; private set; }
 
     /// <summary>
     /// Built on the first frame, once every boot object has woken.
@@ -52,6 +60,8 @@ public class Director : MonoBehaviour
         PropertyKeyComponentManager = new PropertyKeyComponentManager();
         UISoundManager = PrefabSystem.InstanceSystem(UISoundManagerPrefab, gameObject);
         InputManager = PrefabSystem.InstanceSystem(InputManagerPrefab, gameObject);
+        FontManager = PrefabSystem.InstanceSystem(FontManagerPrefab, gameObject);
+        BugUI = PrefabSystem.InstanceSystem(BugUIPrefab, gameObject);
     }
 
     /// <summary>

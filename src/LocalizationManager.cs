@@ -10,6 +10,7 @@ public class LocalizationManager : MonoBehaviour
     /// </summary>
     public LocalizedText TimerFormatMS;
     public LocalizedText TimerFormatHMS;
+    public LocalizedText Close;
 
     public static LocalizationManager Instance
     {

@@ -237,7 +237,7 @@ public class TownManager : GameModeManager
 
 	private void onGiveFeedback(object callbackData)
 	{
-		BugUI.Instance.Show();
+		BugUI.Instance.Show(true);
 	}
 
 	/// <summary>

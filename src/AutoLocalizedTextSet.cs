@@ -1,0 +1,6 @@
+/// <summary>
+/// A set of texts to choose from.
+/// </summary>
+public class AutoLocalizedTextSet : AutoPrefabSet<LocalizedText>
+{
+}
