@@ -69,7 +69,7 @@ public static class BootScene
         game.LootManagerPrefab = NewObject<LootManager>("LootManager", prefabs);
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
-        GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs));
+        GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
         game.gameObject.SetActive(true);
     }
 

@@ -12,9 +12,9 @@ public static class GauntletData
     /// The player prefab and the gauntlet's chains under prefabs, the gauntlet manager prefab on
     /// the game, and the cave scene registered for the chains' levels to load.
     /// </summary>
-    public static void Build(Game game, Transform prefabs, CellSetColors colors)
+    public static void Build(Game game, Transform prefabs, CellSetColors colors, DamageType melee)
     {
-        game.PlayerPrefab = player(prefabs, game.PropertyDefinitionManagerPrefab.PropertyDefinitions);
+        game.PlayerPrefab = player(prefabs, game.PropertyDefinitionManagerPrefab.PropertyDefinitions, melee);
 
         LevelPrototype cave = NewPrefab<LevelPrototype>("Cave", prefabs);
         cave.SceneName = kCaveScene;
@@ -53,9 +53,19 @@ public static class GauntletData
         return component;
     }
 
-    static Player player(Transform prefabs, AutoPropertySet definitions)
+    /// <summary>
+    /// The hero: of the Hero class, on the Heroes team, seeing six tiles around, and fighting with a melee strike.
+    /// </summary>
+    static Player player(Transform prefabs, AutoPropertySet definitions, DamageType melee)
     {
         Player player = NewPrefab<Player>("Player", prefabs);
+        player.ActorClassPrefab = NewPrefab<ActorClass>("Hero", prefabs);
+        player.TeamPrefab = NewPrefab<Team>("Heroes", prefabs);
+        player.RevealRadiusInTiles = 6;
+        SkillPrototype strike = NewPrefab<SkillPrototype>("Strike", prefabs);
+        strike.Cost = new SkillCost();
+        strike.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
+        player.gameObject.AddComponent<Combat>().SkillPrototypes.Add(strike);
         player.InventoryPrototypes = new List<InventoryPrototype>
         {
             inventory(Inventory.Id.General1, 12, true, false, prefabs),

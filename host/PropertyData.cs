@@ -8,7 +8,8 @@ public static class PropertyData
 {
     /// <summary>
     /// One definition: its value type, how children combine, its default and limits, whether it
-    /// is saved and notifies, its formula (for Formula values), and whether it takes a damage type.
+    /// is saved and notifies, its formula (for Formula values), and the kind of prefab its param is
+    /// (a damage type, a modifier), if it takes one.
     /// </summary>
     struct Row
     {
@@ -21,10 +22,10 @@ public static class PropertyData
         public bool Saved;
         public bool Notify;
         public Type Formula;
-        public bool DamageTypeParam;
+        public Type Param;
 
         public Row(string name, PropertyDefinition.ValueType type, PropertyDefinition.AggregationType aggregation = PropertyDefinition.AggregationType.None,
-            bool saved = false, bool notify = false, float defaultValue = 0f, float min = 0f, float max = 0f, Type formula = null, bool damageTypeParam = false)
+            bool saved = false, bool notify = false, float defaultValue = 0f, float min = 0f, float max = 0f, Type formula = null, Type param = null)
         {
             Name = name;
             Type = type;
@@ -35,7 +36,7 @@ public static class PropertyData
             Saved = saved;
             Notify = notify;
             Formula = formula;
-            DamageTypeParam = damageTypeParam;
+            Param = param;
         }
     }
 
@@ -53,7 +54,8 @@ public static class PropertyData
         new Row("ModifierCount", Int, Add),
         new Row("MovementRestricted", Int, Add),
         new Row("SkillTargetRestricted", Int, Add),
-        new Row("ModifierLastAppliedTurn", Int),
+        new Row("ModifierCountByType", Int, Add, param: typeof(ModifierPrototype)),
+        new Row("ModifierLastAppliedTurn", Int, param: typeof(ModifierPrototype)),
         new Row("Generation", Int, saved: true),
         new Row("Gold", Int, saved: true, notify: true),
         new Row("Quantity", Int, saved: true, defaultValue: 1f),
@@ -78,10 +80,11 @@ public static class PropertyData
         new Row("Health", Float, saved: true, notify: true),
         new Row("HealthBonusOfRank", Float, Add),
         new Row("HealthBonus", Formula, formula: typeof(HealthBonusFormula)),
-        new Row("AttackBase", Float, Add, damageTypeParam: true),
-        new Row("AttackBonusOfRank", Float, Add, damageTypeParam: true),
-        new Row("AttackBonusOfAttackBaseAllTypes", Float, Add, damageTypeParam: true),
-        new Row("AttackBonus", Formula, formula: typeof(AttackBonusFormula), damageTypeParam: true),
+        new Row("HealthMax", Formula, formula: typeof(HealthMaxFormula)),
+        new Row("AttackBase", Float, Add, param: typeof(DamageType)),
+        new Row("AttackBonusOfRank", Float, Add, param: typeof(DamageType)),
+        new Row("AttackBonusOfAttackBaseAllTypes", Float, Add, param: typeof(DamageType)),
+        new Row("AttackBonus", Formula, formula: typeof(AttackBonusFormula), param: typeof(DamageType)),
         new Row("DefenseBase", Float),
         new Row("DefenseBonusOfRank", Float, Add),
         new Row("DefenseBonus", Formula, formula: typeof(DefenseBonusFormula)),
@@ -104,6 +107,13 @@ public static class PropertyData
     /// </summary>
     public static AutoPropertySet Build(GameObject holder, DamageType damageType)
     {
+        Dictionary<Type, PropertyKeyComponent> paramSamples = new Dictionary<Type, PropertyKeyComponent>
+        {
+            { typeof(DamageType), damageType },
+            { typeof(ModifierPrototype), new GameObject("ModifierSample").AddComponent<ModifierPrototype>() },
+        };
+        paramSamples[typeof(ModifierPrototype)].transform.SetParent(damageType.transform.parent, false);
+        paramSamples[typeof(ModifierPrototype)].PrefabId = "ModifierSample";
         AutoPropertySet set = holder.AddComponent<AutoPropertySet>();
         set.Set = new List<PropertyDefinition>();
         foreach (Row row in s_rows)
@@ -129,12 +139,12 @@ public static class PropertyData
                 definition.DefaultFormulaValue.Result = (row.Formula == typeof(RankFormula)) ? AssemblyCSharp.Formula.ResultType.Int : AssemblyCSharp.Formula.ResultType.Float;
             }
             definition.ParameterDefinitions = new List<PropertyDefinition.ParameterDefinition>();
-            if (row.DamageTypeParam)
+            if (row.Param != null)
             {
                 definition.ParamCount = 1;
                 PropertyDefinition.ParameterDefinition parameter = new PropertyDefinition.ParameterDefinition();
                 parameter.ParameterType = PropertyDefinition.ParamType.Prefab;
-                parameter.PrefabParamValue = damageType;
+                parameter.PrefabParamValue = paramSamples[row.Param];
                 definition.ParameterDefinitions.Add(parameter);
             }
             set.Set.Add(definition);

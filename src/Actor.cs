@@ -8,7 +8,7 @@ using UnityEngine;
 /// instanced from a prefab (its ParentPrefab), gets an id that is unique for the whole game from
 /// the ActorManager, and may stand on one cell of a map and sit in one inventory slot at a time.
 /// </summary>
-public class Actor : PropertyKeyComponent, IPropertyOwner
+public class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
 {
     /// <summary>
     /// Identifies one actor for the whole game. Invalid (0) stands for none.
@@ -29,6 +29,27 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         SkipNextAction = 1 << 4,
         WardrobeDisabled = 1 << 5,
         DestroyImmediateOnDie = 1 << 6,
+        /// <summary>
+        /// The actor is a hallucination, seen only by those who hallucinate.
+        /// </summary>
+        Hallucination = 1 << 7,
+    }
+
+    /// <summary>
+    /// Who plans first in a turn: lower values first.
+    /// </summary>
+    public enum Priority
+    {
+        Player,
+        Followers,
+        Normal,
+    }
+
+    [System.Flags]
+    public enum OrientToFlag
+    {
+        None = 0,
+        IgnoreVertical = 1 << 0,
     }
 
     [System.Flags]
@@ -47,6 +68,27 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         Equipped,
         Unequipped,
     }
+
+    public enum Gender
+    {
+        None,
+        Male,
+        Female,
+    }
+
+    /// <summary>
+    /// What makes the actor reveal the cells around it: nothing, or its own sight.
+    /// </summary>
+    public enum RevealTrigger
+    {
+        None,
+        Intrinsic,
+    }
+
+    /// <summary>
+    /// At or below this fraction of maximum health an actor has low health.
+    /// </summary>
+    private const float kLowHealthFraction = 0.25f;
 
     /// <summary>
     /// The actor's class, tested with IsA; null for none.
@@ -71,6 +113,32 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     public float AttackMultiplier = 1f;
     public float DefenseMultiplier = 1f;
 
+    /// <summary>
+    /// The actor's side; actors of different teams are hostile.
+    /// </summary>
+    public Team TeamPrefab;
+
+    /// <summary>
+    /// Cells this many tiles around the actor, in its sight, are revealed when it stands on a
+    /// map; 0 reveals nothing.
+    /// </summary>
+    public int RevealRadiusInTiles;
+
+    /// <summary>
+    /// The chance, in percent, that the actor notices hidden things around it each time it looks.
+    /// </summary>
+    public int DetectHiddenPercent;
+
+    /// <summary>
+    /// Modifiers that never take hold on the actor.
+    /// </summary>
+    public List<ModifierPrototype> ModifierImmunities = new List<ModifierPrototype>();
+
+    /// <summary>
+    /// The actor's centre, from its position.
+    /// </summary>
+    public Vector3 CenterOfGravity = new Vector3(0f, 0.5f, 0f);
+
     private IID m_id;
     private Actor m_parentPrefab;
     private Status m_status;
@@ -84,6 +152,24 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     private InventoryCollection m_inventories;
     private InventoryLocation m_inventoryLocation = InventoryLocation.Invalid;
     private bool m_saved = true;
+    private AI m_ai;
+    private Locomotor m_locomotor;
+    private Trigger m_trigger;
+    private Usable m_usable;
+    private ModifierCollection m_modifiers;
+    private int m_actionPoints;
+    private Priority m_actionPriority = Priority.Normal;
+    private Map.Direction m_orientation;
+    private Anim.Id m_lastAnimation = Anim.Id.Invalid;
+    private Anim.Id m_pendingAnimation = Anim.Id.Invalid;
+    private List<IAnimationListener> m_animationListeners = new List<IAnimationListener>();
+    private Quality m_qualityPrefab;
+    private Facing m_facing;
+    private float m_drawableScale = 1f;
+    private float m_alpha = 1f;
+    private RevealTrigger m_revealTrigger = RevealTrigger.Intrinsic;
+    private int m_revealRadiusOverride = -1;
+    private int m_lastActionTurn = int.MinValue;
 
     public IID Id { get { return m_id; } }
 
@@ -174,7 +260,12 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         m_prevCoord = MapCoord.Invalid;
         m_inventoryLocation = InventoryLocation.Invalid;
         m_combat = GetComponent<Combat>();
-        Properties = new PropertyCollection(this);
+        m_ai = GetComponent<AI>();
+        m_actionPoints = 1;
+        m_locomotor = GetComponent<Locomotor>();
+        m_trigger = GetComponent<Trigger>();
+        m_usable = GetComponent<Usable>();
+        Properties = new ActorPropertyCollection(this);
 
         m_inventories = null;
         if (InventoryPrototypes != null && InventoryPrototypes.Count > 0)
@@ -252,7 +343,7 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
             rand = gridMap.Rand;
         }
         Actor actor = (map != null) ? Object.Instantiate(spec.Prefab, map.transform) : Object.Instantiate(spec.Prefab);
-        actor.m_map = map;
+        actor.setMap(map);
         actor.initialize(spec.Prefab, rand);
         if (spec.Rank > 0)
         {
@@ -295,7 +386,7 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         }
         ChangeInventoryLocation(InventoryLocation.Invalid);
         leaveCell();
-        m_map = null;
+        setMap(null);
 
         ActorManager actorManager = ActorManager.Instance;
         if (actorManager != null)
@@ -407,6 +498,19 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     {
         return DefenseMultiplier;
     }
+
+    /// <summary>
+    /// The quality the actor was made with; null for none.
+    /// </summary>
+    public Quality QualityPrefab { get { return m_qualityPrefab; } }
+
+    /// <summary>
+    /// Gives the actor the quality. Whether affixes come with it is up to the kind of actor.
+    /// </summary>
+    public virtual void ChangeQuality(Quality qualityPrefab, bool selectAffixes)
+    {
+        m_qualityPrefab = qualityPrefab;
+    }
     #endregion
 
     #region status
@@ -447,6 +551,50 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     {
         return !TestStatus(Status.Dead);
     }
+
+    /// <summary>
+    /// The actor is no longer dead; with heal its health is back to its maximum.
+    /// </summary>
+    public void Resurrect(bool heal)
+    {
+        SetStatus(Status.Dead, false);
+        if (heal)
+        {
+            Properties.SetFloat(Property.Health, Properties.GetFloat(Property.HealthMax));
+        }
+    }
+
+    /// <summary>
+    /// Under the ghost form modifier: about at 1 health after dying, but not alive.
+    /// </summary>
+    public bool IsGhost
+    {
+        get
+        {
+            if (m_modifiers == null)
+            {
+                return false;
+            }
+            ModifierPrototype ghostForm = CombatManager.Instance.GhostFormModPrototype;
+            return ghostForm != null && m_modifiers.Modifiers.Exists(modifier => modifier.Prototype == ghostForm);
+        }
+    }
+
+    public bool IsLowHealth()
+    {
+        float healthMax = Properties.GetFloat(Property.HealthMax);
+        return healthMax > 0f && Properties.GetFloat(Property.Health) <= healthMax * kLowHealthFraction;
+    }
+
+    /// <summary>
+    /// On the player's team, itself or through whoever holds it (a follower, a carried item).
+    /// </summary>
+    public bool IsPlayerAlly()
+    {
+        Player player = Player.GetPlayer(Player.Index.One);
+        Team team = GetUltimateContainer().TeamPrefab;
+        return player != null && team != null && team == player.TeamPrefab;
+    }
     #endregion
 
     #region map location
@@ -456,6 +604,14 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     public bool IsInWorld()
     {
         return m_cell != null;
+    }
+
+    /// <summary>
+    /// On a map cell, or in an area of a town; towns have no areas yet, so on a map cell.
+    /// </summary>
+    public bool IsInWorldOrArea()
+    {
+        return IsInWorld();
     }
 
     /// <summary>
@@ -474,7 +630,7 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
             }
         }
         leaveCell();
-        m_map = newMap;
+        setMap(newMap);
         if (newMap != null && m_trans.parent != newMap.transform)
         {
             m_trans.SetParent(newMap.transform, false);
@@ -549,6 +705,30 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         return m_trans.position;
     }
 
+    /// <summary>
+    /// Moves the actor straight to the cell at coord on its map, through none between.
+    /// </summary>
+    public void TeleportTo(MapCoord coord)
+    {
+        ChangeLocation(coord, ChangeLocationFlag.None);
+    }
+
+    /// <summary>
+    /// Whether skills may push or pull the actor: not while its movement is restricted.
+    /// </summary>
+    public virtual bool IsForcedMovementAllowed()
+    {
+        return Properties.GetInt(Property.MovementRestricted) <= 0;
+    }
+
+    /// <summary>
+    /// On the map at full alpha, on a revealed cell or shown in full whatever the cell.
+    /// </summary>
+    public bool IsFullyVisible()
+    {
+        return IsInWorld() && m_alpha >= 1f && (m_cell.CurrentRevealState == Cell.RevealState.Revealed || TestStatus(Status.VisibilityFullWhenActive));
+    }
+
     private Cell findCell(MapBase mapBase, MapCoord coord)
     {
         Map map = mapBase as Map;
@@ -566,6 +746,20 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         m_cell = cell;
         m_coord = cell.Coord;
         m_trans.position = cell.transform.position;
+        RefreshReveal();
+    }
+
+    private void setMap(MapBase map)
+    {
+        if (m_map != null)
+        {
+            m_map.Actors.Remove(this);
+        }
+        m_map = map;
+        if (map != null)
+        {
+            map.Actors.Add(this);
+        }
     }
 
     private void leaveCell()
@@ -686,6 +880,53 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
     }
 
     /// <summary>
+    /// Whether the actor picks up auto-pickup items on the cells around it; a plain actor doesn't.
+    /// </summary>
+    public virtual bool CanAutoPickupNearby()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Told when the actor's pickup animation has played.
+    /// </summary>
+    public virtual void OnPickupAnimationComplete()
+    {
+    }
+
+    /// <summary>
+    /// Makes each item of the table, at the rank (0 or less for the item's own), and puts it in
+    /// the first free slot of the actor's inventories that takes it. An item with no room is
+    /// destroyed.
+    /// </summary>
+    public void GiveLoot(LootTable lootTable, int rank, LootEval.Option options)
+    {
+        if (m_inventories == null)
+        {
+            Debug.LogError("Actor " + this + " has no inventories to give loot " + lootTable + " to");
+            return;
+        }
+        foreach (Actor itemPrefab in lootTable.ItemPrefabs)
+        {
+            ActorSpec spec = new ActorSpec(itemPrefab);
+            spec.Rand = Random;
+            spec.Rank = rank;
+            Actor item = Create(spec, null);
+            if (item == null)
+            {
+                continue;
+            }
+            item.OnReady(false);
+            InventoryLocation invLoc = m_inventories.FindPickupLocation(item, Inventory.FindLocationOption.None, InventoryLocation.Invalid);
+            if (!invLoc.IsValid() || !item.ChangeInventoryLocation(invLoc))
+            {
+                Debug.LogError("No room in " + this + " for loot " + item);
+                item.Destroy();
+            }
+        }
+    }
+
+    /// <summary>
     /// The outermost actor whose inventories hold this one, through every level; the actor itself
     /// when it is in no inventory.
     /// </summary>
@@ -729,8 +970,8 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
 
     #region archive
     /// <summary>
-    /// Layout: id, status, saved properties, then whether inventories follow and the inventories
-    /// with the actors in them. On read the actor takes the stored id (or, under
+    /// Layout: id, status, quality, saved properties, then whether inventories follow and the
+    /// inventories with the actors in them. On read the actor takes the stored id (or, under
     /// Archive.Flag.AssignNewActorIds, a fresh one) in place of the one it woke with.
     /// </summary>
     public override bool Transfer(Archive archive)
@@ -754,6 +995,11 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         int status = (int)m_status;
         archive.TransferInt(ref status);
         m_status = (Status)status;
+
+        if (!archive.TransferPrefabReference(ref m_qualityPrefab, true))
+        {
+            return false;
+        }
 
         if (!Properties.Transfer(archive, false))
         {
@@ -832,6 +1078,484 @@ public class Actor : PropertyKeyComponent, IPropertyOwner
         actor = loaded;
         actor.OnReady(true);
         return true;
+    }
+    #endregion
+
+    #region turns
+    public AI AI { get { return m_ai; } }
+
+    /// <summary>
+    /// The commands queued for the actor; null for an actor no one commands.
+    /// </summary>
+    public virtual CommandStack CommandStack { get { return null; } }
+
+    public Locomotor Locomotor { get { return m_locomotor; } }
+
+    public Trigger Trigger { get { return m_trigger; } }
+
+    public Usable Usable { get { return m_usable; } }
+
+    public int ActionPointsRemaining { get { return m_actionPoints; } }
+
+    public Priority ActionPriority { get { return m_actionPriority; } }
+
+    /// <summary>
+    /// The turn the actor last paid for an action in; int.MinValue before any.
+    /// </summary>
+    public int LastActionTurn { get { return m_lastActionTurn; } }
+
+    public void ChangeActionPriority(Priority priority)
+    {
+        m_actionPriority = priority;
+    }
+
+    public void ActionPointsDecrement()
+    {
+        if (m_actionPoints > 0)
+        {
+            m_actionPoints--;
+        }
+        m_lastActionTurn = ActionManager.Instance.CurrentTurn;
+    }
+
+    /// <summary>
+    /// An actor has one action point a turn; it gets it back when the turn ends.
+    /// </summary>
+    internal void RestoreActionPoints()
+    {
+        m_actionPoints = 1;
+    }
+
+    /// <summary>
+    /// A new turn lets the actor's modifiers take their turn.
+    /// </summary>
+    public void OnNewTurn(int turnNumber)
+    {
+        if (m_modifiers != null)
+        {
+            m_modifiers.OnNewTurn(turnNumber);
+        }
+    }
+
+    /// <summary>
+    /// The actor's action for this turn; null when it has no point left or nothing to do.
+    /// </summary>
+    public TurnAction GenerateAction()
+    {
+        return (m_actionPoints > 0 && IsAlive()) ? doGenerateAction() : null;
+    }
+
+    /// <summary>
+    /// A queued command first, else what the AI picks.
+    /// </summary>
+    public virtual TurnAction doGenerateAction()
+    {
+        TurnAction action = (CommandStack != null) ? CommandStack.GenerateAction() : null;
+        if (action == null && m_ai != null)
+        {
+            action = m_ai.GenerateAction();
+        }
+        return action;
+    }
+
+    public void CancelActions(ActionManager.CancelFlag flags)
+    {
+        ActionManager actionManager = ActionManager.Instance;
+        if (actionManager != null)
+        {
+            actionManager.CancelActions(this, flags);
+        }
+    }
+
+    public void SkillCostNotMet(Skill skill, SkillCost.RequirementResult result)
+    {
+        Debug.Log(this + " cannot pay for " + skill + ": " + result);
+    }
+    #endregion
+
+    #region combat
+    /// <summary>
+    /// Health goes to 0, the actions of the actor are cancelled, its modifiers hear of its death
+    /// and OnDie runs.
+    /// </summary>
+    public void Kill(Actor killer, Combat.ChangeHealthFlags flags)
+    {
+        if (!IsAlive())
+        {
+            return;
+        }
+        Properties.SetFloat(Property.Health, 0f);
+        CancelActions(ActionManager.CancelFlag.None);
+        if (m_modifiers != null)
+        {
+            m_modifiers.OnDie(killer);
+        }
+        OnDie(killer);
+    }
+
+    public ModifierCollection GetModifiers(bool createIfMissing = false)
+    {
+        if (m_modifiers == null && createIfMissing)
+        {
+            m_modifiers = new ModifierCollection();
+            m_modifiers.SetOwner(this);
+        }
+        return m_modifiers;
+    }
+
+    /// <summary>
+    /// Adds a modifier from the source for that many turns; null when it can't take hold.
+    /// </summary>
+    public Modifier AddModifier(ModifierPrototype prototype, Actor source, int durationInTurns)
+    {
+        return GetModifiers(true).AddModifier(prototype, source, durationInTurns);
+    }
+
+    public bool HasModifierImmunity(ModifierPrototype prototype)
+    {
+        return ModifierImmunities != null && ModifierImmunities.Contains(prototype);
+    }
+
+    public bool IsHallucination()
+    {
+        return TestStatus(Status.Hallucination);
+    }
+
+    /// <summary>
+    /// The actor is under a hallucinate modifier and sees hallucinations.
+    /// </summary>
+    public bool IsHallucinating()
+    {
+        return m_modifiers != null && m_modifiers.Modifiers.Exists(modifier => modifier is HallucinateModifier);
+    }
+
+    /// <summary>
+    /// Under a silence modifier. There are no silence modifiers yet, so never.
+    /// </summary>
+    public bool IsSilenced()
+    {
+        return false;
+    }
+
+    public bool IsSpecialQuality()
+    {
+        return m_qualityPrefab != null && m_qualityPrefab.IsSpecial;
+    }
+
+    public bool IsImmuneToSkill(SkillPrototype prototype)
+    {
+        return m_combat != null && m_combat.SkillImmunities.Contains(prototype);
+    }
+
+    public bool IsTargetableBySkills
+    {
+        get { return Properties.GetInt(Property.SkillTargetRestricted) <= 0; }
+    }
+
+    /// <summary>
+    /// Actors of two different teams are hostile; an actor of no team is hostile to none. With
+    /// useOwnerTeam, each side's team is its ultimate owner's (a carried item's, a follower's).
+    /// </summary>
+    public bool IsHostileTo(Actor other, bool useOwnerTeam)
+    {
+        if (other == null)
+        {
+            return false;
+        }
+        Actor self = useOwnerTeam ? (GetUltimateOwner() ?? this) : this;
+        Actor them = useOwnerTeam ? (other.GetUltimateOwner() ?? other) : other;
+        Team team = self.TeamPrefab;
+        Team otherTeam = them.TeamPrefab;
+        return team != null && otherTeam != null && team != otherTeam;
+    }
+
+    public void GetDamageImmunity(List<DamageType> damageTypes)
+    {
+        if (m_combat != null)
+        {
+            damageTypes.AddRange(m_combat.DamageImmunities);
+        }
+    }
+
+    public void GetDamageResistance(List<DamageType> damageTypes)
+    {
+        if (m_combat != null)
+        {
+            damageTypes.AddRange(m_combat.DamageResistances);
+        }
+    }
+
+    public void GetDamageWeakness(List<DamageType> damageTypes)
+    {
+        if (m_combat != null)
+        {
+            damageTypes.AddRange(m_combat.DamageWeaknesses);
+        }
+    }
+
+    public void GetSkillImmunity(List<SkillPrototype> skills, bool clearFirst)
+    {
+        if (clearFirst)
+        {
+            skills.Clear();
+        }
+        if (m_combat != null)
+        {
+            skills.AddRange(m_combat.SkillImmunities);
+        }
+    }
+    #endregion
+
+    #region sight and facing
+    public bool ClearLineOfSightTo(MapCoord coord)
+    {
+        Map map = Map;
+        return map != null && IsInWorld() && map.ClearLineOfSightTo(m_coord, coord, false);
+    }
+
+    /// <summary>
+    /// Reveals the floor and walls around the actor, in its sight, as far as its reveal radius.
+    /// </summary>
+    public void RefreshReveal()
+    {
+        Map map = Map;
+        int radius = (m_revealRadiusOverride >= 0) ? m_revealRadiusOverride : RevealRadiusInTiles;
+        if (map == null || m_cell == null || radius <= 0 || m_revealTrigger != RevealTrigger.Intrinsic || TestStatus(Status.DisableRevealing))
+        {
+            return;
+        }
+        for (int y = m_coord.Y - radius; y <= m_coord.Y + radius; ++y)
+        {
+            for (int x = m_coord.X - radius; x <= m_coord.X + radius; ++x)
+            {
+                Cell cell = map.GetCell(x, y);
+                if (cell != null && map.ClearLineOfSightTo(m_coord, cell.Coord, true))
+                {
+                    cell.Reveal();
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Sets what makes the actor reveal cells, with the radius it reveals (-1 for its
+    /// RevealRadiusInTiles), and reveals at once.
+    /// </summary>
+    public void ChangeRevealTrigger(RevealTrigger trigger, int radiusInTiles)
+    {
+        m_revealTrigger = trigger;
+        m_revealRadiusOverride = radiusInTiles;
+        RefreshReveal();
+    }
+
+    /// <summary>
+    /// Looks for hidden things around the actor; true when it uncovered some. A plain actor
+    /// doesn't look.
+    /// </summary>
+    public virtual bool DetectHidden()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Whether the actor notices hidden things this time, at its DetectHiddenPercent.
+    /// </summary>
+    public bool RollDetectHidden()
+    {
+        return Random.Next(100) < DetectHiddenPercent;
+    }
+
+    /// <summary>
+    /// The way the actor faces.
+    /// </summary>
+    public Map.Direction Orientation { get { return m_orientation; } }
+
+    public void OrientTo(MapCoord coord, OrientToFlag flags = OrientToFlag.None)
+    {
+        if (m_cell != null && coord != MapCoord.Invalid && coord != m_coord)
+        {
+            m_orientation = Map.CoordDeltaToDirection(coord - m_coord);
+        }
+    }
+
+    public void OrientTo(CombatTarget target, OrientToFlag flags)
+    {
+        OrientTo(target.TargetCoord, flags);
+    }
+
+    public Vector3 CenterOfGravityLocal()
+    {
+        return CenterOfGravity;
+    }
+
+    public Vector3 CenterOfGravityWorld()
+    {
+        return m_trans.position + CenterOfGravity;
+    }
+    #endregion
+
+    #region drawing
+    /// <summary>
+    /// The parts the actor is drawn with; null for an actor without.
+    /// </summary>
+    public virtual Wardrobe Wardrobe { get { return null; } }
+
+    public TileLight TileLight { get { return GetComponent<TileLight>(); } }
+
+    /// <summary>
+    /// Shows on the wardrobe the effects of the inventory's equipped weapons, and takes away those
+    /// of weapons whose wardrobe is disabled.
+    /// </summary>
+    public void RefreshWardrobe(Inventory.Id inventoryId)
+    {
+        Wardrobe wardrobe = Wardrobe;
+        Inventory inventory = GetInventoryById(inventoryId);
+        if (wardrobe == null || inventory == null)
+        {
+            return;
+        }
+        foreach (Actor actor in inventory.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
+        {
+            Weapon weapon = actor as Weapon;
+            if (weapon == null || weapon.WardrobeEffectPrefab == null)
+            {
+                continue;
+            }
+            if (weapon.TestStatus(Status.WardrobeDisabled))
+            {
+                wardrobe.HideEffect(weapon.Id, weapon.WardrobeEffectPrefab);
+            }
+            else
+            {
+                wardrobe.ShowEffect(weapon.Id, weapon.WardrobeEffectPrefab, Color.white);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The side the drawing looks towards; East is as drawn, West mirrored.
+    /// </summary>
+    public Facing CurrentFacing { get { return m_facing; } }
+
+    public void ChangeFacing(Facing facing)
+    {
+        m_facing = facing;
+        applyDrawableScale();
+    }
+
+    /// <summary>
+    /// The size the actor is drawn at, 1 for as drawn.
+    /// </summary>
+    public void DrawableSetScale(float scale)
+    {
+        m_drawableScale = scale;
+        applyDrawableScale();
+    }
+
+    private void applyDrawableScale()
+    {
+        float x = (m_facing == Facing.West) ? -m_drawableScale : m_drawableScale;
+        m_trans.localScale = new Vector3(x, m_drawableScale, m_drawableScale);
+    }
+
+    public void FadableSetAlpha(float alpha)
+    {
+        m_alpha = alpha;
+    }
+
+    public float FadableGetAlpha()
+    {
+        return m_alpha;
+    }
+
+    /// <summary>
+    /// Shows the text over the actor as its line. Blocking, it stays until any input and then the
+    /// callback is told; otherwise the callback is told at once.
+    /// </summary>
+    public void SpeakNotLocalized(string text, bool blocking = false, DialogManager.DismissDialogCallback onDismiss = null, object userParam = null)
+    {
+        Debug.Log(TranslateDisplayName() + ": " + text);
+        if (blocking)
+        {
+            InputManager.Instance.WaitForAnyInput((inputEvent, param) =>
+            {
+                if (onDismiss != null)
+                {
+                    onDismiss(userParam);
+                }
+            }, null, InputManager.WaitTrigger.Release);
+        }
+        else if (onDismiss != null)
+        {
+            onDismiss(userParam);
+        }
+    }
+    #endregion
+
+    #region animation
+    /// <summary>
+    /// The animation played last; Invalid before any.
+    /// </summary>
+    public Anim.Id LastAnimationPlayed { get { return m_lastAnimation; } }
+
+    /// <summary>
+    /// Plays the animation and returns its id, or Invalid when the actor's animations are locked.
+    /// There is no animation to watch here, so its events (Contact, End, Complete) reach the
+    /// listeners on the next frame, in that order.
+    /// </summary>
+    public Anim.Id PlayAnimation(Anim.Id animId, float startTime = 0f, float speed = 1f)
+    {
+        if (animId == Anim.Id.Invalid || Properties.GetInt(Property.AnimationsLocked) > 0)
+        {
+            return Anim.Id.Invalid;
+        }
+        m_lastAnimation = animId;
+        m_pendingAnimation = animId;
+        return animId;
+    }
+
+    public bool RegisterAnimationListener(IAnimationListener listener)
+    {
+        if (listener == null || m_animationListeners.Contains(listener))
+        {
+            return false;
+        }
+        m_animationListeners.Add(listener);
+        return true;
+    }
+
+    public bool UnregisterAnimationListener(IAnimationListener listener)
+    {
+        return m_animationListeners.Remove(listener);
+    }
+
+    public virtual void OnAnimationEvent(Anim.Id animId, Anim.Event animEvent)
+    {
+    }
+
+    void Update()
+    {
+        if (m_pendingAnimation == Anim.Id.Invalid)
+        {
+            return;
+        }
+        Anim.Id animId = m_pendingAnimation;
+        m_pendingAnimation = Anim.Id.Invalid;
+        raiseAnimationEvent(animId, Anim.Event.Contact);
+        raiseAnimationEvent(animId, Anim.Event.End);
+        raiseAnimationEvent(animId, Anim.Event.Complete);
+    }
+
+    private void raiseAnimationEvent(Anim.Id animId, Anim.Event animEvent)
+    {
+        OnAnimationEvent(animId, animEvent);
+        foreach (IAnimationListener listener in m_animationListeners.ToArray())
+        {
+            if (m_animationListeners.Contains(listener))
+            {
+                listener.AnimationListenerOnEvent(this, animId, animEvent);
+            }
+        }
     }
     #endregion
 }

@@ -1,8 +1,31 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// What to create an actor from: the prefab and the options it is made with.
 /// </summary>
 public class ActorSpec
 {
+    /// <summary>
+    /// The affixes picked for an actor, in the order picked. A new set is empty.
+    /// </summary>
+    public struct AffixSet
+    {
+        private List<AffixPrototype> m_affixes;
+
+        public int NumAffixes { get { return (m_affixes != null) ? m_affixes.Count : 0; } }
+
+        public AffixPrototype this[int index] { get { return m_affixes[index]; } }
+
+        public void Add(AffixPrototype affix)
+        {
+            if (m_affixes == null)
+            {
+                m_affixes = new List<AffixPrototype>();
+            }
+            m_affixes.Add(affix);
+        }
+    }
+
     public ActorSpec(Actor prefab)
     {
         Prefab = prefab;

@@ -6,6 +6,7 @@ using UnityEngine;
 public class AppSettings
 {
     private bool m_hd;
+    private DeviceSettings m_deviceSettings = new DeviceSettings();
 
     public static AppSettings Instance
     {
@@ -16,6 +17,8 @@ public class AppSettings
     /// Set once any save game failed its data check; saves carry it from then on.
     /// </summary>
     public bool IsHD { get { return m_hd; } }
+
+    public DeviceSettings DeviceSettings { get { return m_deviceSettings; } }
 
     public void SetHD(string reason)
     {

@@ -34,6 +34,16 @@ public class Cell : MonoBehaviour
         AvoidTraps = 1 << 1,
     }
 
+    /// <summary>
+    /// Whether the player has seen the cell. Cells are hidden until an actor that reveals comes
+    /// near, and stay revealed.
+    /// </summary>
+    public enum RevealState
+    {
+        Hidden,
+        Revealed,
+    }
+
     private Map m_map;
     private MapCoord m_coord = MapCoord.Invalid;
     private Kind m_kind = Kind.Invalid;
@@ -51,6 +61,15 @@ public class Cell : MonoBehaviour
     }
 
     public bool IsFloor { get { return m_kind == Kind.Floor; } }
+
+    public RevealState CurrentRevealState { get; private set; }
+
+    /// <summary>
+    /// A cell is revealed at once, so it is never caught in the middle of revealing.
+    /// </summary>
+    public bool IsRevealing { get { return false; } }
+
+    public bool IsRevealingOrRevealed { get { return IsRevealing || CurrentRevealState == RevealState.Revealed; } }
 
     /// <summary>
     /// Which way the door in this cell opens and where its hinge is; None when the cell holds no
@@ -111,6 +130,28 @@ public class Cell : MonoBehaviour
     public void ChangeBaseColor(Color color)
     {
         BaseColor = color;
+    }
+
+    public void Reveal()
+    {
+        CurrentRevealState = RevealState.Revealed;
+    }
+
+    /// <summary>
+    /// The actor uses the cell: the first actor standing on it that can be used takes the use.
+    /// NothingToUse when none can.
+    /// </summary>
+    public Usable.UseError TryUse(Actor user, Usable.UseAction useAction, Interact.Method method)
+    {
+        foreach (Actor actor in m_actors.ToArray())
+        {
+            Usable usable = (actor != null) ? actor.Usable : null;
+            if (usable != null)
+            {
+                return usable.TryUse(user, useAction, method);
+            }
+        }
+        return Usable.UseError.NothingToUse;
     }
 
     /// <summary>

@@ -3,7 +3,8 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// Combat data shared by the whole game: the damage types and the block chance curve.
+/// Combat data shared by the whole game: the damage types, the block chance curve and the pool of
+/// damage payloads.
 /// </summary>
 public class CombatManager : MonoBehaviour
 {
@@ -15,7 +16,28 @@ public class CombatManager : MonoBehaviour
     public float BlockChancePerRank = 0.5f;
     public float BlockChanceMax = 50f;
 
+    /// <summary>
+    /// The type of the damage an actor hits back with when it is hit.
+    /// </summary>
+    public DamageType CounterDamageTypePrefab;
+
+    /// <summary>
+    /// The affix groups that agents of a quality with affixes get theirs from.
+    /// </summary>
+    public AutoAffixGroupSet AllCombatAffixGroups;
+
+    /// <summary>
+    /// The modifier a follower that can't die stays about under, as a ghost, after falling.
+    /// </summary>
+    public ModifierPrototype GhostFormModPrototype;
+
+    /// <summary>
+    /// How long ghost form lasts on levels that shorten it.
+    /// </summary>
+    public int GhostFormShortDurationInTurns;
+
     private ListPool m_listPool = new ListPool();
+    private HeapObjectPool<DamagePayload> m_payloadPool = new HeapObjectPool<DamagePayload>(8);
 
     public static CombatManager Instance
     {
@@ -23,6 +45,21 @@ public class CombatManager : MonoBehaviour
     }
 
     public ListPool ListPool { get { return m_listPool; } }
+
+    /// <summary>
+    /// An empty payload from the pool, from the source and its team; Free gives it back.
+    /// </summary>
+    public DamagePayload NewPayload(Actor source, Team team)
+    {
+        DamagePayload payload = m_payloadPool.New();
+        payload.Initialize(source, team);
+        return payload;
+    }
+
+    internal void FreePayload(DamagePayload payload)
+    {
+        m_payloadPool.Free(payload);
+    }
 
     /// <summary>
     /// The curve's value at rank, scaled by variance and capped.

@@ -30,6 +30,11 @@ public class Game : MonoBehaviour
     public Player PlayerPrefab;
     public ActorManager ActorManagerPrefab;
     public LootManager LootManagerPrefab;
+    /// <summary>
+    /// Optional: a game made without them has no tutorial and no effects.
+    /// </summary>
+    public Tutorial TutorialPrefab;
+    public EffectManager EffectManagerPrefab;
 
     /// <summary>
     /// The save file this game was last saved to or loaded from, and its slot (-1: none yet).
@@ -57,6 +62,12 @@ public class Game : MonoBehaviour
 
     public QuestManager QuestManager { get; private set; }
 
+    public ActionManager ActionManager { get; private set; }
+
+    public HallucinationManager HallucinationManager { get; private set; }
+
+    public DialogManager DialogManager { get; private set; }
+
     public PropertyDefinitionManager PropertyDefinitionManager { get; private set; }
     public PropertyManager PropertyManager { get; private set; }
     public ProgressionManager ProgressionManager { get; private set; }
@@ -65,6 +76,18 @@ public class Game : MonoBehaviour
 
     public ActorManager ActorManager { get; private set; }
     public LootManager LootManager { get; private set; }
+
+    public Storyline Storyline { get; private set; }
+
+    /// <summary>
+    /// Null when there is no TutorialPrefab.
+    /// </summary>
+    public Tutorial Tutorial { get; private set; }
+
+    /// <summary>
+    /// Null when there is no EffectManagerPrefab.
+    /// </summary>
+    public EffectManager EffectManager { get; private set; }
 
     void Awake()
     {
@@ -77,6 +100,9 @@ public class Game : MonoBehaviour
         GameStats = new GameStats();
         LevelChains = new LevelChainCollection(this);
         QuestManager = gameObject.AddComponent<QuestManager>();
+        ActionManager = gameObject.AddComponent<ActionManager>();
+        HallucinationManager = gameObject.AddComponent<HallucinationManager>();
+        DialogManager = gameObject.AddComponent<DialogManager>();
         PropertyDefinitionManager = PrefabSystem.InstanceSystem(PropertyDefinitionManagerPrefab, gameObject);
         PropertyManager = PrefabSystem.InstanceSystem(PropertyManagerPrefab, gameObject);
         ProgressionManager = PrefabSystem.InstanceSystem(ProgressionManagerPrefab, gameObject);
@@ -85,6 +111,9 @@ public class Game : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         ActorManager = PrefabSystem.InstanceSystem(ActorManagerPrefab, gameObject);
         LootManager = PrefabSystem.InstanceSystem(LootManagerPrefab, gameObject);
+        Storyline = gameObject.AddComponent<Storyline>();
+        Tutorial = (TutorialPrefab != null) ? PrefabSystem.InstanceSystem(TutorialPrefab, gameObject) : null;
+        EffectManager = (EffectManagerPrefab != null) ? PrefabSystem.InstanceSystem(EffectManagerPrefab, gameObject) : null;
     }
 
     /// <summary>
@@ -202,7 +231,7 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// Layout: settings, stats, the gauntlet's counters, the actor id counter, level chains, the
-    /// map the player is on, whether a player is in play, the player. On read the player replaces
+    /// map the player is on, the turn count, whether a player is in play, the player. On read the player replaces
     /// the one in play.
     /// </summary>
     public bool Transfer(GameArchive archive)
@@ -217,6 +246,9 @@ public class Game : MonoBehaviour
             return false;
         }
         archive.TransferMapId(ref m_currentMapId);
+        int turn = ActionManager.CurrentTurn;
+        archive.TransferInt(ref turn);
+        ActionManager.SetCurrentTurn(turn);
 
         Player player = Player.GetPlayer(Player.Index.One);
         bool hasPlayer = player != null;

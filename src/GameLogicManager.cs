@@ -14,6 +14,11 @@ public class GameLogicManager : MonoBehaviour
     /// </summary>
     public static GameLogicManager Instance { get; private set; }
 
+    /// <summary>
+    /// The random the map's game logic draws from; a new map makes a new one.
+    /// </summary>
+    public static System.Random Random { get; private set; }
+
     public WorldSoundManager WorldSoundManager { get; private set; }
 
     public GameModeManager GameModeManager { get; private set; }
@@ -21,6 +26,7 @@ public class GameLogicManager : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        Random = new System.Random(Game.Instance.Random.Next());
         WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
         GameModeManager = PrefabSystem.InstanceSystem(GameModeManagerPrefab, gameObject);
         GameModeManager.InitializeGameMode();

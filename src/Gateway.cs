@@ -5,4 +5,8 @@ using UnityEngine;
 /// </summary>
 public class Gateway : MonoBehaviour
 {
+    /// <summary>
+    /// The actor the gateway stands on the map as.
+    /// </summary>
+    public Actor Actor { get { return GetComponent<Actor>(); } }
 }

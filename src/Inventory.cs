@@ -54,6 +54,17 @@ public class Inventory
         EquippedActors = 1 << 0,
     }
 
+    [System.Flags]
+    public enum FindLocationOption
+    {
+        None = 0,
+        /// <summary>
+        /// The actor is picked up: only inventories carried on the person that hold no equipment
+        /// take it.
+        /// </summary>
+        IsPickupOperation = 1 << 0,
+    }
+
     /// <summary>
     /// Picks the actors an enumeration or count takes in.
     /// </summary>
@@ -77,6 +88,13 @@ public class Inventory
     /// The actor whose inventory this is.
     /// </summary>
     public Actor Owner { get; private set; }
+
+    /// <summary>
+    /// The grid showing this inventory; null when none does.
+    /// </summary>
+    public InventoryGrid InventoryGrid { get; internal set; }
+
+    public bool IsBoundToGrid { get { return InventoryGrid != null; } }
 
     public int ActorCount
     {
@@ -167,7 +185,7 @@ public class Inventory
         }
         if (slot < 0)
         {
-            slot = findFreeSlot();
+            slot = FindFreeSlot();
             if (slot < 0)
             {
                 Debug.LogError("No free slot in " + this + " for " + actor);
@@ -335,7 +353,10 @@ public class Inventory
         }
     }
 
-    private int findFreeSlot()
+    /// <summary>
+    /// The first empty slot; the next new one when there is no capacity limit; -1 when full.
+    /// </summary>
+    internal int FindFreeSlot()
     {
         for (int i = 0; i < m_slots.Count; i++)
         {

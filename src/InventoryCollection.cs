@@ -81,6 +81,35 @@ public class InventoryCollection
         return added;
     }
 
+    /// <summary>
+    /// Where the actor can go: the preferred location when it is free, else the first free slot
+    /// of an inventory that takes it. Equipment inventories take only equipment, and a pickup goes
+    /// only into inventories carried on the person that hold no equipment. Invalid when there is
+    /// no room.
+    /// </summary>
+    public InventoryLocation FindPickupLocation(Actor actor, Inventory.FindLocationOption options, InventoryLocation preferredLocation)
+    {
+        if (preferredLocation.IsValid() && preferredLocation.Inventory.GetActor(preferredLocation.Slot) == null)
+        {
+            return preferredLocation;
+        }
+        bool pickup = (options & Inventory.FindLocationOption.IsPickupOperation) != 0;
+        foreach (Inventory inventory in m_inventories)
+        {
+            InventoryPrototype prototype = inventory.Prototype;
+            if (pickup ? (!prototype.OnPerson || prototype.IsEquipment) : (prototype.IsEquipment && !(actor is Equipment)))
+            {
+                continue;
+            }
+            int slot = inventory.FindFreeSlot();
+            if (slot >= 0)
+            {
+                return new InventoryLocation(inventory, slot);
+            }
+        }
+        return InventoryLocation.Invalid;
+    }
+
     private bool isIncluded(Inventory inventory, EnumerateOption option)
     {
         if ((option & EnumerateOption.OnPersonInventories) != 0 && !inventory.Prototype.OnPerson)

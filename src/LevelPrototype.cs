@@ -25,6 +25,10 @@ public class LevelPrototype : ArchivePrefabComponent
     /// The fraction (0..1) of its generator's feature slots, such as room slots, the map fills.
     /// </summary>
     public float ParamFeaturePercent = 0.5f;
+    /// <summary>
+    /// A follower's ghost form lasts CombatManager.GhostFormShortDurationInTurns here.
+    /// </summary>
+    public bool GhostFormShortDuration;
 
     public string LocalizeFloorText(int floor)
     {

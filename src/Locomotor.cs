@@ -6,6 +6,14 @@ using UnityEngine;
 public class Locomotor : MonoBehaviour
 {
     /// <summary>
+    /// Whether the actor is between cells, mid-step. A step is made at once here, so never.
+    /// </summary>
+    public bool IsLocomoting()
+    {
+        return false;
+    }
+
+    /// <summary>
     /// True when the actor may stand on the cell: it is floor. Actors standing there do not block.
     /// </summary>
     public static bool CanMoveToCell(Actor actor, Cell cell, Cell.CanMoveToFlags flags)

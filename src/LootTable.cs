@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 
 /// <summary>
@@ -5,6 +6,11 @@ using AssemblyCSharp;
 /// </summary>
 public class LootTable : PropertyKeyComponent
 {
+    /// <summary>
+    /// The items the table gives, one of each.
+    /// </summary>
+    public List<Actor> ItemPrefabs = new List<Actor>();
+
     public override PropertyKeyComponentGroup.Enum PropertyGroupEnum
     {
         get { return PropertyKeyComponentGroup.Enum.LootTable; }

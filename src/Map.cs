@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
 
@@ -105,6 +106,11 @@ public class Map : MapBase
     public int Seed { get; private set; }
 
     /// <summary>
+    /// Finds paths on this map; made anew when the map is sized.
+    /// </summary>
+    public Pathfinder Pathfinder { get; private set; }
+
+    /// <summary>
     /// Where the player stood when the map was last saved; Invalid when not saved.
     /// </summary>
     public MapCoord SavedPlayerCoord { get; private set; }
@@ -166,6 +172,7 @@ public class Map : MapBase
         m_width = width;
         m_height = height;
         m_cells = new Cell[width * height];
+        Pathfinder = new Pathfinder(this);
         return true;
     }
 
@@ -327,6 +334,78 @@ public class Map : MapBase
     public T CreateActorAtCoord<T>(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None) where T : Actor
     {
         return CreateActorAtCoord(spec, coord, flags) as T;
+    }
+
+    /// <summary>
+    /// The actors standing on cells inside the rect that pass the filter, in the order they came
+    /// to the map (Forward, the one direction), as a copy, so they may move while it is walked.
+    /// </summary>
+    public IEnumerable<Actor> EnumerateActorsInRect(MapRect rect, EnumDirection direction, Inventory.ActorFilter filter)
+    {
+        List<Actor> actors = new List<Actor>();
+        foreach (Actor actor in Actors)
+        {
+            if (actor.IsInWorld() && rect.Contains(new MapRect(actor.Coord, actor.Coord)) && (filter == null || filter(actor)))
+            {
+                actors.Add(actor);
+            }
+        }
+        return actors;
+    }
+
+    /// <summary>
+    /// The revealer uncovers the hidden actors within radius of at and in sight of it: their
+    /// modifiers that hide them come off. True when any did.
+    /// </summary>
+    public bool RevealHidden(Actor revealer, MapCoord at, int radius)
+    {
+        MapRect area = new MapRect(at - new MapCoord(radius, radius), at + new MapCoord(radius, radius));
+        bool revealed = false;
+        foreach (Actor actor in EnumerateActorsInRect(area, EnumDirection.Forward, null))
+        {
+            ModifierCollection modifiers = actor.GetModifiers();
+            if (modifiers != null && ClearLineOfSightTo(at, actor.Coord, true) && modifiers.OnRevealHidden(revealer))
+            {
+                revealed = true;
+            }
+        }
+        return revealed;
+    }
+
+    /// <summary>
+    /// True when nothing but floor lies on the straight line between the two cells' centres; the
+    /// ends themselves don't count. Actors never block sight, so ignoreActors changes nothing.
+    /// </summary>
+    public bool ClearLineOfSightTo(MapCoord from, MapCoord to, bool ignoreActors)
+    {
+        int dx = System.Math.Abs(to.X - from.X), dy = System.Math.Abs(to.Y - from.Y);
+        int sx = (from.X < to.X) ? 1 : -1, sy = (from.Y < to.Y) ? 1 : -1;
+        int err = dx - dy;
+        int x = from.X, y = from.Y;
+        while (x != to.X || y != to.Y)
+        {
+            int err2 = 2 * err;
+            if (err2 > -dy)
+            {
+                err -= dy;
+                x += sx;
+            }
+            if (err2 < dx)
+            {
+                err += dx;
+                y += sy;
+            }
+            if (x == to.X && y == to.Y)
+            {
+                break;
+            }
+            Cell cell = GetCell(x, y);
+            if (cell == null || !cell.IsFloor)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     /// <summary>

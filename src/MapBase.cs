@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
 
@@ -29,7 +30,14 @@ public class MapBase : MonoBehaviour
 
     public LevelSpec LevelSpec { get; protected set; }
 
+    public bool IsTown { get { return Level != null && Level.Prototype.IsTown; } }
+
     public MapId Id { get { return (Level != null) ? Level.MapId : MapId.Invalid; } }
+
+    /// <summary>
+    /// The actors that belong to the map, on a cell or not.
+    /// </summary>
+    public List<Actor> Actors { get; private set; } = new List<Actor>();
 
     /// <summary>
     /// Instances the spec's prefab under the map, on no cell, and makes it ready. Returns null,

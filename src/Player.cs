@@ -16,6 +16,8 @@ public class Player : Actor
 
     private Guid m_guid;
     private PlayerInventories m_playerInventories;
+    private CommandStack m_commandStack;
+    private QuestLog m_quests;
 
     /// <summary>
     /// The player in play at that index, or null.
@@ -51,16 +53,90 @@ public class Player : Actor
         }
     }
 
+    /// <summary>
+    /// The commands the person gave; the world takes a turn when there is one.
+    /// </summary>
+    public override CommandStack CommandStack { get { return m_commandStack; } }
+
+    public QuestLog Quests { get { return m_quests; } }
+
+    public QuestLog GetQuests()
+    {
+        return m_quests;
+    }
+
     public override void Awake()
     {
         base.Awake();
         m_playerInventories = null;
+        m_commandStack = new CommandStack(this);
+        m_quests = new QuestLog();
     }
 
     public override void OnCreate()
     {
         base.OnCreate();
         m_guid = Guid.NewGuid();
+    }
+
+    /// <summary>
+    /// The follower leaves the player's party: it goes out of the player's inventories, and with
+    /// destroy out of play.
+    /// </summary>
+    public void FollowerOrphan(Follower follower, bool destroy)
+    {
+        if (follower == null || follower.GetOwnerPlayer() != this)
+        {
+            Debug.LogErrorFormat("{0} is not a follower of {1}", follower, this);
+            return;
+        }
+        follower.ChangeInventoryLocation(InventoryLocation.Invalid);
+        if (destroy)
+        {
+            follower.Destroy();
+        }
+    }
+
+    /// <summary>
+    /// The followers still in the party leave through the exit one after another: the first
+    /// departs now, and each departure calls this again once it is done.
+    /// </summary>
+    public void FollowersTemporaryDepart(Gateway exit)
+    {
+        Inventory followers = GetInventoryById(Inventory.Id.Followers);
+        if (followers == null)
+        {
+            return;
+        }
+        foreach (Actor actor in followers.EnumerateActors())
+        {
+            Follower follower = actor as Follower;
+            if (follower != null)
+            {
+                follower.Depart(exit);
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Whether a follower in one of the player's inventories, party or roster, has the name.
+    /// </summary>
+    public bool FollowerHasName(SavedLocalizedText name)
+    {
+        if (Inventories == null)
+        {
+            return false;
+        }
+        foreach (Actor actor in Inventories.EnumerateActors(InventoryCollection.EnumerateOption.None))
+        {
+            Follower follower = actor as Follower;
+            if (follower != null && follower.SelectedName == name)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
 
@@ -6,6 +7,14 @@ using UnityEngine;
 /// </summary>
 public class QuestManager : MonoBehaviour
 {
+    public List<QuestPrototype> AllQuestPrototypes = new List<QuestPrototype>();
+
+    /// <summary>
+    /// The names followers are given, by gender.
+    /// </summary>
+    public AutoSavedLocalizedTextSet AllFollowerMaleNames;
+    public AutoSavedLocalizedTextSet AllFollowerFemaleNames;
+
     private ListPool m_listPool = new ListPool();
 
     /// <summary>

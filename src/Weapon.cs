@@ -1,6 +1,67 @@
+using AssemblyCSharp;
+
 /// <summary>
 /// Equipment that is wielded to attack with a skill.
 /// </summary>
 public class Weapon : Equipment
 {
+    public enum EquipResult
+    {
+        Failed,
+        Equipped,
+        /// <summary>
+        /// The weapon is going on while its equip animation plays.
+        /// </summary>
+        Switching,
+    }
+
+    public enum EquipContext
+    {
+        Execute,
+    }
+
+    /// <summary>
+    /// The skill the weapon attacks with; its owner is the weapon and its user the wielder.
+    /// </summary>
+    public SkillPrototype ExecuteSkillPrototype;
+
+    /// <summary>
+    /// The effect the weapon shows on its wielder's wardrobe; null for none.
+    /// </summary>
+    public WardrobeEffect WardrobeEffectPrefab;
+
+    private Skill m_executeSkill;
+
+    public Skill ExecuteSkill
+    {
+        get
+        {
+            if (m_executeSkill == null && ExecuteSkillPrototype != null)
+            {
+                m_executeSkill = ExecuteSkillPrototype.NewInstance(this);
+            }
+            return m_executeSkill;
+        }
+    }
+
+    /// <summary>
+    /// Moves the weapon into the preferred slot of the user's inventory and equips it there. No
+    /// equip animation is played, so it is on at once and equipAnim is Invalid.
+    /// </summary>
+    public EquipResult BeginEquip(Actor user, EquipContext context, out Anim.Id equipAnim, InventoryLocation preferredLocation)
+    {
+        equipAnim = Anim.Id.Invalid;
+        if (!ChangeInventoryLocation(preferredLocation) || !Equip(true, EquipOption.None))
+        {
+            return EquipResult.Failed;
+        }
+        return EquipResult.Equipped;
+    }
+
+    /// <summary>
+    /// Told when an attack with the weapon starts; a plain weapon does nothing then.
+    /// </summary>
+    public virtual void OnStartAttack(CombatTarget target)
+    {
+    }
 }

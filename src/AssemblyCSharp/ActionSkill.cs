@@ -123,7 +123,7 @@ namespace AssemblyCSharp
 			// Each rejection below returns false before any field is assigned.
 			if (attacker.Properties.GetInt(Property.ActionsRestricted) > 0)
 			{
-				Debug.LogErrorFormat("Tried to init action for skill {0} with target {1}, but owner actor {2} actions are restricted", skill, target, Actor);
+				Debug.LogErrorFormat("Tried to init action for skill {0} with target {1}, but owner actor {2} actions are restricted", skill, target, attacker);
 				return false;
 			}
 			
@@ -154,7 +154,7 @@ namespace AssemblyCSharp
 			TurnAction.ActionPointCost actionCost = skill.Prototype.Cost.ActionPoints;
 			SkillCost.RequirementOption costRequirementOption = SkillCost.RequirementOption.None;
 			m_requirementResult = SkillCost.RequirementResult.Ok;
-			if ((flags & ActionSkill.InitFlag.IgnoreCost) != 0)
+			if ((flags & ActionSkill.InitFlag.IgnoreCost) == 0)
 			{
 				m_requirementResult = skill.UserMeetsCostRequirements(attacker, costRequirementOption);
 			}
@@ -166,7 +166,7 @@ namespace AssemblyCSharp
 				if (attacker as Player == null)
 				{
 					// shouldn't get here for non-players, log this
-					Debug.LogError(string.Format("Skill user does not meet requirements and they aren't a player. skill={0}, attacker={1}", this, attacker));
+					Debug.LogError(string.Format("Skill user does not meet requirements and they aren't a player. skill={0}, attacker={1}", skill, attacker));
 					m_requirementResult = SkillCost.RequirementResult.Ok;
 				}
 				else
@@ -246,7 +246,7 @@ namespace AssemblyCSharp
 				return StartStatus.Never;
 			}
 			
-			if (m_skill.CanBeExecuted() != Skill.ExecuteError.None)
+			if (m_skill.CanBeExecuted() != Skill.CanExecuteResultFlags.Success)
 				return StartStatus.Never;
 	
 			return base.CanStart();
@@ -538,7 +538,7 @@ namespace AssemblyCSharp
 			if (executeAnim != Anim.Id.Invalid)
 			{
 				// Completion is deferred to the End event of this same animation.
-				if (m_skill.Prototype.ActionCompleteTrigger == SkillPrototype.ActionEndTrigger.EndExecuteAnim)
+				if (m_skill.Prototype.ActionCompleteTrigger == SkillPrototype.ActionEndTrigger.ExecuteAnimationEnd)
 					m_actionCompleteOnAnimEnd = executeAnim;
 			}
 			else // No execute anim

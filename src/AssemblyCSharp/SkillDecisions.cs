@@ -198,18 +198,18 @@ namespace AssemblyCSharp
         }
 
         /// <summary>
-        /// Null owner, Combat or map leave the results empty. Reset runs before the map check so a
-        /// map-less owner keeps no stale options.
+        /// Null owner, Combat or map leave the results empty: Reset runs before any check, so no
+        /// stale options stay.
         /// </summary>
         public void Collect( Actor owner, int awarenessRadius, List<Skill> prioritySkills )
         {
+            Reset();
+
             if ( null == owner || null == owner.Combat )
             {
                 Debug.LogError( "Invalid owner for skill decisions " + owner );
                 return;
             }
-
-            Reset();
 
             Map ownerMap = owner.Map;
             if ( null == ownerMap )

@@ -169,7 +169,7 @@ namespace AssemblyCSharp
             // bit is what tells whether there is anything to unregister.
             if (TestFlag(Flag.Registered) && !ActionManager.Instance.UnregisterAction(this) )
             {
-                Debug.LogError("Error unregistering action on reset {0}" + this);
+                Debug.LogError("Error unregistering action on reset " + this);
             }
 
             if (!TestFlag(Flag.Destroyed))

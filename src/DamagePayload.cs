@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+
+/// <summary>
+/// The damage one hit carries, by damage type, and the team and actor it comes from. Payloads are
+/// pooled: CombatManager.NewPayload hands one out and Free gives it back.
+/// </summary>
+public class DamagePayload
+{
+    private struct Damage
+    {
+        public DamageType Type;
+        public float Amount;
+        public bool IsEnhanced;
+    }
+
+    private List<Damage> m_damages = new List<Damage>();
+
+    public Actor Source { get; private set; }
+    public Team Team { get; private set; }
+
+    /// <summary>
+    /// The hit applies no on-hit modifiers or effects (damage over time, for example).
+    /// </summary>
+    public bool DisableOnHits;
+
+    public int NumDamageTypes { get { return m_damages.Count; } }
+
+    internal void Initialize(Actor source, Team team)
+    {
+        Source = source;
+        Team = team;
+        DisableOnHits = false;
+        m_damages.Clear();
+    }
+
+    /// <summary>
+    /// Adds the amount to the type's damage, scaled by the team's multiplier.
+    /// </summary>
+    public void AddDamage(DamageType damageType, float amount, bool isEnhanced = false)
+    {
+        if (Team != null)
+        {
+            amount *= Team.DamageMultiplier;
+        }
+        for (int i = 0; i < m_damages.Count; ++i)
+        {
+            if (m_damages[i].Type == damageType)
+            {
+                Damage damage = m_damages[i];
+                damage.Amount += amount;
+                damage.IsEnhanced |= isEnhanced;
+                m_damages[i] = damage;
+                return;
+            }
+        }
+        m_damages.Add(new Damage { Type = damageType, Amount = amount, IsEnhanced = isEnhanced });
+    }
+
+    public float GetDamage(int index, out DamageType damageType, out bool isEnhanced)
+    {
+        Damage damage = m_damages[index];
+        damageType = damage.Type;
+        isEnhanced = damage.IsEnhanced;
+        return damage.Amount;
+    }
+
+    public float GetDamageTotal()
+    {
+        float total = 0f;
+        foreach (Damage damage in m_damages)
+        {
+            total += damage.Amount;
+        }
+        return total;
+    }
+
+    internal void ScaleDamage(int index, float scale)
+    {
+        Damage damage = m_damages[index];
+        damage.Amount *= scale;
+        m_damages[index] = damage;
+    }
+
+    public void Free()
+    {
+        Source = null;
+        Team = null;
+        m_damages.Clear();
+        CombatManager.Instance.FreePayload(this);
+    }
+}

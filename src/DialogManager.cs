@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// Shows dialogs one after another. A line stays up until any input; after the last line the
+/// dialog is dismissed and its callback told. The conversation starts with the player's and the
+/// NPC's modifiers hearing of it.
+/// </summary>
+public class DialogManager : MonoBehaviour
+{
+    public delegate void DismissDialogCallback(object userParam);
+
+    private List<Dialog> m_dialogs = new List<Dialog>();
+
+    public static DialogManager Instance
+    {
+        get
+        {
+            Game game = Game.Instance;
+            return (game != null) ? game.DialogManager : null;
+        }
+    }
+
+    /// <summary>
+    /// The dialog showing; null when none is.
+    /// </summary>
+    public Dialog CurrentDialog { get { return (m_dialogs.Count > 0) ? m_dialogs[0] : null; } }
+
+    /// <summary>
+    /// Queues the dialog and returns it. Dead speakers are resurrected, or must be allowed, as the
+    /// settings say; a dialog with a dead speaker it may not have doesn't start and null is
+    /// returned.
+    /// </summary>
+    public Dialog StartDialog(Dialog.Settings settings)
+    {
+        foreach (Actor actor in new Actor[] { settings.Player, settings.NpcA })
+        {
+            if (actor == null || actor.IsAlive())
+            {
+                continue;
+            }
+            if (settings.ResurrectParticipants)
+            {
+                actor.Resurrect(true);
+            }
+            else if (!settings.AllowDeadSpeakers)
+            {
+                Debug.LogError("Dialog " + settings.Prototype + " can't start with dead speaker " + actor);
+                return null;
+            }
+        }
+        Dialog dialog = new Dialog(settings);
+        m_dialogs.Add(dialog);
+        if (m_dialogs.Count == 1)
+        {
+            beginDialog();
+        }
+        return dialog;
+    }
+
+    private void beginDialog()
+    {
+        Dialog dialog = m_dialogs[0];
+        Dialog.Settings settings = dialog.DialogSettings;
+        foreach (Actor actor in new Actor[] { settings.Player, settings.NpcA })
+        {
+            ModifierCollection modifiers = (actor != null) ? actor.GetModifiers() : null;
+            if (modifiers != null)
+            {
+                modifiers.OnConversation(dialog);
+            }
+        }
+        showNextLine(dialog);
+    }
+
+    private void showNextLine(Dialog dialog)
+    {
+        DialogPrototype prototype = dialog.DialogSettings.Prototype;
+        dialog.CurrentLine++;
+        if (prototype == null || dialog.CurrentLine >= prototype.Lines.Count)
+        {
+            dismiss(dialog);
+            return;
+        }
+        Actor speaker = dialog.DialogSettings.NpcA;
+        LocalizedText line = prototype.GetLine(dialog.CurrentLine);
+        Debug.Log("Dialog: " + ((speaker != null) ? speaker.TranslateDisplayName() + ": " : "") + line.Translate());
+        InputManager.Instance.WaitForAnyInput(onInput, dialog, InputManager.WaitTrigger.Release);
+    }
+
+    private void onInput(InputEvent inputEvent, object param)
+    {
+        showNextLine((Dialog)param);
+    }
+
+    private void dismiss(Dialog dialog)
+    {
+        m_dialogs.Remove(dialog);
+        if (dialog.DialogSettings.DismissCallback != null)
+        {
+            dialog.DialogSettings.DismissCallback(dialog.DialogSettings.DismissParam);
+        }
+        if (m_dialogs.Count > 0)
+        {
+            beginDialog();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The side of the screen an actor's drawing looks towards.
+/// </summary>
+public enum Facing
+{
+    East,
+    West,
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+
+/// <summary>
+/// Authored data of one quest.
+/// </summary>
+public class QuestPrototype : PropertyKeyComponent
+{
+    /// <summary>
+    /// The actors the quest's story is told with.
+    /// </summary>
+    public List<Actor> CastMemberPrefabs = new List<Actor>();
+
+    public override PropertyKeyComponentGroup.Enum PropertyGroupEnum
+    {
+        get { return PropertyKeyComponentGroup.Enum.QuestPrototype; }
+    }
+
+    /// <summary>
+    /// The cast member made from the prefab, or null when the prefab plays no part.
+    /// </summary>
+    public Actor FindCastMemberPrefab(Actor prefab)
+    {
+        return CastMemberPrefabs.Contains(prefab) ? prefab : null;
+    }
+}

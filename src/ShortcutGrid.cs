@@ -1,0 +1,6 @@
+/// <summary>
+/// The grid of the shortcut bar.
+/// </summary>
+public class ShortcutGrid : InventoryGrid
+{
+}

@@ -1,0 +1,195 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+public class ActionTests
+{
+    static Transform s_prefabs;
+    static Team s_monsters;
+
+    /// <summary>
+    /// The first level of a new gauntlet, with the host's player standing on it.
+    /// </summary>
+    static Player start()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        s_prefabs = new GameObject("TestPrefabs").transform;
+        s_prefabs.gameObject.SetActive(false);
+        s_monsters = new GameObject("Monsters").AddComponent<Team>();
+        return Player.GetPlayer(Player.Index.One);
+    }
+
+    static MapCoord openAround(Actor actor, int skip = 0)
+    {
+        for (int dy = -1; dy <= 1; dy++)
+            for (int dx = -1; dx <= 1; dx++)
+            {
+                Cell cell = actor.Map.GetCell(actor.Coord.X + dx, actor.Coord.Y + dy);
+                if (cell != null && cell.IsOpen() && skip-- == 0)
+                    return cell.Coord;
+            }
+        return MapCoord.Invalid;
+    }
+
+    static SkillPrototype melee(string name)
+    {
+        SkillPrototype skill = new GameObject(name).AddComponent<SkillPrototype>();
+        skill.transform.SetParent(s_prefabs, false);
+        skill.Cost = new SkillCost();
+        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
+        return skill;
+    }
+
+    /// <summary>
+    /// A monster of the Monsters team next to the player, fighting with a melee skill by its AI.
+    /// </summary>
+    static Actor monster(Player player, float health, int skip = 0, bool withAI = true, Actor beside = null)
+    {
+        Actor prefab = new GameObject("Monster").AddComponent<Actor>();
+        prefab.transform.SetParent(s_prefabs, false);
+        prefab.ActorClassPrefab = player.ActorClassPrefab;
+        prefab.TeamPrefab = s_monsters;
+        prefab.gameObject.AddComponent<Combat>().SkillPrototypes.Add(melee("Bite"));
+        if (withAI)
+            prefab.gameObject.AddComponent<AI>();
+        ActorSpec spec = new ActorSpec(prefab);
+        spec.Rank = 1;
+        Actor actor = player.Map.CreateActorAtCoord(spec, openAround(beside ?? player, skip));
+        actor.Properties.SetFloat(Property.Health, health);
+        return actor;
+    }
+
+    static TurnAction strike(Player player, Actor target)
+    {
+        TurnAction action = ActionManager.Instance.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(target), Interact.Method.Tap, ActionSkill.InitFlag.None);
+        player.CommandStack.Push(action);
+        return action;
+    }
+
+    [Fact]
+    public void AStrikeOnAnAdjacentEnemyCutsItsHealthAndTheActionGoesBackToItsPool()
+    {
+        Player player = start();
+        Actor enemy = monster(player, 100f, withAI: false);
+        TurnAction action = strike(player, enemy);
+        TurnAction.IID id = action.Id;
+
+        Boot.Frames(3);
+        // 10 damage at rank 1 against 10 defense: 10 * 10 / (10 + 10).
+        Assert.Equal(95f, enemy.Properties.GetFloat(Property.Health));
+        Assert.Equal(1, ActionManager.Instance.CurrentTurn);
+        Assert.Null(ActionManager.Instance.GetAction(id));
+        Assert.Same(action, ActionManager.Instance.ActionSkillPool.New());
+        Assert.Equal(Quest.Event.Id.PlayerSkillCompleted, player.Quests.Events[0].EventId);
+    }
+
+    [Fact]
+    public void APlayerActsFirstAndAMonsterThenHitsBackWithItsNearestOption()
+    {
+        Player player = start();
+        Actor weak = monster(player, 1f);
+        Actor strong = monster(player, 100f, 1);
+        strike(player, weak);
+
+        Boot.Frames(3);
+        Assert.False(weak != null && weak.IsAlive());
+        Assert.Equal(100f, strong.Properties.GetFloat(Property.Health));
+        // Only the strong monster was left to bite back.
+        Assert.Equal(95f, player.Properties.GetFloat(Property.Health));
+    }
+
+    [Fact]
+    public void ASkillWhoseMaterialIsMissingIsRefusedAndPayingTakesTheMaterial()
+    {
+        Player player = start();
+        Actor enemy = monster(player, 100f, withAI: false);
+        Item gem = new GameObject("Gem").AddComponent<Item>();
+        gem.transform.SetParent(s_prefabs, false);
+        SkillPrototype smite = melee("Smite");
+        smite.Cost.Materials = new List<SkillCost.MaterialCost> { new SkillCost.MaterialCost { MaterialPrefab = gem, Count = 1 } };
+        Skill skill = smite.NewInstance(player);
+        Inventory general = player.GetInventoryById(Inventory.Id.General1);
+
+        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        Assert.Equal(100f, enemy.Properties.GetFloat(Property.Health));
+
+        general.Add(player.Map.CreateActor(new ActorSpec(gem)), -1, true);
+        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        Assert.Equal(95f, enemy.Properties.GetFloat(Property.Health));
+        Assert.Equal(0, general.GetCountOfType(gem));
+    }
+
+    [Fact]
+    public void SkillDecisionsKeepOptionsInRangeNearestFirst()
+    {
+        Player player = start();
+        Actor monsterActor = monster(player, 100f, withAI: false);
+        SkillPrototype bolt = melee("Bolt");
+        bolt.MaxRangeInTiles = 4;
+        monsterActor.Combat.SkillPrototypes.Add(bolt);
+        Actor ally = monster(player, 100f, 0, false, monsterActor);
+        ally.TeamPrefab = player.TeamPrefab;
+        AI ai = monsterActor.gameObject.AddComponent<AI>();
+
+        SkillDecisions decisions = new SkillDecisions();
+        decisions.Collect(monsterActor, 6, null);
+        // The player (and the ally beside it, if in reach) are hostile; the bite reaches only
+        // what is adjacent, the bolt everything in four tiles.
+        // The player and the ally are both beside the monster and hostile to it.
+        Assert.Equal(2, decisions.GetNumOptions(SkillDecisions.OptionType.Ranged));
+        Assert.Equal(2, decisions.GetNumOptions(SkillDecisions.OptionType.Melee));
+        Actor nearest = decisions.GetClosestTargetForOptionByPath(ai, SkillDecisions.OptionType.Melee);
+        Assert.Equal(1, nearest.TileDistanceTo(monsterActor));
+
+        decisions.Collect(null, 6, null);
+        Assert.Equal(0, decisions.GetNumOptions(SkillDecisions.OptionType.NumTypes));
+    }
+
+    [Fact]
+    public void AUseACounterHitACeremonyAndADialogEachRunToTheirEnd()
+    {
+        Player player = start();
+        Actor enemy = monster(player, 100f, withAI: false);
+        Actor lever = new GameObject("Lever").AddComponent<Actor>();
+        lever.gameObject.AddComponent<Usable>();
+        lever.transform.SetParent(s_prefabs, false);
+        lever = player.Map.CreateActorAtCoord(new ActorSpec(lever), openAround(player));
+        ActionManager actions = ActionManager.Instance;
+
+        player.CommandStack.Push(actions.NewActionUse(player, lever.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
+        player.CommandStack.Push(actions.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        // The use succeeded, so the strike queued after it was cleared.
+        Assert.Equal(100f, enemy.Properties.GetFloat(Property.Health));
+
+        TurnAction counter = actions.NewActionCounterDamage(enemy, player, 7f);
+        Assert.Equal(TurnAction.Status.Completed, counter.Start(actions));
+        counter.CompleteAction(false);
+        // 7 against the player's 10 defense: 7 * 7 / 17.
+        Assert.Equal(100f - 49f / 17f, player.Properties.GetFloat(Property.Health), 3);
+
+        Ceremony ceremony = new GameObject("Ceremony").AddComponent<Ceremony>();
+        ceremony.transform.SetParent(s_prefabs, false);
+        ceremony.DurationInSeconds = 0.1f;
+        player.CommandStack.Push(actions.NewActionCeremony(player, ceremony, false, null));
+        Boot.Frames(3);
+        Assert.True(actions.IsCeremonyRunning());
+        Boot.Frames(10);
+        Assert.False(actions.IsCeremonyRunning());
+
+        DialogPrototype dialog = new GameObject("Dialog").AddComponent<DialogPrototype>();
+        dialog.Lines.Add(BootScene.NewText("Line", s_prefabs, "Welcome"));
+        player.CommandStack.Push(actions.NewActionDialog(player, dialog, TurnAction.Run.Blocking));
+        Boot.Frames(3);
+        Assert.NotNull(DialogManager.Instance.CurrentDialog);
+        Input.Press(new Vector2(10, 10));
+        Boot.Frames(1);
+        Input.Release(new Vector2(10, 10));
+        Boot.Frames(2);
+        Assert.Null(DialogManager.Instance.CurrentDialog);
+    }
+}
