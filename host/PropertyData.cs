@@ -44,6 +44,7 @@ public static class PropertyData
     const PropertyDefinition.ValueType Float = PropertyDefinition.ValueType.Float;
     const PropertyDefinition.ValueType Bool = PropertyDefinition.ValueType.Bool;
     const PropertyDefinition.ValueType Formula = PropertyDefinition.ValueType.Formula;
+    const PropertyDefinition.ValueType Prefab = PropertyDefinition.ValueType.Prefab;
     const PropertyDefinition.AggregationType Add = PropertyDefinition.AggregationType.Add;
 
     static readonly Row[] s_rows =
@@ -57,6 +58,8 @@ public static class PropertyData
         new Row("ModifierCountByType", Int, Add, param: typeof(ModifierPrototype)),
         new Row("ModifierLastAppliedTurn", Int, param: typeof(ModifierPrototype)),
         new Row("Generation", Int, saved: true),
+        new Row("SourceSkill", Prefab, saved: true),
+        new Row("EnemiesKilledCount", Int, saved: true, param: typeof(Actor)),
         new Row("Gold", Int, saved: true, notify: true),
         new Row("Quantity", Int, saved: true, defaultValue: 1f),
         new Row("QuestContent", Int, saved: true),
@@ -111,9 +114,16 @@ public static class PropertyData
         {
             { typeof(DamageType), damageType },
             { typeof(ModifierPrototype), new GameObject("ModifierSample").AddComponent<ModifierPrototype>() },
+            { typeof(Actor), new GameObject("ActorSample").AddComponent<Actor>() },
         };
-        paramSamples[typeof(ModifierPrototype)].transform.SetParent(damageType.transform.parent, false);
-        paramSamples[typeof(ModifierPrototype)].PrefabId = "ModifierSample";
+        foreach (PropertyKeyComponent sample in paramSamples.Values)
+        {
+            if (sample != damageType)
+            {
+                sample.transform.SetParent(damageType.transform.parent, false);
+                sample.PrefabId = sample.name;
+            }
+        }
         AutoPropertySet set = holder.AddComponent<AutoPropertySet>();
         set.Set = new List<PropertyDefinition>();
         foreach (Row row in s_rows)

@@ -265,7 +265,7 @@ public class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
         m_locomotor = GetComponent<Locomotor>();
         m_trigger = GetComponent<Trigger>();
         m_usable = GetComponent<Usable>();
-        Properties = new ActorPropertyCollection(this);
+        Properties = newPropertyCollection();
 
         m_inventories = null;
         if (InventoryPrototypes != null && InventoryPrototypes.Count > 0)
@@ -284,6 +284,14 @@ public class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
             m_id = actorManager.NewActorId();
             actorManager.AddActor(this);
         }
+    }
+
+    /// <summary>
+    /// The kind of property collection this kind of actor keeps.
+    /// </summary>
+    protected virtual PropertyCollection newPropertyCollection()
+    {
+        return new ActorPropertyCollection(this);
     }
 
     public virtual void Start()

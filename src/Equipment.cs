@@ -1,3 +1,4 @@
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
@@ -65,5 +66,10 @@ public class Equipment : Item
         m_wearer.Properties.AddChild(Properties);
         m_wearer.OnInventoryChanged(this, InventoryChange.Equipped);
         return true;
+    }
+
+    protected override PropertyCollection newPropertyCollection()
+    {
+        return new EquipmentPropertyCollection(this);
     }
 }

@@ -59,9 +59,34 @@ public class Weapon : Equipment
     }
 
     /// <summary>
+    /// Makes the execute skill's properties a child of the weapon's, so the weapon's values
+    /// include the skill's (its attack), or takes them off again. True when a child was added or
+    /// removed.
+    /// </summary>
+    public bool ParentExecuteSkillProperties(bool parent)
+    {
+        Skill skill = ExecuteSkill;
+        if (skill == null)
+        {
+            return false;
+        }
+        if (parent)
+        {
+            return Properties.AddChild(skill.Properties);
+        }
+        Properties.RemoveChild(skill.Properties);
+        return true;
+    }
+
+    /// <summary>
     /// Told when an attack with the weapon starts; a plain weapon does nothing then.
     /// </summary>
     public virtual void OnStartAttack(CombatTarget target)
     {
+    }
+
+    protected override PropertyCollection newPropertyCollection()
+    {
+        return new WeaponPropertyCollection(this);
     }
 }

@@ -200,4 +200,39 @@ public class PropertyTests
         b.Properties.SetInt(Property.Gold, 5);
         Assert.Equal(PropertyComparer.Comparison.Equal, comparer.Compare(gold, a.Properties, b.Properties, PropertyParam.Default, PropertyParam.Default));
     }
+
+    [Fact]
+    public void TheTesterChainComputesMaxHealthFromRankBase()
+    {
+        Boot.Scene();
+        StringWriter log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        new GameObject("Tester").AddComponent<PropertyCollectionTester>();
+        Boot.Frames(1);
+        Console.SetOut(stdout);
+        // Rank 1 health plus 0.5 percent of it.
+        Assert.Contains("MaxHealth=" + (ProgressionManager.Instance.CalculateHealthByRank(1) * 1.005f), log.ToString());
+    }
+
+    [Fact]
+    public void QualitiesArePickedOnlyPastTheirRankAndKillCountFilters()
+    {
+        Boot.Scene();
+        AutoQualitySet qualities = new GameObject("Qualities").AddComponent<AutoQualitySet>();
+        CombatQuality veteran = new GameObject("Veteran").AddComponent<CombatQuality>();
+        veteran.KillsRequiredForUse = 5;
+        Quality late = new GameObject("Late").AddComponent<Quality>();
+        late.RankRangeAllowedMin = 0.5f;
+        qualities.Set = new List<Quality> { veteran, late };
+        Agent wolf = new GameObject("Wolf").AddComponent<Agent>();
+        wolf.PrefabId = "Wolf";
+        var counts = new Owner().Properties;
+        var rand = new System.Random(3);
+
+        Assert.Null(qualities.SelectQuality(1, rand, wolf, false, counts));
+        Assert.Same(late, qualities.SelectQuality(ProgressionManager.Instance.RankMaxEffect, rand, wolf, false, counts));
+        counts.SetInt(Property.EnemiesKilledCount, 5, new PropertyParam(wolf));
+        Assert.Same(veteran, qualities.SelectQuality(1, rand, wolf, false, counts));
+    }
 }
