@@ -8,7 +8,7 @@ using UnityEngine;
 /// instanced from a prefab (its ParentPrefab), gets an id that is unique for the whole game from
 /// the ActorManager, and may stand on one cell of a map and sit in one inventory slot at a time.
 /// </summary>
-public class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
+public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
 {
     /// <summary>
     /// Identifies one actor for the whole game. Invalid (0) stands for none.

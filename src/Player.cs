@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The actor a person plays.
 /// </summary>
-public class Player : Actor
+public partial class Player : Actor
 {
     public enum Index
     {
