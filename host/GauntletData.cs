@@ -15,6 +15,8 @@ public static class GauntletData
     public static void Build(Game game, Transform prefabs, CellSetColors colors, DamageType melee)
     {
         game.PlayerPrefab = player(prefabs, game.PropertyDefinitionManagerPrefab.PropertyDefinitions, melee);
+        game.TutorialPrefab = NewPrefab<Tutorial>("Tutorial", prefabs);
+        game.TutorialPrefab.MessageDungeonHeal = BootScene.NewText("MessageDungeonHeal", prefabs, "Low on health: drink a healing potion from your shortcuts.");
 
         LevelPrototype cave = NewPrefab<LevelPrototype>("Cave", prefabs);
         cave.SceneName = kCaveScene;
@@ -24,8 +26,12 @@ public static class GauntletData
         cave.CellSetColors = cave.gameObject.AddComponent<CellSetColorsSet>();
         cave.CellSetColors.Set = new List<CellSetColors> { colors };
 
+        cave.EnemyCount = 6;
+        Team monsters = NewPrefab<Team>("Monsters", prefabs);
         LocationTheme crypt = NewPrefab<LocationTheme>("Crypt", prefabs);
+        crypt.EnemyPrefabs = new List<Actor> { enemy("Skeleton", monsters, melee, prefabs), enemy("Ghoul", monsters, melee, prefabs) };
         LocationTheme mines = NewPrefab<LocationTheme>("Mines", prefabs);
+        mines.EnemyPrefabs = new List<Actor> { enemy("Spider", monsters, melee, prefabs), enemy("Kobold", monsters, melee, prefabs) };
         GauntletManager gauntlet = NewPrefab<GauntletManager>("GauntletManager", prefabs);
         gauntlet.FirstLocationThemePrefab = crypt;
         gauntlet.NumLocationsBetweenBosses = 3;
@@ -71,7 +77,10 @@ public static class GauntletData
             inventory(Inventory.Id.General1, 12, true, false, prefabs),
             inventory(Inventory.Id.Body, 1, true, true, prefabs),
             inventory(Inventory.Id.HandWeapon, 1, true, true, prefabs),
+            inventory(Inventory.Id.Shortcut, 4, true, false, prefabs),
         };
+        player.DeathDialog = NewPrefab<DialogPrototype>("DeathDialog", prefabs);
+        player.DeathDialog.Lines.Add(BootScene.NewText("DeathLine", prefabs, "You have fallen."));
         player.InitialProperties = player.gameObject.AddComponent<PropertyCollectionPrototype>();
         player.InitialProperties.InitialValues = new List<PropertyInitialValue>
         {
@@ -79,6 +88,22 @@ public static class GauntletData
             initialValue(definitions, Property.Health, 100),
         };
         return player;
+    }
+
+    /// <summary>
+    /// A monster of the Monsters team that bites in melee on its own turns.
+    /// </summary>
+    static Agent enemy(string name, Team team, DamageType melee, Transform prefabs)
+    {
+        Agent enemy = NewPrefab<Agent>(name, prefabs);
+        enemy.ActorClassPrefab = NewPrefab<ActorClass>(name + "Class", prefabs);
+        enemy.TeamPrefab = team;
+        SkillPrototype bite = NewPrefab<SkillPrototype>(name + "Bite", prefabs);
+        bite.Cost = new SkillCost();
+        bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
+        enemy.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
+        enemy.gameObject.AddComponent<AI>();
+        return enemy;
     }
 
     static InventoryPrototype inventory(Inventory.Id id, int capacity, bool onPerson, bool isEquipment, Transform prefabs)
@@ -116,7 +141,7 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The cave scene: a map with its cave generator, and the map's game logic.
+    /// The cave scene: a map with its cave generator, and the map's game logic in dungeon mode.
     /// </summary>
     static void buildCaveScene()
     {
@@ -136,7 +161,9 @@ public static class GauntletData
         GameLogicManager gameLogic = logic.AddComponent<GameLogicManager>();
         gameLogic.WorldSoundManagerPrefab = NewPrefab<WorldSoundManager>("WorldSoundManager", prototypes.transform);
         gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
-        gameLogic.GameModeManagerPrefab = NewPrefab<GameModeManager>("GameModeManager", prototypes.transform);
+        DungeonManager dungeon = NewPrefab<DungeonManager>("DungeonManager", prototypes.transform);
+        dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
+        gameLogic.GameModeManagerPrefab = dungeon;
         logic.SetActive(true);
     }
 }

@@ -8,7 +8,7 @@ using UnityEngine;
 /// instanced from a prefab (its ParentPrefab), gets an id that is unique for the whole game from
 /// the ActorManager, and may stand on one cell of a map and sit in one inventory slot at a time.
 /// </summary>
-public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, IFadable
+public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyListener, IAnimatable, IFadable
 {
     /// <summary>
     /// Identifies one actor for the whole game. Invalid (0) stands for none.
@@ -333,7 +333,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank and generation, then runs OnCreate and sends OnActorCreated to its
+    /// values, rank and generation, then runs OnCreate, fills a fighter's health and sends OnActorCreated to its
     /// components. The caller places it and makes it ready. Null, with an error, for a spec with
     /// no prefab.
     /// </summary>
@@ -363,6 +363,11 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
         }
 
         actor.OnCreate();
+        // A fighter starts at full health unless its initial values give it one.
+        if (actor.m_combat != null && !actor.Properties.HasProperty(Property.Health))
+        {
+            actor.Properties.SetFloat(Property.Health, actor.Properties.GetFloat(Property.HealthMax));
+        }
         actor.SendMessage("OnActorCreated", actor, SendMessageOptions.DontRequireReceiver);
         return actor;
     }
@@ -782,8 +787,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// An actor on a cell is an active child of its map. One carried off the map is an inactive
-    /// child of the actor carrying it, so it goes where its carrier goes.
+    /// An actor on a cell is an active child of its map. One carried off the map is a child of the
+    /// actor carrying it, so it goes where its carrier goes, and inactive unless a grid shows its
+    /// inventory.
     /// </summary>
     private void updateHierarchy()
     {
@@ -803,7 +809,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
                 m_trans.SetParent(carrier.Trans, false);
             }
             m_trans.localPosition = Vector3.zero;
-            gameObject.SetActive(false);
+            gameObject.SetActive(m_inventoryLocation.Inventory.IsBoundToGrid);
         }
     }
     #endregion

@@ -20,6 +20,11 @@ public class AppSettings
 
     public DeviceSettings DeviceSettings { get { return m_deviceSettings; } }
 
+    /// <summary>
+    /// Whether tutorial tips and reminders are shown.
+    /// </summary>
+    public bool TutorialTooltips = true;
+
     public void SetHD(string reason)
     {
         Debug.Log("HD set: " + reason);

@@ -68,6 +68,11 @@ public class Game : MonoBehaviour
 
     public DialogManager DialogManager { get; private set; }
 
+    /// <summary>
+    /// Picks the kinds of monster new levels are populated with, favouring those not seen lately.
+    /// </summary>
+    public EnemySelector EnemySelector { get; private set; }
+
     public PropertyDefinitionManager PropertyDefinitionManager { get; private set; }
     public PropertyManager PropertyManager { get; private set; }
     public ProgressionManager ProgressionManager { get; private set; }
@@ -103,6 +108,7 @@ public class Game : MonoBehaviour
         ActionManager = gameObject.AddComponent<ActionManager>();
         HallucinationManager = gameObject.AddComponent<HallucinationManager>();
         DialogManager = gameObject.AddComponent<DialogManager>();
+        EnemySelector = gameObject.AddComponent<EnemySelector>();
         PropertyDefinitionManager = PrefabSystem.InstanceSystem(PropertyDefinitionManagerPrefab, gameObject);
         PropertyManager = PrefabSystem.InstanceSystem(PropertyManagerPrefab, gameObject);
         ProgressionManager = PrefabSystem.InstanceSystem(ProgressionManagerPrefab, gameObject);
@@ -145,7 +151,8 @@ public class Game : MonoBehaviour
     /// <summary>
     /// Leaves the current map for the one of the level the location names: the level's scene is
     /// loaded, its map generated with the scene's generator (from its saved seed when the save holds
-    /// it), and the player put at its start, or where the player last stood when the location asks.
+    /// it), then peopled with the actors saved on it or, on a new map, with monsters, and the
+    /// player put at its start, or where the player last stood when the location asks.
     /// entranceActor and fadeSeconds (the screen fade) are not used yet.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
@@ -177,12 +184,14 @@ public class Game : MonoBehaviour
 
         LevelSpec levelSpec = level.LevelChain.GetLevelInChainPrototype(level.LevelChainIndex);
         bool firstVisit = !level.HasVisited;
+        bool loaded = false;
         map.Initialize(level, levelSpec, Random.Next());
         // A map saved before is made again from its saved seed.
         if (m_saveGame != null && m_saveGame.Markers.GetMapDataMarker(level.MapId).IsValid() && m_saveGame.LoadMap(map))
         {
             MapCoord savedPlayerCoord = map.SavedPlayerCoord;
             map.Initialize(level, levelSpec, map.Seed);
+            loaded = true;
             if (location.ArriveAtLastPlayerCoord)
             {
                 arriveAt = savedPlayerCoord;
@@ -194,6 +203,14 @@ public class Game : MonoBehaviour
         if (!generated)
         {
             return;
+        }
+        if (loaded)
+        {
+            map.PlaceLoadedActors();
+        }
+        else if (player != null)
+        {
+            map.PopulateEnemies(EnemySelector, player);
         }
         level.SetVisited();
         m_currentMapId = level.MapId;
@@ -231,7 +248,7 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// Layout: settings, stats, the gauntlet's counters, the actor id counter, level chains, the
-    /// map the player is on, the turn count, whether a player is in play, the player. On read the player replaces
+    /// monster kinds' history, the map the player is on, the turn count, whether a player is in play, the player. On read the player replaces
     /// the one in play.
     /// </summary>
     public bool Transfer(GameArchive archive)
@@ -241,7 +258,7 @@ public class Game : MonoBehaviour
             return false;
         }
         GameStats.Transfer(archive);
-        if (!GauntletManager.Transfer(archive) || !ActorManager.Transfer(archive) || !LevelChains.Transfer(archive))
+        if (!GauntletManager.Transfer(archive) || !ActorManager.Transfer(archive) || !LevelChains.Transfer(archive) || !EnemySelector.Transfer(archive))
         {
             return false;
         }

@@ -17,21 +17,34 @@ public class InventoryGrid : MonoBehaviour
 
     public Inventory BoundInventory { get; private set; }
 
+    /// <summary>
+    /// Shows the inventory: its actors' objects are active while the grid shows them.
+    /// </summary>
     public void Bind(Inventory inventory)
     {
         Unbind();
         BoundInventory = inventory;
         inventory.InventoryGrid = this;
+        showActors(true);
     }
 
     public void Unbind()
     {
         if (BoundInventory != null)
         {
+            showActors(false);
             BoundInventory.InventoryGrid = null;
             BoundInventory = null;
         }
         m_activeSlots.Clear();
+    }
+
+    private void showActors(bool show)
+    {
+        foreach (Actor actor in BoundInventory.EnumerateActors())
+        {
+            actor.gameObject.SetActive(show);
+        }
     }
 
     public void SetActiveSlot(SelectionType type, int slot, bool active)

@@ -30,6 +30,13 @@ public class LevelPrototype : ArchivePrefabComponent
     /// </summary>
     public bool GhostFormShortDuration;
 
+    /// <summary>
+    /// How many kinds of its theme's monsters a level of this kind draws, and how many monsters
+    /// it holds.
+    /// </summary>
+    public int EnemyKindCount = 2;
+    public int EnemyCount;
+
     public string LocalizeFloorText(int floor)
     {
         string number = floor.ToIntDisplayString();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 
 /// <summary>
@@ -5,4 +6,8 @@ using AssemblyCSharp;
 /// </summary>
 public class LocationTheme : ArchivePrefabComponent
 {
+    /// <summary>
+    /// The monsters that live in this kind of place.
+    /// </summary>
+    public List<Actor> EnemyPrefabs = new List<Actor>();
 }

@@ -116,6 +116,16 @@ public class Map : MapBase
     public MapCoord SavedPlayerCoord { get; private set; }
 
     /// <summary>
+    /// The kinds of monster the map was populated with.
+    /// </summary>
+    public List<Actor> GeneratorPopulatedEnemyPrefabs { get; private set; } = new List<Actor>();
+
+    /// <summary>
+    /// Actors loaded with the map, waiting for its cells to stand on.
+    /// </summary>
+    private List<KeyValuePair<Actor, MapCoord>> m_loadedActors = new List<KeyValuePair<Actor, MapCoord>>();
+
+    /// <summary>
     /// The map is saved as the seed it is generated from and the player's coordinate on it.
     /// </summary>
     public override bool Transfer(Player player, LevelSpec levelSpec, Archive archive)
@@ -131,7 +141,90 @@ public class Map : MapBase
             Seed = seed;
             SavedPlayerCoord = new MapCoord(x, y);
         }
+
+        // The actors standing on the map, other than the player, and where they stand.
+        List<Actor> actors = Actors.FindAll(actor => actor != null && actor != player && actor.IsInWorld() && actor.Saved);
+        int count = actors.Count;
+        archive.TransferInt(ref count);
+        for (int i = 0; i < count; ++i)
+        {
+            Actor actor = archive.IsWrite() ? actors[i] : null;
+            x = archive.IsWrite() ? actor.Coord.X : 0;
+            y = archive.IsWrite() ? actor.Coord.Y : 0;
+            archive.TransferInt(ref x);
+            archive.TransferInt(ref y);
+            if (!Actor.TransferToFromArchive(ref actor, archive))
+            {
+                return false;
+            }
+            if (archive.IsRead())
+            {
+                m_loadedActors.Add(new KeyValuePair<Actor, MapCoord>(actor, new MapCoord(x, y)));
+            }
+        }
         return true;
+    }
+
+    /// <summary>
+    /// Once the map is made, the actors loaded with it stand where they stood; false when there
+    /// were none.
+    /// </summary>
+    public bool PlaceLoadedActors()
+    {
+        foreach (KeyValuePair<Actor, MapCoord> loaded in m_loadedActors)
+        {
+            loaded.Key.ChangeMap(this, loaded.Value);
+        }
+        bool placed = m_loadedActors.Count > 0;
+        m_loadedActors.Clear();
+        return placed;
+    }
+
+    /// <summary>
+    /// Fills a new level with monsters: the kinds the level before had when the level asks for
+    /// the same, else its prototype's number of kinds drawn from its theme by the selector. Its
+    /// prototype's number of monsters, at the level's rank, stand on open floor cells beyond the
+    /// player's sight from the start.
+    /// </summary>
+    public void PopulateEnemies(EnemySelector selector, Player player)
+    {
+        GeneratorPopulatedEnemyPrefabs.Clear();
+        LevelPrototype prototype = Level.Prototype;
+        if (Level.UsesSameEnemiesFromPreviousLevel())
+        {
+            Level previous = Level.LevelChain.GetLevelByIndex(Level.LevelChainIndex - 1);
+            if (previous != null)
+            {
+                previous.GetPopulatedEnemies(GeneratorPopulatedEnemyPrefabs);
+            }
+        }
+        LocationTheme theme = Level.LevelChain.LocationThemePrefab;
+        if (GeneratorPopulatedEnemyPrefabs.Count == 0 && theme != null)
+        {
+            selector.SelectPrefabs(GeneratorPopulatedEnemyPrefabs, Rand, theme.EnemyPrefabs, prototype.EnemyKindCount);
+        }
+        Level.SetPopulatedEnemies(GeneratorPopulatedEnemyPrefabs);
+        if (GeneratorPopulatedEnemyPrefabs.Count == 0)
+        {
+            return;
+        }
+
+        List<Cell> open = new List<Cell>();
+        foreach (Cell cell in m_cells)
+        {
+            if (cell != null && cell.IsOpen() && (cell.Coord - m_generatorStartCoord).Length > player.RevealRadiusInTiles)
+            {
+                open.Add(cell);
+            }
+        }
+        for (int i = 0; i < prototype.EnemyCount && open.Count > 0; ++i)
+        {
+            int index = Rand.Next(open.Count);
+            ActorSpec spec = new ActorSpec(GeneratorPopulatedEnemyPrefabs[Rand.Next(GeneratorPopulatedEnemyPrefabs.Count)]);
+            spec.Rank = Level.Rank;
+            CreateActorAtCoord(spec, open[index].Coord);
+            open.RemoveAt(index);
+        }
     }
 
     /// <summary>

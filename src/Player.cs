@@ -14,6 +14,11 @@ public partial class Player : Actor
 
     private static Player[] s_players = new Player[1];
 
+    /// <summary>
+    /// What is said when the player has died.
+    /// </summary>
+    public DialogPrototype DeathDialog;
+
     private Guid m_guid;
     private PlayerInventories m_playerInventories;
     private CommandStack m_commandStack;
@@ -188,5 +193,38 @@ public partial class Player : Actor
             return false;
         }
         return true;
+    }
+
+    /// <summary>
+    /// A dead player stays, so its death can be told.
+    /// </summary>
+    protected override bool isDestroyedOnDie()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Health falling in a dungeon may bring up the heal tip.
+    /// </summary>
+    public override void OnPropertyChanged(PropertyChange change)
+    {
+        base.OnPropertyChanged(change);
+        DungeonManager dungeon = DungeonManager.Instance;
+        if (dungeon != null && change.PropertyDef.Enum == Property.Health && change.Value.Float < change.ValuePrev.Float)
+        {
+            dungeon.TryHealTutorial(this);
+        }
+    }
+
+    /// <summary>
+    /// Starts the death dialog over the dead player, who stays dead while it runs.
+    /// </summary>
+    public void ShowDeathDialog()
+    {
+        Dialog.Settings settings = new Dialog.Settings(DeathDialog);
+        settings.Player = this;
+        settings.ResurrectParticipants = false;
+        settings.AllowDeadSpeakers = true;
+        settings.Start();
     }
 }

@@ -10,12 +10,20 @@ public class Tutorial : MonoBehaviour
     public enum Id
     {
         DungeonFollowerDeath,
+        DungeonHeal,
     }
 
     /// <summary>
     /// Shown the first time a follower falls in a dungeon.
     /// </summary>
     public DialogPrototype DialogDungeonFollowerDeath;
+
+    /// <summary>
+    /// Points at a full-heal item when the player's health runs low.
+    /// </summary>
+    public LocalizedText MessageDungeonHeal;
+
+    private List<TutorialTask> m_tasks = new List<TutorialTask>();
 
     private HashSet<Id> m_completed = new HashSet<Id>();
 
@@ -37,17 +45,69 @@ public class Tutorial : MonoBehaviour
     }
 
     /// <summary>
-    /// Marks the tip done, or, with completed false, to be done again.
+    /// Marks the tip done, or, with completed false, to be done again. A done tip leaves the
+    /// queue, and the next one shows.
     /// </summary>
     public void Complete(Id id, bool completed)
     {
         if (completed)
         {
             m_completed.Add(id);
+            int index = m_tasks.FindIndex(task => task.Id == id);
+            if (index >= 0)
+            {
+                m_tasks.RemoveAt(index);
+                if (index == 0)
+                {
+                    showCurrent();
+                }
+            }
         }
         else
         {
             m_completed.Remove(id);
         }
+    }
+
+    public bool IsTaskCurrentOrQueued(Id id)
+    {
+        return m_tasks.Exists(task => task.Id == id);
+    }
+
+    /// <summary>
+    /// Queues a tip that is not done yet and not queued already; tips show one at a time, in
+    /// order. A tip is done when the player dismisses it, or, with ManualComplete, when the game
+    /// completes it.
+    /// </summary>
+    public void QueueMessage(Id id, TutorialMessage.MessageSettings settings, TutorialTask.Flag flags)
+    {
+        if (HasCompleted(id) || IsTaskCurrentOrQueued(id))
+        {
+            return;
+        }
+        m_tasks.Add(new TutorialTask { Id = id, Settings = settings, Flags = flags });
+        if (m_tasks.Count == 1)
+        {
+            showCurrent();
+        }
+    }
+
+    private void showCurrent()
+    {
+        if (m_tasks.Count == 0)
+        {
+            return;
+        }
+        TutorialTask task = m_tasks[0];
+        Debug.Log("Tutorial: " + ((task.Settings.Text != null) ? task.Settings.Text.Translate() : task.Id.ToString()));
+        if ((task.Flags & TutorialTask.Flag.ManualComplete) == 0)
+        {
+            InputManager.Instance.WaitForAnyInput(onDismissed, task, InputManager.WaitTrigger.Release);
+        }
+    }
+
+    private void onDismissed(InputEvent inputEvent, object param)
+    {
+        Complete(((TutorialTask)param).Id, true);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using AssemblyCSharp;
 using System.Linq;
@@ -26,6 +27,11 @@ public class GauntletTests
         Player player = Player.GetPlayer(Player.Index.One);
         Assert.Equal(((Map)MapBase.Instance).GeneratorStartCoord, player.Coord);
         Assert.True(player.Cell.IsFloor);
+        List<Actor> enemies = MapBase.Instance.Actors.FindAll(actor => actor is Agent);
+        Assert.Equal(6, enemies.Count);
+        Assert.All(enemies, enemy => Assert.Contains(enemy.ParentPrefab, chain.LocationThemePrefab.EnemyPrefabs));
+        Assert.All(enemies, enemy => Assert.True(enemy.Properties.GetFloat(Property.Health) > 0f));
+        string places = string.Join(";", enemies.Select(enemy => enemy.Id + "@" + enemy.Coord));
         string chainName = chain.DisplayName.Translate();
         Actor.IID playerId = player.Id;
         MapCoord coord = player.Coord;
@@ -38,6 +44,9 @@ public class GauntletTests
         Assert.Equal(playerId, Player.GetPlayer(Player.Index.One).Id);
         Assert.Equal(coord, Player.GetPlayer(Player.Index.One).Coord);
         Assert.Equal(floor, ((Map)MapBase.Instance).GetCellCount(Cell.Kind.Floor));
+        // The same monsters, ids and all, stand where they stood.
+        Assert.Equal(places, string.Join(";", MapBase.Instance.Actors.FindAll(actor => actor is Agent).Select(enemy => enemy.Id + "@" + enemy.Coord)));
+        PlayerLoop.Reset();
         Assert.Equal(1, Program.Run(new[] { "continue", "7" }, new StringReader("")));
     }
 
@@ -60,5 +69,28 @@ public class GauntletTests
         LevelChain boss = gauntlet.CreateNextLevelChain(player);
         Assert.Contains(boss.LevelChainPrefab, gauntlet.BossLevelChainPrefabs);
         Assert.Equal(3, Game.Instance.LevelChains.EnumerateLevelChains().Count(c => gauntlet.LevelChainPrefabs.Contains(c.LevelChainPrefab)));
+    }
+
+    [Fact]
+    public void TheDungeonTipsAtLowHealthWithAHealInReachAndTellsADeadPlayerOfItsDeath()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        Player player = Player.GetPlayer(Player.Index.One);
+        Item potion = new GameObject("Potion").AddComponent<Item>();
+        potion.gameObject.AddComponent<Consumable>().HealFully = true;
+        Inventory shortcuts = player.GetInventoryById(Inventory.Id.Shortcut);
+        shortcuts.Add(player.Map.CreateActor(new ActorSpec(potion)), -1, true);
+        // The shortcut bar shows the shortcuts.
+        new GameObject("Shortcuts").AddComponent<ShortcutGrid>().Bind(shortcuts);
+
+        player.Properties.SetFloat(Property.Health, 11f);
+        Assert.False(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
+        player.Properties.SetFloat(Property.Health, 10f);
+        Assert.True(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
+
+        player.Kill(null, Combat.ChangeHealthFlags.None);
+        DungeonManager.Instance.OnBeginPlay(player.Map, player);
+        Assert.Same(player.DeathDialog, DialogManager.Instance.CurrentDialog.DialogSettings.Prototype);
     }
 }
