@@ -72,10 +72,14 @@ public class GauntletTests
     }
 
     [Fact]
-    public void TheDungeonTipsAtLowHealthWithAHealInReachAndTellsADeadPlayerOfItsDeath()
+    public void TheDungeonRemindsOfFeedbackOnFirstPlayTipsAtLowHealthAndTellsADeadPlayerOfItsDeath()
     {
         Boot.Scene();
+        AppServices.Instance.FeedbackReminderEnabled = true;
+        AppServices.Instance.FeedbackReminderEveryDungeonCount = 1;
         Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        Assert.Equal(1, GameStats.Instance.DungeonLevelChainsEntered);
+        Assert.Equal("Found a bug or have an idea? Tell us.", Object.FindObjectOfType<MessageBox>().Text.Text);
         Player player = Player.GetPlayer(Player.Index.One);
         Item potion = new GameObject("Potion").AddComponent<Item>();
         potion.gameObject.AddComponent<Consumable>().HealFully = true;
