@@ -26,6 +26,19 @@ public class DamagePayload
 
     public int NumDamageTypes { get { return m_damages.Count; } }
 
+    /// <summary>
+    /// Some of the damage comes from an enhancement.
+    /// </summary>
+    public bool IsEnhanced { get { return m_damages.Exists(damage => damage.IsEnhanced); } }
+
+    /// <summary>
+    /// Orders the damage types from the most damage to the least.
+    /// </summary>
+    public void SortHighToLow()
+    {
+        m_damages.Sort((a, b) => b.Amount.CompareTo(a.Amount));
+    }
+
     internal void Initialize(Actor source, Team team)
     {
         Source = source;

@@ -5,7 +5,7 @@ using AssemblyCSharp;
 /// prefab that are not equipment stack in one inventory slot, their count held in the Quantity
 /// property.
 /// </summary>
-public class Item : Actor
+public class Item : BaseItem
 {
     /// <summary>
     /// How many of this item one inventory slot holds; 0 for no limit.

@@ -9,10 +9,22 @@ public static class StringConstruction
         Minutes,
         Seconds,
         Value,
+        Value0,
+        Value1,
+        Damage,
+        Count,
     }
 
     public static string Replace(Token token, string value, string text)
     {
         return text.Replace("{" + token + "}", value);
+    }
+
+    /// <summary>
+    /// The value shows in valueColor, and the text after it in textColor again.
+    /// </summary>
+    public static string Replace(Token token, string value, string text, UnityEngine.Color valueColor, UnityEngine.Color textColor)
+    {
+        return Replace(token, valueColor.ToString() + value + textColor.ToString(), text);
     }
 }

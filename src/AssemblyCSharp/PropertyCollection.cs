@@ -523,6 +523,31 @@ namespace AssemblyCSharp
 		#endregion
 
 		/// <summary>
+		/// A pooled payload of this collection's attack for every damage type it has one for
+		/// (AttackBase plus AttackBonus, times multiplier), from source and team. With
+		/// markNewAffixes, damage an item's new affix raised counts as enhanced. The caller frees it.
+		/// </summary>
+		public DamagePayload NewDamagePayload(Actor source, Team team, float multiplier, bool markNewAffixes)
+		{
+			DamagePayload payload = CombatManager.Instance.NewPayload(source, team);
+			Item item = Owner as Item;
+			foreach (DamageType damageType in CombatManager.Instance.AllDamageTypePrefabs)
+			{
+				PropertyParam param = new PropertyParam(damageType);
+				float attackBase;
+				float attackBonus;
+				bool hasBase = TryGetFloat(out attackBase, Property.AttackBase, param);
+				bool hasBonus = TryGetFloat(out attackBonus, Property.AttackBonus, param);
+				if (hasBase || hasBonus)
+				{
+					bool enhanced = markNewAffixes && item != null && item.IsPropertyFromNewAffix(Property.AttackBonus, param, default(PropertyParam));
+					payload.AddDamage(damageType, ((hasBase ? attackBase : 0f) + (hasBonus ? attackBonus : 0f)) * multiplier, enhanced);
+				}
+			}
+			return payload;
+		}
+
+		/// <summary>
 		/// Saves or loads the entries whose definitions are Saved: a count, then for each its
 		/// property, params and value. On read, notifyListeners says whether the loaded values are
 		/// announced like changes.

@@ -71,6 +71,27 @@ namespace AssemblyCSharp
 		/// Hooks that run around a compare pass, so subclasses can set up target state and then
 		/// restore it.
 		/// </summary>
+		/// <summary>
+		/// Starts over with targetA against targetB: every property definition that has a
+		/// comparer is compared once with default params, the comparer taking care of any damage
+		/// types itself. GetResult then answers for either target.
+		/// </summary>
+		public void Compare(IPropertyOwner targetA, IPropertyOwner targetB, PropertyComparer.CompareFlag flags)
+		{
+			Clear();
+			m_targetA = targetA;
+			m_targetB = targetB;
+			beginCompare(targetA, targetB);
+			foreach (PropertyDefinition propertyDef in PropertyDefinitionManager.Instance.PropertyDefinitions.Set)
+			{
+				if (propertyDef.ComparerPrefab != null)
+				{
+					compareProperty(targetA, targetB, propertyDef, PropertyParam.Default, PropertyParam.Default, flags);
+				}
+			}
+			endCompare(targetA, targetB);
+		}
+
 		protected virtual void beginCompare(IPropertyOwner targetA, IPropertyOwner targetB)
 		{
 		}
