@@ -67,6 +67,9 @@ public static class BootScene
         game.PropertyManagerPrefab = NewObject<PropertyManager>("PropertyManager", prefabs);
         game.ActorManagerPrefab = NewObject<ActorManager>("ActorManager", prefabs);
         game.LootManagerPrefab = NewObject<LootManager>("LootManager", prefabs);
+        game.InventoryManagerPrefab = NewObject<InventoryManager>("InventoryManager", prefabs);
+        game.InventoryManagerPrefab.EffectnventoryPrototype = NewObject<InventoryPrototype>("InventoryEffect", prefabs);
+        game.InventoryManagerPrefab.EffectnventoryPrototype.PrefabId = "inventory-effect";
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);

@@ -116,7 +116,8 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The cave scene: a map with its cave generator, and the map's game logic.
+    /// The cave scene: a map with its cave generator, the map's game logic, and its UI with the
+    /// floating texts over actors.
     /// </summary>
     static void buildCaveScene()
     {
@@ -138,5 +139,15 @@ public static class GauntletData
         gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
         gameLogic.GameModeManagerPrefab = NewPrefab<GameModeManager>("GameModeManager", prototypes.transform);
         logic.SetActive(true);
+
+        GameObject ui = new GameObject("GameLogicUI");
+        ui.SetActive(false);
+        FloatyManager floaties = NewPrefab<FloatyManager>("FloatyManager", prototypes.transform);
+        floaties.FloatyTextPrefab = NewPrefab<FloatyText>("FloatyText", prototypes.transform);
+        floaties.FloatyTextPrefab.SpriteText = NewPrefab<SpriteTextEx>("Text", floaties.FloatyTextPrefab.transform);
+        floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
+        floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
+        ui.AddComponent<GameLogicUI>().FloatyManagerPrefab = floaties;
+        ui.SetActive(true);
     }
 }

@@ -333,9 +333,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank and generation, then runs OnCreate and sends OnActorCreated to its
-    /// components. The caller places it and makes it ready. Null, with an error, for a spec with
-    /// no prefab.
+    /// values, rank, generation and light colour, then runs OnCreate and sends OnActorCreated to
+    /// its components. The caller places it and makes it ready. Null, with an error, for a spec
+    /// with no prefab.
     /// </summary>
     internal static Actor Create(ActorSpec spec, MapBase map)
     {
@@ -360,6 +360,11 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
         if (spec.Generation > 0)
         {
             actor.Properties.SetInt(Property.Generation, spec.Generation);
+        }
+        TileLight light = actor.TileLight;
+        if (spec.ColorOverrideLights && light != null)
+        {
+            light.Color = spec.ColorOverride;
         }
 
         actor.OnCreate();
@@ -388,6 +393,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     /// </summary>
     public virtual void Destroy()
     {
+        orphanFloaties();
         if (m_inventories != null)
         {
             m_inventories.DestroyContents();
@@ -979,8 +985,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     #region archive
     /// <summary>
     /// Layout: id, status, quality, saved properties, then whether inventories follow and the
-    /// inventories with the actors in them. On read the actor takes the stored id (or, under
-    /// Archive.Flag.AssignNewActorIds, a fresh one) in place of the one it woke with.
+    /// inventories with the actors in them, then whether modifiers follow and the modifiers. On
+    /// read the actor takes the stored id (or, under Archive.Flag.AssignNewActorIds, a fresh one)
+    /// in place of the one it woke with.
     /// </summary>
     public override bool Transfer(Archive archive)
     {
@@ -1029,7 +1036,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
                 return false;
             }
         }
-        return true;
+        return transferModifiers(archive);
     }
 
     /// <summary>
@@ -1135,7 +1142,8 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// A new turn lets the actor's modifiers take their turn.
+    /// A new turn lets the actor's modifiers take their turn; then the actor looks for hidden
+    /// things around it.
     /// </summary>
     public void OnNewTurn(int turnNumber)
     {
@@ -1143,6 +1151,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
         {
             m_modifiers.OnNewTurn(turnNumber);
         }
+        DetectHidden();
     }
 
     /// <summary>
@@ -1238,11 +1247,11 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// Under a silence modifier. There are no silence modifiers yet, so never.
+    /// Under a silence modifier.
     /// </summary>
     public bool IsSilenced()
     {
-        return false;
+        return m_modifiers != null && m_modifiers.Modifiers.Exists(modifier => modifier is SilenceModifier);
     }
 
     public bool IsSpecialQuality()
@@ -1507,13 +1516,13 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     public Anim.Id LastAnimationPlayed { get { return m_lastAnimation; } }
 
     /// <summary>
-    /// Plays the animation and returns its id, or Invalid when the actor's animations are locked.
-    /// There is no animation to watch here, so its events (Contact, End, Complete) reach the
-    /// listeners on the next frame, in that order.
+    /// Plays the animation and returns its id, or Invalid when the actor's animations are locked or
+    /// frozen. There is no animation to watch here, so its events (Contact, End, Complete) reach
+    /// the listeners on the next frame, in that order.
     /// </summary>
     public Anim.Id PlayAnimation(Anim.Id animId, float startTime = 0f, float speed = 1f)
     {
-        if (animId == Anim.Id.Invalid || Properties.GetInt(Property.AnimationsLocked) > 0)
+        if (animId == Anim.Id.Invalid || m_animationsFrozen || Properties.GetInt(Property.AnimationsLocked) > 0)
         {
             return Anim.Id.Invalid;
         }
@@ -1543,7 +1552,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
 
     void Update()
     {
-        if (m_pendingAnimation == Anim.Id.Invalid)
+        if (m_pendingAnimation == Anim.Id.Invalid || m_animationsFrozen)
         {
             return;
         }

@@ -88,4 +88,12 @@ public class CameraManager : MonoBehaviour
         m_targetZooms.Remove(MainCamera);
         MainCamera.orthographicSize = size;
     }
+
+    /// <summary>
+    /// The camera that draws the layer; the main camera draws the default one.
+    /// </summary>
+    public Camera GetCameraByLayer(Render.Layer layer)
+    {
+        return (layer == Render.Layer.Default) ? MainCamera : null;
+    }
 }

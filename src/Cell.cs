@@ -49,8 +49,16 @@ public class Cell : MonoBehaviour
     private Kind m_kind = Kind.Invalid;
     private Flags m_flags;
     private List<Actor> m_actors = new List<Actor>();
+    private List<Actor> m_nonBlocking = new List<Actor>();
 
     public Map Map { get { return m_map; } }
+
+    public Transform Trans { get { return transform; } }
+
+    /// <summary>
+    /// The light on the cell; null when nothing lights it.
+    /// </summary>
+    public CellLight CellLight { get { return GetComponent<CellLight>(); } }
 
     public MapCoord Coord { get { return m_coord; } }
 
@@ -155,31 +163,58 @@ public class Cell : MonoBehaviour
     }
 
     /// <summary>
-    /// A floor cell with no actor on it.
+    /// A floor cell with no blocking actor on it.
     /// </summary>
     public bool IsOpen()
     {
-        if (!IsFloor)
-        {
-            return false;
-        }
-        foreach (Actor actor in m_actors)
-        {
-            // A destroyed actor compares equal to null and no longer counts.
-            if (actor != null)
-            {
-                return false;
-            }
-        }
-        return true;
+        return IsFloor && NumBlockingActors == 0;
     }
 
     /// <summary>
-    /// Records an actor stepping onto this cell. Only the actor calls this, as it moves.
+    /// The actors on the cell that block it: all but those that stopped blocking, such as a ghost.
+    /// A destroyed actor compares equal to null and no longer counts.
+    /// </summary>
+    public int NumBlockingActors
+    {
+        get { return m_actors.FindAll(actor => actor != null && !m_nonBlocking.Contains(actor)).Count; }
+    }
+
+    /// <summary>
+    /// Whether the actor on the cell blocks it.
+    /// </summary>
+    public void ChangeBlocking(Actor actor, bool blocking)
+    {
+        m_nonBlocking.Remove(actor);
+        if (!blocking)
+        {
+            m_nonBlocking.Add(actor);
+        }
+    }
+
+    /// <summary>
+    /// The z of the actor nearest the camera on the cell; the cell's own with none.
+    /// </summary>
+    public float GetForemostActorWorldZ()
+    {
+        float z = transform.position.z;
+        foreach (Actor actor in m_actors)
+        {
+            if (actor != null)
+            {
+                z = Mathf.Min(z, actor.Trans.position.z);
+            }
+        }
+        return z;
+    }
+
+    /// <summary>
+    /// Records an actor stepping onto this cell; it blocks unless its blocking is disabled. Only
+    /// the actor calls this, as it moves.
     /// </summary>
     public void AddActor(Actor actor)
     {
         m_actors.Add(actor);
+        ChangeBlocking(actor, !actor.TestStatus(Actor.Status.BoundsBlockingDisabled));
     }
 
     /// <summary>
@@ -187,6 +222,7 @@ public class Cell : MonoBehaviour
     /// </summary>
     public bool RemoveActor(Actor actor)
     {
+        m_nonBlocking.Remove(actor);
         return m_actors.Remove(actor);
     }
 }

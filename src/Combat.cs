@@ -119,10 +119,11 @@ public class Combat : MonoBehaviour
     /// <summary>
     /// This actor takes a hit from source (with instrument, the weapon or missile, when there is
     /// one). Nothing happens to a dead or invulnerable actor. The actor's modifiers see the hit
-    /// first and may take it whole (a shield); the source's modifiers hear of the attack unless
-    /// the flags say not. Each damage type then does nothing if the actor is immune, half if it
-    /// resists, double if it is weak, and is cut by its defense unless the flags say not: damage d
-    /// against defense f does d*d/(d+f). Health drops by the sum, and at 0 the actor is killed.
+    /// first, unless the flags say no shield, and may take it whole (a shield); the source's
+    /// modifiers hear of the attack unless the flags say not. Each damage type then does nothing
+    /// if the actor is immune, half if it resists, double if it is weak, and is cut by its
+    /// defense unless the flags say not: damage d against defense f does d*d/(d+f). Health drops
+    /// by the sum, and at 0 the actor is killed.
     /// </summary>
     public Result DoCombat(Actor source, Actor instrument, DamagePayload payload, CombatFlag flags)
     {
@@ -146,7 +147,7 @@ public class Combat : MonoBehaviour
 
         Result result = Result.None;
         ModifierCollection modifiers = target.GetModifiers();
-        if (modifiers != null)
+        if (modifiers != null && (flags & CombatFlag.NoShield) == 0)
         {
             for (int i = modifiers.Modifiers.Count - 1; i >= 0; i--)
             {

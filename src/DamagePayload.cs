@@ -75,6 +75,31 @@ public class DamagePayload
         return total;
     }
 
+    /// <summary>
+    /// Takes up to max damage off the payload, the same amount off each type; a type with less
+    /// than its share loses all it has and the others make up the rest. Returns what was taken.
+    /// </summary>
+    public float RemoveDamageEqually(float max)
+    {
+        // Smallest first, so what a small type lacks of its share goes to the larger ones.
+        List<int> order = new List<int>();
+        for (int i = 0; i < m_damages.Count; ++i)
+        {
+            order.Add(i);
+        }
+        order.Sort((x, y) => m_damages[x].Amount.CompareTo(m_damages[y].Amount));
+        float left = max;
+        for (int n = 0; n < order.Count; ++n)
+        {
+            Damage damage = m_damages[order[n]];
+            float taken = System.Math.Max(System.Math.Min(damage.Amount, left / (order.Count - n)), 0f);
+            damage.Amount -= taken;
+            left -= taken;
+            m_damages[order[n]] = damage;
+        }
+        return max - left;
+    }
+
     internal void ScaleDamage(int index, float scale)
     {
         Damage damage = m_damages[index];

@@ -68,6 +68,14 @@ public class Equipment : Item
         return true;
     }
 
+    /// <summary>
+    /// Told when the actor that holds the piece, or the one holding that actor, is silenced or no
+    /// longer is. Plain equipment doesn't mind.
+    /// </summary>
+    public virtual void OnContainerSilenced(bool silenced)
+    {
+    }
+
     protected override PropertyCollection newPropertyCollection()
     {
         return new EquipmentPropertyCollection(this);

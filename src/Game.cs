@@ -35,6 +35,7 @@ public class Game : MonoBehaviour
     /// </summary>
     public Tutorial TutorialPrefab;
     public EffectManager EffectManagerPrefab;
+    public InventoryManager InventoryManagerPrefab;
 
     /// <summary>
     /// The save file this game was last saved to or loaded from, and its slot (-1: none yet).
@@ -89,6 +90,11 @@ public class Game : MonoBehaviour
     /// </summary>
     public EffectManager EffectManager { get; private set; }
 
+    /// <summary>
+    /// Null when there is no InventoryManagerPrefab.
+    /// </summary>
+    public InventoryManager InventoryManager { get; private set; }
+
     void Awake()
     {
         Instance = this;
@@ -114,6 +120,7 @@ public class Game : MonoBehaviour
         Storyline = gameObject.AddComponent<Storyline>();
         Tutorial = (TutorialPrefab != null) ? PrefabSystem.InstanceSystem(TutorialPrefab, gameObject) : null;
         EffectManager = (EffectManagerPrefab != null) ? PrefabSystem.InstanceSystem(EffectManagerPrefab, gameObject) : null;
+        InventoryManager = (InventoryManagerPrefab != null) ? PrefabSystem.InstanceSystem(InventoryManagerPrefab, gameObject) : null;
     }
 
     /// <summary>

@@ -18,9 +18,27 @@ public class Map : MapBase
     {
         None = 0,
         /// <summary>
-        /// The cell is floor with no actor on it.
+        /// The cell is floor with no blocking actor on it.
         /// </summary>
         IsOpen = 1 << 0,
+        ClearLOSToCenter = 1 << 1,
+        /// <summary>
+        /// The main camera shows the cell's centre.
+        /// </summary>
+        IsOnScreen = 1 << 2,
+        IsFloor = 1 << 3,
+        IsRevealingOrRevealed = 1 << 4,
+    }
+
+    /// <summary>
+    /// Which of the cells that pass a search comes first.
+    /// </summary>
+    public enum FindCellBias
+    {
+        /// <summary>
+        /// The nearest to the centre in steps, diagonals counting one.
+        /// </summary>
+        Closest,
     }
 
     /// <summary>
@@ -329,11 +347,13 @@ public class Map : MapBase
     }
 
     /// <summary>
-    /// CreateActorAtCoord for a prefab of type T; null when the new actor is not a T.
+    /// CreateActorAtCoord, returning the new actor's component of type T (the actor itself for an
+    /// actor type); null when it has none.
     /// </summary>
-    public T CreateActorAtCoord<T>(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None) where T : Actor
+    public T CreateActorAtCoord<T>(ActorSpec spec, MapCoord coord, CreateActorFlags flags = CreateActorFlags.None) where T : Component
     {
-        return CreateActorAtCoord(spec, coord, flags) as T;
+        Actor actor = CreateActorAtCoord(spec, coord, flags);
+        return (actor != null) ? actor.GetComponent<T>() : null;
     }
 
     /// <summary>
@@ -422,7 +442,47 @@ public class Map : MapBase
         {
             return false;
         }
+        if ((flags & FindCellFlag.IsFloor) != 0 && !cell.IsFloor)
+        {
+            return false;
+        }
+        if ((flags & FindCellFlag.IsRevealingOrRevealed) != 0 && !cell.IsRevealingOrRevealed)
+        {
+            return false;
+        }
+        if ((flags & FindCellFlag.ClearLOSToCenter) != 0 && !cell.Map.ClearLineOfSightTo(center, cell.Coord, true))
+        {
+            return false;
+        }
+        if ((flags & FindCellFlag.IsOnScreen) != 0)
+        {
+            Vector3 screen = CameraManager.Instance.MainCamera.WorldToScreenPoint(cell.Trans.position);
+            return ScreenUtils.ScreenBounds().Contains(new Vector3(screen.x, screen.y, 0f));
+        }
         return true;
+    }
+
+    /// <summary>
+    /// The first cell within radius steps of center that passes the flags' tests, in the order the
+    /// bias gives; null when none does.
+    /// </summary>
+    public Cell FindCellAround(MapCoord center, int radius, FindCellFlag flags, FindCellBias bias)
+    {
+        for (int distance = 0; distance <= radius; ++distance)
+        {
+            for (int y = center.Y - distance; y <= center.Y + distance; ++y)
+            {
+                for (int x = center.X - distance; x <= center.X + distance; ++x)
+                {
+                    Cell cell = GetCell(x, y);
+                    if (System.Math.Max(System.Math.Abs(x - center.X), System.Math.Abs(y - center.Y)) == distance && FilterFindCell(cell, center, flags))
+                    {
+                        return cell;
+                    }
+                }
+            }
+        }
+        return null;
     }
 
     /// <summary>

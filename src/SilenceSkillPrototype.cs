@@ -10,8 +10,13 @@ public class SilenceSkillPrototype : ModifierSkillPrototype
     /// </summary>
     public float AnimLoopTimeInSeconds = 1.5f;
 
+    /// <summary>
+    /// The skill adds its silence itself once the cast loop ends, so by default it leaves the
+    /// ModifierSkill trigger to it.
+    /// </summary>
     public SilenceSkillPrototype()
     {
+        AddModifierTrigger = AddModTrigger.Custom;
     }
 
     public override AssemblyCSharp.Skill NewInstance(Actor owner)

@@ -34,6 +34,11 @@ public class Wardrobe : MonoBehaviour
     /// </summary>
     public Slot MissilePointSlot;
 
+    /// <summary>
+    /// The colour of the flock that stands for the actor in ghost form.
+    /// </summary>
+    public Color GhostFormColor = Color.white;
+
     private class ShownEffect
     {
         public Actor.IID SourceId;
@@ -42,6 +47,39 @@ public class Wardrobe : MonoBehaviour
     }
 
     private List<ShownEffect> m_shownEffects = new List<ShownEffect>();
+    private List<GameObject> m_hiddenParts = new List<GameObject>();
+
+    public Color GetGhostFormColor()
+    {
+        return GhostFormColor;
+    }
+
+    /// <summary>
+    /// Hides the parts drawn, the wardrobe's children, or shows again the parts it hid.
+    /// </summary>
+    public void WardrobeHide(bool hide)
+    {
+        if (!hide)
+        {
+            foreach (GameObject part in m_hiddenParts)
+            {
+                if (part != null)
+                {
+                    part.SetActive(true);
+                }
+            }
+            m_hiddenParts.Clear();
+            return;
+        }
+        foreach (Transform part in transform)
+        {
+            if (part.gameObject.activeSelf)
+            {
+                part.gameObject.SetActive(false);
+                m_hiddenParts.Add(part.gameObject);
+            }
+        }
+    }
 
     /// <summary>
     /// The world position of the slot; the wardrobe's own for a slot it doesn't have.
@@ -49,6 +87,14 @@ public class Wardrobe : MonoBehaviour
     public Vector3 GetSlotWorldPos(Slot slot)
     {
         return getSlotTransform(slot).position;
+    }
+
+    /// <summary>
+    /// Shows the effect for the source untinted, in white.
+    /// </summary>
+    public void ShowEffect(Actor.IID sourceId, WardrobeEffect effectPrefab)
+    {
+        ShowEffect(sourceId, effectPrefab, Color.white);
     }
 
     /// <summary>

@@ -49,7 +49,9 @@ namespace AssemblyCSharp
 			base.OnDie(killer);
 
 			// Runs after base.OnDie, so the freeze ends on death instead of running out its turns.
-			setTurnsRemaining(0);
+			// The collection removes it itself when the prototype says so.
+			if (!Prototype.RemoveOnDeath)
+				DestroyModifier();
 		}
 	}
 }

@@ -481,9 +481,12 @@ namespace AssemblyCSharp
 			m_parentCollection = parentCollection;
 			Prototype = prototype;
 
-			// Register as the parent's child before anything else reads the chain.
+			// Register as the last child of the chain before anything else reads it, so the
+			// children already stacked stay linked.
 			if (m_parentModifier != null)
 			{
+				while (m_parentModifier.m_childModifier != null)
+					m_parentModifier = m_parentModifier.m_childModifier;
 				m_parentModifier.m_childModifier = this;
 			}
 
