@@ -77,8 +77,10 @@ public static class GauntletData
             inventory(Inventory.Id.General1, 12, true, false, prefabs),
             inventory(Inventory.Id.Body, 1, true, true, prefabs),
             inventory(Inventory.Id.HandWeapon, 1, true, true, prefabs),
-            inventory(Inventory.Id.Shortcut, 4, true, false, prefabs),
+            inventory(Inventory.Id.Shortcut, 4, true, true, prefabs),
         };
+        // One spell at a time is held ready in the shortcut bar.
+        player.InventoryPrototypes[3].SingleEquipped = true;
         player.DeathDialog = NewPrefab<DialogPrototype>("DeathDialog", prefabs);
         player.DeathDialog.Lines.Add(BootScene.NewText("DeathLine", prefabs, "You have fallen."));
         player.InitialProperties = player.gameObject.AddComponent<PropertyCollectionPrototype>();
@@ -141,7 +143,8 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The cave scene: a map with its cave generator, and the map's game logic in dungeon mode.
+    /// The cave scene: a map with its cave generator, the map's game logic in dungeon mode, and
+    /// its UI with the floating texts over actors.
     /// </summary>
     static void buildCaveScene()
     {
@@ -165,5 +168,15 @@ public static class GauntletData
         dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
         gameLogic.GameModeManagerPrefab = dungeon;
         logic.SetActive(true);
+
+        GameObject ui = new GameObject("GameLogicUI");
+        ui.SetActive(false);
+        FloatyManager floaties = NewPrefab<FloatyManager>("FloatyManager", prototypes.transform);
+        floaties.FloatyTextPrefab = NewPrefab<FloatyText>("FloatyText", prototypes.transform);
+        floaties.FloatyTextPrefab.SpriteText = NewPrefab<SpriteTextEx>("Text", floaties.FloatyTextPrefab.transform);
+        floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
+        floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
+        ui.AddComponent<GameLogicUI>().FloatyManagerPrefab = floaties;
+        ui.SetActive(true);
     }
 }
