@@ -33,6 +33,8 @@ public class ActionManager : MonoBehaviour
     public readonly HeapObjectPool<ActionCeremony> ActionCeremonyPool = new HeapObjectPool<ActionCeremony>(1);
     public readonly HeapObjectPool<ActionCounterDamage> ActionCounterDamagePool = new HeapObjectPool<ActionCounterDamage>(2);
     public readonly HeapObjectPool<ActionDialog> ActionDialogPool = new HeapObjectPool<ActionDialog>(1);
+    public readonly HeapObjectPool<ActionMove> ActionMovePool = new HeapObjectPool<ActionMove>(4);
+    public readonly HeapObjectPool<ActionPass> ActionPassPool = new HeapObjectPool<ActionPass>(2);
 
     private int m_lastActionId;
     private Dictionary<TurnAction.IID, TurnAction> m_registered = new Dictionary<TurnAction.IID, TurnAction>();
@@ -175,6 +177,18 @@ public class ActionManager : MonoBehaviour
     {
         ActionDialog action = ActionDialogPool.New();
         return initialized(action, action.Initialize(newActionId(), actor, dialogPrototype, runMode));
+    }
+
+    public TurnAction NewActionMove(Actor actor, Map.Direction direction, TurnAction.Run runMode, TurnAction.ActionPointCost cost)
+    {
+        ActionMove action = ActionMovePool.New();
+        return initialized(action, action.Initialize(newActionId(), actor, direction, runMode, cost));
+    }
+
+    public TurnAction NewActionPass(Actor actor, bool usesActionPoint, bool visualizeTurn)
+    {
+        ActionPass action = ActionPassPool.New();
+        return initialized(action, action.Initialize(newActionId(), actor, usesActionPoint, visualizeTurn));
     }
 
     /// <summary>

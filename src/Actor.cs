@@ -307,10 +307,15 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// Runs once the actor is created and placed, or loaded with everything it carries.
+    /// Runs once the actor is created and placed, or loaded with everything it carries; its AI is
+    /// told.
     /// </summary>
     public virtual void OnReady(bool wasLoadedFromArchive)
     {
+        if (m_ai != null)
+        {
+            m_ai.OnActorReady(this);
+        }
     }
 
     /// <summary>
@@ -333,9 +338,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank and generation, then runs OnCreate and sends OnActorCreated to its
-    /// components. The caller places it and makes it ready. Null, with an error, for a spec with
-    /// no prefab.
+    /// values, rank, generation and colour override, then runs OnCreate and sends OnActorCreated
+    /// to its components. The caller places it and makes it ready. Null, with an error, for a spec
+    /// with no prefab.
     /// </summary>
     internal static Actor Create(ActorSpec spec, MapBase map)
     {
@@ -361,6 +366,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
         {
             actor.Properties.SetInt(Property.Generation, spec.Generation);
         }
+        actor.applyColorOverride(spec);
 
         actor.OnCreate();
         actor.SendMessage("OnActorCreated", actor, SendMessageOptions.DontRequireReceiver);
@@ -405,13 +411,17 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// Marks the actor dead and not saved, takes it out of its inventory slot and destroys it
-    /// when isDestroyedOnDie says so.
+    /// Marks the actor dead and not saved, tells its AI, takes it out of its inventory slot and
+    /// destroys it when isDestroyedOnDie says so.
     /// </summary>
     public virtual void OnDie(Actor killer)
     {
         SetStatus(Status.Dead, true);
         Saved = false;
+        if (m_ai != null)
+        {
+            m_ai.OnDie();
+        }
         ChangeInventoryLocation(InventoryLocation.Invalid);
         if (isDestroyedOnDie())
         {
@@ -979,8 +989,8 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     #region archive
     /// <summary>
     /// Layout: id, status, quality, saved properties, then whether inventories follow and the
-    /// inventories with the actors in them. On read the actor takes the stored id (or, under
-    /// Archive.Flag.AssignNewActorIds, a fresh one) in place of the one it woke with.
+    /// inventories with the actors in them, then the AI's data. On read the actor takes the stored
+    /// id (or, under Archive.Flag.AssignNewActorIds, a fresh one) in place of the one it woke with.
     /// </summary>
     public override bool Transfer(Archive archive)
     {
@@ -1029,7 +1039,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
                 return false;
             }
         }
-        return true;
+        return m_ai == null || m_ai.Transfer(archive);
     }
 
     /// <summary>
@@ -1135,14 +1145,16 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
     }
 
     /// <summary>
-    /// A new turn lets the actor's modifiers take their turn.
+    /// A new turn lets the actor's modifiers take their turn, then counts down its lifetime and
+    /// lets its AI take its turn.
     /// </summary>
-    public void OnNewTurn(int turnNumber)
+    public NewTurnResult OnNewTurn(int turnNumber)
     {
-        if (m_modifiers != null)
+        if (m_modifiers != null && m_modifiers.OnNewTurn(turnNumber) == ModifierCollection.NewTurnResult.Invalid)
         {
-            m_modifiers.OnNewTurn(turnNumber);
+            return NewTurnResult.Invalid;
         }
+        return onNewTurnLifetimeAndAI(turnNumber);
     }
 
     /// <summary>

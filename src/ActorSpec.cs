@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// What to create an actor from: the prefab and the options it is made with.
@@ -47,4 +48,12 @@ public class ActorSpec
     /// How many times over the new actor was spawned from another; 0 for an original.
     /// </summary>
     public int Generation { get; set; }
+
+    /// <summary>
+    /// The colour the new actor's sprites and lights are tinted with, where the two flags below
+    /// ask for it; default(Color) means no override.
+    /// </summary>
+    public Color ColorOverride { get; set; }
+    public bool ColorOverrideSprites { get; set; }
+    public bool ColorOverrideLights { get; set; }
 }

@@ -193,12 +193,7 @@ public class Agent : Actor, IAffixOwner, IPropertyListener {
 		}
 
 
-		// The drawable scale is set only when the result differs from 1.0. A result of exactly 1.0
-		// leaves the current drawable scale as it is.
-		if (scale != 1.0f)
-		{
-			DrawableSetScale(scale);
-		}
+		DrawableSetScale(scale);
 	}
 
 

@@ -5,6 +5,15 @@ using UnityEngine;
 /// </summary>
 public class AppSettings
 {
+    /// <summary>
+    /// A reward for backing the game's making that content may be kept for; None for content open
+    /// to all. No reward is held here.
+    /// </summary>
+    public enum BackerFlag
+    {
+        None,
+    }
+
     private bool m_hd;
     private DeviceSettings m_deviceSettings = new DeviceSettings();
 

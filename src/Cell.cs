@@ -175,6 +175,37 @@ public class Cell : MonoBehaviour
     }
 
     /// <summary>
+    /// Whether the actor may stand here: Locomotor allows the cell and no other actor blocks it.
+    /// Actors that fight (those with a Combat) block, unless their bounds blocking is disabled, as
+    /// a ghost's is; traps, fields and items lying here don't.
+    /// </summary>
+    public bool CanMoveTo(Actor actor, CanMoveToFlags flags)
+    {
+        if (!Locomotor.CanMoveToCell(actor, this, flags))
+        {
+            return false;
+        }
+        return !m_actors.Exists(other => other != null && other != actor && other.Combat != null && !other.TestStatus(Actor.Status.BoundsBlockingDisabled));
+    }
+
+    /// <summary>
+    /// The actors standing here that pass the filter, in the order they came (Forward, the one
+    /// direction), as a copy, so they may move while it is walked.
+    /// </summary>
+    public IEnumerable<Actor> EnumerateActors(EnumDirection direction, Inventory.ActorFilter filter = null)
+    {
+        return m_actors.FindAll(actor => actor != null && (filter == null || filter(actor)));
+    }
+
+    /// <summary>
+    /// How many traps lie here.
+    /// </summary>
+    public int NumTraps
+    {
+        get { return m_actors.FindAll(actor => actor != null && actor.Usable is TrapUse).Count; }
+    }
+
+    /// <summary>
     /// Records an actor stepping onto this cell. Only the actor calls this, as it moves.
     /// </summary>
     public void AddActor(Actor actor)

@@ -36,6 +36,11 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public int GhostFormShortDurationInTurns;
 
+    /// <summary>
+    /// The skill a follower left far behind its owner comes back with.
+    /// </summary>
+    public TeleportToOwnerSkillPrototype TeleportToOwnerSkillPrototype;
+
     private ListPool m_listPool = new ListPool();
     private HeapObjectPool<DamagePayload> m_payloadPool = new HeapObjectPool<DamagePayload>(8);
 

@@ -13,6 +13,11 @@ public class EffectManager : MonoBehaviour
     public GameObject TeleportEffectPrefab;
 
     /// <summary>
+    /// Puffs where an actor is summoned.
+    /// </summary>
+    public GameObject SmokePlumePrefab;
+
+    /// <summary>
     /// Null when the game was made without effects.
     /// </summary>
     public static EffectManager Instance
@@ -43,6 +48,22 @@ public class EffectManager : MonoBehaviour
         {
             light.Color = color;
         }
+        Object.Destroy(effect, kTeleportEffectSeconds);
+    }
+
+    /// <summary>
+    /// Shows the smoke plume on the cell at coord of the current map for a second.
+    /// </summary>
+    public void CreateSmokePlume(MapCoord coord)
+    {
+        Map map = Map.Instance as Map;
+        if (map == null || SmokePlumePrefab == null)
+        {
+            Debug.LogError("No map or no smoke plume to show at " + coord);
+            return;
+        }
+        GameObject effect = Object.Instantiate(SmokePlumePrefab, map.transform);
+        effect.transform.position = map.MapToWorld(coord);
         Object.Destroy(effect, kTeleportEffectSeconds);
     }
 }

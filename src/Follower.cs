@@ -189,7 +189,7 @@ public class Follower : Agent
 		{
 			if (!this.IsGhost)
 			{
-				Debug.LogError("Trying to turn off ghost form, but actor {0} is not a ghost", this);
+				Debug.LogErrorFormat("Trying to turn off ghost form, but actor {0} is not a ghost", this);
 				return false;
 			}
 			ModifierCollection modifiers2 = base.GetModifiers(false);

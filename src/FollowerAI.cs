@@ -55,7 +55,7 @@ public class FollowerAI : AI
 
 
             // Sometimes the follower falls behind a turn when the player moves diagonally. 
-            // This corrects for that, they move diagonally to catch up.
+            // This corrects for that: they step into the owner's last cell to catch up.
             MapCoord deltaCoordNow = ultimateOwner.Coord - m_follower.Coord;
 
             // Each branch fires only when the owner is exactly one step off and its last move was
@@ -71,7 +71,7 @@ public class FollowerAI : AI
 
                     if (prevOwnerCell.CanMoveTo(m_follower, Cell.CanMoveToFlags.None))
                     {
-                        return ActionManager.Instance.NewActionMove(m_follower, Map.Direction.Northwest, TurnAction.Run.Parallel, TurnAction.ActionPointCost.One);
+                        return ActionManager.Instance.NewActionMove(m_follower, Map.Direction.East, TurnAction.Run.Parallel, TurnAction.ActionPointCost.One);
                     }
                 }
             }
@@ -85,7 +85,7 @@ public class FollowerAI : AI
 
                     if (prevOwnerCell.CanMoveTo(m_follower, Cell.CanMoveToFlags.None))
                     {
-                        return ActionManager.Instance.NewActionMove(m_follower, Map.Direction.Northeast, TurnAction.Run.Parallel, TurnAction.ActionPointCost.One);
+                        return ActionManager.Instance.NewActionMove(m_follower, Map.Direction.South, TurnAction.Run.Parallel, TurnAction.ActionPointCost.One);
                     }
                 }
             }

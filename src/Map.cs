@@ -354,6 +354,31 @@ public class Map : MapBase
     }
 
     /// <summary>
+    /// How EnumerateCells walks a rect.
+    /// </summary>
+    public class CellEnumerator
+    {
+        public enum Options
+        {
+            None,
+        }
+    }
+
+    /// <summary>
+    /// The enemy prefabs the map was populated with, that summoners pick from; empty until a
+    /// generator populates the map.
+    /// </summary>
+    public List<Actor> GeneratorPopulatedEnemyPrefabs { get; private set; } = new List<Actor>();
+
+    /// <summary>
+    /// The map's cells inside the rect, row by row; coords with no cell are skipped.
+    /// </summary>
+    public IEnumerable<Cell> EnumerateCells(MapRect rect, CellEnumerator.Options options)
+    {
+        return rect.EnumerateCells(this);
+    }
+
+    /// <summary>
     /// The revealer uncovers the hidden actors within radius of at and in sight of it: their
     /// modifiers that hide them come off. True when any did.
     /// </summary>

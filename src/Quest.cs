@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// A task the player has taken on.
 /// </summary>
@@ -14,13 +16,58 @@ public class Quest
     public IID Id;
 
     /// <summary>
+    /// The authored data the quest was made from.
+    /// </summary>
+    public QuestPrototype Prototype;
+
+    /// <summary>
     /// The name the quest gives the actor it is about; null when it names none.
     /// </summary>
     public LocalizedText TargetName;
 
+    private List<QuestAction> m_executedActions = new List<QuestAction>();
+
     public string GetTargetName()
     {
         return (TargetName != null) ? TargetName.Translate() : null;
+    }
+
+    /// <summary>
+    /// Takes the quest into the log; false, with an error, when the log holds a quest of its id.
+    /// </summary>
+    public bool Accept(QuestLog questLog)
+    {
+        return questLog.Add(this);
+    }
+
+    /// <summary>
+    /// Tries each of the prototype's actions on the event, in order. A one-shot action that has
+    /// run is not tried again.
+    /// </summary>
+    public void SendEvent(Event questEvent)
+    {
+        if (Prototype == null)
+        {
+            return;
+        }
+        foreach (QuestAction action in Prototype.ActionPrefabs)
+        {
+            if (action != null && !(action.OneShot && m_executedActions.Contains(action)))
+            {
+                action.TryAction(this, questEvent);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Remembers that the one-shot action has run.
+    /// </summary>
+    public void RecordExecutedAction(QuestAction action)
+    {
+        if (!m_executedActions.Contains(action))
+        {
+            m_executedActions.Add(action);
+        }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// The quests a player has taken on, and the events sent to them.
@@ -21,8 +22,29 @@ public class QuestLog
     /// </summary>
     public IList<Quest.Event> Events { get { return m_events; } }
 
+    /// <summary>
+    /// Records the event and sends it to each of the quests.
+    /// </summary>
     public void SendEvent(Quest.Event questEvent)
     {
         m_events.Add(questEvent);
+        foreach (Quest quest in m_quests.ToArray())
+        {
+            quest.SendEvent(questEvent);
+        }
+    }
+
+    /// <summary>
+    /// Only Quest.Accept adds a quest; false, with an error, when one of its id is here already.
+    /// </summary>
+    internal bool Add(Quest quest)
+    {
+        if (GetQuest(quest.Id) != null)
+        {
+            Debug.LogError("Quest log already holds a quest " + quest.Id);
+            return false;
+        }
+        m_quests.Add(quest);
+        return true;
     }
 }

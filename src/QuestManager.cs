@@ -10,10 +10,11 @@ public class QuestManager : MonoBehaviour
     public List<QuestPrototype> AllQuestPrototypes = new List<QuestPrototype>();
 
     /// <summary>
-    /// The names followers are given, by gender.
+    /// The names followers are given, by gender; pets have names of their own.
     /// </summary>
     public AutoSavedLocalizedTextSet AllFollowerMaleNames;
     public AutoSavedLocalizedTextSet AllFollowerFemaleNames;
+    public AutoSavedLocalizedTextSet AllFollowerPetNames;
 
     private ListPool m_listPool = new ListPool();
 

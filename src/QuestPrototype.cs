@@ -11,6 +11,11 @@ public class QuestPrototype : PropertyKeyComponent
     /// </summary>
     public List<Actor> CastMemberPrefabs = new List<Actor>();
 
+    /// <summary>
+    /// The actions a quest of this kind tries, in order, on each event it is sent.
+    /// </summary>
+    public List<QuestAction> ActionPrefabs = new List<QuestAction>();
+
     public override PropertyKeyComponentGroup.Enum PropertyGroupEnum
     {
         get { return PropertyKeyComponentGroup.Enum.QuestPrototype; }

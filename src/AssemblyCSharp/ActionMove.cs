@@ -1,0 +1,56 @@
+namespace AssemblyCSharp
+{
+	/// <summary>
+	/// Steps the actor one cell in Direction. Whether the step can be made is asked again when the
+	/// action starts, since the actions before it may have moved others into the way; a step that
+	/// can't be made is cancelled.
+	/// </summary>
+	public class ActionMove : TurnAction
+	{
+		public Map.Direction Direction { get; private set; }
+
+		public override void ReturnToPool(ActionManager actionManager)
+		{
+			actionManager.ActionMovePool.Free(this);
+		}
+
+		public override void Reset()
+		{
+			base.Reset();
+			Direction = Map.Direction.None;
+		}
+
+		public bool Initialize(IID actionId, Actor actor, Map.Direction direction, Run runMode, ActionPointCost cost)
+		{
+			Direction = direction;
+			return initialize(actionId, actor, cost, runMode);
+		}
+
+		/// <summary>
+		/// True when the actor stands on a map and can step that way: Locomotor allows the step
+		/// and the cell stepped to takes the actor.
+		/// </summary>
+		public static bool CanMove(Actor actor, Map.Direction direction)
+		{
+			Map map = actor.Map;
+			if (map == null || !actor.IsInWorld() || !Locomotor.CanMoveDirection(actor, map, actor.Coord, direction, Cell.CanMoveToFlags.None))
+			{
+				return false;
+			}
+			return map.GetCell(actor.Coord + Map.DirectionToCoord(direction)).CanMoveTo(actor, Cell.CanMoveToFlags.None);
+		}
+
+		public override Status Start(ActionManager actionManager)
+		{
+			base.Start(actionManager);
+			if (!CanMove(Actor, Direction))
+			{
+				return Status.Cancelled;
+			}
+			MapCoord coord = Actor.Coord + Map.DirectionToCoord(Direction);
+			Actor.OrientTo(coord);
+			Actor.ChangeLocation(coord, Actor.ChangeLocationFlag.None);
+			return Status.Completed;
+		}
+	}
+}

@@ -1,0 +1,410 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A follower whose roster time a test can set, as if it had gone to the roster back then.
+/// </summary>
+public class RosterFollower : Follower
+{
+    public void EnteredRosterAt(DateTime time)
+    {
+        m_addedToRosterTime = time;
+    }
+}
+
+public class CountingAction : QuestAction
+{
+    public int Runs;
+
+    protected override Result doTryAction(Quest quest, Quest.Event questEvent)
+    {
+        Runs++;
+        return Result.Complete;
+    }
+}
+
+public class SwitchCondition : QuestCondition
+{
+    public bool Holds;
+
+    public override bool TestCondition(Quest quest, Quest.Event questEvent)
+    {
+        return Holds;
+    }
+}
+
+public class AgentTests
+{
+    static Transform s_prefabs;
+    static TestPrefabList s_list;
+    static Team s_monsters;
+    static Inventory s_party;
+
+    static T prefab<T>(string name) where T : Component
+    {
+        T component = new GameObject(name).AddComponent<T>();
+        component.transform.SetParent(s_prefabs, false);
+        ArchivePrefabComponent archivePrefab = component as ArchivePrefabComponent;
+        if (archivePrefab != null)
+        {
+            archivePrefab.PrefabId = name;
+            s_list.Prefabs.Add(component);
+        }
+        return component;
+    }
+
+    /// <summary>
+    /// A new gauntlet game whose player stands at (5,5) of an open 20 by 20 map (floor from 1 to
+    /// 18 each way), with a party inventory. savedPrefabs makes the prefabs a save must find.
+    /// </summary>
+    static Player start(Action savedPrefabs = null)
+    {
+        Boot.Scene(() =>
+        {
+            s_list = new GameObject("TestPrefabList").AddComponent<TestPrefabList>();
+            s_prefabs = new GameObject("TestPrefabs").transform;
+            s_prefabs.gameObject.SetActive(false);
+            // They outlive the scene loads of a new game, as the boot prefabs do.
+            UnityEngine.Object.DontDestroyOnLoad(s_list);
+            UnityEngine.Object.DontDestroyOnLoad(s_prefabs);
+            savedPrefabs?.Invoke();
+        });
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        s_monsters = prefab<Team>("Monsters");
+        Player player = Player.GetPlayer(Player.Index.One);
+        Map cave = (Map)Map.Instance;
+        Map map = new GameObject("Open").AddComponent<Map>();
+        map.Initialize(cave.Level, cave.LevelSpec, 1);
+        DebugDungeonGenerator generator = new GameObject("Generator").AddComponent<DebugDungeonGenerator>();
+        generator.Width = generator.Height = 20;
+        Assert.True(generator.Generate(map, new System.Random(1), null));
+        player.ChangeMap(map, new MapCoord(5, 5));
+        InventoryPrototype party = prefab<InventoryPrototype>("Party");
+        party.Id = Inventory.Id.Followers;
+        party.Capacity = 4;
+        s_party = player.GetInventoryByPrototype(party, true);
+        return player;
+    }
+
+    static void turns(Player player, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            player.CommandStack.Push(ActionManager.Instance.NewActionPass(player, true, false));
+            Boot.Frames(3);
+        }
+    }
+
+    static T skill<T>(string name) where T : SkillPrototype
+    {
+        T skill = prefab<T>(name);
+        skill.Cost = new SkillCost();
+        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
+        return skill;
+    }
+
+    static T actor<T>(string name, Team team, params Type[] components) where T : Actor
+    {
+        T actor = prefab<T>(name);
+        actor.TeamPrefab = team;
+        actor.ActorClassPrefab = Player.GetPlayer(Player.Index.One).ActorClassPrefab;
+        foreach (Type type in components)
+        {
+            actor.gameObject.AddComponent(type);
+        }
+        return actor;
+    }
+
+    static Actor place(Actor prefab, MapCoord coord)
+    {
+        ActorSpec spec = new ActorSpec(prefab);
+        spec.Rank = 1;
+        return Player.GetPlayer(Player.Index.One).Map.CreateActorAtCoord(spec, coord);
+    }
+
+    /// <summary>
+    /// A follower of the player's team in the player's party, standing at coord.
+    /// </summary>
+    static T follower<T>(Player player, MapCoord coord) where T : Follower
+    {
+        T prefab = actor<T>("Follower", player.TeamPrefab, typeof(Combat), typeof(Locomotor), typeof(FollowerAI));
+        prefab.RevealRadiusInTiles = 1;
+        T follower = (T)place(prefab, coord);
+        Assert.True(follower.ChangeInventoryLocation(new InventoryLocation(s_party, -1)));
+        return follower;
+    }
+
+    static void wall(Map map, int x, int yFrom, int yTo)
+    {
+        for (int y = yFrom; y <= yTo; y++)
+        {
+            map.AddWall(x, y);
+        }
+    }
+
+    [Fact]
+    public void AnEnemyAgentTakesItsQualitysScaleAndAffixesAndStrikesOnItsTurn()
+    {
+        Player player = start();
+        AffixPrototype rich = prefab<AffixPrototype>("Rich");
+        rich.PropertyInitialValues.Add(new PropertyInitialValue { Definition = PropertyDefinitionManager.Instance.GetDefinition(Property.Gold), IntValueMin = 7 });
+        AffixGroup group = prefab<AffixGroup>("Wealth");
+        group.Affixes.Add(rich);
+        CombatManager.Instance.AllCombatAffixGroups = prefab<AutoAffixGroupSet>("AffixGroups");
+        CombatManager.Instance.AllCombatAffixGroups.Set = new List<AffixGroup> { group };
+        CombatQuality elite = prefab<CombatQuality>("Elite");
+        elite.ActorScale = 1.5f;
+        elite.AffixCount = 1;
+        Agent wolf = actor<Agent>("Wolf", s_monsters, typeof(Combat), typeof(AI));
+        wolf.GetComponent<Combat>().SkillPrototypes.Add(skill<SkillPrototype>("Bite"));
+
+        Agent agent = (Agent)place(wolf, new MapCoord(6, 5));
+        agent.ChangeQuality(elite, true);
+        Assert.Equal(1.5f, agent.Trans.localScale.y);
+        Assert.Equal(7, agent.Properties.GetInt(Property.Gold));
+        turns(player, 1);
+        // The wolf bit back: 10 damage at rank 1 against 10 defense.
+        Assert.Equal(95f, player.Properties.GetFloat(Property.Health));
+
+        // Back in a pool, the agent loses its affixes and is drawn at its own size again.
+        agent.OnReturningToPool();
+        Assert.Equal(1f, agent.Trans.localScale.y);
+        Assert.Equal(0, agent.Properties.GetInt(Property.Gold));
+    }
+
+    [Fact]
+    public void AFollowerFarFromItsOwnerTeleportsToTheFirstOpenCellBesideIt()
+    {
+        Player player = start();
+        CombatManager.Instance.TeleportToOwnerSkillPrototype = skill<TeleportToOwnerSkillPrototype>("Teleport");
+        player.TeleportTo(new MapCoord(1, 1));
+        Follower follower = follower<Follower>(player, new MapCoord(10, 10));
+
+        turns(player, 1);
+        // The row above the player and the cell left of it are wall, so (2,1) is the first open one.
+        Assert.Equal(new MapCoord(2, 1), follower.Coord);
+    }
+
+    [Fact]
+    public void AFollowerInSightWalksTowardsItsOwnerAndOutOfSightTeleports()
+    {
+        Player player = start();
+        CombatManager.Instance.TeleportToOwnerSkillPrototype = skill<TeleportToOwnerSkillPrototype>("Teleport");
+        Follower follower = follower<Follower>(player, new MapCoord(10, 5));
+
+        turns(player, 1);
+        Assert.Equal(4, follower.TileDistanceTo(player));
+        follower.TeleportTo(new MapCoord(10, 5));
+        wall(player.Map, 7, 1, 18);
+        turns(player, 1);
+        Assert.Equal(new MapCoord(4, 4), follower.Coord);
+    }
+
+    [Fact]
+    public void AFollowerLeftBehindADiagonalStepStepsIntoItsOwnersLastCell()
+    {
+        Player player = start();
+        player.TeleportTo(new MapCoord(6, 4));
+        player.TeleportTo(new MapCoord(5, 5));
+        Follower follower = follower<Follower>(player, new MapCoord(5, 4));
+
+        turns(player, 1);
+        Assert.Equal(new MapCoord(6, 4), follower.Coord);
+    }
+
+    [Fact]
+    public void AFollowerTapsADetectedTrapInItsWayInsteadOfSteppingOnIt()
+    {
+        Player player = start();
+        Follower follower = follower<Follower>(player, new MapCoord(5, 3));
+        player.Map.AddWall(4, 4);
+        player.Map.AddWall(6, 4);
+        Actor trap = place(actor<Actor>("Trap", s_monsters, typeof(TrapUse)), new MapCoord(5, 4));
+        TrapUse trapUse = (TrapUse)trap.Usable;
+        trapUse.IsDetected = true;
+
+        turns(player, 1);
+        Assert.Equal(new MapCoord(5, 3), follower.Coord);
+        trapUse.IsDetected = false;
+        turns(player, 1);
+        Assert.Equal(new MapCoord(5, 4), follower.Coord);
+    }
+
+    [Fact]
+    public void InStoryModeAFollowerThatFallsBecomesAGhostAndARecruitableOneRecoversOnItsRoster()
+    {
+        Player player = start();
+        GameSettings.Instance.SetGameMode(GameSettings.Mode.Story);
+        ModifierPrototype ghostForm = prefab<ModifierPrototype>("GhostForm");
+        ghostForm.DurationInTurnsDefault = 5;
+        CombatManager.Instance.GhostFormModPrototype = ghostForm;
+        InventoryPrototype roster = prefab<InventoryPrototype>("Roster");
+        roster.Id = Inventory.Id.FollowerRoster;
+        Inventory rosterInventory = player.GetInventoryByPrototype(roster, true);
+
+        Follower ghost = follower<Follower>(player, new MapCoord(4, 5));
+        ghost.GhostOnDie = true;
+        ghost.Kill(null, Combat.ChangeHealthFlags.None);
+        Assert.True(ghost.IsGhost);
+        Assert.False(ghost.IsAlive());
+        Assert.Equal(1f, ghost.Properties.GetFloat(Property.Health));
+        Assert.Same(s_party, ghost.InventoryLocation.Inventory);
+
+        RosterFollower recruit = follower<RosterFollower>(player, new MapCoord(6, 5));
+        recruit.Recruitable = true;
+        recruit.Kill(null, Combat.ChangeHealthFlags.None);
+        Assert.Same(s_party, recruit.InventoryLocation.Inventory);
+        // One second's delay and one second's fade, at sixty frames a second.
+        Boot.Frames(125);
+        Assert.Same(rosterInventory, recruit.InventoryLocation.Inventory);
+        Assert.True(recruit.IsAlive());
+        Assert.InRange(recruit.RecoveryTimeRemaining, TimeSpan.FromMinutes(19), TimeSpan.FromMinutes(20));
+
+        recruit.EnteredRosterAt(DateTime.Now - TimeSpan.FromMinutes(15));
+        Assert.InRange(recruit.RecoveryTimeRemaining, TimeSpan.FromMinutes(4), TimeSpan.FromMinutes(5));
+        recruit.EnteredRosterAt(DateTime.Now - TimeSpan.FromMinutes(21));
+        Assert.Equal(TimeSpan.Zero, recruit.RecoveryTimeRemaining);
+    }
+
+    [Fact]
+    public void EggsHatchThreeToFiveTurnsAfterTheyAreReadyInFieldsOrASummonedEnemy()
+    {
+        Player player = start();
+        Actor field = actor<Actor>("Field", s_monsters, typeof(TileLight));
+        Actor wolf = actor<Actor>("Wolf", s_monsters, typeof(Combat));
+        player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
+        Actor eggPrefab = actor<Actor>("Egg", s_monsters, typeof(Combat));
+        HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
+        hatch.HatchSkillPrototype = skill<HatchSkillPrototype>("Hatch");
+        hatch.HatchSkillPrototype.RequiresRank = false;
+        hatch.ElectricFieldPrefab = field;
+        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.ElectricFields, Weight = 1 } };
+
+        Actor seen = place(eggPrefab, new MapCoord(7, 7));
+        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.SummonEnemy, Weight = 1 } };
+        // Beyond the player's sight: it hatches at the start of its turn, unseen.
+        Actor unseen = place(eggPrefab, new MapCoord(16, 16));
+        turns(player, 2);
+        Assert.True(seen.IsAlive() && unseen.IsAlive());
+        turns(player, 3);
+        Assert.False(seen != null && seen.IsAlive());
+        Assert.False(unseen != null && unseen.IsAlive());
+
+        List<Actor> fields = player.Map.Actors.Where(a => a != null && a.ParentPrefab == field).ToList();
+        Assert.InRange(fields.Count, 3, 4);
+        Assert.Contains(fields, a => a.Coord == new MapCoord(7, 7));
+        Assert.All(fields, a => Assert.True((a.Coord - new MapCoord(7, 7)).Length <= 1 && a.TileLight.Color == hatch.ElectricFieldColor));
+        Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == wolf && a.Coord == new MapCoord(16, 16));
+        // The fields live FieldLifetimeInTurnsMin turns.
+        turns(player, 3);
+        Assert.DoesNotContain(player.Map.Actors, a => a != null && a.ParentPrefab == field);
+    }
+
+    [Fact]
+    public void AnEggKilledUnhatchedSplatsAndACopyKeepsItsHatchTurn()
+    {
+        Actor eggPrefab = null;
+        Player player = start(() =>
+        {
+            eggPrefab = prefab<Actor>("Egg");
+            eggPrefab.gameObject.AddComponent<Combat>();
+        });
+        Actor splat = actor<Actor>("Splat", s_monsters);
+        Actor wolf = actor<Actor>("Wolf", s_monsters, typeof(Combat));
+        player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
+        HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
+        hatch.HatchSkillPrototype = skill<HatchSkillPrototype>("Hatch");
+        hatch.HatchInTurnsMax = 3;
+        hatch.SplatEffectPrefab = splat;
+        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.SummonEnemy, Weight = 1 } };
+
+        Actor killed = place(eggPrefab, new MapCoord(7, 7));
+        killed.Kill(null, Combat.ChangeHealthFlags.None);
+        Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == splat && a.Coord == new MapCoord(7, 7));
+
+        Actor egg = place(eggPrefab, new MapCoord(16, 16));
+        turns(player, 2);
+        Actor copy = egg.Clone();
+        egg.Destroy();
+        copy.ChangeMap(player.Map, new MapCoord(16, 16));
+        // Due on turn 3 as saved, not three turns after the copy was made.
+        turns(player, 1);
+        Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == wolf && a.Coord == new MapCoord(16, 16));
+    }
+
+    [Fact]
+    public void PetsTakePetNamesAndLoadTheirRosterStateFromArchivesBeforeAndAfterFollowerRecruits()
+    {
+        Pet petPrefab = null;
+        Player player = start(() => petPrefab = prefab<Pet>("Pet"));
+        QuestManager.Instance.AllFollowerPetNames = prefab<AutoSavedLocalizedTextSet>("PetNames");
+        SavedLocalizedText rex = prefab<SavedLocalizedText>("Rex");
+        rex.Text = "Rex";
+        SavedLocalizedText tib = prefab<SavedLocalizedText>("Tib");
+        tib.Text = "Tib";
+        QuestManager.Instance.AllFollowerPetNames.Set = new List<SavedLocalizedText> { rex, tib };
+        Pet first = (Pet)place(petPrefab, new MapCoord(4, 5));
+        first.ChangeInventoryLocation(new InventoryLocation(s_party, -1));
+        first.ChooseName(player);
+        Pet second = (Pet)place(petPrefab, new MapCoord(6, 5));
+        second.ChooseName(player);
+        Assert.Equal(new[] { "Rex", "Tib" }, new[] { first.TranslateDisplayName(), second.TranslateDisplayName() }.OrderBy(n => n));
+
+        Pet pet = (Pet)place(petPrefab, new MapCoord(5, 6));
+        pet.MakeReadyNow();
+        MemoryStream stream = new MemoryStream();
+        Actor written = pet;
+        Assert.True(Actor.TransferToFromArchive(ref written, new Archive(Archive.Mode.Write, stream, ArchiveComponentStore.Instance, Archive.Flag.None)));
+        byte[] current = stream.ToArray();
+        // Before FollowerRecruits the pet wrote the same fields itself, and there was no name flag
+        // (the last byte) yet.
+        byte[] old = current.Take(current.Length - 1).ToArray();
+        BitConverter.GetBytes((short)(SaveGameVersion.FollowerRecruits - 1)).CopyTo(old, 0);
+        foreach (byte[] bytes in new[] { current, old })
+        {
+            Actor read = null;
+            Assert.True(Actor.TransferToFromArchive(ref read, new Archive(Archive.Mode.Read, new MemoryStream(bytes), ArchiveComponentStore.Instance, Archive.Flag.AssignNewActorIds)));
+            Assert.Equal(TimeSpan.Zero, ((Pet)read).RecoveryTimeRemaining);
+        }
+    }
+
+    [Fact]
+    public void AQuestActionRunsInItsModeOnceItsConditionsHoldAndChainsItsNextAction()
+    {
+        Player player = start();
+        SwitchCondition condition = prefab<SwitchCondition>("Condition");
+        CountingAction action = prefab<CountingAction>("Action");
+        action.AllowGauntletMode = false;
+        action.Conditions = new List<QuestCondition> { condition };
+        action.NextActionPrefab = prefab<CountingAction>("Next");
+        QuestPrototype prototype = prefab<QuestPrototype>("Quest");
+        prototype.ActionPrefabs.Add(action);
+        Quest quest = new Quest { Id = (Quest.IID)1, Prototype = prototype };
+        Assert.True(quest.Accept(player.Quests));
+        Assert.False(quest.Accept(player.Quests));
+        Actor target = place(actor<Actor>("Dummy", s_monsters, typeof(Combat)), new MapCoord(6, 5));
+        Quest.Event skillCompleted = new Quest.Event(Quest.Event.Id.PlayerSkillCompleted, player);
+
+        condition.Holds = true;
+        player.Quests.SendEvent(skillCompleted);
+        action.AllowGauntletMode = true;
+        condition.Holds = false;
+        player.Quests.SendEvent(skillCompleted);
+        Assert.Equal(0, action.Runs);
+        condition.Holds = true;
+        // A completed strike is sent to the player's quests.
+        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(target), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        Assert.Equal(1, action.Runs);
+        Assert.Equal(1, ((CountingAction)action.NextActionPrefab).Runs);
+        action.OneShot = true;
+        player.Quests.SendEvent(skillCompleted);
+        player.Quests.SendEvent(skillCompleted);
+        Assert.Equal(2, action.Runs);
+    }
+}
