@@ -307,10 +307,15 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
-    /// Runs once the actor is created and placed, or loaded with everything it carries.
+    /// Runs once the actor is created and placed, or loaded with everything it carries; its AI is
+    /// told.
     /// </summary>
     public virtual void OnReady(bool wasLoadedFromArchive)
     {
+        if (m_ai != null)
+        {
+            m_ai.OnActorReady(this);
+        }
     }
 
     /// <summary>
@@ -333,7 +338,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank, generation and light colour, then runs OnCreate, fills a fighter's health
+    /// values, rank, generation and colour override, then runs OnCreate, fills a fighter's health
     /// and sends OnActorCreated to its components. The caller places it and makes it ready. Null,
     /// with an error, for a spec with no prefab.
     /// </summary>
@@ -361,11 +366,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         {
             actor.Properties.SetInt(Property.Generation, spec.Generation);
         }
-        TileLight light = actor.TileLight;
-        if (spec.ColorOverrideLights && light != null)
-        {
-            light.Color = spec.ColorOverride;
-        }
+        actor.applyColorOverride(spec);
 
         actor.OnCreate();
         // A fighter starts at full health unless its initial values give it one.
@@ -416,13 +417,17 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
-    /// Marks the actor dead and not saved, takes it out of its inventory slot and destroys it
-    /// when isDestroyedOnDie says so.
+    /// Marks the actor dead and not saved, tells its AI, takes it out of its inventory slot and
+    /// destroys it when isDestroyedOnDie says so.
     /// </summary>
     public virtual void OnDie(Actor killer)
     {
         SetStatus(Status.Dead, true);
         Saved = false;
+        if (m_ai != null)
+        {
+            m_ai.OnDie();
+        }
         ChangeInventoryLocation(InventoryLocation.Invalid);
         if (isDestroyedOnDie())
         {
@@ -991,9 +996,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     #region archive
     /// <summary>
     /// Layout: id, status, quality, saved properties, then whether inventories follow and the
-    /// inventories with the actors in them, then whether modifiers follow and the modifiers. On
-    /// read the actor takes the stored id (or, under Archive.Flag.AssignNewActorIds, a fresh one)
-    /// in place of the one it woke with.
+    /// inventories with the actors in them, then whether modifiers follow and the modifiers, then
+    /// the AI's data. On read the actor takes the stored id (or, under
+    /// Archive.Flag.AssignNewActorIds, a fresh one) in place of the one it woke with.
     /// </summary>
     public override bool Transfer(Archive archive)
     {
@@ -1042,7 +1047,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
                 return false;
             }
         }
-        return transferModifiers(archive);
+        return transferModifiers(archive) && (m_ai == null || m_ai.Transfer(archive));
     }
 
     /// <summary>
@@ -1149,15 +1154,16 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// A new turn lets the actor's modifiers take their turn; then the actor looks for hidden
-    /// things around it.
+    /// things around it, counts down its lifetime and lets its AI take its turn.
     /// </summary>
-    public void OnNewTurn(int turnNumber)
+    public NewTurnResult OnNewTurn(int turnNumber)
     {
-        if (m_modifiers != null)
+        if (m_modifiers != null && m_modifiers.OnNewTurn(turnNumber) == ModifierCollection.NewTurnResult.Invalid)
         {
-            m_modifiers.OnNewTurn(turnNumber);
+            return NewTurnResult.Invalid;
         }
         DetectHidden();
+        return onNewTurnLifetimeAndAI(turnNumber);
     }
 
     /// <summary>

@@ -50,9 +50,10 @@ public class ActorSpec
     public int Generation { get; set; }
 
     /// <summary>
-    /// The colour the new actor's lights take when ColorOverrideLights is set.
+    /// The colour the new actor's sprites and lights are tinted with, where the two flags below
+    /// ask for it; default(Color) means no override.
     /// </summary>
     public Color ColorOverride { get; set; }
-
+    public bool ColorOverrideSprites { get; set; }
     public bool ColorOverrideLights { get; set; }
 }
