@@ -53,7 +53,9 @@ public static class BootScene
         Object.DontDestroyOnLoad(director.CameraManager);
         director.CameraManager.MainCamera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
         director.CameraManager.MainCamera.tag = "MainCamera";
+        director.CameraManager.MainCamera.cullingMask = 1 << (int)Render.Layer.Default;
         director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+        director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
         director.CameraManager.MainCamera.transform.SetParent(director.CameraManager.transform, false);
         director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
         director.gameObject.SetActive(true);

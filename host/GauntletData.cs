@@ -1,4 +1,4 @@
-// Stands in for the gauntlet's prefab assets (player, location themes, level chains, level prototypes) and the dungeon scene they load, built in code.
+// Stands in for the gauntlet's prefab assets (player, location themes, level chains, level prototypes, minimap markers) and the dungeon scene they load (with its HUD and dungeon UI), built in code.
 using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
@@ -15,6 +15,8 @@ public static class GauntletData
     public static void Build(Game game, Transform prefabs, CellSetColors colors, DamageType melee)
     {
         game.PlayerPrefab = player(prefabs, game.PropertyDefinitionManagerPrefab.PropertyDefinitions, melee);
+        game.PlayerPrefab.MinimapMarkerPrefab = minimapMarker("HeroMarker", -0.2f, prefabs);
+        MinimapMarker monsterMarker = minimapMarker("MonsterMarker", -0.1f, prefabs);
         game.TutorialPrefab = NewPrefab<Tutorial>("Tutorial", prefabs);
         game.TutorialPrefab.MessageDungeonHeal = BootScene.NewText("MessageDungeonHeal", prefabs, "Low on health: drink a healing potion from your shortcuts.");
 
@@ -29,9 +31,9 @@ public static class GauntletData
         cave.EnemyCount = 6;
         Team monsters = NewPrefab<Team>("Monsters", prefabs);
         LocationTheme crypt = NewPrefab<LocationTheme>("Crypt", prefabs);
-        crypt.EnemyPrefabs = new List<Actor> { enemy("Skeleton", monsters, melee, prefabs), enemy("Ghoul", monsters, melee, prefabs) };
+        crypt.EnemyPrefabs = new List<Actor> { enemy("Skeleton", monsters, melee, monsterMarker, prefabs), enemy("Ghoul", monsters, melee, monsterMarker, prefabs) };
         LocationTheme mines = NewPrefab<LocationTheme>("Mines", prefabs);
-        mines.EnemyPrefabs = new List<Actor> { enemy("Spider", monsters, melee, prefabs), enemy("Kobold", monsters, melee, prefabs) };
+        mines.EnemyPrefabs = new List<Actor> { enemy("Spider", monsters, melee, monsterMarker, prefabs), enemy("Kobold", monsters, melee, monsterMarker, prefabs) };
         GauntletManager gauntlet = NewPrefab<GauntletManager>("GauntletManager", prefabs);
         gauntlet.FirstLocationThemePrefab = crypt;
         gauntlet.NumLocationsBetweenBosses = 3;
@@ -93,9 +95,10 @@ public static class GauntletData
     /// <summary>
     /// A monster of the Monsters team that bites in melee on its own turns.
     /// </summary>
-    static Agent enemy(string name, Team team, DamageType melee, Transform prefabs)
+    static Agent enemy(string name, Team team, DamageType melee, MinimapMarker marker, Transform prefabs)
     {
         Agent enemy = NewPrefab<Agent>(name, prefabs);
+        enemy.MinimapMarkerPrefab = marker;
         enemy.ActorClassPrefab = NewPrefab<ActorClass>(name + "Class", prefabs);
         enemy.TeamPrefab = team;
         SkillPrototype bite = NewPrefab<SkillPrototype>(name + "Bite", prefabs);
@@ -163,7 +166,61 @@ public static class GauntletData
         gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
         DungeonManager dungeon = NewPrefab<DungeonManager>("DungeonManager", prototypes.transform);
         dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
+        dungeon.InputListenerPrefab = NewPrefab<GameModeInputListener>("DungeonInput", prototypes.transform);
+        dungeon.GameModeUIPrefab = dungeonUI(prototypes.transform);
         gameLogic.GameModeManagerPrefab = dungeon;
+        gameLogic.HudPrefab = NewPrefab<Hud>("Hud", prototypes.transform);
+        gameLogic.HudPrefab.MinimapParent = child("MinimapAnchor", gameLogic.HudPrefab.transform);
         logic.SetActive(true);
+    }
+
+    /// <summary>
+    /// A one-cell minimap sprite at its depth among the markers.
+    /// </summary>
+    static MinimapMarker minimapMarker(string name, float depth, Transform prefabs)
+    {
+        MinimapMarker marker = NewPrefab<MinimapMarker>(name, prefabs);
+        marker.Sprite = marker.gameObject.AddComponent<PackedSpriteEx>();
+        marker.Sprite.width = 1f;
+        marker.Sprite.height = 1f;
+        marker.Depth = depth;
+        return marker;
+    }
+
+    /// <summary>
+    /// The dungeon's UI: the minimap, and the full map's scroll, 8 by 6, whose rolls 1 wide stand
+    /// at x -1 and 1 closed and part by 4 more each way open.
+    /// </summary>
+    static DungeonUI dungeonUI(Transform prototypes)
+    {
+        DungeonUI ui = NewPrefab<DungeonUI>("DungeonUI", prototypes);
+        ui.MinimapPrefab = NewPrefab<Minimap>("Minimap", prototypes);
+        ui.MinimapPrefab.Markers = NewPrefab<MinimapMarkerCollection>("Markers", ui.MinimapPrefab.transform);
+        FullMap fullMap = NewPrefab<FullMap>("FullMap", prototypes);
+        fullMap.Background = scrollPart("Background", fullMap, 8f, 0f);
+        fullMap.ScrollLeft = scrollPart("ScrollLeft", fullMap, 1f, -1f);
+        fullMap.ScrollRight = scrollPart("ScrollRight", fullMap, 1f, 1f);
+        fullMap.ScrollLeftOpenOffset = new Vector3(-4f, 0f, 0f);
+        fullMap.ScrollRightOpenOffset = new Vector3(4f, 0f, 0f);
+        fullMap.ContentParent = child("Content", fullMap.transform);
+        fullMap.ContentClipped = fullMap.ContentParent;
+        ui.FullMapPrefab = fullMap;
+        return ui;
+    }
+
+    static Transform child(string name, Transform parent)
+    {
+        Transform child = new GameObject(name).transform;
+        child.SetParent(parent, false);
+        return child;
+    }
+
+    static PackedSpriteEx scrollPart(string name, FullMap fullMap, float width, float x)
+    {
+        PackedSpriteEx part = NewPrefab<PackedSpriteEx>(name, fullMap.transform);
+        part.width = width;
+        part.height = 6f;
+        part.transform.localPosition = new Vector3(x, 0f, 0f);
+        return part;
     }
 }

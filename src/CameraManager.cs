@@ -3,7 +3,8 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// The scene's cameras by role, and their moves: zooms ease a camera's orthographic size.
+/// The scene's cameras by role, and their moves: zooms ease a camera's orthographic size, fades
+/// ease the colour laid over a camera's view.
 /// </summary>
 public class CameraManager : MonoBehaviour
 {
@@ -16,6 +17,11 @@ public class CameraManager : MonoBehaviour
 
     public Camera MainCamera;
     public Camera UICamera;
+    public Camera UIPostCamera;
+    public Camera BuildCamera;
+    public Camera CinematicCamera;
+    public Camera PaperDollCamera;
+    public Camera PortraitCamera;
     public Tween.Ease DefaultEaseZoom = Tween.Ease.SineOut;
 
     /// <summary>
@@ -23,6 +29,13 @@ public class CameraManager : MonoBehaviour
     /// </summary>
     private Dictionary<Camera, float> m_targetZooms = new Dictionary<Camera, float>();
     private Dictionary<Camera, Tween.IID> m_zoomTweens = new Dictionary<Camera, Tween.IID>();
+
+    /// <summary>
+    /// How far in front of its camera a fade sprite lies.
+    /// </summary>
+    private const float kFadeDepth = 1f;
+    private Dictionary<Camera, PackedSpriteEx> m_fadeSprites = new Dictionary<Camera, PackedSpriteEx>();
+    private Dictionary<Camera, Tween.IID> m_fadeTweens = new Dictionary<Camera, Tween.IID>();
 
     public static CameraManager Instance
     {
@@ -87,5 +100,63 @@ public class CameraManager : MonoBehaviour
         }
         m_targetZooms.Remove(MainCamera);
         MainCamera.orthographicSize = size;
+    }
+
+    /// <summary>
+    /// The role camera that draws the layer: the first, in the order the roles are declared, whose
+    /// culling mask holds it. Null, with an error, when none does.
+    /// </summary>
+    public Camera GetCameraByLayer(Render.Layer layer)
+    {
+        int bit = 1 << (int)layer;
+        foreach (Camera camera in new Camera[] { MainCamera, UICamera, UIPostCamera, BuildCamera, CinematicCamera, PaperDollCamera, PortraitCamera })
+        {
+            if (camera != null && (camera.cullingMask & bit) != 0)
+            {
+                return camera;
+            }
+        }
+        Debug.LogError("No camera draws layer " + layer);
+        return null;
+    }
+
+    /// <summary>
+    /// Lays a sprite over the camera's whole view and eases its colour from one to the other,
+    /// replacing a fade already running on that camera. The callback runs when the colour is
+    /// reached.
+    /// </summary>
+    public void FadeTo(Camera camera, Color from, Color to, float seconds, Tween.Ease ease, CameraCallback callback, object param)
+    {
+        PackedSpriteEx sprite;
+        if (!m_fadeSprites.TryGetValue(camera, out sprite) || sprite == null)
+        {
+            sprite = new GameObject("Fade").AddComponent<PackedSpriteEx>();
+            sprite.transform.SetParent(camera.transform, false);
+            sprite.transform.localPosition = new Vector3(0f, 0f, kFadeDepth);
+            m_fadeSprites[camera] = sprite;
+        }
+        sprite.height = camera.orthographicSize * 2f;
+        sprite.width = sprite.height * Screen.width / Screen.height;
+
+        Tween.IID running;
+        if (m_fadeTweens.TryGetValue(camera, out running))
+        {
+            TweenManager.Instance.Kill(running);
+        }
+        ColorTween.ColorSettings settings = new ColorTween.ColorSettings();
+        settings.Colorable = sprite;
+        settings.Start = from;
+        settings.End = to;
+        settings.TweenSettings.DurationInSeconds = seconds;
+        settings.TweenSettings.Ease = ease;
+        settings.TweenSettings.OnComplete = (tween, unused) =>
+        {
+            m_fadeTweens.Remove(camera);
+            if (callback != null)
+            {
+                callback(camera, param);
+            }
+        };
+        m_fadeTweens[camera] = TweenManager.Instance.StartColorTween(settings);
     }
 }

@@ -21,6 +21,11 @@ public class Director : MonoBehaviour
     /// The boot scene's cameras.
     /// </summary>
     public CameraManager CameraManager;
+    /// <summary>
+    /// The colours every parchment scroll takes for its rolls and its paper.
+    /// </summary>
+    public Color ColorScrollRoll = Color.white;
+    public Color ColorScrollPaper = Color.white;
 
     public static Director Instance { get; private set; }
 

@@ -8,6 +8,7 @@ public class GameLogicManager : MonoBehaviour
 {
     public WorldSoundManager WorldSoundManagerPrefab;
     public GameModeManager GameModeManagerPrefab;
+    public Hud HudPrefab;
 
     /// <summary>
     /// The current map's manager, or null between maps.
@@ -23,11 +24,15 @@ public class GameLogicManager : MonoBehaviour
 
     public GameModeManager GameModeManager { get; private set; }
 
+    public Hud Hud { get; private set; }
+
     void Awake()
     {
         Instance = this;
         Random = new System.Random(Game.Instance.Random.Next());
         WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
+        // Made before the mode, whose UI places the minimap on it.
+        Hud = PrefabSystem.InstanceSystem(HudPrefab, gameObject);
         GameModeManager = PrefabSystem.InstanceSystem(GameModeManagerPrefab, gameObject);
         GameModeManager.InitializeGameMode();
     }

@@ -8,6 +8,9 @@ using UnityEngine;
 public class GameModeManager : MonoBehaviour
 {
     public GameModeUI GameModeUIPrefab;
+    public GameModeInputListener InputListenerPrefab;
+
+    private GameModeInputListener m_inputListener;
 
     /// <summary>
     /// Null between maps.
@@ -24,7 +27,8 @@ public class GameModeManager : MonoBehaviour
     public GameModeUI GameModeUI { get; private set; }
 
     /// <summary>
-    /// Makes the mode's UI.
+    /// Makes the mode's UI and its input listener, which stays on the input stack until the mode
+    /// goes with its map.
     /// </summary>
     public virtual void InitializeGameMode()
     {
@@ -32,6 +36,19 @@ public class GameModeManager : MonoBehaviour
         {
             GameModeUI = PrefabSystem.InstanceSystem(GameModeUIPrefab, gameObject);
             GameModeUI.InitializeGameModeUI();
+        }
+        if (InputListenerPrefab != null)
+        {
+            m_inputListener = PrefabSystem.InstanceSystem(InputListenerPrefab, gameObject);
+            InputManager.Instance.PushListener(m_inputListener);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (m_inputListener != null)
+        {
+            InputManager.Instance.PopListener(m_inputListener);
         }
     }
 

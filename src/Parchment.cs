@@ -48,6 +48,7 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 	Tween.IID m_alphaTweenId;
 
 	bool m_initialized;
+	bool m_animating;
 	Rect3D m_contentClippingRectWorld;
 
 	/// <summary>
@@ -227,8 +228,9 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 
 	/// <summary>
 	/// Returns false and does nothing when already in the requested state. A change mid-animation
-	/// kills every running tween. Each new tween starts from the current alpha, position, rotation
-	/// or color, so a reversal continues from where it stopped.
+	/// kills every running tween and first runs the end of the interrupted opening or closing, so
+	/// input and the input stack stay paired. Each new tween starts from the current alpha,
+	/// position, rotation or color, so a reversal continues from where it stopped.
 	/// </summary>
 	public virtual bool SetState(State state)
 	{
@@ -237,6 +239,14 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 			return false;
 		}
 
+		if(m_animating)
+		{
+			if(m_state == State.Open)
+				onParchmentOpen();
+			else
+				onParchmentClosed();
+		}
+		m_animating = true;
 		m_state = state;
 
 		if(Hud.Instance != null)
@@ -280,6 +290,7 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 	void onFadeOutComplete(Tween tween, object param)
 	{
 		m_alphaTweenId = Tween.IID.Invalid;
+		m_animating = false;
 		activateObjects(false);
 
 		onParchmentClosed();
@@ -421,6 +432,7 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 
 		if((m_scrollLeftTweenId == Tween.IID.Invalid) && (m_scrollRightTweenId == Tween.IID.Invalid) && (m_backgroundTweenId == Tween.IID.Invalid))
 		{
+			m_animating = false;
 			onParchmentOpen();
 		}
 	}

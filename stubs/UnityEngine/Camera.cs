@@ -1,9 +1,12 @@
-// Stand-in for the engine's Camera: an orthographic camera that keeps its settings and maps world points to the fixed screen; nothing is drawn.
+// Stand-in for the engine's Camera: an orthographic camera that keeps its settings (size, the layers it draws) and maps world points to the fixed screen; nothing is drawn.
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
+
+        /// <summary>The layers the camera draws, one bit per layer number; all of them by default.</summary>
+        public int cullingMask = -1;
 
         /// <summary>The first enabled camera tagged MainCamera, or null.</summary>
         public static Camera main

@@ -101,6 +101,12 @@ namespace UnityEngine
             set { m_localRotation = value; }
         }
 
+        /// <summary>Turns by the Euler angles (degrees) about the object's own axes.</summary>
+        public void Rotate(Vector3 eulerAngles)
+        {
+            m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
+        }
+
         public Vector3 localScale
         {
             get { return m_localScale; }

@@ -51,6 +51,30 @@ public class TweenTests
     }
 
     [Fact]
+    public void APositionTweenReachesItsEndOverFramesAndCallsBackOnce()
+    {
+        Boot.Scene();
+        Transform target = new GameObject("Target").transform;
+        int completed = 0;
+        PositionTween.PositionSettings settings = new PositionTween.PositionSettings();
+        settings.Transform = target;
+        settings.Destination = new Vector3(4f, 2f, 0f);
+        settings.TweenSettings.DurationInSeconds = 0.5f;
+        settings.TweenSettings.OnComplete = (tween, param) => completed++;
+        Tween.IID id = TweenManager.Instance.StartPositionTween(settings);
+
+        Boot.Frames(15);
+        Assert.InRange(target.position.x, 0.1f, 3.9f);
+        Boot.Frames(20);
+        Assert.True(target.position == new Vector3(4f, 2f, 0f));
+        Assert.Equal(1, completed);
+        TweenManager.Instance.Kill(ref id);
+        Boot.Frames(5);
+        Assert.Equal(1, completed);
+        Assert.True(target.position == new Vector3(4f, 2f, 0f));
+    }
+
+    [Fact]
     public void FadesRunAfterTheirDelayAndReportTheEndAlpha()
     {
         Boot.Scene();

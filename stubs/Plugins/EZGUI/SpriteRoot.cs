@@ -1,4 +1,4 @@
-// Stand-in for the sprite-UI kit's SpriteRoot: the base of its sprites and controls, keeping their size and colour; nothing is drawn.
+// Stand-in for the sprite-UI kit's SpriteRoot: the base of its sprites and controls, keeping their size, colour and clipping; nothing is drawn.
 using UnityEngine;
 
 public abstract class SpriteRoot : MonoBehaviour
@@ -8,6 +8,12 @@ public abstract class SpriteRoot : MonoBehaviour
 
     /// <summary>World-unit height of the sprite.</summary>
     public float height;
+
+    /// <summary>While set, only the part inside ClippingRect is shown.</summary>
+    public bool Clipped;
+
+    /// <summary>The world-space rectangle the sprite is cut to while Clipped.</summary>
+    public Rect3D ClippingRect;
 
     private Color m_color = Color.white;
 

@@ -1,4 +1,4 @@
-// Stand-in for the sprite-UI kit's SpriteText: a text label that keeps its text, colour, size, anchor, alignment and wrap width; nothing is drawn.
+// Stand-in for the sprite-UI kit's SpriteText: a text label that keeps its text, colour, size, anchor, alignment, wrap width and clipping; nothing is drawn.
 using UnityEngine;
 
 /// <summary>
@@ -36,6 +36,12 @@ public class SpriteText : MonoBehaviour
     public Anchor_Pos anchor;
 
     public Alignment_Type alignment;
+
+    /// <summary>While set, only the part inside ClippingRect is shown.</summary>
+    public bool Clipped;
+
+    /// <summary>The world-space rectangle the text is cut to while Clipped.</summary>
+    public Rect3D ClippingRect;
 
     private string m_text = string.Empty;
     private Color m_color = Color.white;
