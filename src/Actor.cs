@@ -361,6 +361,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IAnimatable, 
         {
             actor.Properties.SetInt(Property.Generation, spec.Generation);
         }
+        if (spec.RevealRadiusInTilesOverride > 0)
+        {
+            actor.m_revealRadiusOverride = spec.RevealRadiusInTilesOverride;
+        }
 
         actor.OnCreate();
         actor.SendMessage("OnActorCreated", actor, SendMessageOptions.DontRequireReceiver);

@@ -47,4 +47,10 @@ public class ActorSpec
     /// How many times over the new actor was spawned from another; 0 for an original.
     /// </summary>
     public int Generation { get; set; }
+
+    /// <summary>
+    /// The new actor's reveal radius in tiles in place of its prefab's; 0 or less keeps the
+    /// prefab's.
+    /// </summary>
+    public int RevealRadiusInTilesOverride { get; set; }
 }

@@ -94,6 +94,22 @@ public class Cell : MonoBehaviour
     /// </summary>
     public WaypointPlacer.Node WaypointPlacerNode { get; set; }
 
+    public Transform Trans { get { return transform; } }
+
+    /// <summary>
+    /// Cells are laid out evenly, with no random vertical offset.
+    /// </summary>
+    public float RandomVerticalOffset { get { return 0f; } }
+
+    /// <summary>
+    /// Where the cell is drawn once revealed: its place on the map, raised by its random vertical
+    /// offset.
+    /// </summary>
+    public Vector3 RevealPosition
+    {
+        get { return m_map.MapToWorld(m_coord) + new Vector3(0f, RandomVerticalOffset, 0f); }
+    }
+
     /// <summary>
     /// Binds a new cell to its map and place. Only the map calls this, once.
     /// </summary>
@@ -135,6 +151,48 @@ public class Cell : MonoBehaviour
     public void Reveal()
     {
         CurrentRevealState = RevealState.Revealed;
+    }
+
+    /// <summary>
+    /// A cell is revealed at once, so there is never a reveal tween left to finish.
+    /// </summary>
+    public void CompleteRevealTweens()
+    {
+    }
+
+    /// <summary>
+    /// Steps to the coordinate, diagonals counting one.
+    /// </summary>
+    public int TileDistanceTo(MapCoord coord)
+    {
+        return (coord - m_coord).Length;
+    }
+
+    /// <summary>
+    /// The straight-line distance between the cells' centres, in tiles.
+    /// </summary>
+    public float TileRealDistanceTo(Cell cell)
+    {
+        return TileRealDistanceTo(cell.m_coord);
+    }
+
+    public float TileRealDistanceTo(MapCoord coord)
+    {
+        MapCoord delta = coord - m_coord;
+        return Mathf.Sqrt(delta.X * delta.X + delta.Y * delta.Y);
+    }
+
+    public bool ClearLineOfSightTo(MapCoord coord)
+    {
+        return m_map.ClearLineOfSightTo(m_coord, coord, false);
+    }
+
+    /// <summary>
+    /// A missile flying over the cell is seen only while the cell is revealed.
+    /// </summary>
+    public void OnMissileEnterLogicalCell(Missile missile)
+    {
+        missile.FadableSetAlpha((CurrentRevealState == RevealState.Revealed) ? 1f : 0f);
     }
 
     /// <summary>
@@ -188,5 +246,27 @@ public class Cell : MonoBehaviour
     public bool RemoveActor(Actor actor)
     {
         return m_actors.Remove(actor);
+    }
+
+    public IEnumerable<Actor> EnumerateActors()
+    {
+        return EnumerateActors(EnumDirection.Forward, null);
+    }
+
+    /// <summary>
+    /// The actors standing on the cell that pass the filter, in the order they came (Forward, the
+    /// one direction), as a copy, so they may move while it is walked.
+    /// </summary>
+    public IEnumerable<Actor> EnumerateActors(EnumDirection direction, Inventory.ActorFilter filter)
+    {
+        List<Actor> actors = new List<Actor>();
+        foreach (Actor actor in m_actors)
+        {
+            if (actor != null && (filter == null || filter(actor)))
+            {
+                actors.Add(actor);
+            }
+        }
+        return actors;
     }
 }

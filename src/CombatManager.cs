@@ -36,6 +36,11 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public int GhostFormShortDurationInTurns;
 
+    /// <summary>
+    /// The inventory an actor keeps the missiles it has landed on cells in, to count them.
+    /// </summary>
+    public InventoryPrototype SummonInventoryPrototype;
+
     private ListPool m_listPool = new ListPool();
     private HeapObjectPool<DamagePayload> m_payloadPool = new HeapObjectPool<DamagePayload>(8);
 

@@ -21,6 +21,19 @@ public class Map : MapBase
         /// The cell is floor with no actor on it.
         /// </summary>
         IsOpen = 1 << 0,
+        /// <summary>
+        /// The cell is not the centre of the search.
+        /// </summary>
+        IgnoreCenter = 1 << 1,
+    }
+
+    /// <summary>
+    /// Which of the cells that pass a search FindCellAround returns: any (None) or the nearest.
+    /// </summary>
+    public enum FindCellBias
+    {
+        None,
+        Closest,
     }
 
     /// <summary>
@@ -55,6 +68,15 @@ public class Map : MapBase
     };
 
     public CellSet DefaultCellSet;
+
+    /// <summary>
+    /// The current map when it is a grid map, else null.
+    /// </summary>
+    public static new Map Instance
+    {
+        get { return MapBase.Instance as Map; }
+        private set { MapBase.Instance = value; }
+    }
 
     private Cell[] m_cells = new Cell[0];
     private int m_width;
@@ -422,7 +444,46 @@ public class Map : MapBase
         {
             return false;
         }
+        if ((flags & FindCellFlag.IgnoreCenter) != 0 && cell.Coord == center)
+        {
+            return false;
+        }
         return true;
+    }
+
+    /// <summary>
+    /// A cell of the filled circle of radius around center that passes the flags; with bias None
+    /// one drawn at random, with Closest the nearest to center (the first found among equals).
+    /// Null when none passes.
+    /// </summary>
+    public Cell FindCellAround(MapCoord center, int radius, FindCellFlag flags, FindCellBias bias)
+    {
+        List<Cell> found = new List<Cell>();
+        foreach (IVector2 point in Circle.FillEnumerate(center.X, center.Y, radius))
+        {
+            Cell cell = GetCell(point.X, point.Y);
+            if (FilterFindCell(cell, center, flags))
+            {
+                found.Add(cell);
+            }
+        }
+        if (found.Count == 0)
+        {
+            return null;
+        }
+        if (bias == FindCellBias.None)
+        {
+            return found[Rand.Next(found.Count)];
+        }
+        Cell closest = found[0];
+        foreach (Cell cell in found)
+        {
+            if (cell.TileRealDistanceTo(center) < closest.TileRealDistanceTo(center))
+            {
+                closest = cell;
+            }
+        }
+        return closest;
     }
 
     /// <summary>

@@ -19,6 +19,7 @@ public class MapBase : MonoBehaviour
     public enum CreateActorFlags
     {
         None = 0,
+        ObstructionTrigger = 1 << 0,
     }
 
     /// <summary>

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Fills tokens written as {Name} in display text.
 /// </summary>
@@ -9,10 +11,20 @@ public static class StringConstruction
         Minutes,
         Seconds,
         Value,
+        Damage,
+        Count,
     }
 
     public static string Replace(Token token, string value, string text)
     {
         return text.Replace("{" + token + "}", value);
+    }
+
+    /// <summary>
+    /// Fills the token with the value in valueColor, the text after it going back to textColor.
+    /// </summary>
+    public static string Replace(Token token, string value, string text, Color valueColor, Color textColor)
+    {
+        return Replace(token, valueColor.ToString() + value + textColor.ToString(), text);
     }
 }

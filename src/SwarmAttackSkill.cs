@@ -36,8 +36,10 @@ public class SwarmAttackSkill : MissileSkill
             m_swarm.OnMissileReachedTarget(missile);
         else
             Debug.LogErrorFormat("Skill {0} has no swarm instance", this);
-        // Runs with or without a swarm, after the base and swarm handlers have used the missile.
-        missile.Actor.Destroy();
+        // Runs with or without a swarm, after the base and swarm handlers have used the missile,
+        // unless the base has destroyed it already.
+        if (!MissileSkillPrototype.DestroyMissileAtTarget)
+            missile.Actor.Destroy();
         return result;
     }
 }

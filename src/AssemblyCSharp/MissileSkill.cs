@@ -256,7 +256,7 @@ namespace AssemblyCSharp
 			// Each missile deals an equal share, e.g. 4 missiles deal 0.25 each.
 			if (m_missileSkillPrototype.SplitDamageEvenlyAmongMissiles)
 			{
-				var num = getNumMissiles();
+				var num = m_numMissilesFired + m_numRemainingMissilesToFire;
 				if (num > 0)
 				{
 					return 1f / (float)num;

@@ -11,6 +11,7 @@ namespace AssemblyCSharp
 		
 		private Portal.Callback m_onPortalOpened;
 		private Portal.Callback m_onPortalClosed;
+		private bool m_emerging;
 
 		public PortalSkill(PortalSkillPrototype prototype, Actor owner)
 			: base(prototype, owner)
@@ -24,7 +25,7 @@ namespace AssemblyCSharp
 		public override ActionStartedResult OnActionStarted(ActionSkill action)
 		{
 			// An exiting caster starts invisible, invulnerable and untargetable until the portal
-			// closes.
+			// closes or the action ends (ClearCurrentAction).
 			if (m_portalSkillPrototype.PortalBehavior == PortalSkillPrototype.Behavior.ExitPortal)
 			{
 				User.FadableSetAlpha(0f);
@@ -60,6 +61,16 @@ namespace AssemblyCSharp
 			}
 			
 			return TurnAction.Status.Completed;
+		}
+
+		public override void ClearCurrentAction()
+		{
+			if (m_emerging)
+			{
+				User.FadableSetAlpha(1f);
+				setEmergeProperties(false);
+			}
+			base.ClearCurrentAction();
 		}
 
 		private void onPortalOpened(Portal portal, object userParam)
@@ -101,6 +112,9 @@ namespace AssemblyCSharp
 		/// </summary>
 		private void setEmergeProperties(bool set)
 		{
+			if (set == m_emerging)
+				return;
+			m_emerging = set;
 			if (set)
 			{
 				User.Properties.Increment(Property.Invulnerable);

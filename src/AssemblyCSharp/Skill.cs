@@ -351,6 +351,15 @@ namespace AssemblyCSharp
 			action.CompleteAction(warnIfUntracked);
 		}
 
+		/// <summary>
+		/// The skill's description for its tooltip; color is the text's colour, for subclasses that
+		/// colour values within it.
+		/// </summary>
+		public virtual string DetailedDescription(Color color)
+		{
+			return Prototype.DisplayDescription.Translate(LocalizedText.TranslateFlag.None);
+		}
+
 		public Anim.Id SelectAnimationExecute()
 		{
 			return Prototype.AnimationExecute;
@@ -373,10 +382,13 @@ namespace AssemblyCSharp
 
 		/// <summary>
 		/// The skill's deed on the target. A plain skill hits the target actor, if there is one,
-		/// with its payload.
+		/// with its payload. A subclass does its own deed, hits included, and calls this first for
+		/// nothing more, so for it this does nothing.
 		/// </summary>
 		public virtual TurnAction.Status DoSkill(TurnAction action, CombatTarget target, Interact.Method method)
 		{
+			if (GetType() != typeof(Skill))
+				return TurnAction.Status.Completed;
 			if (target.TargetActor != null)
 				DoCombat(target, 1f, Combat.CombatFlag.None);
 			else if (Prototype.OnHitEffectWithoutTarget)
