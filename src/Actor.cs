@@ -367,6 +367,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             actor.Properties.SetInt(Property.Generation, spec.Generation);
         }
         actor.applyColorOverride(spec);
+        if (spec.RevealRadiusInTilesOverride > 0)
+        {
+            actor.m_revealRadiusOverride = spec.RevealRadiusInTilesOverride;
+        }
 
         actor.OnCreate();
         // A fighter starts at full health unless its initial values give it one.

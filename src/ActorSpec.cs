@@ -56,4 +56,10 @@ public class ActorSpec
     public Color ColorOverride { get; set; }
     public bool ColorOverrideSprites { get; set; }
     public bool ColorOverrideLights { get; set; }
+
+    /// <summary>
+    /// The new actor's reveal radius in tiles in place of its prefab's; 0 or less keeps the
+    /// prefab's.
+    /// </summary>
+    public int RevealRadiusInTilesOverride { get; set; }
 }

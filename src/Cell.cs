@@ -53,8 +53,6 @@ public class Cell : MonoBehaviour
 
     public Map Map { get { return m_map; } }
 
-    public Transform Trans { get { return transform; } }
-
     /// <summary>
     /// The light on the cell; null when nothing lights it.
     /// </summary>
@@ -102,6 +100,22 @@ public class Cell : MonoBehaviour
     /// </summary>
     public WaypointPlacer.Node WaypointPlacerNode { get; set; }
 
+    public Transform Trans { get { return transform; } }
+
+    /// <summary>
+    /// Cells are laid out evenly, with no random vertical offset.
+    /// </summary>
+    public float RandomVerticalOffset { get { return 0f; } }
+
+    /// <summary>
+    /// Where the cell is drawn once revealed: its place on the map, raised by its random vertical
+    /// offset.
+    /// </summary>
+    public Vector3 RevealPosition
+    {
+        get { return m_map.MapToWorld(m_coord) + new Vector3(0f, RandomVerticalOffset, 0f); }
+    }
+
     /// <summary>
     /// Binds a new cell to its map and place. Only the map calls this, once.
     /// </summary>
@@ -143,6 +157,48 @@ public class Cell : MonoBehaviour
     public void Reveal()
     {
         CurrentRevealState = RevealState.Revealed;
+    }
+
+    /// <summary>
+    /// A cell is revealed at once, so there is never a reveal tween left to finish.
+    /// </summary>
+    public void CompleteRevealTweens()
+    {
+    }
+
+    /// <summary>
+    /// Steps to the coordinate, diagonals counting one.
+    /// </summary>
+    public int TileDistanceTo(MapCoord coord)
+    {
+        return (coord - m_coord).Length;
+    }
+
+    /// <summary>
+    /// The straight-line distance between the cells' centres, in tiles.
+    /// </summary>
+    public float TileRealDistanceTo(Cell cell)
+    {
+        return TileRealDistanceTo(cell.m_coord);
+    }
+
+    public float TileRealDistanceTo(MapCoord coord)
+    {
+        MapCoord delta = coord - m_coord;
+        return Mathf.Sqrt(delta.X * delta.X + delta.Y * delta.Y);
+    }
+
+    public bool ClearLineOfSightTo(MapCoord coord)
+    {
+        return m_map.ClearLineOfSightTo(m_coord, coord, false);
+    }
+
+    /// <summary>
+    /// A missile flying over the cell is seen only while the cell is revealed.
+    /// </summary>
+    public void OnMissileEnterLogicalCell(Missile missile)
+    {
+        missile.FadableSetAlpha((CurrentRevealState == RevealState.Revealed) ? 1f : 0f);
     }
 
     /// <summary>
@@ -255,4 +311,10 @@ public class Cell : MonoBehaviour
         m_nonBlocking.Remove(actor);
         return m_actors.Remove(actor);
     }
+
+    public IEnumerable<Actor> EnumerateActors()
+    {
+        return EnumerateActors(EnumDirection.Forward, null);
+    }
+
 }

@@ -28,16 +28,18 @@ public class Map : MapBase
         IsOnScreen = 1 << 2,
         IsFloor = 1 << 3,
         IsRevealingOrRevealed = 1 << 4,
+        /// <summary>
+        /// The cell is not the centre of the search.
+        /// </summary>
+        IgnoreCenter = 1 << 5,
     }
 
     /// <summary>
-    /// Which of the cells that pass a search comes first.
+    /// Which of the cells that pass a search FindCellAround returns: any (None) or the nearest.
     /// </summary>
     public enum FindCellBias
     {
-        /// <summary>
-        /// The nearest to the centre in steps, diagonals counting one.
-        /// </summary>
+        None,
         Closest,
     }
 
@@ -73,6 +75,15 @@ public class Map : MapBase
     };
 
     public CellSet DefaultCellSet;
+
+    /// <summary>
+    /// The current map when it is a grid map, else null.
+    /// </summary>
+    public static new Map Instance
+    {
+        get { return MapBase.Instance as Map; }
+        private set { MapBase.Instance = value; }
+    }
 
     private Cell[] m_cells = new Cell[0];
     private int m_width;
@@ -554,6 +565,10 @@ public class Map : MapBase
         {
             return false;
         }
+        if ((flags & FindCellFlag.IgnoreCenter) != 0 && cell.Coord == center)
+        {
+            return false;
+        }
         if ((flags & FindCellFlag.IsFloor) != 0 && !cell.IsFloor)
         {
             return false;
@@ -575,26 +590,38 @@ public class Map : MapBase
     }
 
     /// <summary>
-    /// The first cell within radius steps of center that passes the flags' tests, in the order the
-    /// bias gives; null when none does.
+    /// A cell of the filled circle of radius around center that passes the flags; with bias None
+    /// one drawn at random, with Closest the nearest to center (the first found among equals).
+    /// Null when none passes.
     /// </summary>
     public Cell FindCellAround(MapCoord center, int radius, FindCellFlag flags, FindCellBias bias)
     {
-        for (int distance = 0; distance <= radius; ++distance)
+        List<Cell> found = new List<Cell>();
+        foreach (IVector2 point in Circle.FillEnumerate(center.X, center.Y, radius))
         {
-            for (int y = center.Y - distance; y <= center.Y + distance; ++y)
+            Cell cell = GetCell(point.X, point.Y);
+            if (FilterFindCell(cell, center, flags))
             {
-                for (int x = center.X - distance; x <= center.X + distance; ++x)
-                {
-                    Cell cell = GetCell(x, y);
-                    if (System.Math.Max(System.Math.Abs(x - center.X), System.Math.Abs(y - center.Y)) == distance && FilterFindCell(cell, center, flags))
-                    {
-                        return cell;
-                    }
-                }
+                found.Add(cell);
             }
         }
-        return null;
+        if (found.Count == 0)
+        {
+            return null;
+        }
+        if (bias == FindCellBias.None)
+        {
+            return found[Rand.Next(found.Count)];
+        }
+        Cell closest = found[0];
+        foreach (Cell cell in found)
+        {
+            if (cell.TileRealDistanceTo(center) < closest.TileRealDistanceTo(center))
+            {
+                closest = cell;
+            }
+        }
+        return closest;
     }
 
     /// <summary>

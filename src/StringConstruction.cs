@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Fills tokens written as {Name} in display text.
 /// </summary>
@@ -21,9 +23,9 @@ public static class StringConstruction
     }
 
     /// <summary>
-    /// The value shows in valueColor, and the text after it in textColor again.
+    /// Fills the token with the value in valueColor, the text after it going back to textColor.
     /// </summary>
-    public static string Replace(Token token, string value, string text, UnityEngine.Color valueColor, UnityEngine.Color textColor)
+    public static string Replace(Token token, string value, string text, Color valueColor, Color textColor)
     {
         return Replace(token, valueColor.ToString() + value + textColor.ToString(), text);
     }
