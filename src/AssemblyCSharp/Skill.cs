@@ -439,6 +439,10 @@ namespace AssemblyCSharp
 			return result;
 		}
 
+		/// <summary>
+		/// Gives the target each on-hit modifier it isn't immune to, for the modifier's default
+		/// duration.
+		/// </summary>
 		protected void applyOnHitModifiers(Actor target)
 		{
 			if (Prototype.OnHitModifiers == null)
@@ -446,7 +450,7 @@ namespace AssemblyCSharp
 			foreach (ModifierPrototype modifierPrototype in Prototype.OnHitModifiers)
 			{
 				if (modifierPrototype != null && !target.HasModifierImmunity(modifierPrototype))
-					target.GetModifiers(true).AddModifier(modifierPrototype, User, 0);
+					target.GetModifiers(true).AddModifier(modifierPrototype, User, -1);
 			}
 		}
 
