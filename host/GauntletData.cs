@@ -182,6 +182,7 @@ public static class GauntletData
         floaties.FloatyTextPrefab = NewPrefab<FloatyText>("FloatyText", prototypes.transform);
         floaties.FloatyTextPrefab.SpriteText = NewPrefab<SpriteTextEx>("Text", floaties.FloatyTextPrefab.transform);
         floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
+        floaties.TextResist = BootScene.NewText("Resist", prototypes.transform, "Resist");
         floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
         ui.AddComponent<GameLogicUI>().FloatyManagerPrefab = floaties;
         ui.SetActive(true);

@@ -122,7 +122,8 @@ public class Combat : MonoBehaviour
     /// first, unless the flags say no shield, and may take it whole (a shield); the source's
     /// modifiers hear of the attack unless the flags say not. Each damage type then does nothing
     /// if the actor is immune, half if it resists, double if it is weak, and is cut by its
-    /// defense unless the flags say not: damage d against defense f does d*d/(d+f). Health drops
+    /// defense unless the flags say not: damage d against defense f does d*d/(d+f); immunity or
+    /// resistance shows in floating text over the actor. Health drops
     /// by the sum, and at 0 the actor is killed.
     /// </summary>
     public Result DoCombat(Actor source, Actor instrument, DamagePayload payload, CombatFlag flags)
@@ -157,17 +158,21 @@ public class Combat : MonoBehaviour
 
         float defense = ((flags & CombatFlag.NoDefend) == 0) ? target.Properties.GetFloat(Property.Defense) : 0f;
         float total = 0f;
+        bool immune = false;
+        bool resisted = false;
         for (int i = 0; i < payload.NumDamageTypes; ++i)
         {
             DamageType damageType;
             bool isEnhanced;
             float damage = payload.GetDamage(i, out damageType, out isEnhanced);
+            immune |= DamageImmunities.Contains(damageType);
             if (damage <= 0f || DamageImmunities.Contains(damageType))
             {
                 continue;
             }
             if (DamageResistances.Contains(damageType))
             {
+                resisted = true;
                 damage *= 0.5f;
             }
             if (DamageWeaknesses.Contains(damageType))
@@ -181,6 +186,12 @@ public class Combat : MonoBehaviour
             total += damage;
         }
 
+        // A hit the actor shrugged off, whole or in part, says so over it.
+        GameLogicUI ui = GameLogicUI.Instance;
+        if (ui != null && (immune || resisted))
+        {
+            ui.FloatyManager.NewText(target, (total <= 0f) ? FloatyManager.TextId.Immune : FloatyManager.TextId.Resist);
+        }
         if (total > 0f)
         {
             float health = Mathf.Max(target.Properties.GetFloat(Property.Health) - total, 0f);
