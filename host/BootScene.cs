@@ -60,6 +60,10 @@ public static class BootScene
         director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
         director.gameObject.SetActive(true);
 
+        AudioManager audioManager = NewObject<AudioManager>("AudioManager", null);
+        audioManager.MusicManagerPrefab = NewObject<MusicManager>("MusicManager", prefabs);
+        audioManager.gameObject.SetActive(true);
+
         Game game = NewObject<Game>("Game", null);
         DamageType melee = NewObject<DamageType>("Melee", prefabs);
         melee.PrefabId = "damage-melee";

@@ -1533,8 +1533,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Plays the animation and returns its id, or Invalid when the actor's animations are locked or
-    /// frozen. There is no animation to watch here, so its events (Contact, End, Complete) reach
-    /// the listeners on the next frame, in that order.
+    /// frozen, or its skeleton lacks the animation. An actor with a skeleton plays it there (see
+    /// SpineController). Without one there is no animation to watch, so its events (Contact, End,
+    /// Complete) reach the listeners on the next frame, in that order.
     /// </summary>
     public Anim.Id PlayAnimation(Anim.Id animId, float startTime = 0f, float speed = 1f)
     {
@@ -1542,8 +1543,16 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         {
             return Anim.Id.Invalid;
         }
+        SpineController spine = GetComponentInChildren<SpineController>();
+        if (spine != null && !spine.Play(animId, startTime, speed))
+        {
+            return Anim.Id.Invalid;
+        }
         m_lastAnimation = animId;
-        m_pendingAnimation = animId;
+        if (spine == null)
+        {
+            m_pendingAnimation = animId;
+        }
         return animId;
     }
 

@@ -9,12 +9,17 @@ public partial class Actor
     private bool m_animationsFrozen;
 
     /// <summary>
-    /// Frozen, the actor plays no new animation and the one playing holds still: its events wait
-    /// until the actor thaws.
+    /// Frozen, the actor plays no new animation and the one playing holds still (its skeleton is
+    /// paused): its events wait until the actor thaws.
     /// </summary>
     public void FreezeAnimations(bool freeze)
     {
         m_animationsFrozen = freeze;
+        SkeletonAnimationEx skeleton = GetComponentInChildren<SkeletonAnimationEx>();
+        if (skeleton != null)
+        {
+            skeleton.Paused = freeze;
+        }
     }
 
     /// <summary>

@@ -34,6 +34,11 @@ public class AppSettings
     /// </summary>
     public bool TutorialTooltips = true;
 
+    /// <summary>
+    /// Whether music plays; off, a request to play only sets where it would resume.
+    /// </summary>
+    public bool MusicEnabled = true;
+
     public void SetHD(string reason)
     {
         Debug.Log("HD set: " + reason);

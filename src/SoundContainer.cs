@@ -75,6 +75,9 @@ public class SoundContainer : MonoBehaviour
     /// </summary>
     public virtual bool Configure(Sound soundPrefab, SoundManager soundManager, Flag flags)
     {
+        // Cleared first, so a failed play frees the container whatever the flags: its caller gets
+        // null and could not free it.
+        m_flags = Flag.None;
         if (m_audioSource == null)
         {
             // HACK HACK HACK
