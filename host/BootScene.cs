@@ -17,6 +17,23 @@ public static class BootScene
         AppServices appServices = NewObject<AppServices>("AppServices", null);
         appServices.CrashReporterPrefab = NewObject<CrashReporter>("CrashReporter", prefabs);
         appServices.CrashReporterPrefab.HockeyApp = appServices.CrashReporterPrefab.gameObject.AddComponent<HockeyApp>();
+        AchievementSet achievements = NewObject<AchievementSet>("Achievements", prefabs);
+        achievements.Set = new List<Achievement> { NewAchievement(Achievement.Id.Pet, prefabs), NewAchievement(Achievement.Id.DieHealthPotion, prefabs) };
+        AchievementStatSet stats = NewObject<AchievementStatSet>("AchievementStats", prefabs);
+        stats.Set = new List<AchievementStat>();
+        foreach (AchievementStat.Id id in new[] { AchievementStat.Id.Version, AchievementStat.Id.MimicDiscoveredCount, AchievementStat.Id.GreedlingKilledCount, AchievementStat.Id.HallucinationKilledCount })
+        {
+            AchievementStat stat = NewObject<AchievementStat>(id.ToString(), prefabs);
+            stat.StatId = id;
+            stats.Set.Add(stat);
+        }
+        appServices.AchievementManagerPrefab = NewObject<AchievementManager>("AchievementManager", prefabs);
+        appServices.SteamAchievementManagerPrefab = NewObject<SteamAchievementManager>("SteamAchievementManager", prefabs);
+        foreach (AchievementManager manager in new[] { appServices.AchievementManagerPrefab, appServices.SteamAchievementManagerPrefab })
+        {
+            manager.AllAchievementPrefabs = achievements;
+            manager.AllAchievementStatPrefabs = stats;
+        }
         appServices.gameObject.SetActive(true);
 
         Director director = NewObject<Director>("Director", null);
@@ -70,6 +87,13 @@ public static class BootScene
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
+        foreach (AssemblyCSharp.GameSettings.Difficulty difficulty in new[] { AssemblyCSharp.GameSettings.Difficulty.Normal, AssemblyCSharp.GameSettings.Difficulty.Hard })
+        {
+            HallOfFame hall = NewObject<HallOfFame>("HallOfFame" + difficulty, game.transform);
+            hall.Difficulty = difficulty;
+            hall.DataFolder = difficulty.ToString();
+            game.HallsOfFame.Add(hall);
+        }
         game.gameObject.SetActive(true);
     }
 
@@ -121,6 +145,16 @@ public static class BootScene
         button.methodToInvoke = method;
         button.Text = text;
         return button;
+    }
+
+    /// <summary>
+    /// An achievement unlocked by the game's code, by its id.
+    /// </summary>
+    static Achievement NewAchievement(Achievement.Id id, Transform prefabs)
+    {
+        Achievement achievement = NewObject<Achievement>(id.ToString(), prefabs);
+        achievement.AchivementId = id;
+        return achievement;
     }
 
     static GameFont NewFont(string name, Transform parent)

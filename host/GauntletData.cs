@@ -164,6 +164,12 @@ public static class GauntletData
         DungeonManager dungeon = NewPrefab<DungeonManager>("DungeonManager", prototypes.transform);
         dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
         gameLogic.GameModeManagerPrefab = dungeon;
+        gameLogic.AwardManagerPrefab = NewPrefab<AwardManager>("AwardManager", prototypes.transform);
+        AwardSettings enemiesKilled = NewPrefab<AwardSettings>("EnemiesKilled", prototypes.transform);
+        enemiesKilled.AwardId = AwardManager.AwardId.EnemiesKilled;
+        enemiesKilled.MapFlagPropertyDef = PropertyDefinitionManager.Instance.GetDefinition(Property.AwardEnemiesKilled);
+        enemiesKilled.NoticeText = BootScene.NewText("EnemiesKilledNotice", prototypes.transform, "Every foe on this floor has fallen: {Experience} experience");
+        gameLogic.AwardManagerPrefab.Awards = new List<AwardSettings> { enemiesKilled };
         logic.SetActive(true);
     }
 }

@@ -61,6 +61,8 @@ public static class PropertyData
         new Row("SourceSkill", Prefab, saved: true),
         new Row("EnemiesKilledCount", Int, saved: true, param: typeof(Actor)),
         new Row("Gold", Int, saved: true, notify: true),
+        new Row("Experience", Int, saved: true, notify: true),
+        new Row("AwardEnemiesKilled", Bool, saved: true),
         new Row("Quantity", Int, saved: true, defaultValue: 1f),
         new Row("QuestContent", Int, saved: true),
         new Row("SpellPointsAvailable", Int, saved: true, notify: true),

@@ -1205,6 +1205,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             m_modifiers.OnDie(killer);
         }
         OnDie(killer);
+        reportDeath(killer);
     }
 
     public ModifierCollection GetModifiers(bool createIfMissing = false)

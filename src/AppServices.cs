@@ -11,11 +11,18 @@ public class AppServices : MonoBehaviour
     public bool FeedbackReminderEnabled;
     public int FeedbackReminderEveryDungeonCount;
     public CrashReporter CrashReporterPrefab;
+    /// <summary>
+    /// The achievement manager is made from the Steam one when Steam is running; with no prefab
+    /// there is none.
+    /// </summary>
+    public AchievementManager AchievementManagerPrefab;
+    public SteamAchievementManager SteamAchievementManagerPrefab;
 
     public static AppServices Instance { get; private set; }
 
     public AppSettings Settings { get; private set; }
     public CrashReporter CrashReporter { get; private set; }
+    public AchievementManager AchievementManager { get; private set; }
 
     void Awake()
     {
@@ -23,6 +30,8 @@ public class AppServices : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         Settings = new AppSettings();
         CrashReporter = PrefabSystem.InstanceSystem(CrashReporterPrefab, gameObject);
+        AchievementManager achievementManagerPrefab = SteamManager.IsInitialized ? SteamAchievementManagerPrefab : AchievementManagerPrefab;
+        AchievementManager = (achievementManagerPrefab != null) ? PrefabSystem.InstanceSystem(achievementManagerPrefab, gameObject) : null;
     }
 
     /// <summary>

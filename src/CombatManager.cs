@@ -32,6 +32,11 @@ public class CombatManager : MonoBehaviour
     public ModifierPrototype GhostFormModPrototype;
 
     /// <summary>
+    /// The greedling, whose kills the achievements count.
+    /// </summary>
+    public Actor GreedlingPrefab;
+
+    /// <summary>
     /// How long ghost form lasts on levels that shorten it.
     /// </summary>
     public int GhostFormShortDurationInTurns;

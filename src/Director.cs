@@ -38,6 +38,7 @@ public class Director : MonoBehaviour
     public InputManager InputManager { get; private set; }
     public FontManager FontManager { get; private set; }
     public BugUI BugUI { get; private set; }
+    public NoticeManager NoticeManager { get; private set; }
 
     /// <summary>
     /// Built on the first frame, once every boot object has woken.
@@ -62,6 +63,7 @@ public class Director : MonoBehaviour
         InputManager = PrefabSystem.InstanceSystem(InputManagerPrefab, gameObject);
         FontManager = PrefabSystem.InstanceSystem(FontManagerPrefab, gameObject);
         BugUI = PrefabSystem.InstanceSystem(BugUIPrefab, gameObject);
+        NoticeManager = gameObject.AddComponent<NoticeManager>();
     }
 
     /// <summary>

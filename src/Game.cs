@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// The game in play: its clock, its random source and the systems that live as long as it does.
 /// It exists from boot; until a game is started it sits at the title with IsPlaying false.
 /// </summary>
-public class Game : MonoBehaviour
+public partial class Game : MonoBehaviour
 {
     public static Game Instance { get; private set; }
 
@@ -120,6 +120,7 @@ public class Game : MonoBehaviour
         Storyline = gameObject.AddComponent<Storyline>();
         Tutorial = (TutorialPrefab != null) ? PrefabSystem.InstanceSystem(TutorialPrefab, gameObject) : null;
         EffectManager = (EffectManagerPrefab != null) ? PrefabSystem.InstanceSystem(EffectManagerPrefab, gameObject) : null;
+        HallsOfFame.ForEach(hall => hall.Load());
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ public class GameLogicManager : MonoBehaviour
 {
     public WorldSoundManager WorldSoundManagerPrefab;
     public GameModeManager GameModeManagerPrefab;
+    public AwardManager AwardManagerPrefab;
 
     /// <summary>
     /// The current map's manager, or null between maps.
@@ -23,11 +24,17 @@ public class GameLogicManager : MonoBehaviour
 
     public GameModeManager GameModeManager { get; private set; }
 
+    /// <summary>
+    /// Null when there is no AwardManagerPrefab.
+    /// </summary>
+    public AwardManager AwardManager { get; private set; }
+
     void Awake()
     {
         Instance = this;
         Random = new System.Random(Game.Instance.Random.Next());
         WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
+        AwardManager = (AwardManagerPrefab != null) ? PrefabSystem.InstanceSystem(AwardManagerPrefab, gameObject) : null;
         GameModeManager = PrefabSystem.InstanceSystem(GameModeManagerPrefab, gameObject);
         GameModeManager.InitializeGameMode();
     }

@@ -37,6 +37,13 @@ public class LevelPrototype : ArchivePrefabComponent
     public int EnemyKindCount = 2;
     public int EnemyCount;
 
+    /// <summary>
+    /// Which level awards can be given on a level of this kind.
+    /// </summary>
+    public bool AwardEnemiesKilledEnabled = true;
+    public bool AwardUnlockAllEnabled = true;
+    public bool AwardTrapsRemovedEnabled = true;
+
     public string LocalizeFloorText(int floor)
     {
         string number = floor.ToIntDisplayString();

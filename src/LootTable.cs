@@ -15,4 +15,12 @@ public class LootTable : PropertyKeyComponent
     {
         get { return PropertyKeyComponentGroup.Enum.LootTable; }
     }
+
+    /// <summary>
+    /// Makes the table's items at the source's rank and puts them in the receiver's inventories.
+    /// </summary>
+    public void SpawnLoot(Actor source, Actor receiver)
+    {
+        receiver.GiveLoot(this, source.GetRank(), LootEval.Option.None);
+    }
 }

@@ -126,7 +126,8 @@ public class Map : MapBase
     private List<KeyValuePair<Actor, MapCoord>> m_loadedActors = new List<KeyValuePair<Actor, MapCoord>>();
 
     /// <summary>
-    /// The map is saved as the seed it is generated from and the player's coordinate on it.
+    /// The map is saved as the seed it is generated from, the player's coordinate on it and its
+    /// properties.
     /// </summary>
     public override bool Transfer(Player player, LevelSpec levelSpec, Archive archive)
     {
@@ -140,6 +141,11 @@ public class Map : MapBase
         {
             Seed = seed;
             SavedPlayerCoord = new MapCoord(x, y);
+        }
+
+        if (!Properties.Transfer(archive, false))
+        {
+            return false;
         }
 
         // The actors standing on the map, other than the player, and where they stand.

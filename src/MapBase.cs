@@ -35,6 +35,11 @@ public class MapBase : MonoBehaviour
     public MapId Id { get { return (Level != null) ? Level.MapId : MapId.Invalid; } }
 
     /// <summary>
+    /// The map's own values, such as the flags of the awards given on it.
+    /// </summary>
+    public PropertyCollection Properties { get; private set; } = new PropertyCollection(null);
+
+    /// <summary>
     /// The actors that belong to the map, on a cell or not.
     /// </summary>
     public List<Actor> Actors { get; private set; } = new List<Actor>();

@@ -36,6 +36,7 @@ public partial class Player : Actor
     public static void SetPlayer(Index index, Player player)
     {
         s_players[(int)index] = player;
+        watchForAchievements(player);
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ public static class StringConstruction
         Minutes,
         Seconds,
         Value,
+        Experience,
     }
 
     public static string Replace(Token token, string value, string text)

@@ -1,0 +1,42 @@
+public partial class Actor
+{
+    /// <summary>
+    /// Tells of a death Kill brought: the player's goes to the achievements and the hall of fame;
+    /// a kill by the player goes to the achievements with the victim's prefab; and when the last of
+    /// the player's foes on the map falls, the map's enemies-killed award is given.
+    /// </summary>
+    private void reportDeath(Actor killer)
+    {
+        AchievementManager achievements = AchievementManager.Instance;
+        Player player = this as Player;
+        if (player != null)
+        {
+            if (achievements != null)
+            {
+                achievements.OnPlayerDeath(player);
+            }
+            Game.Instance.InductIntoHallOfFame(player, killer);
+            return;
+        }
+        if (achievements != null && killer is Player)
+        {
+            achievements.OnKill(ParentPrefab);
+        }
+
+        player = Player.GetPlayer(Player.Index.One);
+        GameLogicManager gameLogic = GameLogicManager.Instance;
+        MapBase map = MapBase.Instance;
+        if (gameLogic == null || gameLogic.AwardManager == null || map == null || !IsHostileTo(player, true))
+        {
+            return;
+        }
+        foreach (Actor actor in map.Actors)
+        {
+            if (actor.IsAlive() && actor.IsInWorld() && actor.IsHostileTo(player, true))
+            {
+                return;
+            }
+        }
+        gameLogic.AwardManager.GiveAward(AwardManager.AwardId.EnemiesKilled);
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Linq;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+public class AchievementTests
+{
+    static Player newGame()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        return Player.GetPlayer(Player.Index.One);
+    }
+
+    static int stat(AchievementStat.Id id)
+    {
+        return AchievementManager.Instance.GetComponentsInChildren<AchievementStat>().Single(s => s.StatId == id).IntValue;
+    }
+
+    static Actor[] foes(Player player)
+    {
+        return MapBase.Instance.Actors.Where(actor => actor.IsAlive() && actor.IsHostileTo(player, true)).ToArray();
+    }
+
+    /// <summary>
+    /// The app starts again on the same data folder, as the next run would.
+    /// </summary>
+    static void restart()
+    {
+        PlayerLoop.Reset();
+        BootScene.Build();
+        PlayerLoop.RunFrame();
+    }
+
+    [Fact]
+    public void ThePlayerKillingAPrefabWithAKillAchievementUnlocksItAndAGreedlingKillIsCounted()
+    {
+        Player player = newGame();
+        Actor foe = foes(player)[0];
+        Achievement slayer = new GameObject("Slayer").AddComponent<Achievement>();
+        slayer.AchievementTrigger = Achievement.Trigger.Kill;
+        slayer.TriggerParamActorPrefab = foe.ParentPrefab;
+        AchievementManager.Instance.AllAchievementPrefabs.Set.Add(slayer);
+        CombatManager.Instance.GreedlingPrefab = foe.ParentPrefab;
+
+        foes(player)[1].Kill(null, Combat.ChangeHealthFlags.None);
+        Assert.False(AchievementManager.Instance.IsUnlocked(slayer));
+        foe.Kill(player, Combat.ChangeHealthFlags.None);
+        Assert.True(AchievementManager.Instance.IsUnlocked(slayer));
+        Assert.Equal(1, stat(AchievementStat.Id.GreedlingKilledCount));
+    }
+
+    [Fact]
+    public void SteamGetsUnlocksAndStatsBackOnTheNextStartUntilReset()
+    {
+        Environment.SetEnvironmentVariable("SteamAppId", "4242");
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        try
+        {
+            // Until Steam's first answer is pumped the manager is locked.
+            Boot.Scene(() =>
+            {
+                Console.SetOut(log);
+                AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet);
+                Console.SetOut(stdout);
+            });
+            Assert.Contains("Error: AchivementManager is locked, ignoring unlock of Pet", log.ToString());
+            AchievementManager manager = AchievementManager.Instance;
+            Assert.IsType<SteamAchievementManager>(manager);
+            Assert.False(manager.IsUnlocked(Achievement.Id.Pet));
+
+            manager.UnlockAchievement(Achievement.Id.Pet);
+            Assert.True(manager.StatIncrement(AchievementStat.Id.MimicDiscoveredCount));
+            restart();
+            Assert.True(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
+            Assert.Equal(1, stat(AchievementStat.Id.MimicDiscoveredCount));
+
+            Assert.True(AchievementManager.Instance.Reset());
+            restart();
+            Assert.False(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
+            Assert.Equal(0, stat(AchievementStat.Id.MimicDiscoveredCount));
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+            Environment.SetEnvironmentVariable("SteamAppId", null);
+        }
+    }
+
+    [Fact]
+    public void KillingEveryFoeOfAMapGivesItsAwardOnceUnlessTheLevelKindSwitchesItOff()
+    {
+        Player player = newGame();
+        ProgressionManager.Instance.KillExperienceAtRank1 = 50;
+        ProgressionManager.Instance.KillExperiencePerRank = 0;
+        Level first = MapBase.Instance.Level;
+        first.Prototype.AwardEnemiesKilledEnabled = false;
+        foreach (Actor foe in foes(player))
+            foe.Kill(player, Combat.ChangeHealthFlags.None);
+        Assert.Equal(0, player.Properties.GetInt(Property.Experience));
+        Assert.False(AwardManager.Instance.IsAwardGiven(AwardManager.AwardId.EnemiesKilled));
+
+        first.Prototype.AwardEnemiesKilledEnabled = true;
+        Game.Instance.GotoMap(StartLocation.Create(first.LevelChain.GetLevelByIndex(1).MapId));
+        Game.Instance.GotoMap(StartLocation.Create(first.LevelChain.GetLevelByIndex(2).MapId));
+        foreach (Actor foe in foes(player))
+            foe.Kill(player, Combat.ChangeHealthFlags.None);
+        // 50 kill experience times 10, times the 3 levels of the chain so far.
+        Assert.Equal(1500, player.Properties.GetInt(Property.Experience));
+        AwardManager.Instance.GiveAward(AwardManager.AwardId.EnemiesKilled);
+        Assert.Equal(1500, player.Properties.GetInt(Property.Experience));
+    }
+
+    [Fact]
+    public void APlayerKilledWithAPotionOnThemUnlocksItsAchievementAndTheirEulogyIsWritten()
+    {
+        Player player = newGame();
+        Item potion = new GameObject("Potion").AddComponent<Item>();
+        LootManager.Instance.HealingItemPrefab = potion;
+        player.GetInventoryById(Inventory.Id.General1).Add(player.Map.CreateActor(new ActorSpec(potion)), -1, true);
+        Actor killer = foes(player)[0];
+
+        player.Kill(killer, Combat.ChangeHealthFlags.None);
+        Assert.True(AchievementManager.Instance.IsUnlocked(Achievement.Id.DieHealthPotion));
+        Eulogy eulogy = Game.Instance.LastEulogy;
+        Assert.True(eulogy.IsDead);
+        Assert.Equal(1, eulogy.HealingPotionCount);
+        Assert.Equal(killer.TranslateDisplayName(), eulogy.KillerName);
+        Assert.Same(eulogy, Game.Instance.HallsOfFame.Single(h => h.Difficulty == GameSettings.Difficulty.Normal).TopPlayers.Single());
+    }
+
+    [Fact]
+    public void EachDifficultysHallKeepsItsTopFiveByRankAndLoadsTheirStatsWithoutItems()
+    {
+        newGame();
+        Game game = Game.Instance;
+        HallOfFame normal = game.HallsOfFame[0];
+        foreach (int rank in new[] { 3, 1, 5, 2, 6, 4, 1 })
+        {
+            Player hero = (Player)MapBase.Instance.CreateActor(new ActorSpec(game.PlayerPrefab));
+            hero.Properties.SetInt(Property.RankBase, rank);
+            game.InductIntoHallOfFame(hero, null);
+        }
+        game.Settings.SetDifficulty(GameSettings.Difficulty.Hard);
+        game.InductIntoHallOfFame(Player.GetPlayer(Player.Index.One), null);
+        Assert.Equal(new[] { 6, 5, 4, 3, 2 }, normal.TopPlayers.Select(e => e.RankBase));
+        string[] files = Directory.GetFiles(normal.GetHallOfFameFolderPath());
+        Assert.Equal(5, files.Length);
+        Assert.Single(game.HallsOfFame[1].TopPlayers);
+
+        // The record's last field, its item count, now names an item that is not there.
+        using (FileStream file = File.OpenWrite(files[0]))
+        {
+            file.Seek(-4, SeekOrigin.End);
+            file.Write(BitConverter.GetBytes(1), 0, 4);
+        }
+        Assert.False(new Eulogy(null, null).Load(files[0], true));
+        HallOfFame reloaded = new GameObject("Reloaded").AddComponent<HallOfFame>();
+        reloaded.DataFolder = normal.DataFolder;
+        reloaded.Load();
+        Assert.Equal(new[] { 6, 5, 4, 3, 2 }, reloaded.TopPlayers.Select(e => e.RankBase));
+    }
+}
