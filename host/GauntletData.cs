@@ -174,6 +174,12 @@ public static class GauntletData
         gameLogic.GameModeManagerPrefab = dungeon;
         gameLogic.HudPrefab = NewPrefab<Hud>("Hud", prototypes.transform);
         gameLogic.HudPrefab.MinimapParent = child("MinimapAnchor", gameLogic.HudPrefab.transform);
+        gameLogic.AwardManagerPrefab = NewPrefab<AwardManager>("AwardManager", prototypes.transform);
+        AwardSettings enemiesKilled = NewPrefab<AwardSettings>("EnemiesKilled", prototypes.transform);
+        enemiesKilled.AwardId = AwardManager.AwardId.EnemiesKilled;
+        enemiesKilled.MapFlagPropertyDef = PropertyDefinitionManager.Instance.GetDefinition(Property.AwardEnemiesKilled);
+        enemiesKilled.NoticeText = BootScene.NewText("EnemiesKilledNotice", prototypes.transform, "Every foe on this floor has fallen: {Experience} experience");
+        gameLogic.AwardManagerPrefab.Awards = new List<AwardSettings> { enemiesKilled };
         logic.SetActive(true);
 
         GameObject ui = new GameObject("GameLogicUI");

@@ -1224,6 +1224,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             m_modifiers.OnDie(killer);
         }
         OnDie(killer);
+        reportDeath(killer);
     }
 
     public ModifierCollection GetModifiers(bool createIfMissing = false)

@@ -10,6 +10,8 @@ public class GameLogicManager : MonoBehaviour
     public GameModeManager GameModeManagerPrefab;
     public Hud HudPrefab;
 
+    public AwardManager AwardManagerPrefab;
+
     /// <summary>
     /// The current map's manager, or null between maps.
     /// </summary>
@@ -26,6 +28,11 @@ public class GameLogicManager : MonoBehaviour
 
     public Hud Hud { get; private set; }
 
+    /// <summary>
+    /// Null when there is no AwardManagerPrefab.
+    /// </summary>
+    public AwardManager AwardManager { get; private set; }
+
     void Awake()
     {
         Instance = this;
@@ -33,6 +40,7 @@ public class GameLogicManager : MonoBehaviour
         WorldSoundManager = PrefabSystem.InstanceSystem(WorldSoundManagerPrefab, gameObject);
         // Made before the mode, whose UI places the minimap on it.
         Hud = PrefabSystem.InstanceSystem(HudPrefab, gameObject);
+        AwardManager = (AwardManagerPrefab != null) ? PrefabSystem.InstanceSystem(AwardManagerPrefab, gameObject) : null;
         GameModeManager = PrefabSystem.InstanceSystem(GameModeManagerPrefab, gameObject);
         GameModeManager.InitializeGameMode();
     }

@@ -15,6 +15,7 @@ public static class StringConstruction
         Value1,
         Damage,
         Count,
+        Experience,
     }
 
     public static string Replace(Token token, string value, string text)
