@@ -133,6 +133,8 @@ public class ActionTests
         monsterActor.Combat.SkillPrototypes.Add(bolt);
         Actor ally = monster(player, 100f, 0, false, monsterActor);
         ally.TeamPrefab = player.TeamPrefab;
+        // The player may not see round a corner to the ally's cell; the monster does.
+        ally.Cell.Reveal();
         AI ai = monsterActor.gameObject.AddComponent<AI>();
 
         SkillDecisions decisions = new SkillDecisions();
