@@ -31,6 +31,8 @@ public static class BootScene
         director.InputManagerPrefab = NewObject<InputManager>("InputManager", prefabs);
         director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.Escape, CommandId = Command.Id.Close });
         director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.M, CommandId = Command.Id.Map });
+        director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.I, CommandId = Command.Id.Inventory });
+        director.InputManagerPrefab.KeyMap.Add(new InputManager.KeyBinding { Key = KeyCode.B, CommandId = Command.Id.Spellbook });
         CameraController cameraController = NewObject<CameraController>("CameraController", prefabs);
         cameraController.ZoomMin = 3f;
         cameraController.ZoomMax = 10f;
@@ -58,6 +60,13 @@ public static class BootScene
         director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
         director.CameraManager.MainCamera.transform.SetParent(director.CameraManager.transform, false);
         director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
+        // The tutorial's tips over the UI are placed by the UI post camera, which sees what the UI
+        // camera sees; the paper-doll camera is on only while the character panel shows.
+        director.CameraManager.UIPostCamera = Object.Instantiate(director.CameraManager.UICamera, director.CameraManager.transform);
+        director.CameraManager.PaperDollCamera = new GameObject("Paper Doll Camera", typeof(Camera)).GetComponent<Camera>();
+        director.CameraManager.PaperDollCamera.cullingMask = 1 << (int)Render.Layer.PaperDoll;
+        director.CameraManager.PaperDollCamera.enabled = false;
+        director.CameraManager.PaperDollCamera.transform.SetParent(director.CameraManager.transform, false);
         director.gameObject.SetActive(true);
 
         Game game = NewObject<Game>("Game", null);

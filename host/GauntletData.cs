@@ -44,6 +44,7 @@ public static class GauntletData
         };
         gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, cave, 1, prefabs) };
         game.GauntletManagerPrefab = gauntlet;
+        PanelData.Build(game, prefabs);
 
         SceneManager.Register(kCaveScene, buildCaveScene);
     }
@@ -183,7 +184,9 @@ public static class GauntletData
         floaties.FloatyTextPrefab.SpriteText = NewPrefab<SpriteTextEx>("Text", floaties.FloatyTextPrefab.transform);
         floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
         floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
-        ui.AddComponent<GameLogicUI>().FloatyManagerPrefab = floaties;
+        GameLogicUI gameLogicUI = ui.AddComponent<GameLogicUI>();
+        gameLogicUI.FloatyManagerPrefab = floaties;
+        PanelData.BuildUI(gameLogicUI, prototypes.transform);
         ui.SetActive(true);
     }
 

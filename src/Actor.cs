@@ -888,8 +888,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     internal void SetInventoryLocation(InventoryLocation invLoc)
     {
+        InventoryLocation prevInvLoc = m_inventoryLocation;
         m_inventoryLocation = invLoc;
         updateHierarchy();
+        InventoryGrid.OnActorMoved(this, prevInvLoc);
     }
 
     public virtual void OnAddedToInventory(InventoryLocation invLoc)

@@ -46,6 +46,16 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public InventoryPrototype SummonInventoryPrototype;
 
+    /// <summary>
+    /// The magic families, each with its bookmark in the spellbook.
+    /// </summary>
+    public SpellFamily FireMagicFamilyPrefab;
+    public SpellFamily WaterMagicFamilyPrefab;
+    public SpellFamily ElectricMagicFamilyPrefab;
+    public SpellFamily EarthMagicFamilyPrefab;
+    public SpellFamily NatureMagicFamilyPrefab;
+    public SpellFamily CosmicMagicFamilyPrefab;
+
     private ListPool m_listPool = new ListPool();
     private HeapObjectPool<DamagePayload> m_payloadPool = new HeapObjectPool<DamagePayload>(8);
 

@@ -8,5 +8,7 @@ public class Command
         Invalid,
         Close,
         Map,
+        Inventory,
+        Spellbook,
     }
 }

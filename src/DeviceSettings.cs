@@ -13,4 +13,9 @@ public class DeviceSettings
     /// Monsters don't walk towards targets out of reach.
     /// </summary>
     public bool DebugAINoMove;
+
+    /// <summary>
+    /// Every price can be paid.
+    /// </summary>
+    public bool DebugGodMode;
 }

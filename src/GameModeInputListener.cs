@@ -19,7 +19,9 @@ public class GameModeInputListener : MonoBehaviour, IInputListener
     }
 
     /// <summary>
-    /// True when the command is a shared one and was acted on: Map toggles the dungeon's full map.
+    /// True when the command is a shared one and was acted on: Map toggles the dungeon's full map;
+    /// Inventory opens the dual window on the player's character panel, backpack and bag (the
+    /// pages the UI and the player's inventories have); Spellbook opens the player's spellbook.
     /// </summary>
     protected bool processCommonCommands(Command.Id commandId, Player player)
     {
@@ -33,7 +35,38 @@ public class GameModeInputListener : MonoBehaviour, IInputListener
             }
             dungeonUI.FullMapToggle();
             return true;
+        case Command.Id.Inventory:
+            DualWindowUI dualWindowUI = DualWindowUI.Instance;
+            if (dualWindowUI == null || player == null)
+            {
+                return false;
+            }
+            DualWindowUI.Settings settings = new DualWindowUI.Settings();
+            addPage(ref settings, DualWindowUI.PageId.AvatarUI, player, null);
+            addPage(ref settings, DualWindowUI.PageId.BackpackUI, player, player.GetInventoryById(Inventory.Id.General1));
+            addPage(ref settings, DualWindowUI.PageId.BagUI, player, player.GetInventoryById(Inventory.Id.General2));
+            return dualWindowUI.Open(settings);
+        case Command.Id.Spellbook:
+            SpellbookUI spellbookUI = (GameLogicUI.Instance != null) ? GameLogicUI.Instance.SpellbookUI : null;
+            if (spellbookUI == null || player == null)
+            {
+                return false;
+            }
+            spellbookUI.OpenSpellbook(player);
+            return true;
         }
         return false;
+    }
+
+    /// <summary>
+    /// Offers the page when it has a panel and, for an inventory page, an inventory.
+    /// </summary>
+    private static void addPage(ref DualWindowUI.Settings settings, DualWindowUI.PageId pageId, Player player, Inventory inventory)
+    {
+        bool isInventoryPage = pageId != DualWindowUI.PageId.AvatarUI;
+        if (DualWindowUI.Instance.GetPageById(pageId) != null && (!isInventoryPage || inventory != null))
+        {
+            settings.AddPage(pageId, player, inventory);
+        }
     }
 }

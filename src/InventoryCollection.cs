@@ -76,7 +76,7 @@ public class InventoryCollection
         {
             return null;
         }
-        Inventory added = new Inventory(prototype, Owner);
+        Inventory added = (prototype.Id == Inventory.Id.Shortcut) ? new ShortcutInventory(prototype, Owner) : new Inventory(prototype, Owner);
         m_inventories.Add(added);
         return added;
     }

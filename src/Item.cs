@@ -1,3 +1,4 @@
+using UnityEngine;
 using AssemblyCSharp;
 
 /// <summary>
@@ -13,11 +14,51 @@ public class Item : BaseItem
     public int InventoryLimit;
 
     /// <summary>
+    /// What one of the item is worth in gold, before its quality.
+    /// </summary>
+    public int GoldValue;
+
+    /// <summary>
     /// Whether this entry of the item's properties came from an affix gained since the game was
     /// loaded. Items gain no affixes yet, so none did.
     /// </summary>
     public bool IsPropertyFromNewAffix(Property id, PropertyParam param0, PropertyParam param1)
     {
         return false;
+    }
+
+    /// <summary>
+    /// What count of the item cost to buy: its gold value, times its quality's gold multiplier
+    /// when applyQuality, times count, rounded.
+    /// </summary>
+    public int GetBuyValue(int count, bool applyQuality)
+    {
+        float multiplier = (applyQuality && QualityPrefab != null) ? QualityPrefab.GoldValueMultiplier : 1f;
+        return Mathf.RoundToInt(GoldValue * multiplier * count);
+    }
+
+    /// <summary>
+    /// What selling count of the item earns: the loot manager's share of their buy value.
+    /// </summary>
+    public int GetSellValue(int count)
+    {
+        return Mathf.RoundToInt(GetBuyValue(count, true) * LootManager.Instance.SellValueMultiplier);
+    }
+
+    /// <summary>
+    /// The experience donating count of the item earns: what selling them would earn in gold.
+    /// </summary>
+    public int GetDonateValue(int count)
+    {
+        return GetSellValue(count);
+    }
+
+    /// <summary>
+    /// Sizes the item as a slot shows it: at the size it is drawn, facing east.
+    /// </summary>
+    public void SizeForInventory()
+    {
+        ChangeFacing(Facing.East);
+        DrawableSetScale(1f);
     }
 }

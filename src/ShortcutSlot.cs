@@ -13,7 +13,7 @@ public class ShortcutSlot : MonoBehaviour
     {
         if (invLoc.IsValid() && invLoc.Inventory.IsBoundToGrid)
         {
-            invLoc.Inventory.InventoryGrid.SetActiveSlot(InventoryGrid.SelectionType.Using, invLoc.Slot, enable);
+            invLoc.Inventory.InventoryGrid.SetActiveSlot(InventoryGrid.SelectionType.Using, enable ? invLoc.Slot : -1, false);
         }
     }
 }

@@ -32,7 +32,19 @@ public class StatsUI : MonoBehaviour, IPropertyHierarchyListener, IPropertyListe
 			return;
 		}
 		
+		// The subject's properties are listened to while it is shown, so a changed child
+		// collection (equipment put on or taken off) refreshes the strip.
+		if(m_subject != null)
+		{
+			m_subject.Properties.AddOrRemoveListener(this, false);
+			m_subject.Properties.AddOrRemoveHierarchyListener(this, false);
+		}
 		m_subject = subject;
+		if(m_subject != null)
+		{
+			m_subject.Properties.AddOrRemoveListener(this, true);
+			m_subject.Properties.AddOrRemoveHierarchyListener(this, true);
+		}
 		
 		Refresh();
 		

@@ -11,6 +11,15 @@ public class Tutorial : MonoBehaviour
     {
         DungeonFollowerDeath,
         DungeonHeal,
+        Inventory,
+        InventoryShortcut,
+        SpellbookTab,
+        Spellbook,
+        Avatar,
+        AvatarStats,
+        Attributes,
+        SpellPoints,
+        SpellTree,
     }
 
     /// <summary>
@@ -22,6 +31,21 @@ public class Tutorial : MonoBehaviour
     /// Points at a full-heal item when the player's health runs low.
     /// </summary>
     public LocalizedText MessageDungeonHeal;
+
+    /// <summary>
+    /// The tips of the player's panels: the backpack, the shortcut bar, the spellbook's tab and
+    /// the spellbook, the character panel, its stats and attributes, and spell points in each
+    /// mode.
+    /// </summary>
+    public LocalizedText MessageInventory;
+    public LocalizedText MessageInventoryShortcut;
+    public LocalizedText MessageSpellbookTab;
+    public LocalizedText MessageSpellbook;
+    public LocalizedText MessageAvatar;
+    public LocalizedText MessageAvatarStats;
+    public LocalizedText MessageAttributes;
+    public LocalizedText MessageSpellPointsStoryMode;
+    public LocalizedText MessageSpellPointsGauntletMode;
 
     private List<TutorialTask> m_tasks = new List<TutorialTask>();
 

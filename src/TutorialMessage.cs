@@ -16,5 +16,9 @@ public class TutorialMessage
         /// The tip leaves input to the game instead of waiting to be dismissed.
         /// </summary>
         public bool NonBlocking;
+        /// <summary>
+        /// The tip is shown near its position without pointing at it.
+        /// </summary>
+        public bool DisablePointer;
     }
 }

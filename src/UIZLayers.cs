@@ -9,4 +9,9 @@ public static class UIZLayers
     /// scroll shows.
     /// </summary>
     public const float Parchment = -5f;
+
+    /// <summary>
+    /// In front of a scroll and behind the feedback form.
+    /// </summary>
+    public const float StackSplitUI = -7f;
 }

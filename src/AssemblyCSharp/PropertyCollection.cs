@@ -40,6 +40,7 @@ namespace AssemblyCSharp
 		private Dictionary<int, Entry> m_entries = new Dictionary<int, Entry>();
 		private List<PropertyCollection> m_children;
 		private List<IPropertyListener> m_listeners;
+		private List<IPropertyHierarchyListener> m_hierarchyListeners;
 
 		public PropertyCollection(IPropertyOwner owner)
 		{
@@ -501,12 +502,47 @@ namespace AssemblyCSharp
 				return false;
 			}
 			m_children.Add(child);
+			notifyHierarchy(child, true);
 			return true;
 		}
 
 		public bool RemoveChild(PropertyCollection child)
 		{
-			return m_children != null && m_children.Remove(child);
+			if (m_children == null || !m_children.Remove(child))
+			{
+				return false;
+			}
+			notifyHierarchy(child, false);
+			return true;
+		}
+
+		/// <summary>
+		/// The listener is told of each child added to or removed from this collection.
+		/// </summary>
+		public void AddOrRemoveHierarchyListener(IPropertyHierarchyListener listener, bool add)
+		{
+			if (m_hierarchyListeners == null)
+			{
+				m_hierarchyListeners = new List<IPropertyHierarchyListener>();
+			}
+			m_hierarchyListeners.Remove(listener);
+			if (add)
+			{
+				m_hierarchyListeners.Add(listener);
+			}
+		}
+
+		private void notifyHierarchy(PropertyCollection child, bool wasAdded)
+		{
+			if (m_hierarchyListeners == null)
+			{
+				return;
+			}
+			// A copy, so a listener may add or remove listeners while being told.
+			foreach (IPropertyHierarchyListener listener in m_hierarchyListeners.ToArray())
+			{
+				listener.OnPropertyHierarchyChanged(this, child, wasAdded);
+			}
 		}
 
 		public void AddOrRemoveChild(PropertyCollection child, bool add)

@@ -5,6 +5,8 @@ namespace UnityEngine
     {
         None,
         Escape,
+        B,
+        I,
         M,
     }
 }

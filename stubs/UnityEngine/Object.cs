@@ -202,7 +202,7 @@ namespace UnityEngine
         }
 
         /// <summary>Remaps every instance field declared below the stand-in's base types; copies lists and arrays.</summary>
-        private static void remapFields(Object clone, Dictionary<Object, Object> map)
+        private static void remapFields(object clone, Dictionary<Object, Object> map)
         {
             for (Type type = clone.GetType(); type != null && Array.IndexOf(s_standInBaseTypes, type) < 0; type = type.BaseType)
             {
@@ -229,10 +229,7 @@ namespace UnityEngine
                 if (!array.GetType().GetElementType().IsValueType)
                 {
                     for (int i = 0; i < copy.Length; i++)
-                    {
-                        if (copy.GetValue(i) is Object element && map.TryGetValue(element, out Object counterpart))
-                            copy.SetValue(counterpart, i);
-                    }
+                        copy.SetValue(remapElement(copy.GetValue(i), map), i);
                 }
                 return copy;
             }
@@ -241,14 +238,27 @@ namespace UnityEngine
             {
                 IList copy = (IList)Activator.CreateInstance(value.GetType(), value);
                 for (int i = 0; i < copy.Count; i++)
-                {
-                    if (copy[i] is Object element && map.TryGetValue(element, out Object counterpart))
-                        copy[i] = counterpart;
-                }
+                    copy[i] = remapElement(copy[i], map);
                 return copy;
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// An element of a list or array: an object is remapped; an instance of one of the game's [Serializable] classes is
+        /// copied with its fields remapped, as the engine's serializer copies it.
+        /// </summary>
+        private static object remapElement(object element, Dictionary<Object, Object> map)
+        {
+            if (element is Object obj)
+                return map.TryGetValue(obj, out Object counterpart) ? counterpart : obj;
+            if (element == null || element.GetType().IsValueType || element.GetType().Assembly == typeof(object).Assembly ||
+                !Attribute.IsDefined(element.GetType(), typeof(SerializableAttribute), false))
+                return element;
+            object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(element, null);
+            remapFields(copy, map);
+            return copy;
         }
 
         /// <summary>Destroys the object at the end of the frame (see PlayerLoop.RunFrame).</summary>

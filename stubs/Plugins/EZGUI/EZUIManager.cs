@@ -1,4 +1,4 @@
-// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings; it dispatches nothing.
+// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings and its pointer input path, which hands the pointer to the control under it; nothing is drawn.
 using UnityEngine;
 
 public class EZUIManager : MonoBehaviour
@@ -9,8 +9,77 @@ public class EZUIManager : MonoBehaviour
     /// <summary>The one in the scene, registered when it wakes; null until then.</summary>
     public static EZUIManager Instance { get; private set; }
 
+    private UIButton m_pressed;
+
     void Awake()
     {
         Instance = this;
+    }
+
+    /// <summary>
+    /// Each frame the pointer goes to the button it went down on: PRESS on the frame it goes
+    /// down, NO_CHANGE while it is held, then TAP when it comes up over that button, else
+    /// RELEASE_OFF.
+    /// </summary>
+    void Update()
+    {
+        POINTER_INFO ptr = new POINTER_INFO();
+        if (Input.GetMouseButtonDown(0))
+        {
+            m_pressed = FindControl(Input.mousePosition);
+            ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
+        }
+        else if (Input.GetMouseButton(0))
+        {
+            ptr.evt = POINTER_INFO.INPUT_EVENT.NO_CHANGE;
+        }
+        else if (Input.GetMouseButtonUp(0))
+        {
+            ptr.evt = (FindControl(Input.mousePosition) == m_pressed) ? POINTER_INFO.INPUT_EVENT.TAP : POINTER_INFO.INPUT_EVENT.RELEASE_OFF;
+        }
+        else
+        {
+            return;
+        }
+
+        UIButton target = m_pressed;
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.PRESS && ptr.evt != POINTER_INFO.INPUT_EVENT.NO_CHANGE)
+        {
+            m_pressed = null;
+        }
+        if (target != null)
+        {
+            target.OnInput(ref ptr);
+        }
+    }
+
+    /// <summary>
+    /// The active button under the screen point that is nearest its camera, as seen by the
+    /// enabled cameras that draw the button's layer, as the kit's ray would hit it; null when
+    /// there is none. A disabled button is hit too: it stops the ray and ignores the input.
+    /// </summary>
+    public UIButton FindControl(Vector3 screenPoint)
+    {
+        UIButton nearest = null;
+        float nearestDepth = float.MaxValue;
+        Object[] cameras = FindObjectsOfType(typeof(Camera));
+        foreach (UIButton button in FindObjectsOfType(typeof(UIButton)))
+        {
+            if (!button.enabled)
+            {
+                continue;
+            }
+            foreach (Camera camera in cameras)
+            {
+                float depth;
+                if (camera.enabled && (camera.cullingMask & (1 << button.gameObject.layer)) != 0 &&
+                    button.HitScreenPoint(camera, screenPoint, out depth) && depth < nearestDepth)
+                {
+                    nearest = button;
+                    nearestDepth = depth;
+                }
+            }
+        }
+        return nearest;
     }
 }

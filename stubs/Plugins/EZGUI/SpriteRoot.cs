@@ -27,4 +27,17 @@ public abstract class SpriteRoot : MonoBehaviour
     {
         m_color = color;
     }
+
+    /// <summary>
+    /// Whether the camera sees the screen point on the sprite, which is width by height centred on
+    /// its transform; depth is the sprite's distance in front of the camera there.
+    /// </summary>
+    public bool HitScreenPoint(Camera camera, Vector3 screenPoint, out float depth)
+    {
+        Vector3 a = camera.WorldToScreenPoint(transform.TransformPoint(new Vector3(-width * 0.5f, -height * 0.5f, 0f)));
+        Vector3 b = camera.WorldToScreenPoint(transform.TransformPoint(new Vector3(width * 0.5f, height * 0.5f, 0f)));
+        depth = camera.WorldToScreenPoint(transform.position).z;
+        return screenPoint.x >= Mathf.Min(a.x, b.x) && screenPoint.x <= Mathf.Max(a.x, b.x) &&
+            screenPoint.y >= Mathf.Min(a.y, b.y) && screenPoint.y <= Mathf.Max(a.y, b.y);
+    }
 }

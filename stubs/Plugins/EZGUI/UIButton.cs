@@ -1,4 +1,5 @@
-// Stand-in for the sprite-UI kit's UIButton: a button that keeps its label, enabled flag, input delegates and the method it invokes by name; nothing is drawn.
+// Stand-in for the sprite-UI kit's UIButton: a button that keeps its label, enabled flag and input delegates, takes pointer events from the kit's input path and invokes its method by name when tapped; nothing is drawn.
+using System.Reflection;
 using UnityEngine;
 
 public class UIButton : SpriteRoot, IUIObject
@@ -30,5 +31,32 @@ public class UIButton : SpriteRoot, IUIObject
     public void AddInputDelegate(EZInputDelegate del)
     {
         m_inputDelegate += del;
+    }
+
+    /// <summary>
+    /// A pointer event from the kit: the input delegates get it, then a TAP invokes methodToInvoke
+    /// on scriptWithMethodToInvoke (public or not, no arguments).
+    /// </summary>
+    public virtual void OnInput(ref POINTER_INFO ptr)
+    {
+        if (!m_controlIsEnabled)
+        {
+            return;
+        }
+        if (m_inputDelegate != null)
+        {
+            m_inputDelegate(ref ptr);
+        }
+        if (ptr.evt != POINTER_INFO.INPUT_EVENT.TAP || scriptWithMethodToInvoke == null || string.IsNullOrEmpty(methodToInvoke))
+        {
+            return;
+        }
+        MethodInfo method = scriptWithMethodToInvoke.GetType().GetMethod(methodToInvoke, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, System.Type.EmptyTypes, null);
+        if (method == null)
+        {
+            Debug.LogError("No method " + methodToInvoke + " on " + scriptWithMethodToInvoke);
+            return;
+        }
+        method.Invoke(scriptWithMethodToInvoke, null);
     }
 }

@@ -1,0 +1,263 @@
+// Stands in for the prefab assets of the player's panels and of the magic families: the dual window with the character panel and the backpack, the spellbook, the stack split dialog and the shortcut bar, built in code for the cave scene's UI.
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+public static class PanelData
+{
+    const float kSlotSpacing = 1.2f;
+
+    /// <summary>
+    /// The magic families on the combat manager, and the player's inventories the panels show
+    /// besides the host's: the bag, the other equipment, the trash and the two transfer grids.
+    /// </summary>
+    public static void Build(Game game, Transform prefabs)
+    {
+        CombatManager combat = game.CombatManagerPrefab;
+        combat.FireMagicFamilyPrefab = family("Fire", prefabs);
+        combat.WaterMagicFamilyPrefab = family("Water", prefabs);
+        combat.ElectricMagicFamilyPrefab = family("Electric", prefabs);
+        combat.EarthMagicFamilyPrefab = family("Earth", prefabs);
+        combat.NatureMagicFamilyPrefab = family("Nature", prefabs);
+        combat.CosmicMagicFamilyPrefab = family("Cosmic", prefabs);
+
+        foreach (Inventory.Id id in new[] { Inventory.Id.General2, Inventory.Id.Neck, Inventory.Id.HandArmor, Inventory.Id.Head, Inventory.Id.Feet, Inventory.Id.Finger, Inventory.Id.Trash, Inventory.Id.TransferGeneral01, Inventory.Id.TransferGeneral02 })
+        {
+            InventoryPrototype prototype = part<InventoryPrototype>("Inventory" + id, prefabs);
+            prototype.PrefabId = prototype.name;
+            prototype.Id = id;
+            prototype.Capacity = (id == Inventory.Id.General2) ? 12 : 1;
+            prototype.IsEquipment = id >= Inventory.Id.Neck;
+            prototype.OnPerson = prototype.IsEquipment || id == Inventory.Id.General2;
+            game.PlayerPrefab.InventoryPrototypes.Add(prototype);
+        }
+    }
+
+    /// <summary>
+    /// The UI prefabs on the cave's GameLogicUI, and the combat display of its scene. The UI
+    /// camera sees x from -8.9 to 8.9 and y from -5 to 5; the dual window's scroll side is left,
+    /// its bag side right, with the tabs above the bag.
+    /// </summary>
+    public static void BuildUI(GameLogicUI ui, Transform prototypes)
+    {
+        part<CombatDisplay>("CombatDisplay", ui.transform);
+        ui.ContextMenuManagerPrefab = part<ContextMenuManager>("ContextMenuManager", prototypes);
+        ui.ShortcutUIPrefab = part<ShortcutUI>("ShortcutUI", prototypes);
+        ui.ShortcutUIPrefab.GridShortcut = grid<ShortcutGrid>("GridShortcut", ui.ShortcutUIPrefab.transform, 0f, -4.3f, 4, 4);
+        ui.DualWindowUIPrefab = dualWindow(prototypes);
+        ui.BackpackUIPrefab = backpack(prototypes);
+        ui.AvatarUIPrefab = avatar(prototypes);
+        ui.SpellbookUIPrefab = spellbook(prototypes);
+        ui.StackSplitUIPrefab = stackSplit(prototypes);
+        foreach (MonoBehaviour prefab in new MonoBehaviour[] { ui.ShortcutUIPrefab, ui.DualWindowUIPrefab, ui.BackpackUIPrefab, ui.AvatarUIPrefab, ui.SpellbookUIPrefab, ui.StackSplitUIPrefab })
+        {
+            prefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
+        }
+    }
+
+    static SpellFamily family(string name, Transform prefabs)
+    {
+        SpellFamily family = part<SpellFamily>(name + "Magic", prefabs);
+        family.PrefabId = family.name;
+        return family;
+    }
+
+    static DualWindowUI dualWindow(Transform prototypes)
+    {
+        DualWindowUI window = panel<DualWindowUI>("DualWindowUI", prototypes);
+        window.TabStrip = part<DualWindowTabStrip>("Tabs", window.transform);
+        window.TabStrip.Tabs = new List<UITab>
+        {
+            tab(DualWindowUI.PageId.BackpackUI, window.TabStrip.transform, 3f),
+            tab(DualWindowUI.PageId.BagUI, window.TabStrip.transform, 4.5f),
+            tab(DualWindowUI.PageId.SpellbookUI, window.TabStrip.transform, 6f),
+        };
+        return window;
+    }
+
+    static UITab tab(DualWindowUI.PageId pageId, Transform strip, float x)
+    {
+        UITab tab = part<UITab>("Tab" + pageId, strip, x, 4.4f);
+        tab.PageId = pageId;
+        tab.Image = sprite("Image", tab.transform, 0f, 0f, 1.2f, 0.8f);
+        button("Button", tab.transform, 0f, 0f, tab, "OnPress");
+        return tab;
+    }
+
+    /// <summary>
+    /// Twelve slots of backpack or bag in four columns, a trash slot below, and the two transfer
+    /// slots that the backpack lays over the tabs.
+    /// </summary>
+    static BackpackUI backpack(Transform prototypes)
+    {
+        BackpackUI backpack = panel<BackpackUI>("BackpackUI", prototypes);
+        backpack.BackgroundImage = sprite("Background", backpack.transform, 0f, 0f, 8f, 8f);
+        backpack.GridBackpack = grid<InventoryGrid>("GridBackpack", backpack.transform, 0f, 0.5f, 12, 4);
+        backpack.GridBag = grid<InventoryGrid>("GridBag", backpack.transform, 0f, 0.5f, 12, 4);
+        backpack.GridTrash = grid<InventoryGrid>("GridTrash", backpack.transform, 0f, -3f, 1, 1);
+        backpack.GridTransferGeneral01 = grid<InventoryGrid>("GridTransferGeneral01", backpack.transform, 0f, 0f, 1, 1);
+        backpack.GridTransferGeneral02 = grid<InventoryGrid>("GridTransferGeneral02", backpack.transform, 0f, 0f, 1, 1);
+        backpack.ColorGeneral02 = new Color(0.8f, 0.7f, 0.5f, 1f);
+        return backpack;
+    }
+
+    /// <summary>
+    /// The equipment slots round the paper doll, the rank above, and the stats below: spell
+    /// points, the three attributes and the combat strip.
+    /// </summary>
+    static AvatarUI avatar(Transform prototypes)
+    {
+        AvatarUI avatar = panel<AvatarUI>("AvatarUI", prototypes);
+        avatar.BackgroundImage = sprite("Background", avatar.transform, 0f, 0f, 8f, 9f);
+        avatar.AvatarTexturePlane = part<Transform>("AvatarTexturePlane", avatar.transform, 0f, 2f);
+        avatar.GridHead = grid<InventoryGrid>("GridHead", avatar.transform, 0f, 3.8f, 1, 1);
+        avatar.GridNeck = grid<InventoryGrid>("GridNeck", avatar.transform, 1.5f, 3.8f, 1, 1);
+        avatar.GridHandWeapon = grid<InventoryGrid>("GridHandWeapon", avatar.transform, -1.5f, 2.4f, 1, 1);
+        avatar.GridBody = grid<InventoryGrid>("GridBody", avatar.transform, 0f, 2.4f, 1, 1);
+        avatar.GridHandArmor = grid<InventoryGrid>("GridHandArmor", avatar.transform, 1.5f, 2.4f, 1, 1);
+        avatar.GridFeet = grid<InventoryGrid>("GridFeet", avatar.transform, 0f, 1f, 1, 1);
+        avatar.GridFinger = grid<InventoryGrid>("GridFinger", avatar.transform, 1.5f, 1f, 1, 1);
+        avatar.ExperienceUI = part<ExperienceUI>("ExperienceUI", avatar.transform, -3f, 4f);
+        avatar.ExperienceUI.TextRank = part<SpriteTextEx>("TextRank", avatar.ExperienceUI.transform);
+        avatar.ExperienceUI.LocRank = BootScene.NewText("LocRank", prototypes, "Rank {Value}");
+
+        StatsUI stats = part<StatsUI>("StatsUI", avatar.transform, 0f, -2f);
+        avatar.StatsUI = stats;
+        stats.SpellPointsUI = part<SpellPointsUI>("SpellPointsUI", stats.transform, 0f, 1f);
+        stats.SpellPointsUI.TextSpellPoints = part<SpriteTextEx>("TextSpellPoints", stats.SpellPointsUI.transform);
+        stats.SpellPointsUI.LocSpellPoints = BootScene.NewText("LocSpellPoints", prototypes, "Spell points: {Value}");
+        stats.AttributeSummaryUI = part<AttributeSummaryUI>("AttributeSummaryUI", stats.transform, 0f, 0f);
+        stats.AttributeSummaryUI.TextPower = part<SpriteTextEx>("TextPower", stats.AttributeSummaryUI.transform, -1.5f, 0f);
+        stats.AttributeSummaryUI.TextFinesse = part<SpriteTextEx>("TextFinesse", stats.AttributeSummaryUI.transform, 0f, 0f);
+        stats.AttributeSummaryUI.TextStamina = part<SpriteTextEx>("TextStamina", stats.AttributeSummaryUI.transform, 1.5f, 0f);
+        stats.AttributeSummaryUI.ButtonAttributes = button("ButtonAttributes", stats.AttributeSummaryUI.transform, 0f, 0f, null, null);
+        stats.CombatStripLocation = part<Transform>("CombatStripLocation", stats.transform, 0f, -1.2f);
+        stats.CombatStripPrefab = part<CombatStrip>("CombatStrip", prototypes);
+        stats.CombatStripPrefab.AttackImage = sprite("AttackImage", stats.CombatStripPrefab.transform, -1.5f, 0f, 0.6f, 0.6f);
+        stats.CombatStripPrefab.TextAttack = part<SpriteTextEx>("TextAttack", stats.CombatStripPrefab.transform, -1f, 0f);
+        stats.CombatStripPrefab.TextDefense = part<SpriteTextEx>("TextDefense", stats.CombatStripPrefab.transform, 0.5f, 0f);
+        stats.CombatStripPrefab.TextHealth = part<SpriteTextEx>("TextHealth", stats.CombatStripPrefab.transform, 2f, 0f);
+        return avatar;
+    }
+
+    /// <summary>
+    /// Two pages side by side, a bookmark for each magic family along the top (shown once a spell
+    /// of the family is owned), and page turns in the bottom corners.
+    /// </summary>
+    static SpellbookUI spellbook(Transform prototypes)
+    {
+        SpellbookUI book = panel<SpellbookUI>("SpellbookUI", prototypes);
+        book.Cover = sprite("Cover", book.transform, 0f, 0f, 16f, 9.6f);
+        book.LeftPage = page("LeftPage", book.transform, -3.8f);
+        book.RightPage = page("RightPage", book.transform, 3.8f);
+        button("ButtonPreviousPage", book.transform, -7.5f, -4.2f, book, "OnPreviousPage");
+        button("ButtonNextPage", book.transform, 7.5f, -4.2f, book, "OnNextPage");
+
+        CombatManager combat = CombatManager.Instance;
+        SpellFamily[] families = { combat.FireMagicFamilyPrefab, combat.WaterMagicFamilyPrefab, combat.ElectricMagicFamilyPrefab, combat.EarthMagicFamilyPrefab, combat.NatureMagicFamilyPrefab, combat.CosmicMagicFamilyPrefab };
+        string[] methods = { "OnBookmarkFire", "OnBookmarkIce", "OnBookmarkSky", "OnBookmarkEarth", "OnBookmarkNature", "OnBookmarkCosmic" };
+        book.SpellBookmarks = new List<SpellbookUI.SpellBookmark>();
+        for (int i = 0; i < families.Length; i++)
+        {
+            BookUIBookmark bookmark = part<BookUIBookmark>("Bookmark" + families[i].name, book.transform, -5f + 2f * i, 4.6f);
+            bookmark.gameObject.SetActive(false);
+            button("Button", bookmark.transform, 0f, 0f, book, methods[i]);
+            book.SpellBookmarks.Add(new SpellbookUI.SpellBookmark { SpellFamily = families[i], Bookmark = bookmark });
+        }
+        return book;
+    }
+
+    static SpellbookPage page(string name, Transform book, float x)
+    {
+        SpellbookPage page = part<SpellbookPage>(name, book, x, 0f);
+        page.TextName = part<SpriteTextEx>("TextName", page.transform, 0f, 3f);
+        page.NewSpellEffect = part<Transform>("NewSpellEffect", page.transform).gameObject;
+        page.DragImage = sprite("DragImage", page.transform, 0f, 1f, 1f, 1f);
+        return page;
+    }
+
+    /// <summary>
+    /// The dialog 5 by 3 with the count between its down and up buttons, the value below it, and
+    /// OK and Cancel at the bottom; behind it a blocker over the whole screen, in front of it one
+    /// that stops its buttons while it fades.
+    /// </summary>
+    static StackSplitUI stackSplit(Transform prototypes)
+    {
+        StackSplitUI dialog = panel<StackSplitUI>("StackSplitUI", prototypes);
+        dialog.BackgroundInputBlocker = button("BackgroundInputBlocker", dialog.transform, 0f, 0f, null, null, 40f, 40f, 1f);
+        dialog.ForegroundInputBlocker = button("ForegroundInputBlocker", dialog.transform, 0f, 0f, null, null, 5f, 3f, -1f);
+        dialog.Background = sprite("Background", dialog.transform, 0f, 0f, 5f, 3f);
+        dialog.ButtonOk = button("ButtonOk", dialog.transform, -1.2f, -1f, dialog, "OnOk");
+        dialog.ButtonCancel = button("ButtonCancel", dialog.transform, 1.2f, -1f, dialog, "OnCancel");
+        dialog.ButtonValueDown = button("ButtonValueDown", dialog.transform, -1.5f, 0.8f, null, null);
+        dialog.ButtonValueUp = button("ButtonValueUp", dialog.transform, 1.5f, 0.8f, null, null);
+        dialog.CountText = part<SpriteTextEx>("CountText", dialog.transform, 0f, 0.8f);
+        dialog.ValueText = part<SpriteTextEx>("ValueText", dialog.transform, 0f, 0f);
+        dialog.IconValueGold = sprite("IconValueGold", dialog.transform, -0.8f, 0f, 0.5f, 0.5f);
+        dialog.IconValueExperience = sprite("IconValueExperience", dialog.transform, -0.8f, 0f, 0.5f, 0.5f);
+        dialog.ActorPosition = part<Transform>("ActorPosition", dialog.transform, -2f, 0.8f);
+        return dialog;
+    }
+
+    /// <summary>
+    /// A grid of count slots 1 by 1, kSlotSpacing apart in rows of columns, centred on x, y; each
+    /// with its background, its highlight and in-use images (hidden) and its value text.
+    /// </summary>
+    static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
+    {
+        T grid = part<T>(name, parent, x, y);
+        int rows = (count + columns - 1) / columns;
+        for (int i = 0; i < count; i++)
+        {
+            InventorySlot slot = part<InventorySlot>("Slot" + i, grid.transform, ((i % columns) - (columns - 1) * 0.5f) * kSlotSpacing, ((rows - 1) * 0.5f - i / columns) * kSlotSpacing);
+            slot.Background = sprite("Background", slot.transform, 0f, 0f, 1f, 1f);
+            slot.HighlightImage = part<Transform>("Highlight", slot.transform).gameObject;
+            slot.HighlightImage.SetActive(false);
+            slot.UsingImage = part<Transform>("Using", slot.transform).gameObject;
+            slot.UsingImage.SetActive(false);
+            slot.TextValue = part<SpriteTextEx>("TextValue", slot.transform, 0f, -0.4f);
+        }
+        return grid;
+    }
+
+    /// <summary>
+    /// A panel prefab, inactive until shown.
+    /// </summary>
+    static T panel<T>(string name, Transform prototypes) where T : Component
+    {
+        T panel = part<T>(name, prototypes);
+        panel.gameObject.SetActive(false);
+        return panel;
+    }
+
+    static PackedSpriteEx sprite(string name, Transform parent, float x, float y, float width, float height)
+    {
+        PackedSpriteEx sprite = part<PackedSpriteEx>(name, parent, x, y);
+        sprite.width = width;
+        sprite.height = height;
+        return sprite;
+    }
+
+    /// <summary>
+    /// A button, 1 by 1 unless sized, that invokes the script's method when tapped; z puts it
+    /// behind (positive) or in front of (negative) its parent.
+    /// </summary>
+    static UIButtonEx button(string name, Transform parent, float x, float y, MonoBehaviour script, string method, float width = 1f, float height = 1f, float z = 0f)
+    {
+        UIButtonEx button = part<UIButtonEx>(name, parent, x, y);
+        button.transform.localPosition = new Vector3(x, y, z);
+        button.width = width;
+        button.height = height;
+        button.scriptWithMethodToInvoke = script;
+        button.methodToInvoke = method;
+        return button;
+    }
+
+    static T part<T>(string name, Transform parent, float x = 0f, float y = 0f) where T : Component
+    {
+        GameObject gameObject = new GameObject(name);
+        gameObject.transform.SetParent(parent, false);
+        gameObject.transform.localPosition = new Vector3(x, y, 0f);
+        return (typeof(T) == typeof(Transform)) ? (T)(Component)gameObject.transform : gameObject.AddComponent<T>();
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// Keeps one menu made from each menu prefab and the stack of open menus.
+/// </summary>
+public class ContextMenuManager : MonoBehaviour
+{
+    private Dictionary<ContextMenu, ContextMenu> m_menusByPrefab = new Dictionary<ContextMenu, ContextMenu>();
+    private List<ContextMenu> m_stack = new List<ContextMenu>();
+
+    /// <summary>
+    /// Null when no map's UI is up.
+    /// </summary>
+    public static ContextMenuManager Instance
+    {
+        get { return (GameLogicUI.Instance != null) ? GameLogicUI.Instance.ContextMenuManager : null; }
+    }
+
+    /// <summary>
+    /// Makes the prefab's menu, hidden, unless it is made already.
+    /// </summary>
+    public void AddMenu(ContextMenu prefab)
+    {
+        if (prefab == null)
+        {
+            Debug.LogError("No context menu prefab to add");
+            return;
+        }
+        if (!m_menusByPrefab.ContainsKey(prefab))
+        {
+            ContextMenu menu = PrefabSystem.InstanceSystem(prefab, gameObject);
+            menu.gameObject.SetActive(false);
+            m_menusByPrefab.Add(prefab, menu);
+        }
+    }
+
+    /// <summary>
+    /// Opens the prefab's menu with the context on top of the stack; null when it can't be made.
+    /// </summary>
+    public ContextMenu PushMenu(ContextMenu prefab, ContextMenu.Context context)
+    {
+        AddMenu(prefab);
+        ContextMenu menu;
+        if (prefab == null || !m_menusByPrefab.TryGetValue(prefab, out menu))
+        {
+            return null;
+        }
+        menu.Open(context);
+        m_stack.Add(menu);
+        return menu;
+    }
+
+    /// <summary>
+    /// Closes every open menu, the last opened first.
+    /// </summary>
+    public void CancelStack()
+    {
+        while (m_stack.Count > 0)
+        {
+            ContextMenu menu = m_stack[m_stack.Count - 1];
+            m_stack.RemoveAt(m_stack.Count - 1);
+            menu.Close();
+        }
+    }
+}

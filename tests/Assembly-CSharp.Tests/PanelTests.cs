@@ -1,0 +1,256 @@
+using System.Linq;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+public class PanelTests
+{
+    static Transform s_prefabs;
+
+    /// <summary>
+    /// A new gauntlet's first level with the host's player and UI, its panels' tips already done,
+    /// after the frame that binds the shortcut bar.
+    /// </summary>
+    static Player start()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        s_prefabs = new GameObject("TestPrefabs").transform;
+        s_prefabs.gameObject.SetActive(false);
+        foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats })
+            Tutorial.Instance.Complete(id, true);
+        Boot.Frames(1);
+        return Player.GetPlayer(Player.Index.One);
+    }
+
+    static T item<T>(string name, Inventory inventory, int slot, SpellFamily family = null) where T : Item
+    {
+        T prefab = new GameObject(name).AddComponent<T>();
+        prefab.transform.SetParent(s_prefabs, false);
+        prefab.GoldValue = 10;
+        if (family != null)
+        {
+            (prefab as Spell).ExecuteSkillPrototype = new GameObject(name + "Skill").AddComponent<SkillPrototype>();
+            (prefab as Spell).ExecuteSkillPrototype.FamilyPrefab = family;
+        }
+        T actor = (T)Player.GetPlayer(Player.Index.One).Map.CreateActor(new ActorSpec(prefab));
+        actor.ChangeInventoryLocation(new InventoryLocation(inventory, slot));
+        return actor;
+    }
+
+    static Vector3 screen(Component component)
+    {
+        return CameraManager.Instance.UICamera.WorldToScreenPoint(component.transform.position);
+    }
+
+    static void tap(Component component)
+    {
+        Input.Press(screen(component));
+        Boot.Frames(1);
+        Input.Release(screen(component));
+        Boot.Frames(1);
+    }
+
+    static void drag(Component from, Component to)
+    {
+        Input.Press(screen(from));
+        Boot.Frames(1);
+        Input.Press(screen(to));
+        Boot.Frames(1);
+        Input.Release(screen(to));
+        Boot.Frames(1);
+    }
+
+    static void key(KeyCode key, int frames)
+    {
+        Input.PressKey(key);
+        Boot.Frames(frames);
+    }
+
+    [Fact]
+    public void TheBackpackShowsTheGeneralInventoriesHighlightsAnItemAndMovesADraggedItem()
+    {
+        Player player = start();
+        Inventory general1 = player.GetInventoryById(Inventory.Id.General1);
+        Inventory general2 = player.GetInventoryById(Inventory.Id.General2);
+        Inventory trash = player.GetInventoryById(Inventory.Id.Trash);
+        Item potion = item<Item>("Potion", general1, 2);
+        item<Item>("Scroll", general2, 5);
+
+        key(KeyCode.I, 1);
+        BackpackUI backpack = BackpackUI.Instance;
+        InventorySlot potionSlot = backpack.GridBackpack.GetInventorySlot(2);
+        Assert.Same(general1, backpack.GridBackpack.BoundInventory);
+        Assert.Same(potion, potionSlot.GetBoundActor());
+        Assert.True(potion.gameObject.activeSelf);
+        Assert.Same(trash, backpack.GridTrash.BoundInventory);
+
+        // The bag's tab turns the backpack's side to the bag.
+        tap(DualWindowUI.Instance.GetTabByPageId(DualWindowUI.PageId.BagUI));
+        Assert.Same(general2, backpack.GridBag.BoundInventory);
+        Assert.Null(general1.InventoryGrid);
+        Assert.False(potion.gameObject.activeSelf);
+
+        // Highlighting an item of the backpack turns back to it.
+        backpack.HighlightActor(potion);
+        Assert.Same(general1, backpack.GridBackpack.BoundInventory);
+        Assert.True(potionSlot.HighlightImage.activeSelf);
+
+        drag(potionSlot, backpack.GridTrash.GetInventorySlot(0));
+        Assert.Same(trash, potion.InventoryLocation.Inventory);
+        Assert.Null(general1.GetActor(2));
+        Assert.Null(potionSlot.GetBoundActor());
+        Assert.Same(potion, backpack.GridTrash.GetInventorySlot(0).GetBoundActor());
+
+        key(KeyCode.Escape, 1);
+        Assert.False(backpack.gameObject.activeSelf);
+        Assert.Null(trash.InventoryGrid);
+    }
+
+    [Fact]
+    public void ABackpackShownForNoPlayerIsLeftUnboundWithAnError()
+    {
+        Player player = start();
+        BackpackUI backpack = BackpackUI.Instance;
+        backpack.ShowPanel(null, player.GetInventoryById(Inventory.Id.General1), true);
+        Assert.Null(backpack.GridBackpack.BoundInventory);
+        Assert.True(backpack.IsShown());
+    }
+
+    [Fact]
+    public void TheCharacterPanelShowsTheEquipmentAndItsStatsFollowWhatIsPutOn()
+    {
+        Player player = start();
+        Equipment armour = item<Equipment>("Armour", player.GetInventoryById(Inventory.Id.General1), 0);
+        armour.Properties.SetFloat(Property.DefenseBonusOfRank, 0.5f);
+
+        key(KeyCode.I, 1);
+        AvatarUI avatar = AvatarUI.Instance;
+        CombatStrip strip = avatar.StatsUI.CombatStrip;
+        Assert.Same(player.GetInventoryById(Inventory.Id.Body), avatar.GridBody.BoundInventory);
+        string defense = strip.TextDefense.Text;
+        Assert.Equal(player.Properties.GetFloat(Property.Defense).ToFloatDisplayString(), defense);
+        Assert.Equal("100/" + player.Properties.GetFloat(Property.HealthMax).ToFloatDisplayString(), strip.TextHealth.Text);
+
+        drag(BackpackUI.Instance.GridBackpack.GetInventorySlot(0), avatar.GridBody.GetInventorySlot(0));
+        Assert.True(armour.IsEquipped);
+        Assert.Same(armour, avatar.GridBody.GetInventorySlot(0).GetBoundActor());
+        Assert.NotEqual(defense, strip.TextDefense.Text);
+        Assert.Equal(player.Properties.GetFloat(Property.Defense).ToFloatDisplayString(), strip.TextDefense.Text);
+    }
+
+    [Fact]
+    public void TheSpellbookHasAPagePerSpellInOrderTurnsToABookmarksFamilyAndEquipsANewSpellToTheFirstFreeShortcut()
+    {
+        Player player = start();
+        CombatManager combat = CombatManager.Instance;
+        Inventory general1 = player.GetInventoryById(Inventory.Id.General1);
+        Inventory shortcut = player.GetInventoryById(Inventory.Id.Shortcut);
+        Spell blaze = item<Spell>("Blaze", general1, 0, combat.FireMagicFamilyPrefab);
+        Spell quake = item<Spell>("Quake", general1, 1, combat.EarthMagicFamilyPrefab);
+        Spell spark = item<Spell>("Spark", general1, 2, combat.ElectricMagicFamilyPrefab);
+        Spell ember = item<Spell>("Ember", shortcut, 0, combat.FireMagicFamilyPrefab);
+
+        key(KeyCode.B, 20);
+        SpellbookUI book = SpellbookUI.Instance;
+        Assert.Equal(4, book.NumPages);
+        Assert.Same(blaze, ((SpellbookPage)book.LeftPage).Spell);
+        Assert.Same(ember, ((SpellbookPage)book.RightPage).Spell);
+        Assert.Equal(new[] { true, false, true, true, false, false }, book.SpellBookmarks.Select(mark => mark.Bookmark.gameObject.activeSelf));
+
+        tap(book.SpellBookmarks[3].Bookmark);
+        Assert.Equal(2, book.CurrentLeftPageIndex);
+        Assert.Same(spark, ((SpellbookPage)book.LeftPage).Spell);
+        Assert.Same(quake, ((SpellbookPage)book.RightPage).Spell);
+        key(KeyCode.Escape, 20);
+        Assert.False(book.gameObject.activeSelf);
+
+        Spell frost = item<Spell>("Frost", general1, 3, combat.WaterMagicFamilyPrefab);
+        book.OpenSpellbook(player, new DualWindowUI.Settings(), frost, true);
+        Boot.Frames(20);
+        Assert.Same(frost, ((SpellbookPage)book.LeftPage).Spell);
+        Assert.True(((SpellbookPage)book.LeftPage).NewSpellEffect.activeSelf);
+        Boot.Frames(61);
+        Assert.Equal(1, frost.InventoryLocation.Slot);
+        Assert.Same(shortcut, frost.InventoryLocation.Inventory);
+        Assert.True(frost.IsEquipped);
+        Assert.False(ember.IsEquipped);
+        Assert.False(((SpellbookPage)book.LeftPage).DragImage.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ANewSpellStaysPutWhenTheShortcutBarIsFull()
+    {
+        Player player = start();
+        Inventory shortcut = player.GetInventoryById(Inventory.Id.Shortcut);
+        for (int i = 0; i < 4; i++)
+            item<Item>("Potion" + i, shortcut, i);
+        Spell frost = item<Spell>("Frost", player.GetInventoryById(Inventory.Id.General1), 0, CombatManager.Instance.WaterMagicFamilyPrefab);
+
+        SpellbookUI.Instance.OpenSpellbook(player, new DualWindowUI.Settings(), frost, true);
+        Boot.Frames(90);
+        Assert.Equal(Inventory.Id.General1, frost.InventoryLocation.Inventory.Prototype.Id);
+        Assert.False(frost.IsEquipped);
+    }
+
+    [Fact]
+    public void TheStackSplitDialogKeepsTheQuantityWithinItsLimitsAndCallsBackWithIt()
+    {
+        Player player = start();
+        Item gems = item<Item>("Gems", player.GetInventoryById(Inventory.Id.General1), 0);
+        gems.Properties.SetInt(Property.Quantity, 5);
+        int quantity = 0;
+        Item cancelled = null;
+        StackSplitUI.Settings settings = new StackSplitUI.Settings
+        {
+            Item = gems,
+            QuantityLimit = 3,
+            Context = StackSplitUI.ValueContext.Sell,
+            ScreenPosition = new Vector3(640f, 360f, 0f),
+            OkLabel = "Sell",
+            CancelLabel = "Keep",
+            OkCallback = (item, count, invLoc, param) => quantity = count,
+            CancelCallback = (item, param) => cancelled = item,
+        };
+        StackSplitUI dialog = StackSplitUI.Instance;
+
+        dialog.Show(settings);
+        // No initial quantity: the most the limit allows.
+        Assert.Equal("3", dialog.CountText.Text);
+        Assert.Equal("15", dialog.ValueText.Text);
+        tap(dialog.ButtonValueUp);
+        Assert.Equal("3", dialog.CountText.Text);
+        for (int i = 0; i < 3; i++)
+            tap(dialog.ButtonValueDown);
+        Assert.Equal("1", dialog.CountText.Text);
+        Assert.Equal("5", dialog.ValueText.Text);
+        tap(dialog.ButtonOk);
+        Assert.Equal(1, quantity);
+        Assert.False(dialog.gameObject.activeSelf);
+
+        dialog.Show(settings);
+        tap(dialog.ButtonCancel);
+        Assert.Same(gems, cancelled);
+        Assert.False(dialog.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APurchaseThePlayerCannotPayForLeavesTheStackSplitDialogOpen()
+    {
+        Player player = start();
+        Item gems = item<Item>("Gems", player.GetInventoryById(Inventory.Id.General1), 0);
+        bool bought = false;
+        StackSplitUI.Settings settings = new StackSplitUI.Settings
+        {
+            Item = gems,
+            Context = StackSplitUI.ValueContext.Buy,
+            OkLabel = "Buy",
+            CancelLabel = "Leave",
+            OkCallback = (item, count, invLoc, param) => bought = true,
+        };
+        StackSplitUI.Instance.Show(settings);
+        StackSplitUI.Instance.OnOk();
+        Assert.False(bought);
+        Assert.True(StackSplitUI.Instance.gameObject.activeSelf);
+    }
+}
