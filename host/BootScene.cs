@@ -59,6 +59,10 @@ public static class BootScene
         director.FontManagerPrefab.FontLargePrefab = NewFont("FontLarge", prefabs);
         director.FontManagerPrefab.FontDebugPrefab = NewFont("FontDebug", prefabs);
         director.BugUIPrefab = NewBugUI(prefabs);
+        director.CinematicManagerPrefab = NewObject<CinematicManager>("CinematicManager", prefabs);
+        director.CinematicManagerPrefab.TextContinue = NewObject<SpriteTextEx>("TextContinue", director.CinematicManagerPrefab.transform);
+        director.CinematicManagerPrefab.InputBlocker = NewObject<UIButtonEx>("InputBlocker", director.CinematicManagerPrefab.transform);
+        director.GameOverUIPrefab = NewGameOverUI(prefabs);
         director.MessageBoxPrefab = NewObject<MessageBox>("MessageBox", prefabs);
         director.MessageBoxPrefab.Text = NewObject<SpriteTextEx>("Text", director.MessageBoxPrefab.transform);
         director.MessageBoxPrefab.Text.maxWidth = 20f;
@@ -73,6 +77,8 @@ public static class BootScene
         director.CameraManager.MainCamera.cullingMask = 1 << (int)Render.Layer.Default;
         director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
         director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
+        director.CameraManager.UIPostCamera = NewCamera("UI Post Camera", director.CameraManager, Render.Layer.UI);
+        director.CameraManager.CinematicCamera = NewCamera("Cinematic Camera", director.CameraManager, Render.Layer.Cinematic);
         director.CameraManager.MainCamera.transform.SetParent(director.CameraManager.transform, false);
         director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
         director.gameObject.SetActive(true);
@@ -142,6 +148,32 @@ public static class BootScene
         bugUI.FeedbackReminders = NewObject<AutoLocalizedTextSet>("FeedbackReminders", prefabs);
         bugUI.FeedbackReminders.Set = new List<LocalizedText> { NewText("FeedbackReminder", prefabs, "Found a bug or have an idea? Tell us.") };
         return bugUI;
+    }
+
+    /// <summary>
+    /// A camera that is off until something takes a reference to it (CameraExtensions.AddRef).
+    /// </summary>
+    static Camera NewCamera(string name, CameraManager cameras, Render.Layer layer)
+    {
+        Camera camera = new GameObject(name, typeof(Camera)).GetComponent<Camera>();
+        camera.cullingMask = 1 << (int)layer;
+        camera.enabled = false;
+        camera.transform.SetParent(cameras.transform, false);
+        return camera;
+    }
+
+    /// <summary>
+    /// The game-over screen, hidden until opened, with a label for each part of the eulogy.
+    /// </summary>
+    static GameOverUI NewGameOverUI(Transform prefabs)
+    {
+        GameOverUI gameOver = NewObject<GameOverUI>("GameOverUI", prefabs);
+        gameOver.gameObject.SetActive(false);
+        gameOver.TextPlayerName = NewObject<SpriteTextEx>("TextPlayerName", gameOver.transform);
+        gameOver.TextRank = NewObject<SpriteTextEx>("TextRank", gameOver.transform);
+        gameOver.TextKillerName = NewObject<SpriteTextEx>("TextKillerName", gameOver.transform);
+        gameOver.TextLocation = NewObject<SpriteTextEx>("TextLocation", gameOver.transform);
+        return gameOver;
     }
 
     /// <summary>

@@ -13,6 +13,8 @@ public class Director : MonoBehaviour
     public InputManager InputManagerPrefab;
     public FontManager FontManagerPrefab;
     public BugUI BugUIPrefab;
+    public CinematicManager CinematicManagerPrefab;
+    public GameOverUI GameOverUIPrefab;
     /// <summary>
     /// MessageBox.Show makes a box from it for each message.
     /// </summary>
@@ -43,6 +45,8 @@ public class Director : MonoBehaviour
     public InputManager InputManager { get; private set; }
     public FontManager FontManager { get; private set; }
     public BugUI BugUI { get; private set; }
+    public CinematicManager CinematicManager { get; private set; }
+    public GameOverUI GameOverUI { get; private set; }
     public NoticeManager NoticeManager { get; private set; }
 
     /// <summary>
@@ -68,6 +72,8 @@ public class Director : MonoBehaviour
         InputManager = PrefabSystem.InstanceSystem(InputManagerPrefab, gameObject);
         FontManager = PrefabSystem.InstanceSystem(FontManagerPrefab, gameObject);
         BugUI = PrefabSystem.InstanceSystem(BugUIPrefab, gameObject);
+        CinematicManager = PrefabSystem.InstanceSystem(CinematicManagerPrefab, gameObject);
+        GameOverUI = PrefabSystem.InstanceSystem(GameOverUIPrefab, gameObject);
         NoticeManager = gameObject.AddComponent<NoticeManager>();
     }
 

@@ -332,6 +332,29 @@ public partial class Game : MonoBehaviour
     }
 
     /// <summary>
+    /// Ends the game in play and goes back to the title. With save it is first saved to its slot,
+    /// since the app's quit saves no game once at the title. Its player is destroyed and its slot
+    /// let go, so the next game saves to one of its own. The second flag is not used: its one
+    /// caller passes false and nothing shows what it is for.
+    /// </summary>
+    public void QuitToTitle(bool save, bool unused)
+    {
+        if (save && IsPlaying)
+        {
+            Save();
+        }
+        Player player = Player.GetPlayer(Player.Index.One);
+        if (player != null)
+        {
+            player.Destroy();
+        }
+        m_playing = false;
+        m_saveGame = null;
+        m_saveSlot = -1;
+        Debug.Log("Quit to the title");
+    }
+
+    /// <summary>
     /// Saves to this game's slot (the lowest free one the first time) through a temporary file,
     /// which replaces the old file only once it is complete. Maps not in play are copied from the
     /// previous save.

@@ -12,7 +12,10 @@ public class LocalizedText : MonoBehaviour
 
     public string Text;
 
-    public string Translate(TranslateFlag flags = TranslateFlag.None)
+    /// <summary>
+    /// Null flags are the same as none.
+    /// </summary>
+    public string Translate(TranslateFlag? flags = null)
     {
         return Text;
     }

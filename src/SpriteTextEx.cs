@@ -147,11 +147,11 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
     }
 
     /// <summary>
-    /// Clears the label and reveals text one character at a time, at charactersPerSecond, then
-    /// calls onComplete with the finished tween. A type-in already running is dropped without its
+    /// Clears the label and reveals text charactersPerFrame characters each frame, then calls
+    /// onComplete with the finished tween. A type-in already running is dropped without its
     /// callback.
     /// </summary>
-    public void StartTypeIn(string text, int charactersPerSecond, Tween.TweenCallback onComplete)
+    public void StartTypeIn(string text, int charactersPerFrame, Tween.TweenCallback onComplete)
     {
         if (m_typeInTweenId != Tween.IID.Invalid)
             TweenManager.Instance.Kill(ref m_typeInTweenId);
@@ -163,7 +163,7 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
         Tween.Settings settings = new Tween.Settings();
         settings.ValueStart = 0f;
         settings.ValueEnd = m_typeInText.Length;
-        settings.DurationInSeconds = charactersPerSecond > 0 ? m_typeInText.Length / (float)charactersPerSecond : 0f;
+        settings.DurationInSeconds = charactersPerFrame > 0 ? m_typeInText.Length * Time.deltaTime / charactersPerFrame : 0f;
         settings.OnUpdate = onTypeInUpdate;
         settings.OnComplete = onTypeInComplete;
         m_typeInTweenId = TweenManager.Instance.StartTween(settings);

@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+using Xunit;
+
+public class CinematicTests
+{
+    static Transform s_prefabs;
+
+    static Player start()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        s_prefabs = new GameObject("TestPrefabs").transform;
+        s_prefabs.gameObject.SetActive(false);
+        Boot.Frames(1);
+        return Player.GetPlayer(Player.Index.One);
+    }
+
+    static void tap()
+    {
+        Input.Press(new Vector2(10, 10));
+        Boot.Frames(1);
+        Input.Release(new Vector2(10, 10));
+        Boot.Frames(1);
+    }
+
+    /// <summary>
+    /// A slide for each list of lines; a null list is a dialog whose Lines are null.
+    /// </summary>
+    static Cinematic cinematic(params string[][] slideLines)
+    {
+        Cinematic cinematic = new GameObject("Cinematic").AddComponent<Cinematic>();
+        cinematic.transform.SetParent(s_prefabs, false);
+        cinematic.TextNarrative = new GameObject("Narrative").AddComponent<SpriteTextEx>();
+        cinematic.TextNarrative.transform.SetParent(cinematic.transform, false);
+        cinematic.Slides = new List<Slide>();
+        foreach (string[] lines in slideLines)
+        {
+            Slide slide = new GameObject("Slide").AddComponent<Slide>();
+            slide.transform.SetParent(cinematic.transform, false);
+            slide.Image = slide.gameObject.AddComponent<PackedSpriteEx>();
+            slide.DialogPrototype = slide.gameObject.AddComponent<DialogPrototype>();
+            slide.DialogPrototype.Lines = null;
+            if (lines != null)
+            {
+                slide.DialogPrototype.Lines = new List<LocalizedText>();
+                foreach (string line in lines)
+                    slide.DialogPrototype.Lines.Add(BootScene.NewText("Line", slide.transform, line));
+            }
+            cinematic.Slides.Add(slide);
+        }
+        return cinematic;
+    }
+
+    static Cinematic playing()
+    {
+        return CinematicManager.Instance.GetComponentInChildren<Cinematic>();
+    }
+
+    [Fact]
+    public void ACinematicHidesTheGameShowsEachSlideTypesItsLinesOnInputThenRestoresTheGameAndCallsBack()
+    {
+        start();
+        CameraManager cameras = CameraManager.Instance;
+        IFadable minimap = Hud.Instance.MinimapParent.GetChild(0).GetComponent<IFadable>();
+        string longLine = new string('x', 300);
+        Cinematic completed = null;
+        Assert.True(CinematicManager.Instance.Play(new Cinematic.Settings { Prefab = cinematic(new[] { "The war began.", longLine }, new[] { "It ended." }), OnComplete = (c, p) => completed = c }));
+        Cinematic running = playing();
+        Assert.False(CinematicManager.Instance.Play(new Cinematic.Settings { Prefab = running }));
+
+        Boot.Frames(60);
+        Assert.Equal(Color.black, cameras.UIPostCamera.GetComponentInChildren<PackedSpriteEx>().Color);
+        Assert.False(cameras.MainCamera.enabled);
+        Assert.True(cameras.CinematicCamera.enabled);
+        Assert.Equal(0f, minimap.FadableGetAlpha());
+        Assert.Equal((int)Render.Layer.Cinematic, running.Slides[0].gameObject.layer);
+
+        // The fade in and the slide's image fade, 2.1 s, then one character a frame.
+        Boot.Frames(126 + 6);
+        Assert.Equal(Color.clear, cameras.UIPostCamera.GetComponentInChildren<PackedSpriteEx>().Color);
+        Assert.Equal(1f, running.Slides[0].Image.FadableGetAlpha());
+        Assert.Equal("The war", running.TextNarrative.Text);
+        Boot.Frames(10);
+        Assert.Equal("The war began.", running.TextNarrative.Text);
+        Assert.True(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
+
+        // The next line starts typing; a tap shows it whole, and the next tap moves to the next slide.
+        tap();
+        Assert.Equal("", running.TextNarrative.Text);
+        tap();
+        Assert.Equal(longLine, running.TextNarrative.Text);
+        tap();
+        Boot.Frames(67 + 10);
+        Assert.False(running.Slides[0].gameObject.activeSelf);
+        Assert.Equal("It ended.", running.TextNarrative.Text);
+
+        // The last slide's fade out, then the fade to black and back.
+        tap();
+        Boot.Frames(66 + 60);
+        Assert.Null(completed);
+        Assert.Equal(Color.black, cameras.UIPostCamera.GetComponentInChildren<PackedSpriteEx>().Color);
+        Boot.Frames(60);
+        Assert.Same(running, completed);
+        Assert.True(running == null);
+        Assert.True(cameras.MainCamera.enabled);
+        Assert.False(cameras.CinematicCamera.enabled);
+        Assert.Equal(1f, minimap.FadableGetAlpha());
+    }
+
+    [Fact]
+    public void AGameOverCinematicOpensTheGameOverScreenAfterItsSlidesAndStopsWhenItCloses()
+    {
+        Player player = start();
+        Game.Instance.InductIntoHallOfFame(player, null);
+        Cinematic prefab = cinematic(new string[][] { null });
+        prefab.ShowGameOverAtEnd = true;
+        bool completed = false;
+        CinematicManager.Instance.Play(new Cinematic.Settings { Prefab = prefab, OnComplete = (c, p) => completed = true });
+
+        // A slide whose dialog has no lines waits for input like any other.
+        Boot.Frames(60 + 60 + 67 + 2);
+        Assert.True(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
+        GameOverUI gameOver = GameOverUI.Instance;
+        Assert.False(gameOver.gameObject.activeSelf);
+        tap();
+        Boot.Frames(67);
+        Assert.True(gameOver.gameObject.activeSelf);
+        Assert.Equal(player.TranslateDisplayName(), gameOver.TextPlayerName.Text);
+
+        Boot.Frames(300);
+        Assert.False(completed);
+        tap();
+        Assert.False(gameOver.gameObject.activeSelf);
+        Boot.Frames(120);
+        Assert.True(completed);
+    }
+
+    [Fact]
+    public void ACinematicPlayerPlaysItsCinematicWithMusicAndQuitsToTheTitleWhenItEnds()
+    {
+        Player player = start();
+        CinematicPlayer cinematicPlayer = new GameObject("CinematicPlayer").AddComponent<CinematicPlayer>();
+        cinematicPlayer.CinematicPrefab = cinematic();
+        cinematicPlayer.MusicPrefab = new AudioClip { name = "Theme", length = 100f };
+        Boot.Frames(2);
+        AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
+        Assert.Same(cinematicPlayer.MusicPrefab, music.clip);
+        Assert.True(music.isPlaying);
+        Assert.NotNull(playing());
+
+        Boot.Frames(240);
+        Assert.Null(playing());
+        Assert.False(Game.IsPlaying);
+        Assert.True(player == null);
+    }
+}
