@@ -294,6 +294,7 @@ public class ActionManager : MonoBehaviour
     private void beginTurn(Map map)
     {
         CurrentTurn++;
+        GameStats.Instance.TurnsTaken++;
         m_turnInProgress = true;
         m_turnActors.Clear();
         m_turnActors.AddRange(map.Actors);

@@ -1,8 +1,9 @@
 public partial class Actor
 {
     /// <summary>
-    /// Tells of a death Kill brought: the player's goes to the achievements and the hall of fame;
-    /// a kill by the player goes to the achievements with the victim's prefab; and when the last of
+    /// Tells of a death Kill brought: the player's is counted and goes to the achievements and the
+    /// hall of fame; a kill by the player is counted and goes to the achievements with the victim's
+    /// prefab; and when the last of
     /// the player's foes on the map falls, the map's enemies-killed award is given.
     /// </summary>
     private void reportDeath(Actor killer)
@@ -11,6 +12,7 @@ public partial class Actor
         Player player = this as Player;
         if (player != null)
         {
+            GameStats.Instance.NumDeaths++;
             if (achievements != null)
             {
                 achievements.OnPlayerDeath(player);
@@ -18,9 +20,13 @@ public partial class Actor
             Game.Instance.InductIntoHallOfFame(player, killer);
             return;
         }
-        if (achievements != null && killer is Player)
+        if (killer is Player)
         {
-            achievements.OnKill(ParentPrefab);
+            GameStats.Instance.EnemiesKilled++;
+            if (achievements != null)
+            {
+                achievements.OnKill(ParentPrefab);
+            }
         }
 
         player = Player.GetPlayer(Player.Index.One);

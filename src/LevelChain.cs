@@ -132,14 +132,18 @@ public class LevelChain : ArchivePrefabComponent
 
     /// <summary>
     /// The first visit to a level makes the next one in the chain, so its way down leads somewhere;
-    /// the first visit to a dungeon chain counts it as entered.
+    /// the first visit to a chain counts it as entered.
     /// </summary>
     public void OnVisited(Level level)
     {
-        // Reaching a dungeon chain's first level counts the chain as entered.
-        if (level.LevelChainIndex == 0 && level.Prototype != null && level.Prototype.IsDungeon)
+        // Reaching a chain's first level counts the chain as entered.
+        if (level.LevelChainIndex == 0)
         {
-            GameStats.Instance.DungeonLevelChainsEntered++;
+            GameStats.Instance.LevelChainsEntered++;
+            if (level.Prototype != null && level.Prototype.IsDungeon)
+            {
+                GameStats.Instance.DungeonLevelChainsEntered++;
+            }
         }
         int nextIndex = level.LevelChainIndex + 1;
         if (nextIndex < Depth && nextIndex == NumInstancedLevels)

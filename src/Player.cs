@@ -205,11 +205,15 @@ public partial class Player : Actor
     }
 
     /// <summary>
-    /// Health falling in a dungeon may bring up the heal tip.
+    /// Gold gained is counted; health falling in a dungeon may bring up the heal tip.
     /// </summary>
     public override void OnPropertyChanged(PropertyChange change)
     {
         base.OnPropertyChanged(change);
+        if (change.PropertyDef.Enum == Property.Gold && change.Value.Int > change.ValuePrev.Int)
+        {
+            GameStats.Instance.GoldAcquired += change.Value.Int - change.ValuePrev.Int;
+        }
         DungeonManager dungeon = DungeonManager.Instance;
         if (dungeon != null && change.PropertyDef.Enum == Property.Health && change.Value.Float < change.ValuePrev.Float)
         {

@@ -3,7 +3,7 @@ namespace AssemblyCSharp
 	/// <summary>
 	/// Steps the actor one cell in Direction. Whether the step can be made is asked again when the
 	/// action starts, since the actions before it may have moved others into the way; a step that
-	/// can't be made is cancelled.
+	/// can't be made is cancelled. The player's steps are counted.
 	/// </summary>
 	public class ActionMove : TurnAction
 	{
@@ -50,6 +50,8 @@ namespace AssemblyCSharp
 			MapCoord coord = Actor.Coord + Map.DirectionToCoord(Direction);
 			Actor.OrientTo(coord);
 			Actor.ChangeLocation(coord, Actor.ChangeLocationFlag.None);
+			if (Actor == Player.GetPlayer(Player.Index.One))
+				GameStats.Instance.StepsTaken++;
 			return Status.Completed;
 		}
 	}

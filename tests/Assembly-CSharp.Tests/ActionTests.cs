@@ -98,6 +98,8 @@ public class ActionTests
         Assert.Equal(100f, strong.Properties.GetFloat(Property.Health));
         // Only the strong monster was left to bite back.
         Assert.Equal(95f, player.Properties.GetFloat(Property.Health));
+        Assert.Equal(1, GameStats.Instance.EnemiesKilled);
+        Assert.Equal(1, GameStats.Instance.TurnsTaken);
     }
 
     [Fact]
@@ -152,16 +154,23 @@ public class ActionTests
     }
 
     [Fact]
-    public void AUseACounterHitACeremonyAndADialogEachRunToTheirEnd()
+    public void AStepAUseACounterHitACeremonyAndADialogEachRunToTheirEnd()
     {
         Player player = start();
+        ActionManager actions = ActionManager.Instance;
+        Map.Direction way = System.Array.Find(new[] { Map.Direction.North, Map.Direction.East, Map.Direction.South, Map.Direction.West },
+            direction => player.Map.GetCell(player.Coord + Map.DirectionToCoord(direction)).IsOpen());
+        MapCoord step = player.Coord + Map.DirectionToCoord(way);
+        player.CommandStack.Push(actions.NewActionMove(player, way, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
+        Boot.Frames(2);
+        Assert.Equal(step, player.Coord);
+        Assert.Equal(1, GameStats.Instance.StepsTaken);
+
         Actor enemy = monster(player, 100f, withAI: false);
         Actor lever = new GameObject("Lever").AddComponent<Actor>();
         lever.gameObject.AddComponent<Usable>();
         lever.transform.SetParent(s_prefabs, false);
         lever = player.Map.CreateActorAtCoord(new ActorSpec(lever), openAround(player));
-        ActionManager actions = ActionManager.Instance;
-
         player.CommandStack.Push(actions.NewActionUse(player, lever.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
         player.CommandStack.Push(actions.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
         Boot.Frames(3);
