@@ -43,6 +43,8 @@ public static class BootScene
         director.LocalizationManagerPrefab.TimerFormatMS = NewText("TimerFormatMS", prefabs, "{Minutes}:{Seconds}");
         director.LocalizationManagerPrefab.TimerFormatHMS = NewText("TimerFormatHMS", prefabs, "{Hours}:{Minutes}:{Seconds}");
         director.LocalizationManagerPrefab.Close = NewText("Close", prefabs, "Close");
+        director.LocalizationManagerPrefab.Complete = NewText("Complete", prefabs, "Complete");
+        director.LocalizationManagerPrefab.Ready = NewText("Ready", prefabs, "Ready");
         director.UISoundManagerPrefab = NewObject<UISoundManager>("UISoundManager", prefabs);
         director.UISoundManagerPrefab.UISoundPrefab = NewObject<UISound>("UISound", prefabs);
         director.InputManagerPrefab = NewObject<InputManager>("InputManager", prefabs);
@@ -81,6 +83,8 @@ public static class BootScene
         director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
         director.CameraManager.UIPostCamera = NewCamera("UI Post Camera", director.CameraManager, Render.Layer.UI);
         director.CameraManager.CinematicCamera = NewCamera("Cinematic Camera", director.CameraManager, Render.Layer.Cinematic);
+        director.CameraManager.BuildCamera = NewCamera("Build Camera", director.CameraManager, Render.Layer.Build);
+        director.CameraManager.PortraitCamera = NewCamera("Portrait Camera", director.CameraManager, Render.Layer.Portrait);
         director.CameraManager.MainCamera.transform.SetParent(director.CameraManager.transform, false);
         director.CameraManager.UICamera.transform.SetParent(director.CameraManager.transform, false);
         // The tutorial's tips over the UI are placed by the UI post camera, which sees what the UI
@@ -111,6 +115,7 @@ public static class BootScene
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
+        TownData.Build(game, prefabs);
         foreach (AssemblyCSharp.GameSettings.Difficulty difficulty in new[] { AssemblyCSharp.GameSettings.Difficulty.Normal, AssemblyCSharp.GameSettings.Difficulty.Hard })
         {
             HallOfFame hall = NewObject<HallOfFame>("HallOfFame" + difficulty, game.transform);

@@ -203,7 +203,7 @@ public static class PanelData
     /// A grid of count slots 1 by 1, kSlotSpacing apart in rows of columns, centred on x, y; each
     /// with its background, its highlight and in-use images (hidden) and its value text.
     /// </summary>
-    static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
+    internal static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
     {
         T grid = part<T>(name, parent, x, y);
         int rows = (count + columns - 1) / columns;
@@ -223,14 +223,14 @@ public static class PanelData
     /// <summary>
     /// A panel prefab, inactive until shown.
     /// </summary>
-    static T panel<T>(string name, Transform prototypes) where T : Component
+    internal static T panel<T>(string name, Transform prototypes) where T : Component
     {
         T panel = part<T>(name, prototypes);
         panel.gameObject.SetActive(false);
         return panel;
     }
 
-    static PackedSpriteEx sprite(string name, Transform parent, float x, float y, float width, float height)
+    internal static PackedSpriteEx sprite(string name, Transform parent, float x, float y, float width, float height)
     {
         PackedSpriteEx sprite = part<PackedSpriteEx>(name, parent, x, y);
         sprite.width = width;
@@ -242,7 +242,7 @@ public static class PanelData
     /// A button, 1 by 1 unless sized, that invokes the script's method when tapped; z puts it
     /// behind (positive) or in front of (negative) its parent.
     /// </summary>
-    static UIButtonEx button(string name, Transform parent, float x, float y, MonoBehaviour script, string method, float width = 1f, float height = 1f, float z = 0f)
+    internal static UIButtonEx button(string name, Transform parent, float x, float y, MonoBehaviour script, string method, float width = 1f, float height = 1f, float z = 0f)
     {
         UIButtonEx button = part<UIButtonEx>(name, parent, x, y);
         button.transform.localPosition = new Vector3(x, y, z);
@@ -253,7 +253,7 @@ public static class PanelData
         return button;
     }
 
-    static T part<T>(string name, Transform parent, float x = 0f, float y = 0f) where T : Component
+    internal static T part<T>(string name, Transform parent, float x = 0f, float y = 0f) where T : Component
     {
         GameObject gameObject = new GameObject(name);
         gameObject.transform.SetParent(parent, false);

@@ -23,7 +23,7 @@ public static class Program
     {
         string mode = (args.Length > 0) ? args[0] : null;
         int slot = 0;
-        bool known = (mode == null && args.Length == 0) || (mode == "gauntlet" && args.Length == 1) ||
+        bool known = (mode == null && args.Length == 0) || ((mode == "gauntlet" || mode == "story") && args.Length == 1) ||
             (mode == "continue" && args.Length == 2 && int.TryParse(args[1], out slot));
         if (!known)
         {
@@ -34,9 +34,9 @@ public static class Program
         s_frames = 0;
         BootScene.Build();
         frames(1);
-        if (mode == "gauntlet")
+        if (mode == "gauntlet" || mode == "story")
         {
-            Game.Instance.NewGame(AssemblyCSharp.GameSettings.Mode.Gauntlet);
+            Game.Instance.NewGame((mode == "story") ? AssemblyCSharp.GameSettings.Mode.Story : AssemblyCSharp.GameSettings.Mode.Gauntlet);
             frames(1);
         }
         else if (mode == "continue" && !Game.Instance.Load(slot))

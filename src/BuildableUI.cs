@@ -301,7 +301,7 @@ public class BuildableUI : DualWindowPanel, IPrefabSystem
 
         int line = 0;
         propertyDef.Tooltip.AddTooltip(line, propertyDef, PropertyParam.Default,
-            PropertyParam.Default, properties, m_propertyTooltip);
+            PropertyParam.Default, properties, m_propertyTooltip, null, null);
     }
 
     /// <summary>

@@ -23,12 +23,15 @@ public class CameraManager : MonoBehaviour
     public Camera PaperDollCamera;
     public Camera PortraitCamera;
     public Tween.Ease DefaultEaseZoom = Tween.Ease.SineOut;
+    public Tween.Ease DefaultEaseMove = Tween.Ease.SineOut;
+    public Tween.Ease DefaultEaseFade = Tween.Ease.Linear;
 
     /// <summary>
     /// The size each zooming camera is heading for.
     /// </summary>
     private Dictionary<Camera, float> m_targetZooms = new Dictionary<Camera, float>();
     private Dictionary<Camera, Tween.IID> m_zoomTweens = new Dictionary<Camera, Tween.IID>();
+    private Dictionary<Camera, Tween.IID> m_moveTweens = new Dictionary<Camera, Tween.IID>();
 
     /// <summary>
     /// How far in front of its camera a fade sprite lies.
@@ -85,6 +88,39 @@ public class CameraManager : MonoBehaviour
             }
         };
         m_zoomTweens[camera] = TweenManager.Instance.StartTween(settings);
+    }
+
+    /// <summary>
+    /// Eases the camera to the world position, replacing a move already running on it; with
+    /// keepDepth only x and y move. The callback runs at the end, onUpdate at each step.
+    /// </summary>
+    public void MoveCamera(Camera camera, Vector3 position, bool keepDepth, float seconds, Tween.Ease ease, CameraCallback callback = null, object param = null, Tween.TweenCallback onUpdate = null)
+    {
+        Tween.IID running;
+        if (m_moveTweens.TryGetValue(camera, out running))
+        {
+            TweenManager.Instance.Kill(ref running);
+        }
+        if (keepDepth)
+        {
+            position.z = camera.transform.position.z;
+        }
+        PositionTween.PositionSettings settings = new PositionTween.PositionSettings();
+        settings.Transform = camera.transform;
+        settings.Space = PositionTween.Space.Global;
+        settings.Destination = position;
+        settings.TweenSettings.DurationInSeconds = seconds;
+        settings.TweenSettings.Ease = ease;
+        settings.TweenSettings.OnUpdate = onUpdate;
+        settings.TweenSettings.OnComplete = (tween, unused) =>
+        {
+            m_moveTweens.Remove(camera);
+            if (callback != null)
+            {
+                callback(camera, param);
+            }
+        };
+        m_moveTweens[camera] = TweenManager.Instance.StartPositionTween(settings);
     }
 
     /// <summary>

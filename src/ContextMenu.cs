@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A menu of choices opened over a screen position for a player, about a target actor.
-/// ContextMenuManager opens and closes it.
+/// ContextMenuManager opens and closes it. Its buttons call its options by name.
 /// </summary>
 public class ContextMenu : MonoBehaviour
 {
@@ -28,6 +28,7 @@ public class ContextMenu : MonoBehaviour
         position.z = transform.position.z;
         transform.position = position;
         gameObject.SetActive(true);
+        Debug.Log("Opened menu " + name + ((context.Target != null) ? " for " + context.Target.TranslateDisplayName() : ""));
     }
 
     /// <summary>
@@ -42,5 +43,29 @@ public class ContextMenu : MonoBehaviour
         {
             context.OnClosedCallback(this);
         }
+    }
+
+    /// <summary>
+    /// The manage option: the menus close and the target building shows on its page of the dual
+    /// window, with the player's backpack beside it.
+    /// </summary>
+    public void OnManage()
+    {
+        Actor target = (m_context != null) ? m_context.Target : null;
+        Player player = (m_context != null) ? m_context.Player : null;
+        ContextMenuManager.Instance.CancelStack();
+        Buildable buildable = (target != null) ? target.Buildable : null;
+        if (buildable == null)
+        {
+            Debug.LogError("Menu " + this + " has no building to manage");
+            return;
+        }
+        DualWindowUI.Settings settings = new DualWindowUI.Settings();
+        settings.AddPage(buildable.UIPageId, target, null);
+        if (player != null && DualWindowUI.Instance.GetPageById(DualWindowUI.PageId.BackpackUI) != null)
+        {
+            settings.AddPage(DualWindowUI.PageId.BackpackUI, player, player.GetInventoryById(Inventory.Id.General1));
+        }
+        DualWindowUI.Instance.Open(settings);
     }
 }

@@ -3,9 +3,11 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// Keeps one menu made from each menu prefab and the stack of open menus.
+/// Keeps one menu made from each menu prefab and the stack of open menus. While a menu is open it
+/// takes all input: a tap on a menu's button is left to the button, any other tap or the Close
+/// command closes the menus.
 /// </summary>
-public class ContextMenuManager : MonoBehaviour
+public class ContextMenuManager : MonoBehaviour, IInputListener
 {
     private Dictionary<ContextMenu, ContextMenu> m_menusByPrefab = new Dictionary<ContextMenu, ContextMenu>();
     private List<ContextMenu> m_stack = new List<ContextMenu>();
@@ -47,6 +49,10 @@ public class ContextMenuManager : MonoBehaviour
         {
             return null;
         }
+        if (m_stack.Count == 0)
+        {
+            InputManager.Instance.PushListener(this);
+        }
         menu.Open(context);
         m_stack.Add(menu);
         return menu;
@@ -61,7 +67,26 @@ public class ContextMenuManager : MonoBehaviour
         {
             ContextMenu menu = m_stack[m_stack.Count - 1];
             m_stack.RemoveAt(m_stack.Count - 1);
+            if (m_stack.Count == 0)
+            {
+                InputManager.Instance.PopListener(this);
+            }
             menu.Close();
         }
+    }
+
+    public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
+    {
+        bool close = inputEvent.Action == InputEvent.EventAction.Command && inputEvent.Data[0].CommandId == Command.Id.Close;
+        if (inputEvent.Action == InputEvent.EventAction.Tap || inputEvent.Action == InputEvent.EventAction.Release || inputEvent.Action == InputEvent.EventAction.ReleaseOff)
+        {
+            UIButton button = EZUIManager.Instance.FindControl(inputEvent.ScreenPosition);
+            close = button == null || !m_stack.Contains(button.GetComponentInParent<ContextMenu>());
+        }
+        if (close)
+        {
+            CancelStack();
+        }
+        return InputEvent.EventResult.Consumed;
     }
 }

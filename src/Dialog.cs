@@ -17,6 +17,18 @@ public class Dialog
         public DialogPrototype.Style Style;
 
         /// <summary>
+        /// Asked, with GetChainedDialogParam, for a dialog to follow this one once it is over.
+        /// </summary>
+        public DialogManager.ChainedDialogCallback GetChainedDialogCallback;
+        public object GetChainedDialogParam;
+
+        /// <summary>
+        /// The building the player interacts with once the dialog is over, unless another dialog
+        /// follows it.
+        /// </summary>
+        public Buildable AutoInteractBuildableWhenComplete;
+
+        /// <summary>
         /// Dead speakers are brought back to life as the dialog starts; true from the constructor.
         /// </summary>
         public bool ResurrectParticipants;
@@ -26,6 +38,13 @@ public class Dialog
         /// </summary>
         public bool AllowDeadSpeakers;
 
+        /// <summary>
+        /// Settings with no dialog.
+        /// </summary>
+        public static readonly Settings Invalid;
+
+        public bool IsValid { get { return Prototype != null; } }
+
         public Settings(DialogPrototype prototype)
             : this()
         {
@@ -34,12 +53,12 @@ public class Dialog
         }
 
         /// <summary>
-        /// Shows the dialog, after the ones already showing; returns it, or null when it can't
-        /// start.
+        /// Shows the dialog, after the ones already showing. Returns the dialog panel of the map's
+        /// UI; null when the dialog can't start or the map's UI has no dialog panel.
         /// </summary>
-        public Dialog Start()
+        public DialogUI Start()
         {
-            return DialogManager.Instance.StartDialog(this);
+            return (DialogManager.Instance.StartDialog(this) != null) ? DialogUI.Instance : null;
         }
     }
 

@@ -3,13 +3,20 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// Shows dialogs one after another. A line stays up until any input; after the last line the
-/// dialog is dismissed and its callback told. The conversation starts with the player's and the
-/// NPC's modifiers hearing of it.
+/// Shows dialogs one after another, in the town's dialog panel when there is one. A line stays up
+/// until any input; after the last line the dialog is read, it is dismissed and its callback told,
+/// and a dialog may be chained after it. The conversation starts with the player's and the NPC's
+/// modifiers hearing of it.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
     public delegate void DismissDialogCallback(object userParam);
+
+    /// <summary>
+    /// The dialog to follow a finished one; Dialog.Settings.Invalid for none. With
+    /// chainAllowedDialogOnly only a dialog that may follow another straight away.
+    /// </summary>
+    public delegate Dialog.Settings ChainedDialogCallback(object param, bool chainAllowedDialogOnly);
 
     private List<Dialog> m_dialogs = new List<Dialog>();
 
@@ -63,6 +70,11 @@ public class DialogManager : MonoBehaviour
     {
         Dialog dialog = m_dialogs[0];
         Dialog.Settings settings = dialog.DialogSettings;
+        DialogUI dialogUI = DialogUI.Instance;
+        if (dialogUI != null)
+        {
+            dialogUI.Show(dialog);
+        }
         foreach (Actor actor in new Actor[] { settings.Player, settings.NpcA })
         {
             ModifierCollection modifiers = (actor != null) ? actor.GetModifiers() : null;
@@ -94,16 +106,43 @@ public class DialogManager : MonoBehaviour
         showNextLine((Dialog)param);
     }
 
+    /// <summary>
+    /// A dialog chained after this one comes after those already waiting; when none is chained,
+    /// the player interacts with the settings' building.
+    /// </summary>
     private void dismiss(Dialog dialog)
     {
+        Dialog.Settings settings = dialog.DialogSettings;
         m_dialogs.Remove(dialog);
-        if (dialog.DialogSettings.DismissCallback != null)
+        if (settings.Player != null && settings.Prototype != null)
         {
-            dialog.DialogSettings.DismissCallback(dialog.DialogSettings.DismissParam);
+            settings.Player.MarkDialogRead(settings.Prototype);
+        }
+        if (settings.NpcA != null)
+        {
+            settings.NpcA.UpdateInteractIndicator();
+        }
+        if (settings.DismissCallback != null)
+        {
+            settings.DismissCallback(settings.DismissParam);
         }
         if (m_dialogs.Count > 0)
         {
             beginDialog();
+        }
+        else if (DialogUI.Instance != null)
+        {
+            DialogUI.Instance.Show(null);
+        }
+
+        Dialog.Settings chained = (settings.GetChainedDialogCallback != null) ? settings.GetChainedDialogCallback(settings.GetChainedDialogParam, true) : Dialog.Settings.Invalid;
+        if (chained.IsValid)
+        {
+            StartDialog(chained);
+        }
+        else if (settings.AutoInteractBuildableWhenComplete != null && TownManager.Instance != null)
+        {
+            TownManager.Instance.OpenRingMenu(settings.Player, settings.AutoInteractBuildableWhenComplete.Actor);
         }
     }
 }

@@ -1,3 +1,4 @@
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
@@ -16,6 +17,12 @@ public class EffectManager : MonoBehaviour
     /// Puffs where an actor is summoned.
     /// </summary>
     public GameObject SmokePlumePrefab;
+
+    /// <summary>
+    /// The sparkle of an upgrade or enchantment, and its sound.
+    /// </summary>
+    public PackedSpriteEx UpgradeEffectPrefab;
+    public Sound SoundUpgrade;
 
     /// <summary>
     /// Null when the game was made without effects.
@@ -49,6 +56,51 @@ public class EffectManager : MonoBehaviour
             light.Color = color;
         }
         Object.Destroy(effect, kTeleportEffectSeconds);
+    }
+
+    /// <summary>
+    /// A sprite from the prefab under parent at the local position, on the layer and in the
+    /// colour, gone after the duration.
+    /// </summary>
+    public PackedSpriteEx CreateOneShotSprite(PackedSpriteEx prefab, Transform parent, Vector3 localPosition, System.TimeSpan duration, int layer, Color color)
+    {
+        PackedSpriteEx sprite = Object.Instantiate(prefab, parent);
+        sprite.transform.localPosition = localPosition;
+        sprite.gameObject.SwitchToLayer(layer, true);
+        sprite.Color = color;
+        Object.Destroy(sprite.gameObject, (float)duration.TotalSeconds);
+        return sprite;
+    }
+
+    /// <summary>
+    /// The upgrade sparkle for a second under parent at the local position, on parent's layer,
+    /// with its sound when playAudio.
+    /// </summary>
+    public void PlayUpgradeEffect(Transform parent, Vector3 localPosition, bool playAudio)
+    {
+        CreateOneShotSprite(UpgradeEffectPrefab, parent, localPosition, System.TimeSpan.FromSeconds(1), parent.gameObject.layer, UpgradeEffectPrefab.Color);
+        if (playAudio && SoundUpgrade != null)
+        {
+            SoundUpgrade.Play();
+        }
+    }
+
+    /// <summary>
+    /// The upgrade sparkle on the text: at its middle, or its left or right end as aligned.
+    /// </summary>
+    public void PlayUpgradeEffect(SpriteTextEx text, SpriteTextEx.TextAlignment alignment, bool playAudio)
+    {
+        Bounds bounds = text.DrawableLocalBounds();
+        Vector3 position = bounds.center;
+        if (alignment == SpriteTextEx.TextAlignment.Left)
+        {
+            position.x = bounds.min.x;
+        }
+        else if (alignment == SpriteTextEx.TextAlignment.Right)
+        {
+            position.x = bounds.max.x;
+        }
+        PlayUpgradeEffect(text.transform, position, playAudio);
     }
 
     /// <summary>

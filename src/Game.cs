@@ -149,6 +149,10 @@ public partial class Game : MonoBehaviour
         {
             GauntletManager.NewGauntlet();
         }
+        else
+        {
+            newStory();
+        }
     }
 
     public Level GetLevelById(MapBase.MapId mapId)
@@ -194,8 +198,9 @@ public partial class Game : MonoBehaviour
         bool firstVisit = !level.HasVisited;
         bool loaded = false;
         map.Initialize(level, levelSpec, Random.Next());
-        // A map saved before is made again from its saved seed.
-        if (m_saveGame != null && m_saveGame.Markers.GetMapDataMarker(level.MapId).IsValid() && m_saveGame.LoadMap(map))
+        // A map saved before is made again from its saved seed. A save marks every level, so only
+        // a visited level's map was saved.
+        if (!firstVisit && m_saveGame != null && m_saveGame.Markers.GetMapDataMarker(level.MapId).IsValid() && m_saveGame.LoadMap(map))
         {
             MapCoord savedPlayerCoord = map.SavedPlayerCoord;
             map.Initialize(level, levelSpec, map.Seed);
@@ -225,6 +230,11 @@ public partial class Game : MonoBehaviour
         if (arriveAt == MapCoord.Invalid)
         {
             arriveAt = map.GeneratorStartCoord;
+        }
+        // The town is looked at, not walked in: the player stands on none of its cells.
+        if (level.IsTown)
+        {
+            arriveAt = MapCoord.Invalid;
         }
         if (player != null)
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
 
@@ -8,6 +9,38 @@ using UnityEngine;
 /// </summary>
 public class GameLogicUI : MonoBehaviour
 {
+    /// <summary>
+    /// A texture a portrait is rendered into, and the material that shows it.
+    /// </summary>
+    public class PortraitRenderData
+    {
+        public Material Material;
+        public RenderTexture RenderTexture;
+    }
+
+    /// <summary>
+    /// Quest listings made from QuestListingPrefab, reused.
+    /// </summary>
+    public class ListingPool
+    {
+        private GameLogicUI m_owner;
+
+        public ListingPool(GameLogicUI owner)
+        {
+            m_owner = owner;
+        }
+
+        public QuestListing New()
+        {
+            return GameObjectPools.Instance.NewObject(m_owner.QuestListingPrefab);
+        }
+
+        public void Free(QuestListing listing)
+        {
+            GameObjectPools.Instance.FreeObject(listing, true);
+        }
+    }
+
     public FloatyManager FloatyManagerPrefab;
     public ContextMenuManager ContextMenuManagerPrefab;
     public ShortcutUI ShortcutUIPrefab;
@@ -19,6 +52,10 @@ public class GameLogicUI : MonoBehaviour
     public AttributesUI AttributesUIPrefab;
     public SpellTreeUI SpellTreeUIPrefab;
     public SpellUpgradeUI SpellUpgradeUIPrefab;
+    public EnchantmentShrineUI EnchantmentShrineUIPrefab;
+    public QuestListing QuestListingPrefab;
+
+    private Stack<PortraitRenderData> m_freePortraitRenderData = new Stack<PortraitRenderData>();
 
     /// <summary>
     /// The current map's UI, or null between maps.
@@ -36,6 +73,8 @@ public class GameLogicUI : MonoBehaviour
     public AttributesUI AttributesUI { get; private set; }
     public SpellTreeUI SpellTreeUI { get; private set; }
     public SpellUpgradeUI SpellUpgradeUI { get; private set; }
+    public EnchantmentShrineUI EnchantmentShrineUI { get; private set; }
+    public ListingPool QuestListingPool { get; private set; }
 
     void Awake()
     {
@@ -48,12 +87,34 @@ public class GameLogicUI : MonoBehaviour
         {
             BackpackUI = instance(BackpackUIPrefab, DualWindowUI.gameObject);
             AvatarUI = instance(AvatarUIPrefab, DualWindowUI.gameObject);
+            EnchantmentShrineUI = instance(EnchantmentShrineUIPrefab, DualWindowUI.gameObject);
         }
         SpellbookUI = instance(SpellbookUIPrefab, gameObject);
         StackSplitUI = instance(StackSplitUIPrefab, gameObject);
         AttributesUI = instance(AttributesUIPrefab, gameObject);
         SpellTreeUI = instance(SpellTreeUIPrefab, gameObject);
         SpellUpgradeUI = instance(SpellUpgradeUIPrefab, gameObject);
+        QuestListingPool = new ListingPool(this);
+    }
+
+    /// <summary>
+    /// A freed portrait texture and material when there is one, else new ones.
+    /// </summary>
+    public PortraitRenderData NewPortraitRenderData()
+    {
+        if (m_freePortraitRenderData.Count > 0)
+        {
+            return m_freePortraitRenderData.Pop();
+        }
+        PortraitRenderData data = new PortraitRenderData();
+        data.Material = new Material();
+        data.RenderTexture = new RenderTexture();
+        return data;
+    }
+
+    public void FreePortraitRenderData(PortraitRenderData data)
+    {
+        m_freePortraitRenderData.Push(data);
     }
 
     private static T instance<T>(T prefab, GameObject parent) where T : MonoBehaviour

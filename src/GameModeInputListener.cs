@@ -19,7 +19,8 @@ public class GameModeInputListener : MonoBehaviour, IInputListener
     }
 
     /// <summary>
-    /// True when the command is a shared one and was acted on: Map toggles the dungeon's full map;
+    /// True when the command is a shared one and was acted on: Map toggles the dungeon's full map,
+    /// or the town's world map;
     /// Inventory opens the dual window on the player's character panel, backpack and bag (the
     /// pages the UI and the player's inventories have); Spellbook opens the player's spellbook.
     /// </summary>
@@ -29,12 +30,16 @@ public class GameModeInputListener : MonoBehaviour, IInputListener
         {
         case Command.Id.Map:
             DungeonUI dungeonUI = DungeonUI.Instance;
-            if (dungeonUI == null)
+            WorldMap worldMap = WorldMap.Instance;
+            if (dungeonUI != null)
             {
-                return false;
+                dungeonUI.FullMapToggle();
             }
-            dungeonUI.FullMapToggle();
-            return true;
+            else if (worldMap != null)
+            {
+                worldMap.MapToggle();
+            }
+            return dungeonUI != null || worldMap != null;
         case Command.Id.Inventory:
             DualWindowUI dualWindowUI = DualWindowUI.Instance;
             if (dualWindowUI == null || player == null)

@@ -16,10 +16,15 @@ public class GameObjectPools : MonoBehaviour
     }
 
     /// <summary>
-    /// A switched-on instance of prefab: a freed one when there is one, else a new one.
+    /// A switched-on instance of prefab: a freed one when there is one, else a new one; null for
+    /// no prefab.
     /// </summary>
     public T NewObject<T>(T prefab) where T : Component
     {
+        if (prefab == null)
+        {
+            return null;
+        }
         Stack<Component> free;
         while (m_freeByPrefab.TryGetValue(prefab, out free) && free.Count > 0)
         {
@@ -37,11 +42,16 @@ public class GameObjectPools : MonoBehaviour
     }
 
     /// <summary>
-    /// Switches the instance off and keeps it for reuse; with reparent it is moved under the pools
-    /// until then. An object that no pool made is destroyed instead.
+    /// Tells the instance's components it is returning to the pool (OnReturningToPool), switches
+    /// it off and keeps it for reuse; with reparent it is moved under the pools until then. An
+    /// object that no pool made is destroyed instead; null is let be.
     /// </summary>
     public void FreeObject<T>(T instance, bool reparent = false) where T : Component
     {
+        if (instance == null)
+        {
+            return;
+        }
         Component prefab;
         if (!m_prefabByInstance.TryGetValue(instance, out prefab))
         {
@@ -50,6 +60,7 @@ public class GameObjectPools : MonoBehaviour
             return;
         }
 
+        instance.gameObject.SendMessage("OnReturningToPool", null, SendMessageOptions.DontRequireReceiver);
         instance.gameObject.SetActive(false);
         if (reparent)
         {

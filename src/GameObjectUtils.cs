@@ -13,4 +13,23 @@ public static class GameObjectUtils
     {
         return root.GetComponentInChildren<T>(includeInactive);
     }
+
+    /// <summary>
+    /// The T on the first active object with the tag; null when there is none, or for no tag.
+    /// </summary>
+    public static T FindWithTag<T>(string tag) where T : Component
+    {
+        if (string.IsNullOrEmpty(tag))
+        {
+            return null;
+        }
+        foreach (Transform transform in (Transform[])Object.FindObjectsOfType(typeof(Transform)))
+        {
+            if (transform.gameObject.tag == tag && transform.gameObject.activeInHierarchy)
+            {
+                return transform.GetComponent<T>();
+            }
+        }
+        return null;
+    }
 }

@@ -9,6 +9,18 @@ using AssemblyCSharp;
 public class Item : BaseItem
 {
     /// <summary>
+    /// How an enchantment shrine's Enchant goes: only tell whether it would be done, or leave the
+    /// cost unpaid.
+    /// </summary>
+    [System.Flags]
+    public enum EnchantFlag
+    {
+        None = 0,
+        SimulateOnly = 1 << 0,
+        IgnoreCost = 1 << 1,
+    }
+
+    /// <summary>
     /// How many of this item one inventory slot holds; 0 for no limit.
     /// </summary>
     public int InventoryLimit;

@@ -20,6 +20,14 @@ public class LevelChain : ArchivePrefabComponent
     public CellSetColorsSet CellSetColors;
     public List<LevelSpec> LevelSpecs = new List<LevelSpec>();
 
+    /// <summary>
+    /// The chain's marker on the world map, and where, from 0 to 1 across and down the map;
+    /// Invalid for a chain that is not on the map.
+    /// </summary>
+    public MapMarker.IconId WorldMapMarkerIconId;
+    public Vector2 WorldMapPosition;
+    public bool ShowDifficulty;
+
     private List<Level> m_levels = new List<Level>();
     private List<ArchitectPlan.Id> m_usedPlans = new List<ArchitectPlan.Id>();
     private int m_rank;
@@ -38,6 +46,21 @@ public class LevelChain : ArchivePrefabComponent
     public int NumInstancedLevels { get { return m_levels.Count; } }
 
     public Level RootLevel { get { return GetLevelByIndex(0); } }
+
+    /// <summary>
+    /// The quest that leads to the chain; Invalid for none.
+    /// </summary>
+    public Quest.IID QuestId { get { return m_questId; } }
+
+    public bool HasWorldMapMarker { get { return WorldMapMarkerIconId != MapMarker.IconId.Invalid; } }
+
+    /// <summary>
+    /// A chain with a marker shows on the world map once its root level is made.
+    /// </summary>
+    public bool IsVisibleOnWorldMap()
+    {
+        return HasWorldMapMarker && RootLevel != null;
+    }
 
     /// <summary>
     /// True once a user has left the chain's last level through its exit.

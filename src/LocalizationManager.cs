@@ -11,6 +11,11 @@ public class LocalizationManager : MonoBehaviour
     public LocalizedText TimerFormatMS;
     public LocalizedText TimerFormatHMS;
     public LocalizedText Close;
+    /// <summary>
+    /// A story goal's states: all done, or ready to be done.
+    /// </summary>
+    public LocalizedText Complete;
+    public LocalizedText Ready;
 
     public static LocalizationManager Instance
     {

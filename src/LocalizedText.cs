@@ -8,7 +8,13 @@ public class LocalizedText : MonoBehaviour
     public enum TranslateFlag
     {
         None,
+        /// <summary>
+        /// The {ClickVerb} token becomes the verb for pressing with the pointer.
+        /// </summary>
+        ClickVerb,
     }
+
+    private const string kClickVerb = "click";
 
     public string Text;
 
@@ -17,6 +23,6 @@ public class LocalizedText : MonoBehaviour
     /// </summary>
     public string Translate(TranslateFlag? flags = null)
     {
-        return Text;
+        return (flags == TranslateFlag.ClickVerb) ? Text.Replace("{ClickVerb}", kClickVerb) : Text;
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The map being played: the place the level's actors and cells live in.
 /// </summary>
-public class MapBase : MonoBehaviour
+public partial class MapBase : MonoBehaviour
 {
     /// <summary>
     /// Identifies a level's map for the whole game. Invalid (0) stands for none.

@@ -52,10 +52,12 @@ public abstract class MapGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the start coordinate to a random floor cell, or Invalid when the map has no floor.
+    /// The actors the scene placed under the map join it; then the start coordinate is set to a
+    /// random floor cell, or Invalid when the map has no floor.
     /// </summary>
     public virtual bool GenerateObjects(Map map, System.Random random, Player player)
     {
+        map.AddSceneActors(map.transform);
         List<MapCoord> floorCoords = new List<MapCoord>();
         for (int y = 0; y < map.Height; ++y)
         {

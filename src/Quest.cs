@@ -25,6 +25,20 @@ public class Quest
     /// </summary>
     public LocalizedText TargetName;
 
+    /// <summary>
+    /// Started by a town building: it leaves the log when play next begins in town, and the
+    /// building offers it again.
+    /// </summary>
+    public bool TownTriggered;
+
+    /// <summary>
+    /// Offered by something outside the player, such as the travel gate, which keeps it: it leaves
+    /// the player's log when play next begins in town.
+    /// </summary>
+    public bool External;
+
+    public bool IsComplete { get; set; }
+
     private List<QuestAction> m_executedActions = new List<QuestAction>();
 
     public string GetTargetName()
@@ -68,6 +82,44 @@ public class Quest
         {
             m_executedActions.Add(action);
         }
+    }
+
+    /// <summary>
+    /// Whether the quest refuses what the query asks: while open, it refuses the queries its
+    /// prototype names about a member of its cast (an actor made from a cast prefab, or placed as
+    /// one).
+    /// </summary>
+    public bool Rejects(Query query)
+    {
+        return !IsComplete && Prototype != null && Prototype.RejectedQueries.Contains(query.QueryId) && query.Target != null &&
+            (Prototype.FindCastMemberPrefab(query.Target.ParentPrefab) != null || Prototype.FindCastMemberPrefab(query.Target) != null);
+    }
+
+    /// <summary>
+    /// A question put to a player's quests, which any of them may refuse.
+    /// </summary>
+    public class Query
+    {
+        public enum Id
+        {
+            CanOpenBuildableMenu,
+        }
+
+        public class Result
+        {
+            public bool IsRejected;
+        }
+
+        public Query(Id id, Player player, Actor target)
+        {
+            QueryId = id;
+            Player = player;
+            Target = target;
+        }
+
+        public Id QueryId { get; private set; }
+        public Player Player { get; private set; }
+        public Actor Target { get; private set; }
     }
 
     /// <summary>

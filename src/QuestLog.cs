@@ -35,6 +35,37 @@ public class QuestLog
     }
 
     /// <summary>
+    /// Puts the query to each quest; it is rejected when any of them refuses it.
+    /// </summary>
+    public Quest.Query.Result SendQuery(Quest.Query query)
+    {
+        Quest.Query.Result result = new Quest.Query.Result();
+        result.IsRejected = m_quests.Exists(quest => quest.Rejects(query));
+        return result;
+    }
+
+    public void CompleteTownTriggeredQuests()
+    {
+        m_quests.ForEach(quest => quest.IsComplete |= quest.TownTriggered);
+    }
+
+    /// <summary>
+    /// The complete quests started in town leave the log.
+    /// </summary>
+    public void CloseTownTriggeredQuests()
+    {
+        m_quests.RemoveAll(quest => quest.TownTriggered && quest.IsComplete);
+    }
+
+    /// <summary>
+    /// The quests something outside the player keeps leave the log.
+    /// </summary>
+    public void DestroyExternal()
+    {
+        m_quests.RemoveAll(quest => quest.External);
+    }
+
+    /// <summary>
     /// Only Quest.Accept adds a quest; false, with an error, when one of its id is here already.
     /// </summary>
     internal bool Add(Quest quest)

@@ -16,6 +16,11 @@ public class QuestManager : MonoBehaviour
     public AutoSavedLocalizedTextSet AllFollowerFemaleNames;
     public AutoSavedLocalizedTextSet AllFollowerPetNames;
 
+    /// <summary>
+    /// One of a destination's difficulty marks on the world map.
+    /// </summary>
+    public PackedSpriteEx DifficultyIconPrefab;
+
     private ListPool m_listPool = new ListPool();
 
     /// <summary>
@@ -31,4 +36,13 @@ public class QuestManager : MonoBehaviour
     }
 
     public ListPool ListPool { get { return m_listPool; } }
+
+    /// <summary>
+    /// Whether reading the dialog gives a quest; questPrototype is that quest's, else null.
+    /// </summary>
+    public bool IsDialogQuestGiver(DialogPrototype dialogPrototype, out QuestPrototype questPrototype)
+    {
+        questPrototype = AllQuestPrototypes.Find(prototype => prototype != null && prototype.GiverDialog == dialogPrototype);
+        return questPrototype != null;
+    }
 }

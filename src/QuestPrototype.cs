@@ -16,6 +16,18 @@ public class QuestPrototype : PropertyKeyComponent
     /// </summary>
     public List<QuestAction> ActionPrefabs = new List<QuestAction>();
 
+    public LocalizedText DisplayName;
+
+    /// <summary>
+    /// The dialog a building offers the quest with.
+    /// </summary>
+    public DialogPrototype GiverDialog;
+
+    /// <summary>
+    /// The queries a quest of this kind refuses, while open, about its cast.
+    /// </summary>
+    public List<Quest.Query.Id> RejectedQueries = new List<Quest.Query.Id>();
+
     public override PropertyKeyComponentGroup.Enum PropertyGroupEnum
     {
         get { return PropertyKeyComponentGroup.Enum.QuestPrototype; }

@@ -14,5 +14,6 @@ public static class Render
         Build = 8,
         Cinematic = 9,
         PaperDoll = 10,
+        Portrait = 11,
     }
 }

@@ -16,6 +16,7 @@ public static class StringConstruction
         Damage,
         Count,
         Experience,
+        Rank,
     }
 
     public static string Replace(Token token, string value, string text)

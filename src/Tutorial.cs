@@ -20,6 +20,7 @@ public class Tutorial : MonoBehaviour
         Attributes,
         SpellPoints,
         SpellTree,
+        TravelGate,
     }
 
     /// <summary>
@@ -31,6 +32,11 @@ public class Tutorial : MonoBehaviour
     /// Points at a full-heal item when the player's health runs low.
     /// </summary>
     public LocalizedText MessageDungeonHeal;
+
+    /// <summary>
+    /// Said by the town's travel gate once it leads somewhere.
+    /// </summary>
+    public LocalizedText MessageTravelGate;
 
     /// <summary>
     /// The tips of the player's panels: the backpack, the shortcut bar, the spellbook's tab and
@@ -72,7 +78,7 @@ public class Tutorial : MonoBehaviour
     /// Marks the tip done, or, with completed false, to be done again. A done tip leaves the
     /// queue, and the next one shows.
     /// </summary>
-    public void Complete(Id id, bool completed)
+    public void Complete(Id id, bool completed = true)
     {
         if (completed)
         {

@@ -40,6 +40,14 @@ public class Usable : MonoBehaviour
     }
 
     /// <summary>
+    /// A plain usable doesn't count its uses: it always has one more.
+    /// </summary>
+    public virtual int NumUsesRemaining()
+    {
+        return 1;
+    }
+
+    /// <summary>
     /// What the use does; a plain usable is used without effect.
     /// </summary>
     protected virtual void doUse(Actor user, UseAction useAction, Interact.Method method)

@@ -6,6 +6,18 @@ using UnityEngine;
 public static class Validate
 {
     /// <summary>
+    /// Logs the message as an error when the condition fails; returns the condition.
+    /// </summary>
+    public static bool Verify(bool condition, string message)
+    {
+        if (!condition)
+        {
+            Debug.LogError(message);
+        }
+        return condition;
+    }
+
+    /// <summary>
     /// Logs an error and returns false when reference is missing or, given expected, not of that
     /// type.
     /// </summary>

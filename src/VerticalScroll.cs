@@ -109,6 +109,17 @@ public class VerticalScroll : MonoBehaviour, IPrefabSystem, IInputListener, IInp
         InputManager.Instance.PopListenerController(this, this);
     }
 
+    /// <summary>
+    /// Shows the first count of the difficulty marks under parent and hides the rest.
+    /// </summary>
+    protected void setDifficultyIcons(Transform parent, int count)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            parent.GetChild(i).gameObject.SetActive(i < count);
+        }
+    }
+
     protected virtual bool isCloseUICommand(Command.Id commandId)
     {
         return commandId == Command.Id.Close;

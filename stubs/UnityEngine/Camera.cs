@@ -1,4 +1,4 @@
-// Stand-in for the engine's Camera: an orthographic camera that keeps its settings (size, the layers it draws) and maps world points to the fixed screen; nothing is drawn.
+// Stand-in for the engine's Camera: an orthographic camera that keeps its settings (size, the layers it draws, its target texture) and maps world points to the fixed screen; nothing is drawn.
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -7,6 +7,14 @@ namespace UnityEngine
 
         /// <summary>The layers the camera draws, one bit per layer number; all of them by default.</summary>
         public int cullingMask = -1;
+
+        /// <summary>Where Render draws; null for the screen.</summary>
+        public RenderTexture targetTexture;
+
+        /// <summary>Draws the camera's view once, now, into its target; nothing is drawn.</summary>
+        public void Render()
+        {
+        }
 
         /// <summary>The first enabled camera tagged MainCamera, or null.</summary>
         public static Camera main

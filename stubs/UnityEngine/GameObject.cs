@@ -43,6 +43,12 @@ namespace UnityEngine
             get { return m_transform; }
         }
 
+        /// <summary>The object itself, as the engine's GameObject gives it.</summary>
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
         public bool activeSelf
         {
             get { return m_activeSelf; }

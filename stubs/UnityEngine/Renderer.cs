@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         private Material m_material;
 
-        /// <summary>The renderer's own material, made on first use; a clone makes its own.</summary>
+        /// <summary>The renderer's own material, made on first use, or the one set; a clone makes its own.</summary>
         public Material material
         {
             get
@@ -16,6 +16,7 @@ namespace UnityEngine
                     m_material = new Material();
                 return m_material;
             }
+            set { m_material = value; }
         }
 
         internal override void remapAfterClone(Object original, Dictionary<Object, Object> map)

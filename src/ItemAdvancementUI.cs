@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The town's panel for advancing items.
+/// </summary>
+public class ItemAdvancementUI : MonoBehaviour
+{
+}

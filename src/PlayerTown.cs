@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using AssemblyCSharp;
+using UnityEngine;
+
+/// <summary>
+/// What the town asks of the player: spells, levelling up, the dialogs read and the next recruit.
+/// </summary>
+public partial class Player
+{
+    private HashSet<DialogPrototype> m_readDialogs = new HashSet<DialogPrototype>();
+    private IID m_nextRecruitId;
+
+    /// <summary>
+    /// The follower of the roster chosen to join next; Invalid for none.
+    /// </summary>
+    public IID NextRecruitId { get { return m_nextRecruitId; } }
+
+    /// <summary>
+    /// Null clears the choice.
+    /// </summary>
+    public void SetNextRecruit(Follower follower)
+    {
+        m_nextRecruitId = (follower != null) ? follower.Id : IID.Invalid;
+    }
+
+    public bool HasReadDialog(DialogPrototype dialog)
+    {
+        return m_readDialogs.Contains(dialog);
+    }
+
+    /// <summary>
+    /// Told when the player has been through every line of the dialog.
+    /// </summary>
+    public void MarkDialogRead(DialogPrototype dialog)
+    {
+        m_readDialogs.Add(dialog);
+    }
+
+    /// <summary>
+    /// The player's spell made from the prefab, in any of the player's inventories, or null.
+    /// </summary>
+    public Spell GetSpell(Spell spellPrefab)
+    {
+        if (Inventories == null)
+        {
+            return null;
+        }
+        foreach (Actor actor in Inventories.EnumerateActors(InventoryCollection.EnumerateOption.None))
+        {
+            Spell spell = actor as Spell;
+            if (spell != null && spell.ParentPrefab == spellPrefab)
+            {
+                return spell;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Makes the spell and puts it where the player's inventories take it. Unless the options say
+    /// otherwise, its rank must not be above the player's and a spell point is spent. Null, with
+    /// nothing spent, when it can't be had.
+    /// </summary>
+    public Spell AcquireSpell(Spell spellPrefab, AcquireSpellOption options)
+    {
+        bool spendPoint = (options & AcquireSpellOption.IgnoreSpellpoints) == 0;
+        int points = Properties.GetInt(Property.SpellPointsAvailable);
+        if (spendPoint && points < 1)
+        {
+            return null;
+        }
+        Spell spell = Create(new ActorSpec(spellPrefab), null) as Spell;
+        if (spell == null)
+        {
+            return null;
+        }
+        spell.OnReady(false);
+        if ((options & AcquireSpellOption.IgnoreRequirements) == 0 && spell.GetRankBase() > GetRank())
+        {
+            spell.Destroy();
+            return null;
+        }
+        InventoryLocation location = (Inventories != null) ? Inventories.FindPickupLocation(spell, Inventory.FindLocationOption.None, InventoryLocation.Invalid) : InventoryLocation.Invalid;
+        if (!location.IsValid() || !spell.ChangeInventoryLocation(location))
+        {
+            Debug.LogError("No room in " + this + " for spell " + spell);
+            spell.Destroy();
+            return null;
+        }
+        if (spendPoint)
+        {
+            Properties.SetInt(Property.SpellPointsAvailable, points - 1);
+        }
+        Debug.Log(TranslateDisplayName() + " learned " + spell.TranslateDisplayName());
+        return spell;
+    }
+
+    /// <summary>
+    /// Raises the base rank by one and gives a spell point.
+    /// </summary>
+    public void LevelUp()
+    {
+        Properties.SetInt(Property.RankBase, GetRankBase() + 1);
+        Properties.SetInt(Property.SpellPointsAvailable, Properties.GetInt(Property.SpellPointsAvailable) + 1);
+        Debug.Log(TranslateDisplayName() + " reached rank " + GetRankBase());
+    }
+}

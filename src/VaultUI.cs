@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The town's vault panel.
+/// </summary>
+public class VaultUI : MonoBehaviour
+{
+}
