@@ -21,7 +21,7 @@ public static class TownData
     static Spell s_firstSpell;
 
     /// <summary>
-    /// The town's chain on the game, the gate's tutorial text, the story states, the world map's destinations (the gauntlet's chains, given
+    /// The town's chain and the effects of upgrades on the game, the gate's tutorial text, the story states, the world map's destinations (the gauntlet's chains, given
     /// markers), and the town scene registered for the town's level to load. The story's prefabs
     /// are kept under an inactive holder below an active root, where the archive's component
     /// store finds what a save names.
@@ -54,6 +54,8 @@ public static class TownData
         s_travelQuest.DisplayName = text("TravelPermitName", "Travel to");
 
         s_enchanted = prefab<Quality>("Enchanted", s_prefabs);
+        game.EffectManagerPrefab = prefab<EffectManager>("EffectManager", s_prefabs);
+        game.EffectManagerPrefab.UpgradeEffectPrefab = PanelData.sprite("UpgradeEffect", s_prefabs, 0f, 0f, 1f, 1f);
         s_firstSpell = prefab<Spell>("Spark", s_prefabs);
         s_firstSpell.DisplayName = text("SparkName", "Spark");
         SceneManager.Register(kTownScene, buildTownScene);
@@ -140,7 +142,7 @@ public static class TownData
         enchanting.RankLimitPerShrineRank = 2;
         enchanting.EnchantQualityPrefab = s_enchanted;
         TravelGate gate = building<TravelGate>("Travel Gate", square, 0f, -2f, DualWindowUI.PageId.Invalid, 0);
-        gate.DestinationPrefabs = s_destinations;
+        gate.DestinationPrefabs = new List<LevelChain>(s_destinations);
         gate.TravelQuestPrototype = s_travelQuest;
         Area harbour = area("Harbour", 2, areas.transform, s_harbourOpen);
         building<Buildable>("Smithy", harbour, 6f, -1f, DualWindowUI.PageId.BuildableUI, 40).DetailsDisplayText = text("SmithyDetails", "Forges the town's tools.");
@@ -331,13 +333,19 @@ public static class TownData
     }
 
     /// <summary>
-    /// A building standing at x, y, shown on its page, with one upgrade for the gold (none for 0).
+    /// A building of rank 1 standing at x, y, shown on its page, with one upgrade for the gold
+    /// (none for 0).
     /// </summary>
     static T building<T>(string name, Area area, float x, float y, DualWindowUI.PageId page, int upgradeCost) where T : Buildable
     {
         T building = PanelData.part<T>(name, area.Buildings, x, y);
         Actor actor = building.gameObject.AddComponent<Actor>();
         actor.DisplayName = text(name + " Name", name);
+        actor.InitialProperties = building.gameObject.AddComponent<PropertyCollectionPrototype>();
+        PropertyInitialValue rank = new PropertyInitialValue();
+        rank.Definition = PropertyDefinitionManager.Instance.GetDefinition(Property.RankBase);
+        rank.IntValueMin = 1;
+        actor.InitialProperties.InitialValues = new List<PropertyInitialValue> { rank };
         building.UIPageId = page;
         if (upgradeCost > 0)
         {

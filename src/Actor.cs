@@ -904,10 +904,15 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Told when an actor in one of this actor's inventories was added, removed, equipped or
-    /// unequipped.
+    /// unequipped. The enchantment shrine's page, when it shows this actor, is brought up to date.
     /// </summary>
     public virtual void OnInventoryChanged(Actor changedActor, InventoryChange context)
     {
+        EnchantmentShrineUI shrineUI = (GameLogicUI.Instance != null) ? GameLogicUI.Instance.EnchantmentShrineUI : null;
+        if (shrineUI != null)
+        {
+            shrineUI.MonitorSubjectInventoryChanges(this, changedActor);
+        }
     }
 
     /// <summary>

@@ -29,10 +29,15 @@ public partial class Actor
     public Buildable Buildable { get { return GetComponent<Buildable>(); } }
 
     /// <summary>
-    /// An actor the scene placed joins the map where it stands, under its parent in the scene.
+    /// An actor the scene placed joins the map where it stands, under its parent in the scene,
+    /// taking its initial values as a created actor does.
     /// </summary>
     internal void JoinSceneMap(MapBase map)
     {
+        if (InitialProperties != null)
+        {
+            Properties.AddPrototypeValues(InitialProperties, Random);
+        }
         setMap(map);
     }
 

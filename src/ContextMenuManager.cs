@@ -75,6 +75,17 @@ public class ContextMenuManager : MonoBehaviour, IInputListener
         }
     }
 
+    /// <summary>
+    /// Menus still open when the map's UI goes leave the input stack with it.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (m_stack.Count > 0)
+        {
+            InputManager.Instance.PopListener(this);
+        }
+    }
+
     public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
     {
         bool close = inputEvent.Action == InputEvent.EventAction.Command && inputEvent.Data[0].CommandId == Command.Id.Close;
