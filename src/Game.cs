@@ -164,8 +164,9 @@ public partial class Game : MonoBehaviour
     /// Leaves the current map for the one of the level the location names: the level's scene is
     /// loaded, its map generated with the scene's generator (from its saved seed when the save holds
     /// it), then peopled with the actors saved on it or, on a new map, with monsters, and the
-    /// player put at its start, or where the player last stood when the location asks.
-    /// entranceActor and fadeSeconds (the screen fade) are not used yet.
+    /// player put at its start, or where the player last stood when the location asks. The new map
+    /// starts with input on, whatever a trip there left off, and with fadeSeconds the screen the
+    /// trip faded out fades back in. entranceActor is not used yet.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
     {
@@ -241,6 +242,15 @@ public partial class Game : MonoBehaviour
             player.ChangeMap(map, arriveAt);
         }
         Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt);
+        InputManager.Instance.EnableAll();
+        if (fadeSeconds > 0f)
+        {
+            CameraManager cameras = CameraManager.Instance;
+            foreach (Camera camera in new Camera[] { cameras.UICamera, cameras.BuildCamera })
+            {
+                cameras.FadeTo(camera, Color.black, Color.clear, fadeSeconds, cameras.DefaultEaseFade, null, null);
+            }
+        }
 
         GameModeManager gameModeManager = GameModeManager.Instance;
         if (gameModeManager != null)

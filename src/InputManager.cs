@@ -67,6 +67,14 @@ public class InputManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Input on again, however often it was turned off.
+    /// </summary>
+    public void EnableAll()
+    {
+        m_disableCount = 0;
+    }
+
     public void Enable(bool enable)
     {
         m_disableCount += enable ? -1 : 1;

@@ -423,6 +423,10 @@ public class TownTests
         Assert.Same(destination, MapBase.Instance.Level);
         Assert.True(player.IsInWorld());
         Assert.NotNull(player.Quests.GetQuest(destination.LevelChain.QuestId));
+        // The dungeon takes input again: its Map key opens the full map.
+        Input.PressKey(KeyCode.M);
+        Boot.Frames(60);
+        Assert.True(DungeonUI.Instance.FullMap.IsOpen);
     }
 
     [Fact]
