@@ -166,6 +166,7 @@ public static class TownData
         PanelData.button("ButtonManage", town.ManageStructurePrefab.transform, 0f, 1f, town.ManageStructurePrefab, "OnManage");
         town.ManageStructurePrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
         town.TownCinematics = PanelData.part<TownCinematics>("TownCinematics", prototypes);
+        town.TownCinematics.CinematicTownIntroPrefab = townIntro(prototypes);
         Sound tap = PanelData.part<Sound>("SoundTap", prototypes);
         tap.AudioClips = new List<AudioClip> { new AudioClip { name = "Tap", length = 0.1f } };
         town.BuildableControlAudio = new ControlAudio { SoundActiveOn = tap, SoundActiveOff = tap };
@@ -372,5 +373,24 @@ public static class TownData
         dialog.Lines.Add(text("InnWelcome1", "Welcome to town, traveller."));
         dialog.Lines.Add(text("InnWelcome2", "Rest here whenever the dungeons wear you down."));
         return dialog;
+    }
+
+    /// <summary>
+    /// The town intro: one slide with two typed-in lines.
+    /// </summary>
+    static Cinematic townIntro(Transform prototypes)
+    {
+        Cinematic intro = PanelData.part<Cinematic>("TownIntro", prototypes);
+        intro.TextNarrative = PanelData.part<SpriteTextEx>("Narrative", intro.transform);
+        Slide slide = PanelData.part<Slide>("Slide", intro.transform);
+        slide.Image = slide.gameObject.AddComponent<PackedSpriteEx>();
+        slide.DialogPrototype = slide.gameObject.AddComponent<DialogPrototype>();
+        slide.DialogPrototype.Lines = new List<LocalizedText>
+        {
+            BootScene.NewText("IntroLine1", slide.transform, "The harbour town wakes under a grey sky."),
+            BootScene.NewText("IntroLine2", slide.transform, "Below it, the old dungeons stir."),
+        };
+        intro.Slides = new List<Slide> { slide };
+        return intro;
     }
 }

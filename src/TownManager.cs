@@ -392,6 +392,9 @@ public class TownManager : GameModeManager
 			if (area != null)
 				area.OnStorylineAdvance(player, storyStatePrefab);
 		}
+		// Reaching the intro's state plays the town intro.
+		if (storyStatePrefab == StoryStateTownIntroAvailablePrefab && TownCinematics != null)
+			QueueTownCinematic(TownCinematics, TownCinematic.Id.TownIntro);
 	}
 
 	private class RunningCinematic

@@ -13,11 +13,15 @@ public class TownTests
     /// <summary>
     /// A new story game in the host's town, and a holder for the test's own prefabs.
     /// </summary>
+    /// <summary>
+    /// A new story game, its town intro tapped through.
+    /// </summary>
     static Player story()
     {
         Boot.Scene();
         Game.Instance.NewGame(GameSettings.Mode.Story);
         Boot.Frames(1);
+        skipIntro();
         s_prefabs = new GameObject("TestPrefabs").transform;
         s_prefabs.gameObject.SetActive(false);
         return Player.GetPlayer(Player.Index.One);
@@ -63,6 +67,27 @@ public class TownTests
         Boot.Frames(1);
         Input.Release(at);
         Boot.Frames(1);
+    }
+
+    static void skipIntro()
+    {
+        for (int i = 0; i < 20 && UnityEngine.Object.FindObjectOfType<Cinematic>() != null; i++)
+        {
+            Boot.Frames(100);
+            tap(new Vector2(10f, 10f));
+        }
+        Boot.Frames(5);
+    }
+
+    [Fact]
+    public void ANewStoryPlaysTheTownIntroWithInputOffUntilItEnds()
+    {
+        Boot.Scene();
+        Game.Instance.NewGame(GameSettings.Mode.Story);
+        Boot.Frames(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Cinematic>());
+        Assert.Contains("Town cinematic TownIntro ends", logOf(skipIntro));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<Cinematic>());
     }
 
     static void drag(Vector2 from, Vector2 to)
