@@ -14,7 +14,7 @@ public class ArchiveTests
         var stream = new MemoryStream();
         var write = new Archive(Archive.Mode.Write, stream, null, Archive.Flag.None);
         int i = -5; short s = 300; long l = long.MaxValue; ulong u = ulong.MaxValue; byte b = 9; bool t = true;
-        string text = "wizard", none = null; Guid guid = Guid.NewGuid(); DateTime when = new DateTime(2020, 1, 2, 3, 4, 5);
+        string text = "hero", none = null; Guid guid = Guid.NewGuid(); DateTime when = new DateTime(2020, 1, 2, 3, 4, 5);
         TimeSpan span = TimeSpan.FromMinutes(90); Color color = new Color(0.25f, 0.5f, 0.75f, 1f); Tiny tiny = Tiny.B;
         write.TransferInt(ref i); write.TransferInt16(ref s); write.TransferInt64(ref l); write.TransferUInt64(ref u);
         write.TransferByte(ref b); write.TransferBool(ref t); write.TransferString(ref text); write.TransferString(ref none);
