@@ -141,6 +141,7 @@ public static class GauntletData
             LevelSpec spec = new GameObject("Level " + (i + 1)).AddComponent<LevelSpec>();
             spec.transform.SetParent(chain.transform, false);
             spec.LevelPrototype = prototype;
+            spec.MusicBackground.Add(new AudioClip { name = name + " Music", length = 90f });
             chain.LevelSpecs.Add(spec);
         }
         return chain;

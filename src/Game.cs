@@ -165,8 +165,9 @@ public partial class Game : MonoBehaviour
     /// loaded, its map generated with the scene's generator (from its saved seed when the save holds
     /// it), then peopled with the actors saved on it or, on a new map, with monsters, and the
     /// player put at its start, or where the player last stood when the location asks. The new map
-    /// starts with input on, whatever a trip there left off, and with fadeSeconds the screen the
-    /// trip faded out fades back in. entranceActor is not used yet.
+    /// starts with input on, whatever a trip there left off, and its level's music (a track that
+    /// already plays goes on); with fadeSeconds the screen the trip faded out fades back in.
+    /// entranceActor is not used yet.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
     {
@@ -243,6 +244,11 @@ public partial class Game : MonoBehaviour
         }
         Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt);
         InputManager.Instance.EnableAll();
+        AudioClip music = level.MusicPrefab;
+        if (music != null && AudioManager.Instance != null)
+        {
+            MusicManager.Instance.Play(MusicManager.MusicPosition.Start, music);
+        }
         if (fadeSeconds > 0f)
         {
             CameraManager cameras = CameraManager.Instance;

@@ -96,5 +96,9 @@ public class GauntletTests
         player.Kill(null, Combat.ChangeHealthFlags.None);
         DungeonManager.Instance.OnBeginPlay(player.Map, player);
         Assert.Same(player.DeathDialog, DialogManager.Instance.CurrentDialog.DialogSettings.Prototype);
+        // The level's music came on as the map was entered.
+        Boot.Frames(120);
+        Assert.True(MusicManager.Instance.IsPlaying());
+        Assert.Same(MapBase.Instance.Level.MusicPrefab, MusicManager.Instance.GetComponent<AudioSource>().clip);
     }
 }
