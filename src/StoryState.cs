@@ -4,7 +4,7 @@ using UnityEngine;
 /// A point the story reaches; content can wait for it to be activated. From it the story moves on
 /// to NextState once the player has the next state's RankRequired.
 /// </summary>
-public class StoryState : MonoBehaviour
+public class StoryState : AssemblyCSharp.ArchivePrefabComponent
 {
     public StoryState NextState;
 

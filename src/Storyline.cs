@@ -14,6 +14,32 @@ public class Storyline : MonoBehaviour
         get { return Game.Instance.Storyline; }
     }
 
+    /// <summary>
+    /// Saves or loads the states the story has reached, in the order it reached them.
+    /// </summary>
+    public bool Transfer(AssemblyCSharp.Archive archive)
+    {
+        int count = m_activatedStates.Count;
+        archive.TransferInt(ref count);
+        if (archive.IsRead())
+        {
+            m_activatedStates.Clear();
+        }
+        for (int i = 0; i < count; i++)
+        {
+            StoryState state = archive.IsWrite() ? m_activatedStates[i] : null;
+            if (!archive.TransferPrefabReference(ref state))
+            {
+                return false;
+            }
+            if (archive.IsRead())
+            {
+                m_activatedStates.Add(state);
+            }
+        }
+        return true;
+    }
+
     public bool IsStateActivated(StoryState state)
     {
         return m_activatedStates.Contains(state);

@@ -80,6 +80,18 @@ public class TownTests
     }
 
     [Fact]
+    public void AContinuedStoryKeepsTheStatesItReachedAndDoesNotReplayTheIntro()
+    {
+        PlayerLoop.Reset();
+        System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader("")));
+        PlayerLoop.Reset();
+        Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("")));
+        Assert.True(Storyline.Instance.IsStateActivated(TownManager.Instance.StoryStateTownIntroAvailablePrefab));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<Cinematic>());
+    }
+
+    [Fact]
     public void ANewStoryPlaysTheTownIntroWithInputOffUntilItEnds()
     {
         Boot.Scene();
