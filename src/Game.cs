@@ -282,7 +282,7 @@ public partial class Game : MonoBehaviour
 
     /// <summary>
     /// Layout: settings, stats, the gauntlet's counters, the actor id counter, level chains, the
-    /// monster kinds' history, the story's states, the map the player is on, the turn count, whether a player is in play, the player. On read the player replaces
+    /// monster kinds' history, the story's states, the tutorial tips done, the map the player is on, the turn count, whether a player is in play, the player. On read the player replaces
     /// the one in play.
     /// </summary>
     public bool Transfer(GameArchive archive)
@@ -292,7 +292,8 @@ public partial class Game : MonoBehaviour
             return false;
         }
         GameStats.Transfer(archive);
-        if (!GauntletManager.Transfer(archive) || !ActorManager.Transfer(archive) || !LevelChains.Transfer(archive) || !EnemySelector.Transfer(archive) || !Storyline.Transfer(archive))
+        if (!GauntletManager.Transfer(archive) || !ActorManager.Transfer(archive) || !LevelChains.Transfer(archive) || !EnemySelector.Transfer(archive) || !Storyline.Transfer(archive) ||
+            (Tutorial != null && !Tutorial.Transfer(archive)))
         {
             return false;
         }

@@ -69,6 +69,30 @@ public class Tutorial : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Saves or loads which tips the player has been through.
+    /// </summary>
+    public bool Transfer(AssemblyCSharp.Archive archive)
+    {
+        List<Id> completed = new List<Id>(m_completed);
+        int count = completed.Count;
+        archive.TransferInt(ref count);
+        if (archive.IsRead())
+        {
+            m_completed.Clear();
+        }
+        for (int i = 0; i < count; i++)
+        {
+            int id = archive.IsWrite() ? (int)completed[i] : 0;
+            archive.TransferInt(ref id);
+            if (archive.IsRead())
+            {
+                m_completed.Add((Id)id);
+            }
+        }
+        return true;
+    }
+
     public bool HasCompleted(Id id)
     {
         return m_completed.Contains(id);

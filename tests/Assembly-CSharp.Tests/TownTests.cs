@@ -80,15 +80,17 @@ public class TownTests
     }
 
     [Fact]
-    public void AContinuedStoryKeepsTheStatesItReachedAndDoesNotReplayTheIntro()
+    public void AContinuedStoryKeepsTheStatesAndTipsItReachedAndDoesNotReplayTheIntro()
     {
         PlayerLoop.Reset();
         System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader("")));
         PlayerLoop.Reset();
-        Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("")));
+        string log = logOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader(""))));
         Assert.True(Storyline.Instance.IsStateActivated(TownManager.Instance.StoryStateTownIntroAvailablePrefab));
         Assert.Null(UnityEngine.Object.FindObjectOfType<Cinematic>());
+        // The gate's tip was said before the save.
+        Assert.DoesNotContain("Travel Gate:", log);
     }
 
     [Fact]
