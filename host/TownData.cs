@@ -13,6 +13,7 @@ public static class TownData
     /// Where texts go: the prefabs, or the scene being built.
     /// </summary>
     static Transform s_texts;
+    static DialogPrototype s_innWelcome;
     static StoryState s_townIntro;
     static StoryState s_harbourOpen;
     static List<LevelChain> s_destinations;
@@ -44,6 +45,8 @@ public static class TownData
         s_harbourOpen = prefab<StoryState>("HarbourOpen", s_prefabs);
         s_harbourOpen.RankRequired = 2;
         s_townIntro.NextState = s_harbourOpen;
+        // Kept with the prefabs, so a save can name it among the dialogs read.
+        s_innWelcome = welcome();
 
         s_destinations = new List<LevelChain>(game.GauntletManagerPrefab.LevelChainPrefabs);
         s_destinations[0].WorldMapMarkerIconId = MapMarker.IconId.Dungeon;
@@ -135,7 +138,7 @@ public static class TownData
         areas.transform.SetParent(map.transform, false);
         AreaMap areaMap = areas.AddComponent<AreaMap>();
         Area square = area("Square", 1, areas.transform, null);
-        building<Buildable>("Inn", square, -3f, 1f, DualWindowUI.PageId.InnUI, 50).InteractDialogs.Add(welcome());
+        building<Buildable>("Inn", square, -3f, 1f, DualWindowUI.PageId.InnUI, 50).InteractDialogs.Add(s_innWelcome);
         EnchantmentShrineBuildable shrine = building<EnchantmentShrineBuildable>("Enchantment Shrine", square, 3f, 1f, DualWindowUI.PageId.EnchantmentShrineUI, 100);
         shrine.Actor.InventoryPrototypes = new List<InventoryPrototype> { inventory(Inventory.Id.EnchantmentModifierTarget, 1) };
         EnchantmentShrine enchanting = shrine.gameObject.AddComponent<EnchantmentShrine>();
@@ -368,7 +371,7 @@ public static class TownData
     /// </summary>
     static DialogPrototype welcome()
     {
-        DialogPrototype dialog = prefab<DialogPrototype>("InnWelcome", s_texts);
+        DialogPrototype dialog = prefab<DialogPrototype>("InnWelcome", s_prefabs);
         dialog.AvailableAtStoryState = s_townIntro;
         dialog.Lines.Add(text("InnWelcome1", "Welcome to town, traveller."));
         dialog.Lines.Add(text("InnWelcome2", "Rest here whenever the dungeons wear you down."));

@@ -4,8 +4,13 @@ using UnityEngine;
 /// <summary>
 /// Authored lines of one conversation, shown one at a time.
 /// </summary>
-public class DialogPrototype : MonoBehaviour
+public class DialogPrototype : AssemblyCSharp.PropertyKeyComponent
 {
+    public override AssemblyCSharp.PropertyKeyComponentGroup.Enum PropertyGroupEnum
+    {
+        get { return AssemblyCSharp.PropertyKeyComponentGroup.Enum.DialogPrototype; }
+    }
+
     /// <summary>
     /// How a dialog is shown: in the dialog panel, or as speech bubbles over the speakers.
     /// </summary>

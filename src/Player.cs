@@ -170,7 +170,7 @@ public partial class Player : Actor
             return false;
         }
         archive.TransferGuid(ref m_guid);
-        return true;
+        return transferReadDialogs(archive);
     }
 
     /// <summary>

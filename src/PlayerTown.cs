@@ -37,6 +37,26 @@ public partial class Player
     }
 
     /// <summary>
+    /// Saves or loads the dialogs the player has read.
+    /// </summary>
+    private bool transferReadDialogs(Archive archive)
+    {
+        List<DialogPrototype> read = new List<DialogPrototype>(m_readDialogs);
+        int count = read.Count;
+        archive.TransferInt(ref count);
+        for (int i = 0; i < count; i++)
+        {
+            DialogPrototype dialog = archive.IsWrite() ? read[i] : null;
+            if (!archive.TransferPrefabReference(ref dialog))
+            {
+                return false;
+            }
+            m_readDialogs.Add(dialog);
+        }
+        return true;
+    }
+
+    /// <summary>
     /// The player's spell made from the prefab, in any of the player's inventories, or null.
     /// </summary>
     public Spell GetSpell(Spell spellPrefab)

@@ -80,13 +80,17 @@ public class TownTests
     }
 
     [Fact]
-    public void AContinuedStoryKeepsTheStatesAndTipsItReachedAndDoesNotReplayTheIntro()
+    public void AContinuedStoryKeepsTheStatesTipsAndDialogsItReachedAndDoesNotReplayThem()
     {
         PlayerLoop.Reset();
         System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader("")));
+        // Through the intro, then the inn's welcome is read.
+        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
+        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 30\n")));
         PlayerLoop.Reset();
-        string log = logOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader(""))));
+        string log = logOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("wait 10\ntap 424 468\nwait 60\n"))));
+        Assert.Contains("Opened menu", log);
+        Assert.DoesNotContain("Dialog: Inn", log);
         Assert.True(Storyline.Instance.IsStateActivated(TownManager.Instance.StoryStateTownIntroAvailablePrefab));
         Assert.Null(UnityEngine.Object.FindObjectOfType<Cinematic>());
         // The gate's tip was said before the save.
