@@ -41,19 +41,7 @@ public partial class Player
     /// </summary>
     private bool transferReadDialogs(Archive archive)
     {
-        List<DialogPrototype> read = new List<DialogPrototype>(m_readDialogs);
-        int count = read.Count;
-        archive.TransferInt(ref count);
-        for (int i = 0; i < count; i++)
-        {
-            DialogPrototype dialog = archive.IsWrite() ? read[i] : null;
-            if (!archive.TransferPrefabReference(ref dialog))
-            {
-                return false;
-            }
-            m_readDialogs.Add(dialog);
-        }
-        return true;
+        return archive.TransferPrefabReferences(m_readDialogs);
     }
 
     /// <summary>

@@ -19,25 +19,7 @@ public class Storyline : MonoBehaviour
     /// </summary>
     public bool Transfer(AssemblyCSharp.Archive archive)
     {
-        int count = m_activatedStates.Count;
-        archive.TransferInt(ref count);
-        if (archive.IsRead())
-        {
-            m_activatedStates.Clear();
-        }
-        for (int i = 0; i < count; i++)
-        {
-            StoryState state = archive.IsWrite() ? m_activatedStates[i] : null;
-            if (!archive.TransferPrefabReference(ref state))
-            {
-                return false;
-            }
-            if (archive.IsRead())
-            {
-                m_activatedStates.Add(state);
-            }
-        }
-        return true;
+        return archive.TransferPrefabReferences(m_activatedStates);
     }
 
     public bool IsStateActivated(StoryState state)

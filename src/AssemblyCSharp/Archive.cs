@@ -314,6 +314,34 @@ namespace AssemblyCSharp
 		}
 
 		/// <summary>
+		/// A collection of prefab references: the count, then each one. On read the collection is
+		/// cleared and filled again; a reference that can't be resolved fails the transfer.
+		/// </summary>
+		public bool TransferPrefabReferences<T>(ICollection<T> prefabs) where T : ArchivePrefabComponent
+		{
+			List<T> written = new List<T>(prefabs);
+			int count = written.Count;
+			TransferInt(ref count);
+			if (IsRead())
+			{
+				prefabs.Clear();
+			}
+			for (int i = 0; i < count; i++)
+			{
+				T prefab = IsWrite() ? written[i] : null;
+				if (!TransferPrefabReference(ref prefab))
+				{
+					return false;
+				}
+				if (IsRead())
+				{
+					prefabs.Add(prefab);
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Stores a prefab by its key and finds it again through the component store on read.
 		/// A null prefab is refused unless allowNull is set.
 		/// </summary>
