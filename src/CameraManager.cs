@@ -112,14 +112,7 @@ public class CameraManager : MonoBehaviour
         settings.TweenSettings.DurationInSeconds = seconds;
         settings.TweenSettings.Ease = ease;
         settings.TweenSettings.OnUpdate = onUpdate;
-        settings.TweenSettings.OnComplete = (tween, unused) =>
-        {
-            m_moveTweens.Remove(camera);
-            if (callback != null)
-            {
-                callback(camera, param);
-            }
-        };
+        settings.TweenSettings.OnComplete = onTweenDone(m_moveTweens, camera, callback, param);
         m_moveTweens[camera] = TweenManager.Instance.StartPositionTween(settings);
     }
 
@@ -185,14 +178,22 @@ public class CameraManager : MonoBehaviour
         settings.End = to;
         settings.TweenSettings.DurationInSeconds = seconds;
         settings.TweenSettings.Ease = ease;
-        settings.TweenSettings.OnComplete = (tween, unused) =>
+        settings.TweenSettings.OnComplete = onTweenDone(m_fadeTweens, camera, callback, param);
+        m_fadeTweens[camera] = TweenManager.Instance.StartColorTween(settings);
+    }
+
+    /// <summary>
+    /// Ends a camera's tween: the camera is taken off the running ones and the callback told.
+    /// </summary>
+    private static Tween.TweenCallback onTweenDone(Dictionary<Camera, Tween.IID> tweens, Camera camera, CameraCallback callback, object param)
+    {
+        return (tween, unused) =>
         {
-            m_fadeTweens.Remove(camera);
+            tweens.Remove(camera);
             if (callback != null)
             {
                 callback(camera, param);
             }
         };
-        m_fadeTweens[camera] = TweenManager.Instance.StartColorTween(settings);
     }
 }

@@ -165,8 +165,9 @@ public class Combat : MonoBehaviour
             DamageType damageType;
             bool isEnhanced;
             float damage = payload.GetDamage(i, out damageType, out isEnhanced);
-            immune |= DamageImmunities.Contains(damageType);
-            if (damage <= 0f || DamageImmunities.Contains(damageType))
+            bool typeImmune = DamageImmunities.Contains(damageType);
+            immune |= typeImmune;
+            if (damage <= 0f || typeImmune)
             {
                 continue;
             }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class EffectManager : MonoBehaviour
 {
-    private const float kTeleportEffectSeconds = 1f;
+    private const float kEffectSeconds = 1f;
 
     /// <summary>
     /// Shown where an actor teleports; its light, if it has one, takes the effect's colour.
@@ -42,20 +42,12 @@ public class EffectManager : MonoBehaviour
     /// </summary>
     public void CreateTeleportEffect(MapCoord coord, Color color)
     {
-        Map map = Map.Instance as Map;
-        if (map == null || TeleportEffectPrefab == null)
-        {
-            Debug.LogError("No map or no teleport effect to show at " + coord);
-            return;
-        }
-        GameObject effect = Object.Instantiate(TeleportEffectPrefab, map.transform);
-        effect.transform.position = map.MapToWorld(coord);
-        TileLight light = effect.GetComponent<TileLight>();
+        GameObject effect = showOnCell(TeleportEffectPrefab, coord, "teleport effect");
+        TileLight light = (effect != null) ? effect.GetComponent<TileLight>() : null;
         if (light != null)
         {
             light.Color = color;
         }
-        Object.Destroy(effect, kTeleportEffectSeconds);
     }
 
     /// <summary>
@@ -108,14 +100,24 @@ public class EffectManager : MonoBehaviour
     /// </summary>
     public void CreateSmokePlume(MapCoord coord)
     {
+        showOnCell(SmokePlumePrefab, coord, "smoke plume");
+    }
+
+    /// <summary>
+    /// The effect made on the cell at coord of the current map, gone after a second; null, with an
+    /// error, when there is no map or no prefab.
+    /// </summary>
+    private GameObject showOnCell(GameObject prefab, MapCoord coord, string what)
+    {
         Map map = Map.Instance as Map;
-        if (map == null || SmokePlumePrefab == null)
+        if (map == null || prefab == null)
         {
-            Debug.LogError("No map or no smoke plume to show at " + coord);
-            return;
+            Debug.LogError("No map or no " + what + " to show at " + coord);
+            return null;
         }
-        GameObject effect = Object.Instantiate(SmokePlumePrefab, map.transform);
+        GameObject effect = Object.Instantiate(prefab, map.transform);
         effect.transform.position = map.MapToWorld(coord);
-        Object.Destroy(effect, kTeleportEffectSeconds);
+        Object.Destroy(effect, kEffectSeconds);
+        return effect;
     }
 }
