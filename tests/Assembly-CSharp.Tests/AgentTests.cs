@@ -47,15 +47,7 @@ public class AgentTests
 
     static T prefab<T>(string name) where T : Component
     {
-        T component = new GameObject(name).AddComponent<T>();
-        component.transform.SetParent(s_prefabs, false);
-        ArchivePrefabComponent archivePrefab = component as ArchivePrefabComponent;
-        if (archivePrefab != null)
-        {
-            archivePrefab.PrefabId = name;
-            s_list.Prefabs.Add(component);
-        }
-        return component;
+        return Boot.Prefab<T>(name, s_prefabs, s_list);
     }
 
     /// <summary>

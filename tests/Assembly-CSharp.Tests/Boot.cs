@@ -28,6 +28,36 @@ static class Boot
         PlayerLoop.RunFrame();
     }
 
+    /// <summary>
+    /// A prefab component on an object of its own under parent. An archive prefab is named for
+    /// the component store and listed where the store finds it.
+    /// </summary>
+    public static T Prefab<T>(string name, Transform parent, TestPrefabList list) where T : Component
+    {
+        T component = new GameObject(name).AddComponent<T>();
+        component.transform.SetParent(parent, false);
+        AssemblyCSharp.ArchivePrefabComponent archivePrefab = component as AssemblyCSharp.ArchivePrefabComponent;
+        if (archivePrefab != null)
+        {
+            archivePrefab.PrefabId = name;
+            list.Prefabs.Add(component);
+        }
+        return component;
+    }
+
+    /// <summary>
+    /// A new gauntlet's first level with the host's player on it, and an inactive holder for the
+    /// test's prefabs, made after the level's scene has loaded so the load leaves it be.
+    /// </summary>
+    public static Player Gauntlet(out Transform prefabs)
+    {
+        Scene();
+        Game.Instance.NewGame(AssemblyCSharp.GameSettings.Mode.Gauntlet);
+        prefabs = new GameObject("TestPrefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        return Player.GetPlayer(Player.Index.One);
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++)

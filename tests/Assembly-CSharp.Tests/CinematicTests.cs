@@ -9,10 +9,7 @@ public class CinematicTests
 
     static Player start()
     {
-        Boot.Scene();
-        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
-        s_prefabs = new GameObject("TestPrefabs").transform;
-        s_prefabs.gameObject.SetActive(false);
+        Boot.Gauntlet(out s_prefabs);
         Boot.Frames(1);
         return Player.GetPlayer(Player.Index.One);
     }

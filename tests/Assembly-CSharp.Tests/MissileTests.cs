@@ -10,10 +10,7 @@ public class MissileTests
 
     static Player start()
     {
-        Boot.Scene();
-        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
-        s_prefabs = new GameObject("TestPrefabs").transform;
-        s_prefabs.gameObject.SetActive(false);
+        Boot.Gauntlet(out s_prefabs);
         s_monsters = new GameObject("Monsters").AddComponent<Team>();
         return Player.GetPlayer(Player.Index.One);
     }

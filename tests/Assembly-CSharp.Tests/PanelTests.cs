@@ -13,10 +13,7 @@ public class PanelTests
     /// </summary>
     static Player start()
     {
-        Boot.Scene();
-        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
-        s_prefabs = new GameObject("TestPrefabs").transform;
-        s_prefabs.gameObject.SetActive(false);
+        Boot.Gauntlet(out s_prefabs);
         foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats })
             Tutorial.Instance.Complete(id, true);
         Boot.Frames(1);
