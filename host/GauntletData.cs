@@ -96,7 +96,7 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// A monster of the Monsters team that bites in melee on its own turns.
+    /// A monster of the Monsters team that walks and bites in melee on its own turns.
     /// </summary>
     static Agent enemy(string name, Team team, DamageType melee, MinimapMarker marker, Transform prefabs)
     {
@@ -109,6 +109,7 @@ public static class GauntletData
         bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
         enemy.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
         enemy.gameObject.AddComponent<AI>();
+        enemy.gameObject.AddComponent<Locomotor>();
         return enemy;
     }
 
@@ -171,7 +172,7 @@ public static class GauntletData
         gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
         DungeonManager dungeon = NewPrefab<DungeonManager>("DungeonManager", prototypes.transform);
         dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
-        dungeon.InputListenerPrefab = NewPrefab<GameModeInputListener>("DungeonInput", prototypes.transform);
+        dungeon.InputListenerPrefab = NewPrefab<DungeonInputListener>("DungeonInput", prototypes.transform);
         dungeon.GameModeUIPrefab = dungeonUI(prototypes.transform);
         gameLogic.GameModeManagerPrefab = dungeon;
         gameLogic.HudPrefab = NewPrefab<Hud>("Hud", prototypes.transform);

@@ -3,8 +3,9 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// Runs the turns. The world waits for the player: once player one has a command queued and
-/// nothing is running, a turn begins. Every actor on the player's map then takes its modifiers'
+/// Runs the turns. The world waits for the player: once player one has a command queued that
+/// can start and nothing is running, a turn begins; a command refused before it starts costs no
+/// turn. Every actor on the player's map then takes its modifiers'
 /// new-turn step, and in ActionActorSorter order each actor with an action point left generates
 /// its action (queued commands first, then its AI). The actions run one at a time in that order;
 /// a running action blocks the rest until it completes or is cancelled. When all have run, the
@@ -243,7 +244,17 @@ public class ActionManager : MonoBehaviour
                 {
                     return;
                 }
-                beginTurn(player.Map);
+                TurnAction command = player.GenerateAction();
+                if (command == null)
+                {
+                    return;
+                }
+                if (command.CanStart() == TurnAction.StartStatus.Never)
+                {
+                    command.CancelAction(false);
+                    continue;
+                }
+                beginTurn(player.Map, command);
                 if (m_queue.Count == 0)
                 {
                     return;
@@ -289,9 +300,10 @@ public class ActionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts the next turn on the map and queues each actor's action for it.
+    /// Starts the next turn on the map and queues each actor's action for it, the player's
+    /// command for the player.
     /// </summary>
-    private void beginTurn(Map map)
+    private void beginTurn(Map map, TurnAction command)
     {
         CurrentTurn++;
         GameStats.Instance.TurnsTaken++;
@@ -314,7 +326,7 @@ public class ActionManager : MonoBehaviour
             {
                 continue;
             }
-            TurnAction action = actor.GenerateAction();
+            TurnAction action = (actor == command.Actor) ? command : actor.GenerateAction();
             if (action != null)
             {
                 m_queue.Add(action);

@@ -1,9 +1,11 @@
+using UnityEngine;
+
 public partial class Actor
 {
     /// <summary>
     /// Tells of a death Kill brought: the player's is counted and goes to the achievements and the
-    /// hall of fame; a kill by the player is counted and goes to the achievements with the victim's
-    /// prefab; and when the last of
+    /// hall of fame; a kill by the player is counted, told in the log and goes to the achievements
+    /// with the victim's prefab; and when the last of
     /// the player's foes on the map falls, the map's enemies-killed award is given.
     /// </summary>
     private void reportDeath(Actor killer)
@@ -23,6 +25,7 @@ public partial class Actor
         if (killer is Player)
         {
             GameStats.Instance.EnemiesKilled++;
+            Debug.Log(TranslateDisplayName() + " killed by " + killer.TranslateDisplayName() + ": " + GameStats.Instance.EnemiesKilled + " kills");
             if (achievements != null)
             {
                 achievements.OnKill(ParentPrefab);

@@ -40,10 +40,15 @@ public class DungeonManager : GameModeManager {
     }
 
     /// <summary>
-    /// A dead player skips the rest of play setup and gets the death dialog instead.
+    /// The world camera is centred on the player; a dead player skips the rest of play setup and
+    /// gets the death dialog instead.
     /// </summary>
     public override void OnBeginPlay(MapBase map, Player player) {
         base.OnBeginPlay(map, player);
+
+        // The world camera starts centred on the player.
+        Transform worldCamera = CameraManager.Instance.MainCamera.transform;
+        worldCamera.position = new Vector3(player.Trans.position.x, player.Trans.position.y, worldCamera.position.z);
 
         if( player.TestStatus(Actor.Status.Dead) ) {
             player.ShowDeathDialog();

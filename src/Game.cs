@@ -48,6 +48,9 @@ public partial class Game : MonoBehaviour
     /// </summary>
     private MapBase.MapId m_currentMapId;
 
+    /// <summary>
+    /// The game's random, seeded from the engine's, so a run the engine seeds the same plays the same.
+    /// </summary>
     public System.Random Random { get; private set; }
 
     /// <summary>
@@ -103,7 +106,7 @@ public partial class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        Random = new System.Random();
+        Random = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
         CurrentTime = GameTime.Zero;
 
         Settings = new GameObject().AddComponent<GameSettings>();

@@ -3,10 +3,15 @@ namespace AssemblyCSharp
 	/// <summary>
 	/// Steps the actor one cell in Direction. Whether the step can be made is asked again when the
 	/// action starts, since the actions before it may have moved others into the way; a step that
-	/// can't be made is cancelled. The player's steps are counted.
+	/// can't be made is cancelled. The player's steps are counted, and the world camera follows them.
 	/// </summary>
 	public class ActionMove : TurnAction
 	{
+		/// <summary>
+		/// How long the world camera takes to follow the player's step.
+		/// </summary>
+		private const float kCameraFollowSeconds = 0.2f;
+
 		public Map.Direction Direction { get; private set; }
 
 		public override void ReturnToPool(ActionManager actionManager)
@@ -40,6 +45,14 @@ namespace AssemblyCSharp
 			return map.GetCell(actor.Coord + Map.DirectionToCoord(direction)).CanMoveTo(actor, Cell.CanMoveToFlags.None);
 		}
 
+		/// <summary>
+		/// A step that can't be made now is never started.
+		/// </summary>
+		public override StartStatus CanStart()
+		{
+			return CanMove(Actor, Direction) ? base.CanStart() : StartStatus.Never;
+		}
+
 		public override Status Start(ActionManager actionManager)
 		{
 			base.Start(actionManager);
@@ -51,7 +64,11 @@ namespace AssemblyCSharp
 			Actor.OrientTo(coord);
 			Actor.ChangeLocation(coord, Actor.ChangeLocationFlag.None);
 			if (Actor == Player.GetPlayer(Player.Index.One))
+			{
 				GameStats.Instance.StepsTaken++;
+				CameraManager cameras = CameraManager.Instance;
+				cameras.MoveCamera(cameras.MainCamera, Actor.Trans.position, true, kCameraFollowSeconds, cameras.DefaultEaseMove);
+			}
 			return Status.Completed;
 		}
 	}

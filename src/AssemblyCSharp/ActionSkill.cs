@@ -229,8 +229,8 @@ namespace AssemblyCSharp
 
 		
 		/// <summary>
-		/// An invalid target or an unexecutable skill gives Never. A moving target gives Wait, so
-		/// the skill is held until the target stops.
+		/// An invalid target, an unexecutable skill or a player's unmet cost gives Never. A moving
+		/// target gives Wait, so the skill is held until the target stops.
 		/// </summary>
 		public override TurnAction.StartStatus	CanStart()
 		{
@@ -248,6 +248,12 @@ namespace AssemblyCSharp
 			
 			if (m_skill.CanBeExecuted() != Skill.CanExecuteResultFlags.Success)
 				return StartStatus.Never;
+
+			if (m_requirementResult != SkillCost.RequirementResult.Ok)
+			{
+				Actor.SkillCostNotMet(m_skill, m_requirementResult);
+				return StartStatus.Never;
+			}
 	
 			return base.CanStart();
 		}

@@ -114,6 +114,8 @@ public class ActionTests
         player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
         Boot.Frames(3);
         Assert.Equal(100f, enemy.Properties.GetFloat(Property.Health));
+        // The refused command cost no turn.
+        Assert.Equal(0, ActionManager.Instance.CurrentTurn);
 
         general.Add(player.Map.CreateActor(new ActorSpec(gem)), -1, true);
         player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
