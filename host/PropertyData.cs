@@ -8,8 +8,9 @@ public static class PropertyData
 {
     /// <summary>
     /// One definition: its value type, how children combine, its default and limits, whether it
-    /// is saved and notifies, its formula (for Formula values), and the kind of prefab its param is
-    /// (a damage type, a modifier), if it takes one.
+    /// is saved and notifies, its formula and the formula's result (for Formula values), the kind
+    /// of prefab its param is (a damage type, a modifier), if it takes one, and the comparer that
+    /// compares it between two owners, if it is compared.
     /// </summary>
     struct Row
     {
@@ -23,9 +24,12 @@ public static class PropertyData
         public bool Notify;
         public Type Formula;
         public Type Param;
+        public AssemblyCSharp.Formula.ResultType Result;
+        public Type Comparer;
 
         public Row(string name, PropertyDefinition.ValueType type, PropertyDefinition.AggregationType aggregation = PropertyDefinition.AggregationType.None,
-            bool saved = false, bool notify = false, float defaultValue = 0f, float min = 0f, float max = 0f, Type formula = null, Type param = null)
+            bool saved = false, bool notify = false, float defaultValue = 0f, float min = 0f, float max = 0f, Type formula = null, Type param = null,
+            AssemblyCSharp.Formula.ResultType result = AssemblyCSharp.Formula.ResultType.Float, Type comparer = null)
         {
             Name = name;
             Type = type;
@@ -37,6 +41,8 @@ public static class PropertyData
             Notify = notify;
             Formula = formula;
             Param = param;
+            Result = result;
+            Comparer = comparer;
         }
     }
 
@@ -46,6 +52,7 @@ public static class PropertyData
     const PropertyDefinition.ValueType Formula = PropertyDefinition.ValueType.Formula;
     const PropertyDefinition.ValueType Prefab = PropertyDefinition.ValueType.Prefab;
     const PropertyDefinition.AggregationType Add = PropertyDefinition.AggregationType.Add;
+    const AssemblyCSharp.Formula.ResultType IntResult = AssemblyCSharp.Formula.ResultType.Int;
 
     static readonly Row[] s_rows =
     {
@@ -73,32 +80,40 @@ public static class PropertyData
         new Row("AttributeFinesseBonus", Int, Add),
         new Row("AttributePowerBonus", Int, Add),
         new Row("AttributeStaminaBonus", Int, Add),
+        new Row("AttributeFinesse", Formula, formula: typeof(AttributeFinesseFormula), result: IntResult),
+        new Row("AttributePower", Formula, formula: typeof(AttributePowerFormula), result: IntResult),
+        new Row("AttributeStamina", Formula, formula: typeof(AttributeStaminaFormula), result: IntResult),
         new Row("ChargesMaxBase", Int, saved: true),
         new Row("ChargesMaxBonus", Int, Add),
+        new Row("ChargesMax", Formula, formula: typeof(ChargesMaxFormula), result: IntResult),
         new Row("SeekTargetCountBase", Int, saved: true),
         new Row("SeekTargetCountBonus", Int, Add),
+        new Row("SeekTargetCount", Formula, formula: typeof(SeekTargetCountFormula), result: IntResult),
         new Row("RankBase", Int, saved: true, notify: true, defaultValue: 1f, min: 1f, max: 50f),
         new Row("RankBonusEquipment", Int, Add),
-        new Row("RankBonusSpellFamily", Int, Add),
-        new Row("Rank", Formula, formula: typeof(RankFormula)),
+        new Row("RankBonusSpellFamily", Int, Add, param: typeof(SpellFamily)),
+        new Row("Rank", Formula, formula: typeof(RankFormula), result: IntResult),
         new Row("QuestTargetIsActorName", Bool),
         new Row("Health", Float, saved: true, notify: true),
         new Row("HealthBonusOfRank", Float, Add),
         new Row("HealthBonus", Formula, formula: typeof(HealthBonusFormula)),
-        new Row("HealthMax", Formula, formula: typeof(HealthMaxFormula)),
+        new Row("HealthMax", Formula, formula: typeof(HealthMaxFormula), comparer: typeof(PropertyComparer)),
         new Row("AttackBase", Float, Add, param: typeof(DamageType)),
         new Row("AttackBonusOfRank", Float, Add, param: typeof(DamageType)),
         new Row("AttackBonusOfAttackBaseAllTypes", Float, Add, param: typeof(DamageType)),
         new Row("AttackBonus", Formula, formula: typeof(AttackBonusFormula), param: typeof(DamageType)),
+        new Row("Attack", Formula, formula: typeof(AttackFormula), param: typeof(DamageType), comparer: typeof(AttackComparer)),
         new Row("DefenseBase", Float),
         new Row("DefenseBonusOfRank", Float, Add),
         new Row("DefenseBonus", Formula, formula: typeof(DefenseBonusFormula)),
-        new Row("Defense", Formula, formula: typeof(DefenseFormula)),
+        new Row("Defense", Formula, formula: typeof(DefenseFormula), comparer: typeof(PropertyComparer)),
         new Row("MagicBonusOfRank", Float, Add),
         new Row("MagicBonus", Formula, formula: typeof(MagicBonusFormula)),
+        new Row("MagicMax", Formula, formula: typeof(MagicMaxFormula)),
         new Row("BlockChanceBaseOfRank", Float),
         new Row("BlockChanceBonusPercent", Float, Add),
         new Row("BlockChanceBonus", Formula, formula: typeof(BlockChanceBonusFormula)),
+        new Row("BlockChance", Formula, formula: typeof(BlockChanceFormula)),
         new Row("BurningPercentOfMaxHealth", Float, Add),
         new Row("ShieldPointsMultiplier", Float, defaultValue: 1f),
         new Row("ShieldPointsPercentRemaining", Float, saved: true, defaultValue: 1f),
@@ -117,6 +132,7 @@ public static class PropertyData
             { typeof(DamageType), damageType },
             { typeof(ModifierPrototype), new GameObject("ModifierSample").AddComponent<ModifierPrototype>() },
             { typeof(Actor), new GameObject("ActorSample").AddComponent<Actor>() },
+            { typeof(SpellFamily), new GameObject("SpellFamilySample").AddComponent<SpellFamily>() },
         };
         foreach (PropertyKeyComponent sample in paramSamples.Values)
         {
@@ -148,7 +164,11 @@ public static class PropertyData
             if (row.Formula != null)
             {
                 definition.DefaultFormulaValue = (Formula)gameObject.AddComponent(row.Formula);
-                definition.DefaultFormulaValue.Result = (row.Formula == typeof(RankFormula)) ? AssemblyCSharp.Formula.ResultType.Int : AssemblyCSharp.Formula.ResultType.Float;
+                definition.DefaultFormulaValue.Result = row.Result;
+            }
+            if (row.Comparer != null)
+            {
+                definition.ComparerPrefab = (PropertyComparer)gameObject.AddComponent(row.Comparer);
             }
             definition.ParameterDefinitions = new List<PropertyDefinition.ParameterDefinition>();
             if (row.Param != null)

@@ -2,8 +2,8 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// The player's three attributes, each its base plus its bonus; its button pulses while the
-/// player has attribute points to spend.
+/// The player's three attributes; its button pulses while the player has attribute points to
+/// spend.
 /// </summary>
 public class AttributeSummaryUI : MonoBehaviour
 {
@@ -17,9 +17,9 @@ public class AttributeSummaryUI : MonoBehaviour
     /// </summary>
     public void SetSubject(Player player)
     {
-        TextPower.Text = attribute(player, Property.AttributePowerBase, Property.AttributePowerBonus);
-        TextFinesse.Text = attribute(player, Property.AttributeFinesseBase, Property.AttributeFinesseBonus);
-        TextStamina.Text = attribute(player, Property.AttributeStaminaBase, Property.AttributeStaminaBonus);
+        TextPower.Text = attribute(player, Property.AttributePower);
+        TextFinesse.Text = attribute(player, Property.AttributeFinesse);
+        TextStamina.Text = attribute(player, Property.AttributeStamina);
     }
 
     public void Pulse(bool pulse)
@@ -27,12 +27,12 @@ public class AttributeSummaryUI : MonoBehaviour
         ButtonAttributes.EnablePulse(pulse, true);
     }
 
-    private static string attribute(Player player, Property attributeBase, Property attributeBonus)
+    private static string attribute(Player player, Property attribute)
     {
         if (player == null)
         {
             return string.Empty;
         }
-        return (player.Properties.GetInt(attributeBase) + player.Properties.GetInt(attributeBonus)).ToIntDisplayString();
+        return player.Properties.GetInt(attribute).ToIntDisplayString();
     }
 }

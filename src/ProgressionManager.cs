@@ -58,26 +58,11 @@ public class ProgressionManager : MonoBehaviour
 
     public float GetAttribMaxHealthMultiplier(IPropertyOwner owner)
     {
-        return 1f + attribute(owner, Property.AttributeStaminaBase, Property.AttributeStaminaBonus) * HealthPercentPerStamina / 100f;
+        return 1f + owner.Properties.GetInt(Property.AttributeStamina) * HealthPercentPerStamina / 100f;
     }
 
     public float GetAttribDamageMultiplier(IPropertyOwner owner)
     {
-        return 1f + attribute(owner, Property.AttributePowerBase, Property.AttributePowerBonus) * DamagePercentPerPower / 100f;
-    }
-
-    private static int attribute(IPropertyOwner owner, Property attributeBase, Property attributeBonus)
-    {
-        int value;
-        int total = 0;
-        if (owner.Properties.TryGetInt(out value, attributeBase))
-        {
-            total += value;
-        }
-        if (owner.Properties.TryGetInt(out value, attributeBonus))
-        {
-            total += value;
-        }
-        return total;
+        return 1f + owner.Properties.GetInt(Property.AttributePower) * DamagePercentPerPower / 100f;
     }
 }

@@ -16,7 +16,7 @@ public class PropertyDefinitionManager : MonoBehaviour, IPrefabSystem
 	Dictionary<int, PropertyDefinition> m_definitionsByEnum;
 
 	/// <summary>
-	/// Indexes definitions by enum, then logs every enum value from 1 through 165 that has no
+	/// Indexes definitions by enum, then logs every Property value after Invalid that has no
 	/// definition.
 	/// </summary>
 	virtual public void OnSystemCreated()
@@ -36,7 +36,7 @@ public class PropertyDefinitionManager : MonoBehaviour, IPrefabSystem
 			addDefinition(propertyDef);
 		}
 
-		for (int i = 1; i < 166;  ++i)
+		for (int i = 1; i < System.Enum.GetValues(typeof(Property)).Length;  ++i)
 		{
 			Property propEnum = (Property)i;
 			if (GetDefinition(propEnum) == null)

@@ -3,6 +3,7 @@ namespace AssemblyCSharp
 	/// <summary>
 	/// Names every property a PropertyCollection can hold. A definition's EnumString must be one
 	/// of these names. Invalid (0) stands for none; values stay below 256 to fit a storage key.
+	/// Saves hold the values, so a new name goes at the end.
 	/// </summary>
 	public enum Property
 	{
@@ -62,5 +63,13 @@ namespace AssemblyCSharp
 		SkillTargetRestricted,
 		SourceSkill,
 		SpellPointsAvailable,
+		Attack,
+		AttributeFinesse,
+		AttributePower,
+		AttributeStamina,
+		BlockChance,
+		ChargesMax,
+		MagicMax,
+		SeekTargetCount,
 	}
 }

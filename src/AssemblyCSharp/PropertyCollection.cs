@@ -131,7 +131,7 @@ namespace AssemblyCSharp
 				return false;
 			}
 
-			if (retrieveStored(out value, propertyDef, propertyKey))
+			if (retrieveStored(out value, propertyDef, propertyKey, param0, param1))
 			{
 				return true;
 			}
@@ -139,7 +139,10 @@ namespace AssemblyCSharp
 			return false;
 		}
 
-		private bool retrieveStored(out PropertyValue value, PropertyDefinition propertyDef, int propertyKey)
+		/// <summary>
+		/// This collection's own entry combined with each child's value.
+		/// </summary>
+		private bool retrieveStored(out PropertyValue value, PropertyDefinition propertyDef, int propertyKey, PropertyParam param0, PropertyParam param1)
 		{
 			value = new PropertyValue();
 			bool found = false;
@@ -154,7 +157,7 @@ namespace AssemblyCSharp
 				for (int i = 0; i < m_children.Count; i++)
 				{
 					PropertyValue childValue;
-					if (m_children[i].retrieveStored(out childValue, propertyDef, propertyKey))
+					if (m_children[i].retrieveChild(out childValue, propertyDef, propertyKey, param0, param1))
 					{
 						value = found ? aggregate(propertyDef, value, childValue) : childValue;
 						found = true;
@@ -162,6 +165,23 @@ namespace AssemblyCSharp
 				}
 			}
 			return found;
+		}
+
+		/// <summary>
+		/// A child's int and float values are read through its own retrieval, so a subclass
+		/// collection (a skill's, a weapon's) answers with the values it works out.
+		/// </summary>
+		private bool retrieveChild(out PropertyValue value, PropertyDefinition propertyDef, int propertyKey, PropertyParam param0, PropertyParam param1)
+		{
+			value = new PropertyValue();
+			switch (propertyDef.PropertyValueType)
+			{
+				case PropertyDefinition.ValueType.Int:
+					return retrieveValueInt(out value.Int, propertyDef, propertyKey, param0, param1);
+				case PropertyDefinition.ValueType.Float:
+					return retrieveValueFloat(out value.Float, propertyDef, propertyKey, param0, param1);
+			}
+			return retrieveStored(out value, propertyDef, propertyKey, param0, param1);
 		}
 
 		/// <summary>
@@ -278,7 +298,7 @@ namespace AssemblyCSharp
 			PropertyDefinition propertyDef;
 			int propertyKey;
 			PropertyValue value;
-			return findKey(id, param0, param1, out propertyDef, out propertyKey) && retrieveStored(out value, propertyDef, propertyKey);
+			return findKey(id, param0, param1, out propertyDef, out propertyKey) && retrieveStored(out value, propertyDef, propertyKey, param0, param1);
 		}
 		#endregion
 
@@ -559,9 +579,9 @@ namespace AssemblyCSharp
 		#endregion
 
 		/// <summary>
-		/// A pooled payload of this collection's attack for every damage type it has one for
-		/// (AttackBase plus AttackBonus, times multiplier), from source and team. With
-		/// markNewAffixes, damage an item's new affix raised counts as enhanced. The caller frees it.
+		/// A pooled payload of this collection's Attack, times multiplier, for every damage type it
+		/// has one for, from source and team. With markNewAffixes, damage an item's new affix raised
+		/// counts as enhanced. The caller frees it.
 		/// </summary>
 		public DamagePayload NewDamagePayload(Actor source, Team team, float multiplier, bool markNewAffixes)
 		{
@@ -570,14 +590,11 @@ namespace AssemblyCSharp
 			foreach (DamageType damageType in CombatManager.Instance.AllDamageTypePrefabs)
 			{
 				PropertyParam param = new PropertyParam(damageType);
-				float attackBase;
-				float attackBonus;
-				bool hasBase = TryGetFloat(out attackBase, Property.AttackBase, param);
-				bool hasBonus = TryGetFloat(out attackBonus, Property.AttackBonus, param);
-				if (hasBase || hasBonus)
+				float attack;
+				if (TryGetFloat(out attack, Property.Attack, param))
 				{
 					bool enhanced = markNewAffixes && item != null && item.IsPropertyFromNewAffix(Property.AttackBonus, param, default(PropertyParam));
-					payload.AddDamage(damageType, ((hasBase ? attackBase : 0f) + (hasBonus ? attackBonus : 0f)) * multiplier, enhanced);
+					payload.AddDamage(damageType, attack * multiplier, enhanced);
 				}
 			}
 			return payload;

@@ -68,10 +68,6 @@ namespace AssemblyCSharp
 		}
 
 		/// <summary>
-		/// Hooks that run around a compare pass, so subclasses can set up target state and then
-		/// restore it.
-		/// </summary>
-		/// <summary>
 		/// Starts over with targetA against targetB: every property definition that has a
 		/// comparer is compared once with default params, the comparer taking care of any damage
 		/// types itself. GetResult then answers for either target.
@@ -92,6 +88,10 @@ namespace AssemblyCSharp
 			endCompare(targetA, targetB);
 		}
 
+		/// <summary>
+		/// Hooks that run around a compare pass, so subclasses can set up target state and then
+		/// restore it.
+		/// </summary>
 		protected virtual void beginCompare(IPropertyOwner targetA, IPropertyOwner targetB)
 		{
 		}

@@ -139,6 +139,81 @@ public class PropertyTests
         Assert.Equal(progression.CalculateHealthByRank(3) * 2f * 0.25f, properties.GetFloat(Property.ShieldPointsRemaining), 3);
     }
 
+    /// <summary>
+    /// A weapon of rank on the player's map, whose execute skill hits for half the rank's melee
+    /// damage and is of family, if one is given, with magic priority.
+    /// </summary>
+    static Weapon weapon(Transform prefabs, int rank, SpellFamily family = null)
+    {
+        Weapon prefab = new GameObject("Weapon" + rank).AddComponent<Weapon>();
+        prefab.transform.SetParent(prefabs, false);
+        prefab.ExecuteSkillPrototype = new GameObject("Weapon" + rank + "Skill").AddComponent<SkillPrototype>();
+        prefab.ExecuteSkillPrototype.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee(), DamageScale = 0.5f } };
+        prefab.ExecuteSkillPrototype.FamilyPrefab = family;
+        prefab.ExecuteSkillPrototype.InteractPriority = Interact.Priority.Magic;
+        ActorSpec spec = new ActorSpec(prefab);
+        spec.Rank = rank;
+        return (Weapon)Player.GetPlayer(Player.Index.One).Map.CreateActor(spec);
+    }
+
+    [Fact]
+    public void AnAttributeIsComputedFromItsBaseAndBonusesWheneverItIsRead()
+    {
+        Player player = Boot.Gauntlet(out Transform prefabs);
+        ProgressionManager progression = ProgressionManager.Instance;
+        player.Properties.SetInt(Property.AttributePowerBase, 3);
+        Assert.Equal(3, player.Properties.GetInt(Property.AttributePower));
+        var ring = new Owner();
+        ring.Properties.SetInt(Property.AttributePowerBonus, 2);
+        player.Properties.AddChild(ring.Properties);
+        player.Properties.SetInt(Property.AttributePowerBase, 5);
+        Assert.Equal(7, player.Properties.GetInt(Property.AttributePower));
+        Assert.Equal(1f + 7 * progression.DamagePercentPerPower / 100f, progression.GetAttribDamageMultiplier(player), 3);
+    }
+
+    [Fact]
+    public void AWeaponReportsItsExecuteSkillsAttackWhileTheSkillIsItsChild()
+    {
+        Boot.Gauntlet(out Transform prefabs);
+        Weapon sword = weapon(prefabs, 5);
+        PropertyParam param = new PropertyParam(melee());
+        Assert.False(sword.Properties.HasProperty(Property.AttackBase, param));
+
+        Assert.True(sword.ParentExecuteSkillProperties(true));
+        float attackBase = ProgressionManager.Instance.GetDamageAtRank(5, sword.GetAttackMultiplier()) * 0.5f;
+        Assert.Equal(attackBase, sword.Properties.GetFloat(Property.AttackBase, param), 3);
+        Assert.Equal(attackBase, sword.Properties.GetFloat(Property.Attack, param), 3);
+    }
+
+    [Fact]
+    public void AStrongerWeaponComparesHigherInAttackDefenseAndHealth()
+    {
+        Boot.Gauntlet(out Transform prefabs);
+        Weapon strong = weapon(prefabs, 5);
+        Weapon weak = weapon(prefabs, 2);
+        ActorPropertyCompareSummary summary = new ActorPropertyCompareSummary();
+        summary.Compare(strong, weak, PropertyComparer.CompareFlag.None);
+
+        foreach (Property compared in new[] { Property.Attack, Property.Defense, Property.HealthMax })
+        {
+            PropertyDefinition definition = PropertyDefinitionManager.Instance.GetDefinition(compared);
+            Assert.Equal(PropertyComparer.Comparison.Higher, summary.GetResult(strong, definition, PropertyParam.Default, PropertyParam.Default));
+            Assert.Equal(PropertyComparer.Comparison.Lower, summary.GetResult(weak, definition, PropertyParam.Default, PropertyParam.Default));
+        }
+        Assert.False(strong.Properties.HasProperty(Property.AttackBase, new PropertyParam(melee())));
+    }
+
+    [Fact]
+    public void AStaffAddsItsHoldersSpellFamilyRankBonus()
+    {
+        Player player = Boot.Gauntlet(out Transform prefabs);
+        SpellFamily fire = CombatManager.Instance.FireMagicFamilyPrefab;
+        Weapon staff = weapon(prefabs, 4, fire);
+        staff.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.General1), 0));
+        player.Properties.SetInt(Property.RankBonusSpellFamily, 2, new PropertyParam(fire));
+        Assert.Equal(6, staff.GetRank());
+    }
+
     [Fact]
     public void EquipmentAddsItsRankBonusWithinTheRankLimits()
     {

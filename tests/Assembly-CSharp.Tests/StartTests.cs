@@ -10,7 +10,12 @@ public class StartTests
     public void HostBootsToTheTitle()
     {
         PlayerLoop.Reset();
+        TextWriter stdout = System.Console.Out;
+        StringWriter log = new StringWriter();
+        System.Console.SetOut(log);
         Assert.Equal(0, Program.Run(new string[0], new StringReader("\n\n")));
+        System.Console.SetOut(stdout);
+        Assert.DoesNotContain("Error:", log.ToString());
 
         Assert.NotNull(AppServices.Instance);
         Assert.NotNull(Director.Instance);
