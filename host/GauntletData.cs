@@ -44,12 +44,13 @@ public static class GauntletData
         };
         gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, cave, 1, prefabs) };
         game.GauntletManagerPrefab = gauntlet;
+        LootData.Build(game, prefabs, melee);
         PanelData.Build(game, prefabs);
 
         SceneManager.Register(kCaveScene, buildCaveScene);
     }
 
-    static T NewPrefab<T>(string name, Transform prefabs) where T : Component
+    internal static T NewPrefab<T>(string name, Transform prefabs) where T : Component
     {
         GameObject gameObject = new GameObject(name);
         gameObject.transform.SetParent(prefabs, false);
@@ -122,7 +123,7 @@ public static class GauntletData
         return prototype;
     }
 
-    static PropertyInitialValue initialValue(AutoPropertySet definitions, Property property, float value)
+    internal static PropertyInitialValue initialValue(AutoPropertySet definitions, Property property, float value)
     {
         PropertyInitialValue initial = new PropertyInitialValue();
         initial.Definition = definitions.Set.Find(definition => definition.EnumString == property.ToString());

@@ -35,15 +35,20 @@ public static class PanelData
 
     /// <summary>
     /// The UI prefabs on the cave's GameLogicUI, and the combat display of its scene. The UI
-    /// camera sees x from -8.9 to 8.9 and y from -5 to 5; the dual window's scroll side is left,
-    /// its bag side right, with the tabs above the bag.
+    /// camera sees x from -8.9 to 8.9 and y from -5 to 5; the shortcut bar's four slots, each a
+    /// button, are along the bottom; the dual window's scroll side is left, its bag side right,
+    /// with the tabs above the bag.
     /// </summary>
     public static void BuildUI(GameLogicUI ui, Transform prototypes)
     {
         part<CombatDisplay>("CombatDisplay", ui.transform);
         ui.ContextMenuManagerPrefab = part<ContextMenuManager>("ContextMenuManager", prototypes);
         ui.ShortcutUIPrefab = part<ShortcutUI>("ShortcutUI", prototypes);
-        ui.ShortcutUIPrefab.GridShortcut = grid<ShortcutGrid>("GridShortcut", ui.ShortcutUIPrefab.transform, 0f, -4.3f, 4, 4);
+        ui.ShortcutUIPrefab.GridShortcut = grid<ShortcutGrid, ShortcutSlot>("GridShortcut", ui.ShortcutUIPrefab.transform, 0f, -4.3f, 4, 4);
+        foreach (ShortcutSlot slot in ui.ShortcutUIPrefab.GridShortcut.GetComponentsInChildren<ShortcutSlot>(true))
+        {
+            button("Button", slot.transform, 0f, 0f, slot, "OnTap");
+        }
         ui.DualWindowUIPrefab = dualWindow(prototypes);
         ui.BackpackUIPrefab = backpack(prototypes);
         ui.AvatarUIPrefab = avatar(prototypes);
@@ -199,17 +204,22 @@ public static class PanelData
         return dialog;
     }
 
+    internal static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
+    {
+        return grid<T, InventorySlot>(name, parent, x, y, count, columns);
+    }
+
     /// <summary>
     /// A grid of count slots 1 by 1, kSlotSpacing apart in rows of columns, centred on x, y; each
     /// with its background, its highlight and in-use images (hidden) and its value text.
     /// </summary>
-    internal static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
+    internal static T grid<T, TSlot>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid where TSlot : InventorySlot
     {
         T grid = part<T>(name, parent, x, y);
         int rows = (count + columns - 1) / columns;
         for (int i = 0; i < count; i++)
         {
-            InventorySlot slot = part<InventorySlot>("Slot" + i, grid.transform, ((i % columns) - (columns - 1) * 0.5f) * kSlotSpacing, ((rows - 1) * 0.5f - i / columns) * kSlotSpacing);
+            TSlot slot = part<TSlot>("Slot" + i, grid.transform, ((i % columns) - (columns - 1) * 0.5f) * kSlotSpacing, ((rows - 1) * 0.5f - i / columns) * kSlotSpacing);
             slot.Background = sprite("Background", slot.transform, 0f, 0f, 1f, 1f);
             slot.HighlightImage = part<Transform>("Highlight", slot.transform).gameObject;
             slot.HighlightImage.SetActive(false);

@@ -932,8 +932,8 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Makes each item of the table, at the rank (0 or less for the item's own), and puts it in
-    /// the first free slot of the actor's inventories that takes it. An item with no room is
-    /// destroyed.
+    /// the first free slot of the actor's inventories that takes it; each one a player gets counts
+    /// as picked up. An item with no room is destroyed.
     /// </summary>
     public void GiveLoot(LootTable lootTable, int rank, LootEval.Option options)
     {
@@ -958,6 +958,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             {
                 Debug.LogError("No room in " + this + " for loot " + item);
                 item.Destroy();
+            }
+            else if (this is Player)
+            {
+                GameStats.Instance.ItemsPickedUp++;
             }
         }
     }

@@ -1,3 +1,4 @@
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
@@ -9,4 +10,23 @@ public class Consumable : MonoBehaviour
     /// Using it brings health back to full.
     /// </summary>
     public bool HealFully;
+
+    /// <summary>
+    /// The holder of the item drinks or eats one of its stack: with HealFully its health is back
+    /// to its maximum and the heal tip is done.
+    /// </summary>
+    public void Use()
+    {
+        Actor item = GetComponent<Actor>();
+        Inventory inventory = item.InventoryLocation.Inventory;
+        Actor user = inventory.Owner;
+        if (HealFully)
+        {
+            user.Properties.SetFloat(Property.Health, user.Properties.GetFloat(Property.HealthMax));
+            Tutorial.Instance.Complete(Tutorial.Id.DungeonHeal);
+        }
+        Debug.Log(user.TranslateDisplayName() + " used " + item.TranslateDisplayName() + ": health " +
+            user.Properties.GetFloat(Property.Health).ToFloatDisplayString() + "/" + user.Properties.GetFloat(Property.HealthMax).ToFloatDisplayString());
+        inventory.DestroyCountOfType(item.ParentPrefab, 1);
+    }
 }

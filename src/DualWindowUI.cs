@@ -6,7 +6,7 @@ using UnityEngine;
 /// The window of the player's panels. Its pages (backpack, character, buildables, ...) are docked
 /// at two places, the bag side and the scroll side, and one page shows at each; a tab turns its
 /// side to another page. While open it takes all input: the Close command closes it, and an actor
-/// dragged from a slot of a shown grid to an empty slot of one moves there.
+/// dragged from a slot of a shown grid or of the shortcut bar to an empty slot of one moves there.
 /// </summary>
 public class DualWindowUI : MonoBehaviour, IInputListener
 {
@@ -271,11 +271,17 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     }
 
     /// <summary>
-    /// The slot under the screen point in a grid shown in the window, or null.
+    /// The slot under the screen point in a grid shown in the window or in the shortcut bar, or
+    /// null.
     /// </summary>
     private InventorySlot findSlot(Vector3 screenPoint, out InventoryGrid grid)
     {
-        foreach (InventoryGrid shownGrid in GetComponentsInChildren<InventoryGrid>())
+        List<InventoryGrid> grids = new List<InventoryGrid>(GetComponentsInChildren<InventoryGrid>());
+        if (ShortcutUI.Instance != null)
+        {
+            grids.Add(ShortcutUI.Instance.GridShortcut);
+        }
+        foreach (InventoryGrid shownGrid in grids)
         {
             InventorySlot slot = shownGrid.FindSlot(CameraManager.Instance.UICamera, screenPoint);
             if (slot != null)

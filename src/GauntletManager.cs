@@ -112,6 +112,9 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
         if( levelChain == null )
             return;
 
+        Player player = Player.GetPlayer(Player.Index.One);
+        StartingPlayerLoot.SpawnLoot(player, player);
+
         StartLocation startLocation = StartLocation.Create(levelChain.RootLevel.MapId);
         Game.Instance.GotoMap(startLocation);
         

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AssemblyCSharp;
 using UnityEngine;
@@ -9,15 +10,19 @@ public class PanelTests
 
     /// <summary>
     /// A new gauntlet's first level with the host's player and UI, its panels' tips already done,
-    /// after the frame that binds the shortcut bar.
+    /// after the frame that binds the shortcut bar. With clearBackpack the starting loot leaves
+    /// the backpack to the test's items.
     /// </summary>
-    static Player start()
+    static Player start(bool clearBackpack = true)
     {
         Boot.Gauntlet(out s_prefabs);
         foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats })
             Tutorial.Instance.Complete(id, true);
+        Player player = Player.GetPlayer(Player.Index.One);
+        if (clearBackpack)
+            player.GetInventoryById(Inventory.Id.General1).DestroyContents();
         Boot.Frames(1);
-        return Player.GetPlayer(Player.Index.One);
+        return player;
     }
 
     static T item<T>(string name, Inventory inventory, int slot, SpellFamily family = null) where T : Item
@@ -102,6 +107,39 @@ public class PanelTests
         key(KeyCode.Escape, 1);
         Assert.False(backpack.gameObject.activeSelf);
         Assert.Null(trash.InventoryGrid);
+    }
+
+    [Fact]
+    public void TheStartingLootGoesOnFromTheBackpackAndThePotionTappedInTheShortcutBarHeals()
+    {
+        Player player = start(false);
+        key(KeyCode.I, 1);
+        InventoryGrid backpack = BackpackUI.Instance.GridBackpack;
+        AvatarUI avatar = AvatarUI.Instance;
+        List<Actor> loot = GauntletManager.Instance.StartingPlayerLoot.ItemPrefabs;
+        for (int i = 0; i < loot.Count; i++)
+            Assert.Same(loot[i], backpack.GetInventorySlot(i).GetBoundActor().ParentPrefab);
+        Assert.Same(LootManager.Instance.HealingItemPrefab, loot[0]);
+        Assert.Equal(loot.Count, GameStats.Instance.ItemsPickedUp);
+
+        drag(backpack.GetInventorySlot(1), avatar.GridHandWeapon.GetInventorySlot(0));
+        drag(backpack.GetInventorySlot(2), avatar.GridBody.GetInventorySlot(0));
+        InventorySlot shortcut = ShortcutUI.Instance.GridShortcut.GetInventorySlot(0);
+        drag(backpack.GetInventorySlot(0), shortcut);
+        Assert.True(((Equipment)avatar.GridHandWeapon.GetInventorySlot(0).GetBoundActor()).IsEquipped);
+        Assert.True(((Equipment)avatar.GridBody.GetInventorySlot(0).GetBoundActor()).IsEquipped);
+        Assert.Same(loot[0], shortcut.GetBoundActor().ParentPrefab);
+        // Moves between the player's own inventories are no pickups.
+        Assert.Equal(loot.Count, GameStats.Instance.ItemsPickedUp);
+        key(KeyCode.Escape, 1);
+
+        player.Properties.SetFloat(Property.Health, 10f);
+        Assert.True(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
+        tap(shortcut);
+        Assert.Equal(player.Properties.GetFloat(Property.HealthMax), player.Properties.GetFloat(Property.Health));
+        Assert.True(Tutorial.Instance.HasCompleted(Tutorial.Id.DungeonHeal));
+        Assert.Null(shortcut.GetBoundActor());
+        Assert.Equal(0, player.Inventories.GetCountOfType(loot[0], Inventory.Filter.OnPerson));
     }
 
     [Fact]
