@@ -1,4 +1,4 @@
-// Stands in for the prefab assets of the items and the gauntlet's starting loot, built in code.
+// Stands in for the prefab assets of the items, the gauntlet's starting loot and the monsters' qualities with their affixes, built in code.
 using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
@@ -7,7 +7,9 @@ public static class LootData
 {
     /// <summary>
     /// The starting loot on the gauntlet manager: a healing potion, which is the loot manager's
-    /// healing item, a sword and a leather armour.
+    /// healing item, a sword and a leather armour. On the combat manager, the qualities a monster
+    /// is given one of, plain three times in four and champion once, and the affix group of the
+    /// champion's one affix.
     /// </summary>
     public static void Build(Game game, Transform prefabs, DamageType melee)
     {
@@ -31,6 +33,24 @@ public static class LootData
         LootTable loot = GauntletData.NewPrefab<LootTable>("StartingLoot", prefabs);
         loot.ItemPrefabs = new List<Actor> { potion, sword, armour };
         game.GauntletManagerPrefab.StartingPlayerLoot = loot;
+
+        CombatManager combat = game.CombatManagerPrefab;
+        CombatQuality plain = GauntletData.NewPrefab<CombatQuality>("Plain", prefabs);
+        plain.Weight = 3;
+        CombatQuality champion = GauntletData.NewPrefab<CombatQuality>("Champion", prefabs);
+        champion.ActorScale = 1.3f;
+        champion.HealthMaxMultiplier = 2f;
+        champion.DamageMultiplier = 2f;
+        champion.AffixCount = 1;
+        combat.AllCombatQualities = GauntletData.NewPrefab<AutoQualitySet>("Qualities", prefabs);
+        combat.AllCombatQualities.Set = new List<Quality> { plain, champion };
+
+        AffixPrototype stout = GauntletData.NewPrefab<AffixPrototype>("Stout", prefabs);
+        stout.PropertyInitialValues.Add(GauntletData.initialValue(definitions, Property.DefenseBonusOfRank, 0.5f));
+        AffixGroup toughness = GauntletData.NewPrefab<AffixGroup>("Toughness", prefabs);
+        toughness.Affixes.Add(stout);
+        combat.AllCombatAffixGroups = GauntletData.NewPrefab<AutoAffixGroupSet>("AffixGroups", prefabs);
+        combat.AllCombatAffixGroups.Set = new List<AffixGroup> { toughness };
     }
 
     static void initialValues(Actor item, PropertyInitialValue value)

@@ -338,9 +338,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank, generation and colour override, then runs OnCreate, fills a fighter's health
-    /// and sends OnActorCreated to its components. The caller places it and makes it ready. Null,
-    /// with an error, for a spec with no prefab.
+    /// values, rank, generation, colour override and quality, then runs OnCreate, fills a
+    /// fighter's health and sends OnActorCreated to its components. The caller places it and
+    /// makes it ready. Null, with an error, for a spec with no prefab.
     /// </summary>
     internal static Actor Create(ActorSpec spec, MapBase map)
     {
@@ -367,6 +367,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             actor.Properties.SetInt(Property.Generation, spec.Generation);
         }
         actor.applyColorOverride(spec);
+        if (spec.QualityPrefab != null)
+        {
+            actor.ChangeQuality(spec.QualityPrefab, true);
+        }
         if (spec.RevealRadiusInTilesOverride > 0)
         {
             actor.m_revealRadiusOverride = spec.RevealRadiusInTilesOverride;
@@ -517,9 +521,13 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         return Properties.GetInt(Property.RankBase);
     }
 
+    /// <summary>
+    /// AttackMultiplier, times the damage multiplier of a combat quality.
+    /// </summary>
     public float GetAttackMultiplier()
     {
-        return AttackMultiplier;
+        CombatQuality quality = m_qualityPrefab as CombatQuality;
+        return (quality != null) ? AttackMultiplier * quality.DamageMultiplier : AttackMultiplier;
     }
 
     public float GetDefenseMultiplier()

@@ -50,6 +50,11 @@ public class ActorSpec
     public int Generation { get; set; }
 
     /// <summary>
+    /// The quality the new actor is made with, its affixes picked with it; null for none.
+    /// </summary>
+    public Quality QualityPrefab { get; set; }
+
+    /// <summary>
     /// The colour the new actor's sprites and lights are tinted with, where the two flags below
     /// ask for it; default(Color) means no override.
     /// </summary>

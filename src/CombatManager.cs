@@ -27,6 +27,11 @@ public class CombatManager : MonoBehaviour
     public AutoAffixGroupSet AllCombatAffixGroups;
 
     /// <summary>
+    /// The qualities a monster peopling a new map is given one of.
+    /// </summary>
+    public AutoQualitySet AllCombatQualities;
+
+    /// <summary>
     /// The modifier a follower that can't die stays about under, as a ghost, after falling.
     /// </summary>
     public ModifierPrototype GhostFormModPrototype;

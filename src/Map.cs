@@ -218,8 +218,8 @@ public class Map : MapBase
     /// <summary>
     /// Fills a new level with monsters: the kinds the level before had when the level asks for
     /// the same, else its prototype's number of kinds drawn from its theme by the selector. Its
-    /// prototype's number of monsters, at the level's rank, stand on open floor cells beyond the
-    /// player's sight from the start.
+    /// prototype's number of monsters, at the level's rank and each of a quality picked for it,
+    /// stand on open floor cells beyond the player's sight from the start.
     /// </summary>
     public void PopulateEnemies(EnemySelector selector, Player player)
     {
@@ -257,6 +257,7 @@ public class Map : MapBase
             int index = Rand.Next(open.Count);
             ActorSpec spec = new ActorSpec(GeneratorPopulatedEnemyPrefabs[Rand.Next(GeneratorPopulatedEnemyPrefabs.Count)]);
             spec.Rank = Level.Rank;
+            spec.QualityPrefab = CombatManager.Instance.AllCombatQualities.SelectQuality(Level.Rank, Game.Instance.Random, spec.Prefab, false, player.Properties);
             CreateActorAtCoord(spec, open[index].Coord);
             open.RemoveAt(index);
         }

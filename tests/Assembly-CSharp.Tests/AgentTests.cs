@@ -170,6 +170,31 @@ public class AgentTests
     }
 
     [Fact]
+    public void AMonsterMadeWithADoubleDamageQualityBitesTwiceAsHardAsAPlainOne()
+    {
+        Player player = start();
+        // No defense, so a bite takes off what it deals.
+        player.DefenseMultiplier = 0f;
+        CombatQuality champion = prefab<CombatQuality>("Champion");
+        champion.DamageMultiplier = 2f;
+        Agent wolf = actor<Agent>("Wolf", s_monsters, typeof(Combat), typeof(AI));
+        wolf.GetComponent<Combat>().SkillPrototypes.Add(skill<SkillPrototype>("Bite"));
+
+        Actor plain = place(wolf, new MapCoord(6, 5));
+        turns(player, 1);
+        float plainHit = 100f - player.Properties.GetFloat(Property.Health);
+        Assert.True(plainHit > 0f);
+        plain.Destroy();
+        ActorSpec spec = new ActorSpec(wolf);
+        spec.Rank = 1;
+        spec.QualityPrefab = champion;
+        player.Map.CreateActorAtCoord(spec, new MapCoord(6, 5));
+        player.Properties.SetFloat(Property.Health, 100f);
+        turns(player, 1);
+        Assert.Equal(2f * plainHit, 100f - player.Properties.GetFloat(Property.Health));
+    }
+
+    [Fact]
     public void AFollowerFarFromItsOwnerTeleportsToTheFirstOpenCellBesideIt()
     {
         Player player = start();

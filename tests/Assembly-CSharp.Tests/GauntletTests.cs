@@ -31,7 +31,7 @@ public class GauntletTests
         Assert.Equal(6, enemies.Count);
         Assert.All(enemies, enemy => Assert.Contains(enemy.ParentPrefab, chain.LocationThemePrefab.EnemyPrefabs));
         Assert.All(enemies, enemy => Assert.True(enemy.Properties.GetFloat(Property.Health) > 0f));
-        string places = string.Join(";", enemies.Select(enemy => enemy.Id + "@" + enemy.Coord));
+        string places = string.Join(";", enemies.Select(enemy => enemy.Id + "@" + enemy.Coord + " " + enemy.QualityPrefab.name));
         string chainName = chain.DisplayName.Translate();
         Actor.IID playerId = player.Id;
         MapCoord coord = player.Coord;
@@ -44,10 +44,35 @@ public class GauntletTests
         Assert.Equal(playerId, Player.GetPlayer(Player.Index.One).Id);
         Assert.Equal(coord, Player.GetPlayer(Player.Index.One).Coord);
         Assert.Equal(floor, ((Map)MapBase.Instance).GetCellCount(Cell.Kind.Floor));
-        // The same monsters, ids and all, stand where they stood.
-        Assert.Equal(places, string.Join(";", MapBase.Instance.Actors.FindAll(actor => actor is Agent).Select(enemy => enemy.Id + "@" + enemy.Coord)));
+        // The same monsters, ids and qualities and all, stand where they stood.
+        Assert.Equal(places, string.Join(";", MapBase.Instance.Actors.FindAll(actor => actor is Agent).Select(enemy => enemy.Id + "@" + enemy.Coord + " " + enemy.QualityPrefab.name)));
         PlayerLoop.Reset();
         Assert.Equal(1, Program.Run(new[] { "continue", "7" }, new StringReader("")));
+    }
+
+    [Fact]
+    public void MonstersPeopledOntoANewMapTakeAQualityOfTheSetWithItsSizeHealthAndAffix()
+    {
+        Boot.Scene();
+        List<Quality> qualities = CombatManager.Instance.AllCombatQualities.Set;
+        CombatQuality champion = (CombatQuality)qualities[1];
+        // Only the champion is left to pick.
+        qualities.RemoveAt(0);
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        int enemies = 0;
+        foreach (Actor enemy in MapBase.Instance.Actors)
+        {
+            if (!(enemy is Agent))
+                continue;
+            enemies++;
+            Assert.Same(champion, enemy.QualityPrefab);
+            Assert.Equal(champion.ActorScale, enemy.Trans.localScale.y);
+            Assert.Equal(champion.HealthMaxMultiplier * ProgressionManager.Instance.CalculateHealthByRank(1), enemy.Properties.GetFloat(Property.HealthMax));
+            Assert.Equal(enemy.Properties.GetFloat(Property.HealthMax), enemy.Properties.GetFloat(Property.Health));
+            // The champion's one affix, from the host's one group.
+            Assert.Equal(0.5f, enemy.Properties.GetFloat(Property.DefenseBonusOfRank));
+        }
+        Assert.Equal(6, enemies);
     }
 
     [Fact]
