@@ -106,6 +106,8 @@ public static class GauntletData
         enemy.TeamPrefab = team;
         SkillPrototype bite = NewPrefab<SkillPrototype>(name + "Bite", prefabs);
         bite.Cost = new SkillCost();
+        // A monster does not see an invisible foe to bite.
+        bite.AllowTargetInvisible = false;
         bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
         enemy.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
         enemy.gameObject.AddComponent<AI>();

@@ -1271,6 +1271,24 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
+    /// Under an invisible modifier.
+    /// </summary>
+    public bool IsInvisible()
+    {
+        if (m_modifiers != null)
+        {
+            foreach (Modifier modifier in m_modifiers.Modifiers)
+            {
+                if (modifier is InvisibleModifier)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
     /// Under a silence modifier.
     /// </summary>
     public bool IsSilenced()
@@ -1415,7 +1433,8 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     {
         if (m_cell != null && coord != MapCoord.Invalid && coord != m_coord)
         {
-            m_orientation = Map.CoordDeltaToDirection(coord - m_coord);
+            MapCoord delta = coord - m_coord;
+            m_orientation = Map.CoordDeltaToDirection(new MapCoord(System.Math.Sign(delta.X), System.Math.Sign(delta.Y)));
         }
     }
 

@@ -27,13 +27,13 @@ namespace AssemblyCSharp
 		}
 
 		/// <summary>
-		/// True when the actor stands on a map and can step that way: Locomotor allows the step
-		/// and the cell stepped to takes the actor.
+		/// True when the actor stands on a map and can step that way: its movement is not
+		/// restricted, Locomotor allows the step and the cell stepped to takes the actor.
 		/// </summary>
 		public static bool CanMove(Actor actor, Map.Direction direction)
 		{
 			Map map = actor.Map;
-			if (map == null || !actor.IsInWorld() || !Locomotor.CanMoveDirection(actor, map, actor.Coord, direction, Cell.CanMoveToFlags.None))
+			if (map == null || !actor.IsInWorld() || actor.Properties.GetInt(Property.MovementRestricted) > 0 || !Locomotor.CanMoveDirection(actor, map, actor.Coord, direction, Cell.CanMoveToFlags.None))
 			{
 				return false;
 			}

@@ -248,6 +248,14 @@ namespace AssemblyCSharp
 			
 			if (m_skill.CanBeExecuted() != Skill.CanExecuteResultFlags.Success)
 				return StartStatus.Never;
+
+			// The target may have gone out of reach or sight since the action was planned. Costs
+			// are left to Start, which tells a player of one unmet.
+			Skill.TargetQuery query = new Skill.TargetQuery(m_target);
+			query.Context = m_interactMethod;
+			query.SetFlag(Skill.CanTargetFlags.IgnoreMaterialCost | Skill.CanTargetFlags.IgnoreActionPointCost, true);
+			if (!m_skill.CanTarget(ref query))
+				return StartStatus.Never;
 	
 			return base.CanStart();
 		}

@@ -250,7 +250,8 @@ namespace AssemblyCSharp
 					(proto.RequireHostileToTargetActor && !hostile) ||
 					(proto.RequireFriendlyToTargetActor && hostile) ||
 					(proto.RequireTargetPlayer && !(targetActor is Player)) ||
-					(!proto.AllowSpecialQualityTargets && targetActor.IsSpecialQuality()))
+					(!proto.AllowSpecialQualityTargets && targetActor.IsSpecialQuality()) ||
+					(!proto.AllowTargetInvisible && targetActor.IsInvisible()))
 				{
 					query.Result.SetFlag(CanTargetResult.Flag.InvalidTarget, true);
 				}

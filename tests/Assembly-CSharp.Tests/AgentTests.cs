@@ -100,6 +100,17 @@ public class AgentTests
         return skill;
     }
 
+    /// <summary>
+    /// A skill its user aims at itself, as a teleport or a hatch is.
+    /// </summary>
+    static T selfSkill<T>(string name) where T : SkillPrototype
+    {
+        T skill = skill<T>(name);
+        skill.AllowTargetSelf = true;
+        skill.RequireHostileToTargetActor = false;
+        return skill;
+    }
+
     static T actor<T>(string name, Team team, params Type[] components) where T : Actor
     {
         T actor = prefab<T>(name);
@@ -173,7 +184,7 @@ public class AgentTests
     public void AFollowerFarFromItsOwnerTeleportsToTheFirstOpenCellBesideIt()
     {
         Player player = start();
-        CombatManager.Instance.TeleportToOwnerSkillPrototype = skill<TeleportToOwnerSkillPrototype>("Teleport");
+        CombatManager.Instance.TeleportToOwnerSkillPrototype = selfSkill<TeleportToOwnerSkillPrototype>("Teleport");
         player.TeleportTo(new MapCoord(1, 1));
         Follower follower = follower<Follower>(player, new MapCoord(10, 10));
 
@@ -186,7 +197,7 @@ public class AgentTests
     public void AFollowerInSightWalksTowardsItsOwnerAndOutOfSightTeleports()
     {
         Player player = start();
-        CombatManager.Instance.TeleportToOwnerSkillPrototype = skill<TeleportToOwnerSkillPrototype>("Teleport");
+        CombatManager.Instance.TeleportToOwnerSkillPrototype = selfSkill<TeleportToOwnerSkillPrototype>("Teleport");
         Follower follower = follower<Follower>(player, new MapCoord(10, 5));
 
         turns(player, 1);
@@ -264,6 +275,49 @@ public class AgentTests
     }
 
     [Fact]
+    public void ASkillHitsOnlyATargetStillInReachAndItsUserFacesAFarTarget()
+    {
+        Player player = start();
+        Actor dummy = place(actor<Actor>("Dummy", s_monsters, typeof(Combat)), new MapCoord(9, 5));
+        dummy.Properties.SetFloat(Property.Health, 100f);
+        SkillPrototype bolt = skill<SkillPrototype>("Bolt");
+        bolt.MaxRangeInTiles = 4;
+
+        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(dummy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        // The strike reaches one tile, the dummy stands four off.
+        Assert.Equal(100f, dummy.Properties.GetFloat(Property.Health));
+        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, bolt.NewInstance(player), new CombatTarget(dummy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        Boot.Frames(3);
+        Assert.Equal(95f, dummy.Properties.GetFloat(Property.Health));
+        Assert.Equal(Map.Direction.East, player.Orientation);
+    }
+
+    [Fact]
+    public void AFrozenMonsterDoesNotStepAndAnInvisiblePlayerIsNotBitten()
+    {
+        Player player = start();
+        Agent wolf = actor<Agent>("Wolf", s_monsters, typeof(Combat), typeof(Locomotor), typeof(AI));
+        wolf.GetComponent<Combat>().SkillPrototypes.Add(skill<SkillPrototype>("Bite"));
+        Actor frozen = place(wolf, new MapCoord(8, 5));
+        Actor free = place(wolf, new MapCoord(5, 8));
+        frozen.AddModifier(prefab<FreezeModifierPrototype>("Freeze"), null, 3);
+        turns(player, 1);
+        Assert.Equal(new MapCoord(8, 5), frozen.Coord);
+        Assert.Equal(2, free.TileDistanceTo(player));
+
+        // The host's monsters don't bite what they can't see.
+        free.Destroy();
+        Actor skeleton = place(Game.Instance.GauntletManagerPrefab.FirstLocationThemePrefab.EnemyPrefabs[0], new MapCoord(4, 5));
+        Modifier invisible = player.AddModifier(prefab<InvisibleModifierPrototype>("Invisible"), player, 3);
+        turns(player, 1);
+        Assert.Equal(100f, player.Properties.GetFloat(Property.Health));
+        invisible.Enable(false);
+        turns(player, 1);
+        Assert.Equal(95f, player.Properties.GetFloat(Property.Health));
+    }
+
+    [Fact]
     public void EggsHatchThreeToFiveTurnsAfterTheyAreReadyInFieldsOrASummonedEnemy()
     {
         Player player = start();
@@ -272,7 +326,7 @@ public class AgentTests
         player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
         Actor eggPrefab = actor<Actor>("Egg", s_monsters, typeof(Combat));
         HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
-        hatch.HatchSkillPrototype = skill<HatchSkillPrototype>("Hatch");
+        hatch.HatchSkillPrototype = selfSkill<HatchSkillPrototype>("Hatch");
         hatch.HatchSkillPrototype.RequiresRank = false;
         hatch.ElectricFieldPrefab = field;
         hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.ElectricFields, Weight = 1 } };
@@ -310,7 +364,7 @@ public class AgentTests
         Actor wolf = actor<Actor>("Wolf", s_monsters, typeof(Combat));
         player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
         HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
-        hatch.HatchSkillPrototype = skill<HatchSkillPrototype>("Hatch");
+        hatch.HatchSkillPrototype = selfSkill<HatchSkillPrototype>("Hatch");
         hatch.HatchInTurnsMax = 3;
         hatch.SplatEffectPrefab = splat;
         hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.SummonEnemy, Weight = 1 } };
