@@ -300,13 +300,13 @@ public class ActionManager : MonoBehaviour
         m_turnActors.AddRange(map.Actors);
         foreach (Actor actor in m_turnActors)
         {
-            if (actor != null && actor.IsAlive())
+            if (actor != null && !actor.TestStatus(Actor.Status.Dead))
             {
                 actor.OnNewTurn(CurrentTurn);
             }
         }
 
-        m_turnActors.RemoveAll(actor => actor == null || !actor.IsInWorld() || !actor.IsAlive());
+        m_turnActors.RemoveAll(actor => actor == null || !actor.IsInWorld() || actor.TestStatus(Actor.Status.Dead));
         m_turnActors.Sort(ActionActorSorter.Instance);
         foreach (Actor actor in m_turnActors)
         {

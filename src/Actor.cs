@@ -1178,11 +1178,12 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
-    /// The actor's action for this turn; null when it has no point left or nothing to do.
+    /// The actor's action for this turn; null when it has no point left, is dead or has nothing
+    /// to do. A ghost, not alive yet not dead, takes its turn.
     /// </summary>
     public TurnAction GenerateAction()
     {
-        return (m_actionPoints > 0 && IsAlive()) ? doGenerateAction() : null;
+        return (m_actionPoints > 0 && !TestStatus(Status.Dead)) ? doGenerateAction() : null;
     }
 
     /// <summary>

@@ -239,7 +239,7 @@ public class AgentTests
     }
 
     [Fact]
-    public void InStoryModeAFollowerThatFallsBecomesAGhostAndARecruitableOneRecoversOnItsRoster()
+    public void InStoryModeAFallenFollowersGhostTakesItsTurnsUntilItsFormEndsAndARecruitableOneRecoversOnItsRoster()
     {
         Player player = start();
         GameSettings.Instance.SetGameMode(GameSettings.Mode.Story);
@@ -272,6 +272,13 @@ public class AgentTests
         Assert.InRange(recruit.RecoveryTimeRemaining, TimeSpan.FromMinutes(4), TimeSpan.FromMinutes(5));
         recruit.EnteredRosterAt(DateTime.Now - TimeSpan.FromMinutes(21));
         Assert.Equal(TimeSpan.Zero, recruit.RecoveryTimeRemaining);
+
+        // The ghost takes its turns while its form counts down, then lives again.
+        turns(player, 1);
+        Assert.Equal(ActionManager.Instance.CurrentTurn, ghost.LastActionTurn);
+        turns(player, 4);
+        Assert.False(ghost.IsGhost);
+        Assert.True(ghost.IsAlive());
     }
 
     [Fact]
