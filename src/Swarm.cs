@@ -2,9 +2,10 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// The swarm an actor attacks with: an attack sends the swarm attack skill's missiles out from the
-/// user's cell at the target, all at once, and the last to arrive completes the action. A swarm
-/// attacks again only once every missile it sent has reached its target.
+/// The swarm an actor attacks with: an attack sends the swarm attack skill's missiles, as many as
+/// the skill chose for the volley, out from the user's cell at the target, all at once, and the
+/// last to arrive completes the action. A swarm attacks again only once every missile it sent has
+/// reached its target.
 /// </summary>
 public class Swarm : MonoBehaviour
 {
@@ -22,9 +23,8 @@ public class Swarm : MonoBehaviour
         }
         MissileSkillPrototype prototype = skill.MissileSkillPrototype;
         Actor user = skill.User;
-        int count = Mathf.Max(prototype.MissileCountMin, 1);
         Missile last = null;
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < skill.VolleyMissileCount; i++)
         {
             Missile missile = user.Map.CreateActorAtCoord<Missile>(new ActorSpec(prototype.MissilePrefab), user.Coord);
             if (missile == null)

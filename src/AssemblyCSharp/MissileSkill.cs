@@ -34,6 +34,14 @@ namespace AssemblyCSharp
 			get { return m_missileSkillPrototype; }
 		}
 
+		/// <summary>
+		/// The missiles of the volley in play, fired and still to fire: the count DoSkill chose.
+		/// </summary>
+		public int VolleyMissileCount
+		{
+			get { return m_numMissilesFired + m_numRemainingMissilesToFire; }
+		}
+
 		public override bool CanTarget(ref TargetQuery query)
 		{
 			// The base result is read back through query.Result, so its return value is not needed
@@ -256,7 +264,7 @@ namespace AssemblyCSharp
 			// Each missile deals an equal share, e.g. 4 missiles deal 0.25 each.
 			if (m_missileSkillPrototype.SplitDamageEvenlyAmongMissiles)
 			{
-				var num = m_numMissilesFired + m_numRemainingMissilesToFire;
+				var num = VolleyMissileCount;
 				if (num > 0)
 				{
 					return 1f / (float)num;

@@ -125,7 +125,9 @@ public class MissileTests
         Player player = start();
         SwarmAttackSkillPrototype sting = skill<SwarmAttackSkillPrototype>("Sting");
         sting.MissilePrefab = prefab<Missile>("Wasp");
-        sting.MissileCountMin = sting.MissileCountMax = 3;
+        // At rank 1 of 50 the swarm sends a fiftieth of the way from 2 to 62 wasps: 3.
+        sting.MissileCountMin = 2;
+        sting.MissileCountMax = 62;
         sting.SplitDamageEvenlyAmongMissiles = true;
         sting.ScreenDecalPrefabs = new List<ScreenDecal> { prefab<ScreenDecal>("Spatter") };
         sting.ScreenDecalTurnsMin = sting.ScreenDecalTurnsMax = 1;
