@@ -59,6 +59,7 @@ public static class TownData
         s_enchanted = prefab<Quality>("Enchanted", s_prefabs);
         game.EffectManagerPrefab = prefab<EffectManager>("EffectManager", s_prefabs);
         game.EffectManagerPrefab.UpgradeEffectPrefab = PanelData.sprite("UpgradeEffect", s_prefabs, 0f, 0f, 1f, 1f);
+        game.EffectManagerPrefab.SmokePlumePrefab = PanelData.part<Transform>("SmokePlume", s_prefabs).gameObject;
         s_firstSpell = prefab<Spell>("Spark", s_prefabs);
         s_firstSpell.DisplayName = text("SparkName", "Spark");
         SceneManager.Register(kTownScene, buildTownScene);

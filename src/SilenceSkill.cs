@@ -104,7 +104,7 @@ public class SilenceSkill : ModifierSkill
     private void showRingEffects(bool show)
     {
         var wardrobe = User.Wardrobe;
-        if (wardrobe != null)
+        if (wardrobe != null && m_silencePrototype.CastEffectAtSource != null)
         {
             if (show)
             {
