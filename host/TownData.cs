@@ -55,6 +55,8 @@ public static class TownData
         s_destinations[1].WorldMapPosition = new Vector2(0.75f, 0.5f);
         s_travelQuest = prefab<QuestPrototype>("TravelPermit", s_prefabs);
         s_travelQuest.DisplayName = text("TravelPermitName", "Travel to");
+        // The permit is used up once the player acts at the destination.
+        s_travelQuest.ActionPrefabs.Add(prefab<CompleteQuestAction>("TravelPermitUsed", s_prefabs));
 
         s_enchanted = prefab<Quality>("Enchanted", s_prefabs);
         game.EffectManagerPrefab = prefab<EffectManager>("EffectManager", s_prefabs);

@@ -465,7 +465,11 @@ public class TownTests
         Assert.Contains("Travelling to level: " + destination, log);
         Assert.Same(destination, MapBase.Instance.Level);
         Assert.True(player.IsInWorld());
-        Assert.NotNull(player.Quests.GetQuest(destination.LevelChain.QuestId));
+        Quest permit = player.Quests.GetQuest(destination.LevelChain.QuestId);
+        Assert.False(permit.IsComplete);
+        // The permit is used up once the player acts there.
+        player.Quests.SendEvent(new Quest.Event(Quest.Event.Id.PlayerSkillCompleted, player));
+        Assert.True(permit.IsComplete);
         // The dungeon takes input again: its Map key opens the full map.
         Input.PressKey(KeyCode.M);
         Boot.Frames(60);
