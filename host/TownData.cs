@@ -55,10 +55,13 @@ public static class TownData
         s_destinations[1].WorldMapPosition = new Vector2(0.75f, 0.5f);
         s_travelQuest = prefab<QuestPrototype>("TravelPermit", s_prefabs);
         s_travelQuest.DisplayName = text("TravelPermitName", "Travel to");
+        // The permit is used up once the player acts at the destination.
+        s_travelQuest.ActionPrefabs.Add(prefab<CompleteQuestAction>("TravelPermitUsed", s_prefabs));
 
         s_enchanted = prefab<Quality>("Enchanted", s_prefabs);
         game.EffectManagerPrefab = prefab<EffectManager>("EffectManager", s_prefabs);
         game.EffectManagerPrefab.UpgradeEffectPrefab = PanelData.sprite("UpgradeEffect", s_prefabs, 0f, 0f, 1f, 1f);
+        game.EffectManagerPrefab.SmokePlumePrefab = PanelData.part<Transform>("SmokePlume", s_prefabs).gameObject;
         s_firstSpell = prefab<Spell>("Spark", s_prefabs);
         s_firstSpell.DisplayName = text("SparkName", "Spark");
         SceneManager.Register(kTownScene, buildTownScene);

@@ -1190,11 +1190,12 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
-    /// The actor's action for this turn; null when it has no point left or nothing to do.
+    /// The actor's action for this turn; null when it has no point left, is dead or has nothing
+    /// to do. A ghost, not alive yet not dead, takes its turn.
     /// </summary>
     public TurnAction GenerateAction()
     {
-        return (m_actionPoints > 0 && IsAlive()) ? doGenerateAction() : null;
+        return (m_actionPoints > 0 && !TestStatus(Status.Dead)) ? doGenerateAction() : null;
     }
 
     /// <summary>
@@ -1280,6 +1281,24 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     public bool IsHallucinating()
     {
         return m_modifiers != null && m_modifiers.Modifiers.Exists(modifier => modifier is HallucinateModifier);
+    }
+
+    /// <summary>
+    /// Under an invisible modifier.
+    /// </summary>
+    public bool IsInvisible()
+    {
+        if (m_modifiers != null)
+        {
+            foreach (Modifier modifier in m_modifiers.Modifiers)
+            {
+                if (modifier is InvisibleModifier)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
     }
 
     /// <summary>
@@ -1427,7 +1446,8 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     {
         if (m_cell != null && coord != MapCoord.Invalid && coord != m_coord)
         {
-            m_orientation = Map.CoordDeltaToDirection(coord - m_coord);
+            MapCoord delta = coord - m_coord;
+            m_orientation = Map.CoordDeltaToDirection(new MapCoord(System.Math.Sign(delta.X), System.Math.Sign(delta.Y)));
         }
     }
 

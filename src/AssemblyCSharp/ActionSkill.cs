@@ -254,6 +254,14 @@ namespace AssemblyCSharp
 				Actor.SkillCostNotMet(m_skill, m_requirementResult);
 				return StartStatus.Never;
 			}
+
+			// The target may have gone out of reach or sight since the action was planned; the
+			// costs were asked above.
+			Skill.TargetQuery query = new Skill.TargetQuery(m_target);
+			query.Context = m_interactMethod;
+			query.SetFlag(Skill.CanTargetFlags.IgnoreMaterialCost | Skill.CanTargetFlags.IgnoreActionPointCost, true);
+			if (!m_skill.CanTarget(ref query))
+				return StartStatus.Never;
 	
 			return base.CanStart();
 		}
