@@ -16,14 +16,16 @@ public static class Program
     }
 
     /// <summary>
-    /// Boots, starts the mode the arguments name (none: the title), plays each line of input on
-    /// the input device, then runs until the game is idle. Returns the exit code.
+    /// Boots, starts the mode the arguments name (none: the title; a new game's mode may be
+    /// followed by `hard`), plays each line of input on the input device, then runs one more frame
+    /// and quits as the engine does (a game in play is saved). Returns the exit code.
     /// </summary>
     public static int Run(string[] args, TextReader input)
     {
         string mode = (args.Length > 0) ? args[0] : null;
         int slot = 0;
-        bool known = (mode == null && args.Length == 0) || ((mode == "gauntlet" || mode == "story") && args.Length == 1) ||
+        bool hard = args.Length == 2 && args[1] == "hard";
+        bool known = (mode == null && args.Length == 0) || ((mode == "gauntlet" || mode == "story") && (args.Length == 1 || hard)) ||
             (mode == "continue" && args.Length == 2 && int.TryParse(args[1], out slot));
         if (!known)
         {
@@ -36,7 +38,8 @@ public static class Program
         frames(1);
         if (mode == "gauntlet" || mode == "story")
         {
-            Game.Instance.NewGame((mode == "story") ? AssemblyCSharp.GameSettings.Mode.Story : AssemblyCSharp.GameSettings.Mode.Gauntlet);
+            Game.Instance.NewGame((mode == "story") ? AssemblyCSharp.GameSettings.Mode.Story : AssemblyCSharp.GameSettings.Mode.Gauntlet,
+                hard ? AssemblyCSharp.GameSettings.Difficulty.Hard : AssemblyCSharp.GameSettings.Difficulty.Normal);
             frames(1);
         }
         else if (mode == "continue" && !Game.Instance.Load(slot))

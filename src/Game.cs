@@ -128,22 +128,24 @@ public partial class Game : MonoBehaviour
         EffectManager = (EffectManagerPrefab != null) ? PrefabSystem.InstanceSystem(EffectManagerPrefab, gameObject) : null;
         InventoryManager = (InventoryManagerPrefab != null) ? PrefabSystem.InstanceSystem(InventoryManagerPrefab, gameObject) : null;
         HallsOfFame.ForEach(hall => hall.Load());
+        SaveGame.CleanupTempFiles();
     }
 
     /// <summary>
-    /// Starts a new game of the mode: fresh stats, a new player made from the player prefab, then
-    /// the mode's first map.
+    /// Starts a new game of the mode and difficulty: fresh stats, a new player made from the player
+    /// prefab, then the mode's first map.
     /// </summary>
-    public void NewGame(GameSettings.Mode mode)
+    public void NewGame(GameSettings.Mode mode, GameSettings.Difficulty difficulty = GameSettings.Difficulty.Normal)
     {
         Settings.SetGameMode(mode);
+        Settings.SetDifficulty(difficulty);
         GameStats.Clear();
         Player player = (Player)Actor.Create(new ActorSpec(PlayerPrefab), null);
         player.transform.SetParent(transform, false);
         player.OnReady(false);
         Player.SetPlayer(Player.Index.One, player);
         m_playing = true;
-        Debug.Log("New " + mode + " game");
+        Debug.Log("New " + mode + " game, " + difficulty);
 
         if (mode == GameSettings.Mode.Gauntlet)
         {
@@ -384,7 +386,7 @@ public partial class Game : MonoBehaviour
     /// <summary>
     /// Saves to this game's slot (the lowest free one the first time) through a temporary file,
     /// which replaces the old file only once it is complete. Maps not in play are copied from the
-    /// previous save.
+    /// previous save. A perma-death game whose player is dead is saved marked perma-dead.
     /// </summary>
     public bool Save()
     {
@@ -394,8 +396,8 @@ public partial class Game : MonoBehaviour
         {
             saveGame.Markers.SetCurrentLevelDetails(map.Level);
         }
-        saveGame.Markers.SetPermaDead(false);
         Player player = Player.GetPlayer(Player.Index.One);
+        saveGame.Markers.SetPermaDead(Settings.IsPermaDeath && player != null && !player.IsAlive());
         if (player != null)
         {
             saveGame.Markers.SetPlayerName(player.TranslateDisplayName());

@@ -133,6 +133,24 @@ public class AchievementTests
     }
 
     [Fact]
+    public void AHardGauntletsDeathGoesToTheHardHallAndIsSavedPermaDead()
+    {
+        Boot.NewDataFolder();
+        Assert.Equal(0, Program.Run(new[] { "gauntlet", "hard" }, new StringReader("")));
+        Game game = Game.Instance;
+        Assert.Equal(GameSettings.Difficulty.Hard, game.Settings.GameDifficulty);
+        Player player = Player.GetPlayer(Player.Index.One);
+        player.Kill(foes(player)[0], Combat.ChangeHealthFlags.None);
+        Assert.Empty(game.HallsOfFame[0].TopPlayers);
+        Assert.Single(game.HallsOfFame[1].TopPlayers);
+
+        Assert.True(game.Save());
+        SaveGame saveGame = new SaveGame(-1, Path.Combine(SaveGame.GetSaveGameFolder(), SaveGame.GetSaveGameFilename(0)), null, false);
+        Assert.True(saveGame.LoadSummary());
+        Assert.True(saveGame.IsPermaDead);
+    }
+
+    [Fact]
     public void EachDifficultysHallKeepsItsTopFiveByRankAndLoadsTheirStatsWithoutItems()
     {
         newGame();

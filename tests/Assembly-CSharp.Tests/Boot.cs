@@ -17,15 +17,23 @@ static class Boot
     /// </summary>
     public static void Scene(Action addToScene = null)
     {
-        PlayerLoop.Reset();
-        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
+        NewDataFolder();
         BootScene.Build();
         if (addToScene != null)
         {
             addToScene();
         }
         PlayerLoop.RunFrame();
+    }
+
+    /// <summary>
+    /// An empty scene and a data folder of its own, as the app finds them before it boots.
+    /// </summary>
+    public static void NewDataFolder()
+    {
+        PlayerLoop.Reset();
+        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
     }
 
     /// <summary>

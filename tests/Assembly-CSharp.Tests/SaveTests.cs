@@ -117,19 +117,21 @@ public class SaveTests
     }
 
     [Fact]
-    public void SlotsAreFoundParsedAndCleanedUp()
+    public void TemporaryFilesLeftByAnInterruptedSaveAreSweptAtBootAndSlotsAreFound()
     {
-        Boot.Scene();
+        Boot.NewDataFolder();
         File.WriteAllText(slotPath(0), "");
         File.WriteAllText(slotPath(2), "");
+        File.WriteAllText(slotPath(3) + SaveGame.TempExtension, "");
+        File.WriteAllText(slotPath(4) + SaveGame.MoveExtension, "");
+        Assert.Equal(0, Program.Run(new string[0], new StringReader("")));
+        string[] files = Directory.GetFiles(SaveGame.GetSaveGameFolder());
+        System.Array.Sort(files);
+        Assert.Equal(new[] { slotPath(0), slotPath(2) }, files);
+
         Assert.Equal(1, new SaveGame(-1, null, null, false).SlotIndex);
         Assert.Equal(12, SaveGame.GetSlotFromFilepath("/x/" + SaveGame.GetSaveGameFilename(12) + SaveGame.TempExtension));
         Assert.Equal(-1, SaveGame.GetSlotFromFilepath("/x/notes.txt"));
-
-        File.WriteAllText(slotPath(3) + SaveGame.TempExtension, "");
-        File.WriteAllText(slotPath(4) + SaveGame.MoveExtension, "");
-        SaveGame.CleanupTempFiles();
-        Assert.Equal(new[] { slotPath(0), slotPath(2) }, Directory.GetFiles(SaveGame.GetSaveGameFolder()).OrderBy(f => f));
     }
 
     [Fact]
@@ -147,12 +149,16 @@ public class SaveTests
             Assert.Equal("a.txt", zip.Entries.Single().FullName);
         }
 
+        // A second compress replaces the archive that is there.
+        Assert.True(Zip.CompressFile(Path.Combine(folder, "a.txt"), fileZip));
         string folderZip = Path.Combine(Application.persistentDataPath, "folder.zip");
+        Assert.True(Zip.CompressDirectory(folder, folderZip));
+        File.WriteAllText(Path.Combine(folder, "a.txt"), "beta");
         Assert.True(Zip.CompressDirectory(folder, folderZip));
         using (ZipArchive zip = ZipFile.OpenRead(folderZip))
         {
             Assert.Equal("logs/a.txt", zip.Entries.Single().FullName);
-            Assert.Equal("alpha", new StreamReader(zip.Entries.Single().Open()).ReadToEnd());
+            Assert.Equal("beta", new StreamReader(zip.Entries.Single().Open()).ReadToEnd());
         }
         Assert.False(Zip.CompressDirectory(Path.Combine(folder, "missing"), Path.Combine(Application.persistentDataPath, "none.zip")));
     }
