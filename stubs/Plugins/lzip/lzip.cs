@@ -6,7 +6,8 @@ using System.IO.Compression;
 public static class lzip
 {
     /// <summary>
-    /// Zips a folder's files into zipPath; includeRoot puts them under the folder's own name.
+    /// Zips a folder's files into a new archive, which replaces one already there; includeRoot puts
+    /// them under the folder's own name.
     /// </summary>
     public static int compressDir(string sourceDir, int levelOfCompression, string zipArchive, bool includeRoot)
     {
@@ -16,6 +17,7 @@ public static class lzip
         }
         try
         {
+            File.Delete(zipArchive);
             ZipFile.CreateFromDirectory(sourceDir, zipArchive, compressionLevel(levelOfCompression), includeRoot);
             return 1;
         }
@@ -26,13 +28,17 @@ public static class lzip
     }
 
     /// <summary>
-    /// Adds inFile to the zip under fileName (its own name when empty), creating the zip or,
-    /// with append, adding to it. Returns 1 on success.
+    /// Adds inFile to the zip under fileName (its own name when empty): with append to the zip
+    /// there, else to a new zip in place of any old one. Returns 1 on success.
     /// </summary>
     public static int compress_File(int levelOfCompression, string zipArchive, string inFile, bool append, string fileName, string comment)
     {
         try
         {
+            if (!append)
+            {
+                File.Delete(zipArchive);
+            }
             using (ZipArchive zip = ZipFile.Open(zipArchive, append && File.Exists(zipArchive) ? ZipArchiveMode.Update : ZipArchiveMode.Create))
             {
                 ZipArchiveEntry entry = zip.CreateEntryFromFile(inFile, string.IsNullOrEmpty(fileName) ? Path.GetFileName(inFile) : fileName, compressionLevel(levelOfCompression));
