@@ -157,7 +157,7 @@ public static class TownData
     /// <summary>
     /// The town in story mode: the player is given the first spell and levelled to rank 2, which
     /// opens the harbour, and the story's intro, which the inn's welcome waits for, is reached on
-    /// every start in town.
+    /// every start in town. Its feedback button stands in the UI's top right corner.
     /// </summary>
     static TownManager townManager(Transform prototypes)
     {
@@ -168,6 +168,7 @@ public static class TownData
         town.ManageStructurePrefab = PanelData.part<ContextMenu>("ManageStructure", prototypes);
         PanelData.button("ButtonManage", town.ManageStructurePrefab.transform, 0f, 1f, town.ManageStructurePrefab, "OnManage");
         town.ManageStructurePrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
+        PanelData.button("ButtonFeedback", town.transform, 7.5f, 4.4f, town, "OnGiveFeedback", 2f, 1f).gameObject.SwitchToLayer(Render.Layer.UI, true);
         town.TownCinematics = PanelData.part<TownCinematics>("TownCinematics", prototypes);
         town.TownCinematics.CinematicTownIntroPrefab = townIntro(prototypes);
         Sound tap = PanelData.part<Sound>("SoundTap", prototypes);

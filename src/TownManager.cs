@@ -241,6 +241,14 @@ public class TownManager : GameModeManager
 	}
 
 	/// <summary>
+	/// Invoked by the town's feedback button: opens the feedback form.
+	/// </summary>
+	public void OnGiveFeedback()
+	{
+		onGiveFeedback(null);
+	}
+
+	/// <summary>
 	/// Needs SetMap to have run first, since m_areaMap is used without a null check. With force
 	/// false, only keys marked UnlockWhenEnteringTown unlock; force unlocks every key held.
 	/// </summary>
