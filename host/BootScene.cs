@@ -17,6 +17,9 @@ public static class BootScene
         AppServices appServices = NewObject<AppServices>("AppServices", null);
         appServices.CrashReporterPrefab = NewObject<CrashReporter>("CrashReporter", prefabs);
         appServices.CrashReporterPrefab.HockeyApp = appServices.CrashReporterPrefab.gameObject.AddComponent<HockeyApp>();
+        // The feedback reminder shows on the first floor of every second dungeon chain entered.
+        appServices.FeedbackReminderEnabled = true;
+        appServices.FeedbackReminderEveryDungeonCount = 2;
         AchievementSet achievements = NewObject<AchievementSet>("Achievements", prefabs);
         achievements.Set = new List<Achievement> { NewAchievement(Achievement.Id.Pet, prefabs), NewAchievement(Achievement.Id.DieHealthPotion, prefabs) };
         AchievementStatSet stats = NewObject<AchievementStatSet>("AchievementStats", prefabs);
@@ -81,7 +84,6 @@ public static class BootScene
         director.CameraManager.MainCamera.cullingMask = 1 << (int)Render.Layer.Default;
         director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
         director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
-        director.CameraManager.UIPostCamera = NewCamera("UI Post Camera", director.CameraManager, Render.Layer.UI);
         director.CameraManager.CinematicCamera = NewCamera("Cinematic Camera", director.CameraManager, Render.Layer.Cinematic);
         director.CameraManager.BuildCamera = NewCamera("Build Camera", director.CameraManager, Render.Layer.Build);
         director.CameraManager.PortraitCamera = NewCamera("Portrait Camera", director.CameraManager, Render.Layer.Portrait);
