@@ -81,6 +81,15 @@ public class FeedbackTests
     }
 
     [Fact]
+    public void TheTownsFeedbackButtonOpensTheForm()
+    {
+        Boot.NewDataFolder();
+        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
+        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 1180 677\nwait 5\n")));
+        Assert.True(BugUI.Instance.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void FtpUploadStoresTheFileOnALoopbackServer()
     {
         string source = Path.GetTempFileName();
