@@ -126,6 +126,27 @@ public static class BootScene
             game.HallsOfFame.Add(hall);
         }
         game.gameObject.SetActive(true);
+        addPlayAchievements(achievements, game, prefabs);
+    }
+
+    /// <summary>
+    /// The achievements the game's events unlock in play: killing the crypt's first monster,
+    /// picking up an item of the enchantment shrine's quality, and reaching rank 2 (the property
+    /// definition of the game's own manager, whose changes the achievements hear).
+    /// </summary>
+    static void addPlayAchievements(AchievementSet achievements, Game game, Transform prefabs)
+    {
+        Achievement kill = NewAchievement(Achievement.Id.KillSkeleton, prefabs);
+        kill.AchievementTrigger = Achievement.Trigger.Kill;
+        kill.TriggerParamActorPrefab = game.GauntletManagerPrefab.FirstLocationThemePrefab.EnemyPrefabs[0];
+        Achievement pickup = NewAchievement(Achievement.Id.PickupEnchanted, prefabs);
+        pickup.AchievementTrigger = Achievement.Trigger.PickupQuality;
+        pickup.TriggerParamQualityPrefab = TownData.Enchanted;
+        Achievement rank = NewAchievement(Achievement.Id.ReachRank2, prefabs);
+        rank.AchievementTrigger = Achievement.Trigger.IntPropertyAtLeast;
+        rank.TriggerParamPropertyDef = PropertyDefinitionManager.Instance.GetDefinition(AssemblyCSharp.Property.RankBase);
+        rank.TriggerParamPropertyInt = 2;
+        achievements.Set.AddRange(new[] { kill, pickup, rank });
     }
 
     /// <summary>

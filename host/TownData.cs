@@ -22,6 +22,11 @@ public static class TownData
     static Spell s_firstSpell;
 
     /// <summary>
+    /// The quality the enchantment shrine gives.
+    /// </summary>
+    public static Quality Enchanted { get { return s_enchanted; } }
+
+    /// <summary>
     /// The town's chain and the effects of upgrades on the game, the gate's tutorial text, the story states, the world map's destinations (the gauntlet's chains, given
     /// markers), and the town scene registered for the town's level to load. The story's prefabs
     /// are kept under an inactive holder below an active root, where the archive's component

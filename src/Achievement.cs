@@ -15,6 +15,9 @@ public class Achievement : MonoBehaviour
         Invalid = 0,
         Pet,
         DieHealthPotion,
+        KillSkeleton,
+        PickupEnchanted,
+        ReachRank2,
     }
 
     /// <summary>

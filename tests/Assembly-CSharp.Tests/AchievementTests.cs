@@ -35,21 +35,27 @@ public class AchievementTests
     }
 
     [Fact]
-    public void ThePlayerKillingAPrefabWithAKillAchievementUnlocksItAndAGreedlingKillIsCounted()
+    public void ThePlayerKillingASkeletonPickingUpAnEnchantedItemAndReachingRank2UnlockTheHostsAchievements()
     {
         Player player = newGame();
-        Actor foe = foes(player)[0];
-        Achievement slayer = new GameObject("Slayer").AddComponent<Achievement>();
-        slayer.AchievementTrigger = Achievement.Trigger.Kill;
-        slayer.TriggerParamActorPrefab = foe.ParentPrefab;
-        AchievementManager.Instance.AllAchievementPrefabs.Set.Add(slayer);
-        CombatManager.Instance.GreedlingPrefab = foe.ParentPrefab;
+        AchievementManager achievements = AchievementManager.Instance;
+        ActorSpec skeleton = new ActorSpec(Game.Instance.GauntletManagerPrefab.FirstLocationThemePrefab.EnemyPrefabs[0]);
+        CombatManager.Instance.GreedlingPrefab = skeleton.Prefab;
 
-        foes(player)[1].Kill(null, Combat.ChangeHealthFlags.None);
-        Assert.False(AchievementManager.Instance.IsUnlocked(slayer));
-        foe.Kill(player, Combat.ChangeHealthFlags.None);
-        Assert.True(AchievementManager.Instance.IsUnlocked(slayer));
+        MapBase.Instance.CreateActor(skeleton).Kill(null, Combat.ChangeHealthFlags.None);
+        Assert.False(achievements.IsUnlocked(Achievement.Id.KillSkeleton));
+        MapBase.Instance.CreateActor(skeleton).Kill(player, Combat.ChangeHealthFlags.None);
+        Assert.True(achievements.IsUnlocked(Achievement.Id.KillSkeleton));
         Assert.Equal(1, stat(AchievementStat.Id.GreedlingKilledCount));
+
+        Item item = player.Map.CreateActor(new ActorSpec(new GameObject("Ring").AddComponent<Item>())) as Item;
+        item.ChangeQuality(TownData.Enchanted, false);
+        player.GetInventoryById(Inventory.Id.General1).Add(item, -1, true);
+        Assert.True(achievements.IsUnlocked(Achievement.Id.PickupEnchanted));
+
+        Assert.False(achievements.IsUnlocked(Achievement.Id.ReachRank2));
+        player.LevelUp();
+        Assert.True(achievements.IsUnlocked(Achievement.Id.ReachRank2));
     }
 
     [Fact]
