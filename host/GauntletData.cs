@@ -74,7 +74,9 @@ public static class GauntletData
         SkillPrototype strike = NewPrefab<SkillPrototype>("Strike", prefabs);
         strike.Cost = new SkillCost();
         strike.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
+        strike.AnimationExecute = Anim.Id.Attack_01;
         player.gameObject.AddComponent<Combat>().SkillPrototypes.Add(strike);
+        skeleton(player);
         player.InventoryPrototypes = new List<InventoryPrototype>
         {
             inventory(Inventory.Id.General1, 12, true, false, prefabs),
@@ -107,9 +109,34 @@ public static class GauntletData
         SkillPrototype bite = NewPrefab<SkillPrototype>(name + "Bite", prefabs);
         bite.Cost = new SkillCost();
         bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
+        bite.AnimationExecute = Anim.Id.Attack_01;
         enemy.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
+        skeleton(enemy);
         enemy.gameObject.AddComponent<AI>();
         return enemy;
+    }
+
+    /// <summary>
+    /// The actor is drawn by a skeleton on a child, which holds each animation the game plays (the
+    /// idles a monster plays as it is put on a map, the attack the actors' skills play, …), half a
+    /// second long, whose deed lands (Contact) halfway through.
+    /// </summary>
+    static void skeleton(Actor actor)
+    {
+        SkeletonDataAssetEx data = new SkeletonDataAssetEx { name = actor.name + "Skeleton" };
+        foreach (Anim.Id id in System.Enum.GetValues(typeof(Anim.Id)))
+        {
+            if (id == Anim.Id.Invalid)
+            {
+                continue;
+            }
+            Spine.Animation animation = new Spine.Animation(id.ToString(), 0.5f);
+            animation.Events.Add(new Spine.Event(0.25f, new Spine.EventData(Anim.Event.Contact.ToString())));
+            data.SkeletonData.Animations.Add(animation);
+        }
+        GameObject body = new GameObject("Skeleton");
+        body.transform.SetParent(actor.transform, false);
+        body.AddComponent<SkeletonAnimationEx>().skeletonDataAsset = data;
     }
 
     static InventoryPrototype inventory(Inventory.Id id, int capacity, bool onPerson, bool isEquipment, Transform prefabs)

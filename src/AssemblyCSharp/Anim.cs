@@ -14,6 +14,7 @@ namespace AssemblyCSharp
 			Summoned_01,
 			Magic_Loop_01_Loop,
 			Magic_Loop_01_End,
+			Attack_01,
 		}
 
 		/// <summary>

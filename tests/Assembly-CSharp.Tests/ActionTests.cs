@@ -73,7 +73,7 @@ public class ActionTests
         TurnAction action = strike(player, enemy);
         TurnAction.IID id = action.Id;
 
-        Boot.Frames(3);
+        Boot.Frames(Boot.AttackFrames);
         // 10 damage at rank 1 against 10 defense: 10 * 10 / (10 + 10).
         Assert.Equal(95f, enemy.Properties.GetFloat(Property.Health));
         Assert.Equal(1, ActionManager.Instance.CurrentTurn);
@@ -90,7 +90,7 @@ public class ActionTests
         Actor strong = monster(player, 100f, 1);
         strike(player, weak);
 
-        Boot.Frames(3);
+        Boot.Frames(Boot.AttackFrames);
         Assert.False(weak != null && weak.IsAlive());
         Assert.Equal(100f, strong.Properties.GetFloat(Property.Health));
         // Only the strong monster was left to bite back.

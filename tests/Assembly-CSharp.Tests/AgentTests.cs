@@ -391,7 +391,7 @@ public class AgentTests
         condition.Holds = true;
         // A completed strike is sent to the player's quests.
         player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(target), Interact.Method.Tap, ActionSkill.InitFlag.None));
-        Boot.Frames(3);
+        Boot.Frames(Boot.AttackFrames);
         Assert.Equal(1, action.Runs);
         Assert.Equal(1, ((CountingAction)action.NextActionPrefab).Runs);
         action.OneShot = true;

@@ -25,19 +25,15 @@ public class AudioTests
     }
 
     /// <summary>
-    /// A skeleton under the actor holding the animations; Magic_Loop_01_End plays at twice its speed.
+    /// The actor's skeleton plays these animations in place of its own of the same names, and
+    /// Magic_Loop_01_End and Attack_01 at twice their speed.
     /// </summary>
     static void skeleton(Actor actor, params Spine.Animation[] animations)
     {
-        GameObject body = new GameObject("Skeleton");
-        body.SetActive(false);
-        body.transform.SetParent(actor.transform, false);
-        SkeletonDataAssetEx data = new SkeletonDataAssetEx();
-        data.SkeletonData.Animations.AddRange(animations);
-        data.TimeScaleAnimationNames = new[] { "Magic_Loop_01_End" };
-        data.TimeScaleValues = new[] { 2f };
-        body.AddComponent<SkeletonAnimationEx>().skeletonDataAsset = data;
-        body.SetActive(true);
+        SkeletonDataAssetEx data = (SkeletonDataAssetEx)actor.GetComponentInChildren<SkeletonAnimationEx>().skeletonDataAsset;
+        data.SkeletonData.Animations.InsertRange(0, animations);
+        data.TimeScaleAnimationNames = new[] { "Magic_Loop_01_End", "Attack_01" };
+        data.TimeScaleValues = new[] { 2f, 2f };
     }
 
     static Spine.Animation animation(Anim.Id id, float duration, float contactTime)
@@ -178,10 +174,10 @@ public class AudioTests
         spec.Rank = 1;
         enemy = player.Map.CreateActorAtCoord(spec, beside);
         enemy.Properties.SetFloat(Property.Health, 100f);
-        // At twice its speed, Contact comes 0.125 s in (8 frames) and the end at 0.25 s.
-        skeleton(player, animation(Anim.Id.Magic_Loop_01_End, 0.5f, 0.25f));
+        // The host's strike plays its attack: at twice its speed, Contact comes 0.125 s in (8
+        // frames) and the end at 0.25 s.
+        skeleton(player);
         Skill skill = player.Combat.EquippedSkills[0];
-        skill.Prototype.AnimationExecute = Anim.Id.Magic_Loop_01_End;
         TurnAction action = ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None);
         TurnAction.IID id = action.Id;
         player.CommandStack.Push(action);
@@ -217,6 +213,9 @@ public class AudioTests
         player.PlayAnimation(Anim.Id.Magic_Loop_01_End);
         Boot.Frames(4);
         Assert.Equal(new[] { "Magic_Loop_01_Loop End", "Magic_Loop_01_Loop Complete", "Magic_Loop_01_End Contact", "Magic_Loop_01_End End", "Magic_Loop_01_End Complete" }, listener.Heard.GetRange(2, 5));
+        // A skeleton without the animation plays nothing.
+        Spine.SkeletonData data = player.GetComponentInChildren<SkeletonAnimationEx>().skeletonDataAsset.SkeletonData;
+        data.Animations.Remove(data.FindAnimation("Idle_01"));
         Assert.Equal(Anim.Id.Invalid, player.PlayAnimation(Anim.Id.Idle_01));
     }
 }

@@ -12,6 +12,11 @@ using Xunit;
 static class Boot
 {
     /// <summary>
+    /// Frames enough for an attack of the host's actors to play its half-second animation through.
+    /// </summary>
+    public const int AttackFrames = 35;
+
+    /// <summary>
     /// addToScene runs before the first frame, so what it makes is in the scene the component
     /// store is built from.
     /// </summary>

@@ -122,7 +122,7 @@ public class ModifierTests
         for (int i = 0; i < count; i++)
         {
             cast(player, player.Combat.EquippedSkills[0], target);
-            Boot.Frames(3);
+            Boot.Frames(Boot.AttackFrames);
         }
     }
 
