@@ -17,6 +17,9 @@ public static class BootScene
         AppServices appServices = NewObject<AppServices>("AppServices", null);
         appServices.CrashReporterPrefab = NewObject<CrashReporter>("CrashReporter", prefabs);
         appServices.CrashReporterPrefab.HockeyApp = appServices.CrashReporterPrefab.gameObject.AddComponent<HockeyApp>();
+        // The feedback reminder shows on the first floor of every second dungeon chain entered.
+        appServices.FeedbackReminderEnabled = true;
+        appServices.FeedbackReminderEveryDungeonCount = 2;
         AchievementSet achievements = NewObject<AchievementSet>("Achievements", prefabs);
         achievements.Set = new List<Achievement> { NewAchievement(Achievement.Id.Pet, prefabs), NewAchievement(Achievement.Id.DieHealthPotion, prefabs) };
         AchievementStatSet stats = NewObject<AchievementStatSet>("AchievementStats", prefabs);
@@ -81,7 +84,6 @@ public static class BootScene
         director.CameraManager.MainCamera.cullingMask = 1 << (int)Render.Layer.Default;
         director.CameraManager.UICamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
         director.CameraManager.UICamera.cullingMask = 1 << (int)Render.Layer.UI;
-        director.CameraManager.UIPostCamera = NewCamera("UI Post Camera", director.CameraManager, Render.Layer.UI);
         director.CameraManager.CinematicCamera = NewCamera("Cinematic Camera", director.CameraManager, Render.Layer.Cinematic);
         director.CameraManager.BuildCamera = NewCamera("Build Camera", director.CameraManager, Render.Layer.Build);
         director.CameraManager.PortraitCamera = NewCamera("Portrait Camera", director.CameraManager, Render.Layer.Portrait);
@@ -124,6 +126,27 @@ public static class BootScene
             game.HallsOfFame.Add(hall);
         }
         game.gameObject.SetActive(true);
+        addPlayAchievements(achievements, game, prefabs);
+    }
+
+    /// <summary>
+    /// The achievements the game's events unlock in play: killing the crypt's first monster,
+    /// picking up an item of the enchantment shrine's quality, and reaching rank 2 (the property
+    /// definition of the game's own manager, whose changes the achievements hear).
+    /// </summary>
+    static void addPlayAchievements(AchievementSet achievements, Game game, Transform prefabs)
+    {
+        Achievement kill = NewAchievement(Achievement.Id.KillSkeleton, prefabs);
+        kill.AchievementTrigger = Achievement.Trigger.Kill;
+        kill.TriggerParamActorPrefab = game.GauntletManagerPrefab.FirstLocationThemePrefab.EnemyPrefabs[0];
+        Achievement pickup = NewAchievement(Achievement.Id.PickupEnchanted, prefabs);
+        pickup.AchievementTrigger = Achievement.Trigger.PickupQuality;
+        pickup.TriggerParamQualityPrefab = TownData.Enchanted;
+        Achievement rank = NewAchievement(Achievement.Id.ReachRank2, prefabs);
+        rank.AchievementTrigger = Achievement.Trigger.IntPropertyAtLeast;
+        rank.TriggerParamPropertyDef = PropertyDefinitionManager.Instance.GetDefinition(AssemblyCSharp.Property.RankBase);
+        rank.TriggerParamPropertyInt = 2;
+        achievements.Set.AddRange(new[] { kill, pickup, rank });
     }
 
     /// <summary>

@@ -22,6 +22,11 @@ public static class TownData
     static Spell s_firstSpell;
 
     /// <summary>
+    /// The quality the enchantment shrine gives.
+    /// </summary>
+    public static Quality Enchanted { get { return s_enchanted; } }
+
+    /// <summary>
     /// The town's chain and the effects of upgrades on the game, the gate's tutorial text, the story states, the world map's destinations (the gauntlet's chains, given
     /// markers), and the town scene registered for the town's level to load. The story's prefabs
     /// are kept under an inactive holder below an active root, where the archive's component
@@ -160,7 +165,7 @@ public static class TownData
     /// <summary>
     /// The town in story mode: the player is given the first spell and levelled to rank 2, which
     /// opens the harbour, and the story's intro, which the inn's welcome waits for, is reached on
-    /// every start in town.
+    /// every start in town. Its feedback button stands in the UI's top right corner.
     /// </summary>
     static TownManager townManager(Transform prototypes)
     {
@@ -171,6 +176,7 @@ public static class TownData
         town.ManageStructurePrefab = PanelData.part<ContextMenu>("ManageStructure", prototypes);
         PanelData.button("ButtonManage", town.ManageStructurePrefab.transform, 0f, 1f, town.ManageStructurePrefab, "OnManage");
         town.ManageStructurePrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
+        PanelData.button("ButtonFeedback", town.transform, 7.5f, 4.4f, town, "OnGiveFeedback", 2f, 1f).gameObject.SwitchToLayer(Render.Layer.UI, true);
         town.TownCinematics = PanelData.part<TownCinematics>("TownCinematics", prototypes);
         town.TownCinematics.CinematicTownIntroPrefab = townIntro(prototypes);
         Sound tap = PanelData.part<Sound>("SoundTap", prototypes);

@@ -12,20 +12,33 @@ using Xunit;
 static class Boot
 {
     /// <summary>
+    /// Frames enough for an attack of the host's actors to play its half-second animation through.
+    /// </summary>
+    public const int AttackFrames = 35;
+
+    /// <summary>
     /// addToScene runs before the first frame, so what it makes is in the scene the component
     /// store is built from.
     /// </summary>
     public static void Scene(Action addToScene = null)
     {
-        PlayerLoop.Reset();
-        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
+        NewDataFolder();
         BootScene.Build();
         if (addToScene != null)
         {
             addToScene();
         }
         PlayerLoop.RunFrame();
+    }
+
+    /// <summary>
+    /// An empty scene and a data folder of its own, as the app finds them before it boots.
+    /// </summary>
+    public static void NewDataFolder()
+    {
+        PlayerLoop.Reset();
+        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
     }
 
     /// <summary>
