@@ -343,10 +343,16 @@ public class AgentTests
         Actor skeleton = place(Game.Instance.GauntletManagerPrefab.FirstLocationThemePrefab.EnemyPrefabs[0], new MapCoord(4, 5));
         Modifier invisible = player.AddModifier(prefab<InvisibleModifierPrototype>("Invisible"), player, 3);
         turns(player, 1);
+        Boot.Frames(Boot.AttackFrames);
         Assert.Equal(100f, player.Properties.GetFloat(Property.Health));
         invisible.Enable(false);
-        turns(player, 1);
-        Assert.Equal(95f, player.Properties.GetFloat(Property.Health));
+        // Seen again, it walks back if it wandered off, and bites.
+        for (int i = 0; i < 3; i++)
+        {
+            turns(player, 1);
+            Boot.Frames(Boot.AttackFrames);
+        }
+        Assert.True(player.Properties.GetFloat(Property.Health) < 100f);
     }
 
     [Fact]

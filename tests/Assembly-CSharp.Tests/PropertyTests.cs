@@ -209,7 +209,7 @@ public class PropertyTests
         Player player = Boot.Gauntlet(out Transform prefabs);
         SpellFamily fire = CombatManager.Instance.FireMagicFamilyPrefab;
         Weapon staff = weapon(prefabs, 4, fire);
-        staff.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.General1), 0));
+        staff.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.General1), 11));
         player.Properties.SetInt(Property.RankBonusSpellFamily, 2, new PropertyParam(fire));
         Assert.Equal(6, staff.GetRank());
     }
