@@ -66,24 +66,6 @@ public static class Program
         return 0;
     }
 
-    public static void DumpMap()
-    {
-        Map map = Map.Instance; Player p = Player.GetPlayer(Player.Index.One);
-        if (map == null) return;
-        var sb = new System.Text.StringBuilder();
-        for (int y = System.Math.Max(0,p.Coord.Y-12); y < System.Math.Min(map.Height,p.Coord.Y+13); y++) {
-            sb.Append(y.ToString("D2")+" ");
-            for (int x = System.Math.Max(0,p.Coord.X-20); x < System.Math.Min(map.Width,p.Coord.X+21); x++) {
-                Cell c = map.GetCell(x,y); char ch = c == null ? ' ' : c.IsFloor ? '.' : '#';
-                if (c != null) foreach (Actor a in c.EnumerateActors()) ch = a == p ? '@' : a.name[0];
-                sb.Append(ch);
-            }
-            sb.Append('\n');
-        }
-        foreach (Actor a in map.Actors) if (a != p && a.IsInWorld()) sb.Append(a.name + " rel " + (a.Coord.X - p.Coord.X) + "," + (a.Coord.Y - p.Coord.Y) + " hp " + a.Properties.GetFloat(AssemblyCSharp.Property.Health) + "\n");
-        Debug.Log(sb.ToString() + " x from " + System.Math.Max(0,p.Coord.X-20) + " turn " + ActionManager.Instance.CurrentTurn + " hp " + p.Properties.GetFloat(AssemblyCSharp.Property.Health));
-    }
-
     static void frames(int count)
     {
         for (int i = 0; i < count; i++)
@@ -156,7 +138,6 @@ public static class Program
                 Input.PressKey(key);
                 frames(1);
                 return true;
-            case "dump": DumpMap(); return true;
             case "wait":
                 int count;
                 if (words.Length != 2 || !int.TryParse(words[1], out count)) return false;
