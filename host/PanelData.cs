@@ -9,7 +9,8 @@ public static class PanelData
 
     /// <summary>
     /// The magic families on the combat manager, and the player's inventories the panels show
-    /// besides the host's: the bag, the other equipment, the trash and the two transfer grids.
+    /// besides the host's: the bag, the other equipment, the trash, the two transfer grids and the
+    /// roster of followers the inn lists.
     /// </summary>
     public static void Build(Game game, Transform prefabs)
     {
@@ -21,13 +22,13 @@ public static class PanelData
         combat.NatureMagicFamilyPrefab = family("Nature", prefabs);
         combat.CosmicMagicFamilyPrefab = family("Cosmic", prefabs);
 
-        foreach (Inventory.Id id in new[] { Inventory.Id.General2, Inventory.Id.Neck, Inventory.Id.HandArmor, Inventory.Id.Head, Inventory.Id.Feet, Inventory.Id.Finger, Inventory.Id.Trash, Inventory.Id.TransferGeneral01, Inventory.Id.TransferGeneral02 })
+        foreach (Inventory.Id id in new[] { Inventory.Id.General2, Inventory.Id.Neck, Inventory.Id.HandArmor, Inventory.Id.Head, Inventory.Id.Feet, Inventory.Id.Finger, Inventory.Id.Trash, Inventory.Id.TransferGeneral01, Inventory.Id.TransferGeneral02, Inventory.Id.FollowerRoster })
         {
             InventoryPrototype prototype = part<InventoryPrototype>("Inventory" + id, prefabs);
             prototype.PrefabId = prototype.name;
             prototype.Id = id;
-            prototype.Capacity = (id == Inventory.Id.General2) ? 12 : 1;
-            prototype.IsEquipment = id >= Inventory.Id.Neck;
+            prototype.Capacity = (id == Inventory.Id.General2) ? 12 : (id == Inventory.Id.FollowerRoster) ? 3 : 1;
+            prototype.IsEquipment = id >= Inventory.Id.Neck && id != Inventory.Id.FollowerRoster;
             prototype.OnPerson = prototype.IsEquipment || id == Inventory.Id.General2;
             game.PlayerPrefab.InventoryPrototypes.Add(prototype);
         }

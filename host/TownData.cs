@@ -197,7 +197,9 @@ public static class TownData
         ui.BuildableUIPrefab = buildablePage<BuildableUI>("BuildableUI", prototypes);
         InnUI inn = buildablePage<InnUI>("InnUI", prototypes);
         inn.TextMessage = PanelData.part<SpriteTextEx>("TextMessage", inn.transform, 0f, 1f);
+        inn.TextMessage.Text = "Choose the guest who joins you next.";
         inn.TextNoGuests = PanelData.part<SpriteTextEx>("TextNoGuests", inn.transform, 0f, 1f);
+        inn.TextNoGuests.Text = "No guests are staying at the inn.";
         inn.ButtonDebugReadyNow = PanelData.button("ButtonDebugReadyNow", inn.transform, 3f, 3.5f, inn, "DebugReadyNow");
         inn.GuestUIs = new List<GuestUI>();
         string[] methods = { "OnSelectGuest1", "OnSelectGuest2", "OnSelectGuest3" };

@@ -29,7 +29,7 @@ public class DualWindowPanel : MonoBehaviour
 
     /// <summary>
     /// Sets the alpha of everything fadable in the panel, inactive parts included: 1 shown, 0
-    /// hidden.
+    /// hidden. A hidden panel's buttons take no input.
     /// </summary>
     public void Show(bool show)
     {
@@ -40,6 +40,10 @@ public class DualWindowPanel : MonoBehaviour
             if (fadable != null)
             {
                 fadable.FadableSetAlpha(show ? 1f : 0f);
+            }
+            if (behaviour is UIButton)
+            {
+                behaviour.enabled = show;
             }
         }
     }

@@ -99,13 +99,14 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     }
 
     /// <summary>
-    /// Registers the panel for the page, placed at offset in the window. One panel may serve
-    /// several pages.
+    /// Registers the panel for the page, placed at offset in the window and hidden until shown.
+    /// One panel may serve several pages.
     /// </summary>
     public void AddPage(PageId pageId, DualWindowPanel window, Vector3 offset)
     {
         m_pages.Add(new DockPage { Id = pageId, Window = window, Offset = offset });
         window.transform.localPosition = offset;
+        window.Show(false);
     }
 
     public DockPage GetPageById(PageId pageId)

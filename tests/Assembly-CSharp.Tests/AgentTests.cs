@@ -271,9 +271,7 @@ public class AgentTests
         ModifierPrototype ghostForm = prefab<ModifierPrototype>("GhostForm");
         ghostForm.DurationInTurnsDefault = 5;
         CombatManager.Instance.GhostFormModPrototype = ghostForm;
-        InventoryPrototype roster = prefab<InventoryPrototype>("Roster");
-        roster.Id = Inventory.Id.FollowerRoster;
-        Inventory rosterInventory = player.GetInventoryByPrototype(roster, true);
+        Inventory rosterInventory = player.GetInventoryById(Inventory.Id.FollowerRoster);
 
         Follower ghost = follower<Follower>(player, new MapCoord(4, 5));
         ghost.GhostOnDie = true;

@@ -353,10 +353,25 @@ public class TownTests
     }
 
     [Fact]
+    public void TheInnPagesUpgradeTapUpgradesTheInnWhileTheShrinePageIsHidden()
+    {
+        Player player = story();
+        player.Properties.SetInt(Property.Gold, 100);
+        player.MarkDialogRead(building("Inn").Buildable.InteractDialogs[0]);
+        managePage(player, building("Inn"));
+        Vector3 upgrade = CameraManager.Instance.UICamera.WorldToScreenPoint(TownUI.Instance.InnUI.UpgradeControl.transform.position);
+
+        tap(upgrade);
+        Assert.Equal(2, building("Inn").GetRankBase());
+        Assert.Equal(1, building("Enchantment Shrine").GetRankBase());
+        Assert.Equal(50, player.Properties.GetInt(Property.Gold));
+    }
+
+    [Fact]
     public void TheInnListsItsRosterAndMarksTheChosenRecruitWithItsDebugButtonOnlyWithCheats()
     {
         Player player = story();
-        Inventory roster = inventory(player, Inventory.Id.FollowerRoster);
+        Inventory roster = player.GetInventoryById(Inventory.Id.FollowerRoster);
         Follower followerPrefab = prefab<Follower>("Guest");
         followerPrefab.TeamPrefab = player.TeamPrefab;
         Follower ada = (Follower)give(followerPrefab, roster);
