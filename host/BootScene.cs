@@ -1,5 +1,6 @@
 // Stands in for the engine's boot scene and the prefab assets it reaches: builds them in code, as GameObjects with components and field values.
 using System.Collections.Generic;
+using AssemblyCSharp;
 using UnityEngine;
 
 public static class BootScene
@@ -70,6 +71,12 @@ public static class BootScene
         director.CinematicManagerPrefab.TextContinue = NewObject<SpriteTextEx>("TextContinue", director.CinematicManagerPrefab.transform);
         director.CinematicManagerPrefab.InputBlocker = NewObject<UIButtonEx>("InputBlocker", director.CinematicManagerPrefab.transform);
         director.GameOverUIPrefab = NewGameOverUI(prefabs);
+        director.TooltipManagerPrefab = NewObject<TooltipManager>("TooltipManager", prefabs);
+        director.TooltipManagerPrefab.PropIconCompareHigherPrefab = PropertyData.Icon("Higher", prefabs);
+        director.TooltipManagerPrefab.PropIconCompareEqualPrefab = PropertyData.Icon("Equal", prefabs);
+        director.TooltipManagerPrefab.PropIconCompareLowerPrefab = PropertyData.Icon("Lower", prefabs);
+        director.TooltipManagerPrefab.NewEnchantmentTagPrefab = PropertyData.Icon("New", prefabs);
+        director.TooltipManagerPrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
         director.MessageBoxPrefab = NewObject<MessageBox>("MessageBox", prefabs);
         director.MessageBoxPrefab.Text = NewObject<SpriteTextEx>("Text", director.MessageBoxPrefab.transform);
         director.MessageBoxPrefab.Text.maxWidth = 20f;

@@ -64,7 +64,8 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The hero: of the Hero class, on the Heroes team, seeing six tiles around, and fighting with a melee strike.
+    /// The hero: of the Hero class, on the Heroes team, seeing six tiles around, and fighting with a melee strike; two
+    /// attribute points and a spell point to spend.
     /// </summary>
     static Player player(Transform prefabs, AutoPropertySet definitions, DamageType melee)
     {
@@ -94,6 +95,8 @@ public static class GauntletData
         {
             initialValue(definitions, Property.RankBase, 1),
             initialValue(definitions, Property.Health, 100),
+            initialValue(definitions, Property.AttributePointsAvailable, 2),
+            initialValue(definitions, Property.SpellPointsAvailable, 1),
         };
         return player;
     }

@@ -7,9 +7,9 @@ public static class LootData
 {
     /// <summary>
     /// The starting loot on the gauntlet manager: a healing potion, which is the loot manager's
-    /// healing item, a sword and a leather armour. On the combat manager, the qualities a monster
-    /// is given one of, plain three times in four and champion once, and the affix group of the
-    /// champion's one affix.
+    /// healing item, a sword, which strikes as the hero does, a leather armour and a stack of five
+    /// rations. On the combat manager, the qualities a monster is given one of, plain three times
+    /// in four and champion once, and the affix group of the champion's one affix.
     /// </summary>
     public static void Build(Game game, Transform prefabs, DamageType melee)
     {
@@ -22,6 +22,7 @@ public static class LootData
 
         Weapon sword = GauntletData.NewPrefab<Weapon>("Sword", prefabs);
         sword.GoldValue = 50;
+        sword.ExecuteSkillPrototype = game.PlayerPrefab.GetComponent<Combat>().SkillPrototypes[0];
         PropertyInitialValue attack = GauntletData.initialValue(definitions, Property.AttackBonusOfRank, 0.2f);
         attack.ParameterValues = new List<PropertyInitialValue.ParameterValue> { new PropertyInitialValue.ParameterValue { PrefabParamValue = melee } };
         initialValues(sword, attack);
@@ -30,8 +31,18 @@ public static class LootData
         armour.GoldValue = 40;
         initialValues(armour, GauntletData.initialValue(definitions, Property.DefenseBonusOfRank, 0.5f));
 
+        Item ration = GauntletData.NewPrefab<Item>("Ration", prefabs);
+        ration.InventoryLimit = 10;
+        ration.GoldValue = 2;
+        initialValues(ration, GauntletData.initialValue(definitions, Property.Quantity, 5));
+
         LootTable loot = GauntletData.NewPrefab<LootTable>("StartingLoot", prefabs);
-        loot.ItemPrefabs = new List<Actor> { potion, sword, armour };
+        loot.ItemPrefabs = new List<Actor> { potion, sword, armour, ration };
+        foreach (Actor item in loot.ItemPrefabs)
+        {
+            // An item has no defense of its own; armour's comes from its bonus.
+            item.DefenseMultiplier = 0f;
+        }
         game.GauntletManagerPrefab.StartingPlayerLoot = loot;
 
         CombatManager combat = game.CombatManagerPrefab;

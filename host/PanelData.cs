@@ -38,7 +38,8 @@ public static class PanelData
     /// The UI prefabs on the cave's GameLogicUI, and the combat display of its scene. The UI
     /// camera sees x from -8.9 to 8.9 and y from -5 to 5; the shortcut bar's four slots, each a
     /// button, are along the bottom; the dual window's scroll side is left, its bag side right,
-    /// with the tabs above the bag.
+    /// with the tabs above the bag. The attributes window, the spell tree and the spell upgrade
+    /// window stand in front of it.
     /// </summary>
     public static void BuildUI(GameLogicUI ui, Transform prototypes)
     {
@@ -55,7 +56,10 @@ public static class PanelData
         ui.AvatarUIPrefab = avatar(prototypes);
         ui.SpellbookUIPrefab = spellbook(prototypes);
         ui.StackSplitUIPrefab = stackSplit(prototypes);
-        foreach (MonoBehaviour prefab in new MonoBehaviour[] { ui.ShortcutUIPrefab, ui.DualWindowUIPrefab, ui.BackpackUIPrefab, ui.AvatarUIPrefab, ui.SpellbookUIPrefab, ui.StackSplitUIPrefab })
+        ui.AttributesUIPrefab = attributes(prototypes);
+        ui.SpellTreeUIPrefab = spellTree(prototypes);
+        ui.SpellUpgradeUIPrefab = spellUpgrade(prototypes);
+        foreach (MonoBehaviour prefab in new MonoBehaviour[] { ui.ShortcutUIPrefab, ui.DualWindowUIPrefab, ui.BackpackUIPrefab, ui.AvatarUIPrefab, ui.SpellbookUIPrefab, ui.StackSplitUIPrefab, ui.AttributesUIPrefab, ui.SpellTreeUIPrefab, ui.SpellUpgradeUIPrefab })
         {
             prefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
         }
@@ -78,6 +82,8 @@ public static class PanelData
             tab(DualWindowUI.PageId.BagUI, window.TabStrip.transform, 4.5f),
             tab(DualWindowUI.PageId.SpellbookUI, window.TabStrip.transform, 6f),
         };
+        window.LocSplitOk = BootScene.NewText("LocSplitOk", prototypes, "Move");
+        window.LocSplitCancel = BootScene.NewText("LocSplitCancel", prototypes, "Cancel");
         return window;
     }
 
@@ -101,15 +107,17 @@ public static class PanelData
         backpack.GridBackpack = grid<InventoryGrid>("GridBackpack", backpack.transform, 0f, 0.5f, 12, 4);
         backpack.GridBag = grid<InventoryGrid>("GridBag", backpack.transform, 0f, 0.5f, 12, 4);
         backpack.GridTrash = grid<InventoryGrid>("GridTrash", backpack.transform, 0f, -3f, 1, 1);
-        backpack.GridTransferGeneral01 = grid<InventoryGrid>("GridTransferGeneral01", backpack.transform, 0f, 0f, 1, 1);
-        backpack.GridTransferGeneral02 = grid<InventoryGrid>("GridTransferGeneral02", backpack.transform, 0f, 0f, 1, 1);
+        // Laid over the tabs, the transfer slots take no holds, which would take the tabs' taps.
+        backpack.GridTransferGeneral01 = grid<InventoryGrid, InventorySlot>("GridTransferGeneral01", backpack.transform, 0f, 0f, 1, 1);
+        backpack.GridTransferGeneral02 = grid<InventoryGrid, InventorySlot>("GridTransferGeneral02", backpack.transform, 0f, 0f, 1, 1);
         backpack.ColorGeneral02 = new Color(0.8f, 0.7f, 0.5f, 1f);
         return backpack;
     }
 
     /// <summary>
     /// The equipment slots round the paper doll, the rank above, and the stats below: spell
-    /// points, the three attributes and the combat strip.
+    /// points, whose button opens the spell tree, the three attributes, whose button opens the
+    /// attributes window, and the combat strip.
     /// </summary>
     static AvatarUI avatar(Transform prototypes)
     {
@@ -132,11 +140,13 @@ public static class PanelData
         stats.SpellPointsUI = part<SpellPointsUI>("SpellPointsUI", stats.transform, 0f, 1f);
         stats.SpellPointsUI.TextSpellPoints = part<SpriteTextEx>("TextSpellPoints", stats.SpellPointsUI.transform);
         stats.SpellPointsUI.LocSpellPoints = BootScene.NewText("LocSpellPoints", prototypes, "Spell points: {Value}");
+        stats.SpellPointsUI.OpensSpellTree = true;
+        stats.SpellPointsUI.ButtonSpellTree = button("ButtonSpellTree", stats.SpellPointsUI.transform, 0f, 0f, stats.SpellPointsUI, "OnSpellTree", 3f, 0.8f);
         stats.AttributeSummaryUI = part<AttributeSummaryUI>("AttributeSummaryUI", stats.transform, 0f, 0f);
         stats.AttributeSummaryUI.TextPower = part<SpriteTextEx>("TextPower", stats.AttributeSummaryUI.transform, -1.5f, 0f);
         stats.AttributeSummaryUI.TextFinesse = part<SpriteTextEx>("TextFinesse", stats.AttributeSummaryUI.transform, 0f, 0f);
         stats.AttributeSummaryUI.TextStamina = part<SpriteTextEx>("TextStamina", stats.AttributeSummaryUI.transform, 1.5f, 0f);
-        stats.AttributeSummaryUI.ButtonAttributes = button("ButtonAttributes", stats.AttributeSummaryUI.transform, 0f, 0f, null, null);
+        stats.AttributeSummaryUI.ButtonAttributes = button("ButtonAttributes", stats.AttributeSummaryUI.transform, 0f, 0f, stats, "OnAttributes");
         stats.CombatStripLocation = part<Transform>("CombatStripLocation", stats.transform, 0f, -1.2f);
         stats.CombatStripPrefab = part<CombatStrip>("CombatStrip", prototypes);
         stats.CombatStripPrefab.AttackImage = sprite("AttackImage", stats.CombatStripPrefab.transform, -1.5f, 0f, 0.6f, 0.6f);
@@ -205,9 +215,80 @@ public static class PanelData
         return dialog;
     }
 
+    /// <summary>
+    /// The attributes window, 5 by 3, in front of the character panel: the points left at the top,
+    /// a button for each attribute across the middle and Close at the bottom, with a blocker behind
+    /// them over the whole window.
+    /// </summary>
+    static AttributesUI attributes(Transform prototypes)
+    {
+        AttributesUI window = dialog<AttributesUI>("AttributesUI", prototypes, 5f, 3f, -1f);
+        window.TextPoints = part<SpriteTextEx>("TextPoints", window.transform, 0f, 1f);
+        window.LocPoints = BootScene.NewText("LocAttributePoints", prototypes, "Attribute points: {Value}");
+        button("ButtonPower", window.transform, -1.5f, 0f, window, "OnPower").Text = "Power";
+        button("ButtonFinesse", window.transform, 0f, 0f, window, "OnFinesse").Text = "Finesse";
+        button("ButtonStamina", window.transform, 1.5f, 0f, window, "OnStamina").Text = "Stamina";
+        button("ButtonClose", window.transform, 0f, -1f, window, "OnClose").Text = "Close";
+        return window;
+    }
+
+    /// <summary>
+    /// The spell tree, 8 by 8 in the middle of the screen: a button 4 by 1 for each of its spells
+    /// from the top down, 1.5 apart, and Close at the bottom.
+    /// </summary>
+    static SpellTreeUI spellTree(Transform prototypes)
+    {
+        SpellTreeUI tree = dialog<SpellTreeUI>("SpellTreeUI", prototypes, 8f, 8f, -1f);
+        tree.SpellPrefabs = new List<Spell>(TownData.TreeSpells);
+        for (int i = 0; i < tree.SpellPrefabs.Count; i++)
+        {
+            tree.ButtonSpells.Add(button("ButtonSpell" + (i + 1), tree.transform, 0f, 2f - 1.5f * i, tree, "OnSpell" + (i + 1), 4f, 1f));
+        }
+        tree.LocSpellOwned = BootScene.NewText("LocSpellOwned", prototypes, "{Value} (rank {Rank})");
+        button("ButtonClose", tree.transform, 0f, -3f, tree, "SpellTreeClose").Text = "Close";
+        return tree;
+    }
+
+    /// <summary>
+    /// The spell upgrade window, 5 by 3, in front of the spell tree: what the upgrade does, and
+    /// OK and Cancel at the bottom.
+    /// </summary>
+    static SpellUpgradeUI spellUpgrade(Transform prototypes)
+    {
+        SpellUpgradeUI window = dialog<SpellUpgradeUI>("SpellUpgradeUI", prototypes, 5f, 3f, -2f);
+        window.TextUpgrade = part<SpriteTextEx>("TextUpgrade", window.transform, 0f, 0.5f);
+        window.LocUpgrade = BootScene.NewText("LocUpgrade", prototypes, "Upgrade {Value} to rank {Rank} for a spell point?");
+        button("ButtonOk", window.transform, -1.25f, -1f, window, "OnUpgrade").Text = "OK";
+        button("ButtonCancel", window.transform, 1.25f, -1f, window, "OnCancel").Text = "Cancel";
+        return window;
+    }
+
+    /// <summary>
+    /// A dialog panel width by height at depth z, with its background and, just behind its
+    /// buttons, a blocker over all of it that takes the taps between them.
+    /// </summary>
+    static T dialog<T>(string name, Transform prototypes, float width, float height, float z) where T : Component
+    {
+        T dialog = panel<T>(name, prototypes);
+        dialog.transform.localPosition = new Vector3(0f, 0f, z);
+        sprite("Background", dialog.transform, 0f, 0f, width, height);
+        button("InputBlocker", dialog.transform, 0f, 0f, null, null, width, height, 0.5f);
+        return dialog;
+    }
+
+    /// <summary>
+    /// A grid whose slots are each a button too, so that held they show their item's tooltip.
+    /// </summary>
     internal static T grid<T>(string name, Transform parent, float x, float y, int count, int columns) where T : InventoryGrid
     {
-        return grid<T, InventorySlot>(name, parent, x, y, count, columns);
+        T grid = grid<T, InventorySlot>(name, parent, x, y, count, columns);
+        foreach (InventorySlot slot in grid.GetComponentsInChildren<InventorySlot>(true))
+        {
+            UIButtonEx hold = slot.gameObject.AddComponent<UIButtonEx>();
+            hold.width = 1f;
+            hold.height = 1f;
+        }
+        return grid;
     }
 
     /// <summary>

@@ -99,8 +99,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Plays one input line: `tap X Y`, `drag X1 Y1 X2 Y2`, `wheel D`, `pinch FROM TO`, `key NAME`,
-    /// `wait N`; an empty line is one frame. Positions are pixels from the bottom-left corner.
+    /// Plays one input line: `tap X Y`, `hold X Y N`, `drag X1 Y1 X2 Y2`, `wheel D`, `pinch FROM TO`,
+    /// `key NAME`, `wait N`; an empty line is one frame. Positions are pixels from the bottom-left corner.
     /// </summary>
     static bool play(string[] words)
     {
@@ -117,6 +117,17 @@ public static class Program
                 Input.Press(at);
                 frames(1);
                 Input.Release(at);
+                frames(1);
+                return true;
+            case "hold":
+                if (words.Length != 4 || !int.TryParse(words[3], out int held)) return false;
+                Vector2 point = new Vector2(number(words[1]), number(words[2]));
+                for (int frame = 0; frame < held; frame++)
+                {
+                    Input.Press(point);
+                    frames(1);
+                }
+                Input.Release(point);
                 frames(1);
                 return true;
             case "drag":

@@ -181,6 +181,58 @@ public static class PropertyData
             }
             set.Set.Add(definition);
         }
+        tooltips(set, holder.transform);
         return set;
+    }
+
+    /// <summary>
+    /// The tooltip writers of the definitions an item or a building shows, with their texts; the
+    /// attack and defense lines have an icon, which a comparison stands before. The health and
+    /// defense bonuses of rank are only written where they are asked for, as a building's details.
+    /// </summary>
+    static void tooltips(AutoPropertySet set, Transform texts)
+    {
+        tooltip<AttackTooltip>(set, Property.Attack, "Attack {Value}:", texts).IconPrefab = Icon("AttackIcon", texts);
+        tooltip<DefenseTooltip>(set, Property.Defense, "Defense {Value}", texts).IconPrefab = Icon("DefenseIcon", texts);
+        tooltip<NumericOnePropertyTooltip>(set, Property.Rank, "Rank {Value}", texts);
+        tooltip<NumericOnePropertyTooltip>(set, Property.HealthBonusOfRank, "Health bonus +{Value}", texts).TooltipIsManual = true;
+        tooltip<NumericOnePropertyTooltip>(set, Property.DefenseBonusOfRank, "Defense bonus +{Value}", texts).TooltipIsManual = true;
+        PropertyDefinition health = find(set, Property.HealthMax);
+        NumericTwoPropertyTooltip healthTooltip = health.gameObject.AddComponent<NumericTwoPropertyTooltip>();
+        healthTooltip.TooltipText = BootScene.NewText("HealthMaxTooltip", texts, "Health {Value0}/{Value1}");
+        healthTooltip.Value0 = find(set, Property.Health);
+        healthTooltip.Value1 = health;
+        health.Tooltip = healthTooltip;
+    }
+
+    static PropertyDefinition tooltip<T>(AutoPropertySet set, Property property, string text, Transform texts) where T : NumericOnePropertyTooltip
+    {
+        PropertyDefinition definition = find(set, property);
+        T tooltip = definition.gameObject.AddComponent<T>();
+        tooltip.TooltipText = BootScene.NewText(property + "Tooltip", texts, text);
+        definition.Tooltip = tooltip;
+        return definition;
+    }
+
+    static PropertyDefinition find(AutoPropertySet set, Property property)
+    {
+        foreach (PropertyDefinition definition in set.Set)
+        {
+            if (definition.Enum == property)
+            {
+                return definition;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A tooltip's icon, a sprite half a unit square.
+    /// </summary>
+    public static PropertyIcon Icon(string name, Transform parent)
+    {
+        PropertyIcon icon = PanelData.part<PropertyIcon>(name, parent);
+        icon.Icon = PanelData.sprite("Icon", icon.transform, 0f, 0f, 0.5f, 0.5f);
+        return icon;
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for the story's prefab assets (the town's level, the story states, the first spell, the travel quest, the world map's markers on the gauntlet's chains) and the town scene they load (the town map with its areas and buildings, its game logic and its UI), built in code.
+// Stands in for the story's prefab assets (the town's level, the story states, the first spell and the spell tree's, the travel quest, the world map's markers on the gauntlet's chains) and the town scene they load (the town map with its areas and buildings, its game logic and its UI), built in code.
 using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
@@ -25,6 +25,11 @@ public static class TownData
     /// The quality the enchantment shrine gives.
     /// </summary>
     public static Quality Enchanted { get { return s_enchanted; } }
+
+    /// <summary>
+    /// The spells the spell tree offers: the first spell, then Frost.
+    /// </summary>
+    public static List<Spell> TreeSpells { get; private set; }
 
     /// <summary>
     /// The town's chain and the effects of upgrades on the game, the gate's tutorial text, the story states, the world map's destinations (the gauntlet's chains, given
@@ -69,6 +74,13 @@ public static class TownData
         game.EffectManagerPrefab.SmokePlumePrefab = PanelData.part<Transform>("SmokePlume", s_prefabs).gameObject;
         s_firstSpell = prefab<Spell>("Spark", s_prefabs);
         s_firstSpell.DisplayName = text("SparkName", "Spark");
+        Spell frost = prefab<Spell>("Frost", s_prefabs);
+        frost.DisplayName = text("FrostName", "Frost");
+        TreeSpells = new List<Spell> { s_firstSpell, frost };
+        s_firstSpell.DefenseMultiplier = 0f;
+        frost.DefenseMultiplier = 0f;
+        s_firstSpell.ExecuteSkillPrototype = spellSkill("SparkSkill", game.CombatManagerPrefab.ElectricMagicFamilyPrefab);
+        frost.ExecuteSkillPrototype = spellSkill("FrostSkill", game.CombatManagerPrefab.WaterMagicFamilyPrefab);
         SceneManager.Register(kTownScene, buildTownScene);
     }
 
@@ -84,6 +96,18 @@ public static class TownData
             archivePrefab.PrefabId = name;
         }
         return component;
+    }
+
+    /// <summary>
+    /// A spell's skill, of its magic family.
+    /// </summary>
+    static SkillPrototype spellSkill(string name, SpellFamily family)
+    {
+        SkillPrototype skill = prefab<SkillPrototype>(name, s_prefabs);
+        skill.Cost = new SkillCost();
+        skill.FamilyPrefab = family;
+        skill.InteractPriority = Interact.Priority.Magic;
+        return skill;
     }
 
     static LocalizedText text(string name, string value)
@@ -106,7 +130,8 @@ public static class TownData
     /// menu to the UI's, and to which the areas hand themselves), then the town's areas with their buildings. The main
     /// camera sees x from -8.9 to 8.9 and y from -5 to 5 round its position; the town square's
     /// inn, shrine and gate stand at (-3, 1), (3, 1) and (0, -2), the harbour's smithy, shown once
-    /// the story opens the harbour, at (6, -1).
+    /// the story opens the harbour, at (6, -1). The square's story gem, whose goal is the opened
+    /// harbour, is at (-6, 3). The inn and the smithy list a detail each on their pages.
     /// </summary>
     static void buildTownScene()
     {
@@ -146,7 +171,10 @@ public static class TownData
         areas.transform.SetParent(map.transform, false);
         AreaMap areaMap = areas.AddComponent<AreaMap>();
         Area square = area("Square", 1, areas.transform, null);
-        building<Buildable>("Inn", square, -3f, 1f, DualWindowUI.PageId.InnUI, 50).InteractDialogs.Add(s_innWelcome);
+        Buildable inn = building<Buildable>("Inn", square, -3f, 1f, DualWindowUI.PageId.InnUI, 50);
+        inn.InteractDialogs.Add(s_innWelcome);
+        detail(inn, Property.HealthBonusOfRank, 10f);
+        square.StoryProgress = gem(square, -6f, 3f, "Open the harbour", s_townIntro, s_harbourOpen);
         EnchantmentShrineBuildable shrine = building<EnchantmentShrineBuildable>("Enchantment Shrine", square, 3f, 1f, DualWindowUI.PageId.EnchantmentShrineUI, 100);
         shrine.Actor.InventoryPrototypes = new List<InventoryPrototype> { inventory(Inventory.Id.EnchantmentModifierTarget, 1) };
         EnchantmentShrine enchanting = shrine.gameObject.AddComponent<EnchantmentShrine>();
@@ -156,7 +184,9 @@ public static class TownData
         gate.DestinationPrefabs = new List<LevelChain>(s_destinations);
         gate.TravelQuestPrototype = s_travelQuest;
         Area harbour = area("Harbour", 2, areas.transform, s_harbourOpen);
-        building<Buildable>("Smithy", harbour, 6f, -1f, DualWindowUI.PageId.BuildableUI, 40).DetailsDisplayText = text("SmithyDetails", "Forges the town's tools.");
+        Buildable smithy = building<Buildable>("Smithy", harbour, 6f, -1f, DualWindowUI.PageId.BuildableUI, 40);
+        smithy.DetailsDisplayText = text("SmithyDetails", "Forges the town's tools.");
+        detail(smithy, Property.DefenseBonusOfRank, 0.5f);
         areaMap.AreaLayout.Areas = new List<Area> { square, harbour };
         areas.SetActive(true);
         s_texts = s_prefabs;
@@ -367,6 +397,35 @@ public static class TownData
             building.UpgradeCosts.Add(upgradeCost);
         }
         return building;
+    }
+
+    /// <summary>
+    /// A property the building's page lists in its details, with the building's value of it.
+    /// </summary>
+    static void detail(Buildable building, Property property, float value)
+    {
+        PropertyInitialValue initial = new PropertyInitialValue();
+        initial.Definition = PropertyDefinitionManager.Instance.GetDefinition(property);
+        initial.FloatValueMin = value;
+        building.Actor.InitialProperties.InitialValues.Add(initial);
+        building.DetailProperties.Add(initial.Definition);
+    }
+
+    /// <summary>
+    /// The area's story gem at x, y, 1 by 1, whose goal is the story states; held, it tells how
+    /// far the goal has come.
+    /// </summary>
+    static StoryProgress gem(Area area, float x, float y, string goal, params StoryState[] states)
+    {
+        StoryProgress gem = PanelData.part<StoryProgress>("StoryGem", area.transform, x, y);
+        gem.LocQuestCompleted = text(area.name + "Goal", goal);
+        gem.GoalStates = new List<StoryState>(states);
+        gem.Glyph = PanelData.sprite("Glyph", gem.transform, 0f, 0f, 0.5f, 0.5f);
+        gem.gameObject.AddComponent<ProgressGemTooltip>().StoryProgress = gem;
+        UIButtonEx hold = gem.gameObject.AddComponent<UIButtonEx>();
+        hold.width = 1f;
+        hold.height = 1f;
+        return gem;
     }
 
     static InventoryPrototype inventory(Inventory.Id id, int capacity)

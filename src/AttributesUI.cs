@@ -1,10 +1,15 @@
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// The window where attribute points are spent.
+/// The window where attribute points are spent: a tap on an attribute's button raises player
+/// one's base of it by one for a point, and the character panel's summary follows.
 /// </summary>
 public class AttributesUI : MonoBehaviour
 {
+    public SpriteTextEx TextPoints;
+    public LocalizedText LocPoints;
+
     /// <summary>
     /// Null when the map's UI has no attributes window.
     /// </summary>
@@ -22,5 +27,42 @@ public class AttributesUI : MonoBehaviour
         position.z = transform.position.z;
         transform.position = position;
         gameObject.SetActive(true);
+        showPoints(Player.GetPlayer(Player.Index.One));
+    }
+
+    public void OnPower()
+    {
+        spend(Property.AttributePowerBase);
+    }
+
+    public void OnFinesse()
+    {
+        spend(Property.AttributeFinesseBase);
+    }
+
+    public void OnStamina()
+    {
+        spend(Property.AttributeStaminaBase);
+    }
+
+    public void OnClose()
+    {
+        gameObject.SetActive(false);
+    }
+
+    private void spend(Property attributeBase)
+    {
+        Player player = Player.GetPlayer(Player.Index.One);
+        if (player.SpendAttributePoint(attributeBase))
+        {
+            showPoints(player);
+            StatsUI.Instance.AttributeSummaryUI.SetSubject(player);
+            StatsUI.Instance.AttributeSummaryUI.Pulse(player.Properties.GetInt(Property.AttributePointsAvailable) > 0);
+        }
+    }
+
+    private void showPoints(Player player)
+    {
+        TextPoints.Text = StringConstruction.Replace(StringConstruction.Token.Value, player.Properties.GetInt(Property.AttributePointsAvailable).ToIntDisplayString(), LocPoints.Translate());
     }
 }

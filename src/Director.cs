@@ -16,6 +16,10 @@ public class Director : MonoBehaviour
     public CinematicManager CinematicManagerPrefab;
     public GameOverUI GameOverUIPrefab;
     /// <summary>
+    /// Holds the tooltips' icons.
+    /// </summary>
+    public TooltipManager TooltipManagerPrefab;
+    /// <summary>
     /// MessageBox.Show makes a box from it for each message.
     /// </summary>
     public MessageBox MessageBoxPrefab;
@@ -65,7 +69,7 @@ public class Director : MonoBehaviour
         MemoryManager = gameObject.AddComponent<MemoryManager>();
         TweenManager = gameObject.AddComponent<TweenManager>();
         FadableManager = gameObject.AddComponent<FadableManager>();
-        TooltipManager = gameObject.AddComponent<TooltipManager>();
+        TooltipManager = PrefabSystem.InstanceSystem(TooltipManagerPrefab, gameObject);
         GameObjectPools = gameObject.AddComponent<GameObjectPools>();
         PropertyKeyComponentManager = new PropertyKeyComponentManager();
         UISoundManager = PrefabSystem.InstanceSystem(UISoundManagerPrefab, gameObject);

@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Text;
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
 /// The window of the player's panels. Its pages (backpack, character, buildables, ...) are docked
 /// at two places, the bag side and the scroll side, and one page shows at each; a tab turns its
 /// side to another page. While open it takes all input: the Close command closes it, and an actor
-/// dragged from a slot of a shown grid or of the shortcut bar to an empty slot of one moves there.
+/// dragged from a slot of a shown grid or of the shortcut bar to an empty slot of one moves there;
+/// a stack of more than one item dropped there first asks how many of it go.
 /// </summary>
 public class DualWindowUI : MonoBehaviour, IInputListener
 {
@@ -73,6 +75,11 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     public static readonly Vector3 PanelOffsetScroll = new Vector3(-4.5f, 0f, 0f);
 
     public DualWindowTabStrip TabStrip;
+    /// <summary>
+    /// The stack split dialog's labels when a dropped stack is split.
+    /// </summary>
+    public LocalizedText LocSplitOk;
+    public LocalizedText LocSplitCancel;
 
     private List<DockPage> m_pages = new List<DockPage>();
     private Settings m_settings;
@@ -226,9 +233,14 @@ public class DualWindowUI : MonoBehaviour, IInputListener
             case InputEvent.EventAction.Release:
                 InventoryGrid grid;
                 InventorySlot slot = findSlot(inputEvent.ScreenPosition, out grid);
-                if (m_dragSlot != null && slot != null && m_dragSlot.GetBoundActor() != null)
+                Actor dragged = (m_dragSlot != null && slot != null) ? m_dragSlot.GetBoundActor() : null;
+                if (dragged is Item && slot != m_dragSlot && slot.GetBoundActor() == null && dragged.Properties.GetInt(Property.Quantity) > 1)
                 {
-                    grid.MoveActorToSlot(m_dragSlot.GetBoundActor(), slot);
+                    showStackSplit((Item)dragged, grid, slot, inputEvent.ScreenPosition);
+                }
+                else if (dragged != null)
+                {
+                    grid.MoveActorToSlot(dragged, slot);
                 }
                 m_dragSlot = null;
                 break;
@@ -239,6 +251,52 @@ public class DualWindowUI : MonoBehaviour, IInputListener
         }
         // Every event is consumed, so nothing beneath the window gets input while it is open.
         return InputEvent.EventResult.Consumed;
+    }
+
+    /// <summary>
+    /// Asks how many of the stack go to the slot, starting at half of it, with OK under the point
+    /// it was dropped at.
+    /// </summary>
+    private void showStackSplit(Item stack, InventoryGrid grid, InventorySlot slot, Vector3 screenPosition)
+    {
+        int quantity = stack.Properties.GetInt(Property.Quantity);
+        StackSplitUI.Settings settings = new StackSplitUI.Settings();
+        settings.Item = stack;
+        settings.QuantityInitial = quantity / 2;
+        settings.InventoryLocation = new InventoryLocation(grid.BoundInventory, grid.IndexOf(slot));
+        settings.ScreenPosition = screenPosition;
+        settings.OkLabel = LocSplitOk.Translate();
+        settings.OkCallback = onStackSplit;
+        settings.CancelLabel = LocSplitCancel.Translate();
+        settings.CancelCallback = onStackSplitCancel;
+        StackSplitUI.Instance.Show(settings);
+        Debug.LogFormat("Splitting {0} x{1}", stack.TranslateDisplayName(), quantity);
+    }
+
+    /// <summary>
+    /// The quantity chosen goes to the slot: the whole stack, or a new stack of the item's prefab
+    /// and rank taken off it.
+    /// </summary>
+    private static void onStackSplit(Item item, int quantity, InventoryLocation invLoc, object param)
+    {
+        int left = item.Properties.GetInt(Property.Quantity) - quantity;
+        Actor moved = item;
+        if (left > 0)
+        {
+            ActorSpec spec = new ActorSpec(item.ParentPrefab);
+            spec.Rank = item.GetRankBase();
+            moved = MapBase.Instance.CreateActor(spec);
+            moved.Properties.SetInt(Property.Quantity, quantity);
+            item.Properties.SetInt(Property.Quantity, left);
+        }
+        InventoryGrid grid = invLoc.Inventory.InventoryGrid;
+        grid.MoveActorToSlot(moved, grid.GetInventorySlot(invLoc.Slot));
+        Debug.LogFormat("Moved {0} x{1} to {2} slot {3}, {4} left", item.TranslateDisplayName(), quantity, invLoc.Inventory.Prototype.Id, invLoc.Slot, left);
+    }
+
+    private static void onStackSplitCancel(Item item, object param)
+    {
+        Debug.LogFormat("Kept {0} x{1}", item.TranslateDisplayName(), item.Properties.GetInt(Property.Quantity));
     }
 
     private int findShown(Vector3 offset)
@@ -310,7 +368,8 @@ public class DualWindowUI : MonoBehaviour, IInputListener
             List<string> names = new List<string>();
             foreach (Actor actor in grid.BoundInventory.EnumerateActors())
             {
-                names.Add(actor.TranslateDisplayName());
+                int quantity = actor.Properties.GetInt(Property.Quantity);
+                names.Add((quantity > 1) ? actor.TranslateDisplayName() + " x" + quantity : actor.TranslateDisplayName());
             }
             text.AppendFormat(" {0} [{1}]", grid.BoundInventory.Prototype.Id, string.Join(", ", names));
         }

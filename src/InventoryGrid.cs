@@ -42,6 +42,15 @@ public class InventoryGrid : MonoBehaviour
     }
 
     /// <summary>
+    /// The slot's index in the grid, the slot of the bound inventory it shows; -1 for a slot the
+    /// grid doesn't have.
+    /// </summary>
+    public int IndexOf(InventorySlot slot)
+    {
+        return (m_slots != null) ? m_slots.IndexOf(slot) : -1;
+    }
+
+    /// <summary>
     /// Shows the inventory: each actor that getLocationToBind places is active and in its slot.
     /// </summary>
     public void Bind(Inventory inventory)
@@ -152,7 +161,7 @@ public class InventoryGrid : MonoBehaviour
     /// </summary>
     public bool MoveActorToSlot(Actor actor, InventorySlot slot)
     {
-        int index = (m_slots != null) ? m_slots.IndexOf(slot) : -1;
+        int index = IndexOf(slot);
         if (BoundInventory == null || index < 0 || slot.GetBoundActor() != null)
         {
             return false;

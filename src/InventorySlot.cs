@@ -3,9 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// One slot of an InventoryGrid: it shows the actor bound to it, the value of that actor in its
-/// value context, and whether it is selected.
+/// value context, and whether it is selected; its tooltip tells the properties of the item in it.
 /// </summary>
-public class InventorySlot : MonoBehaviour
+public class InventorySlot : TooltipHandler
 {
     /// <summary>
     /// Which of its values an item in the slot shows.
@@ -87,6 +87,31 @@ public class InventorySlot : MonoBehaviour
         int value = (valueText == ValueText.Buy) ? item.GetBuyValue(quantity, true) :
             (valueText == ValueText.Sell) ? item.GetSellValue(quantity) : item.GetDonateValue(quantity);
         TextValue.Text = value.ToIntDisplayString();
+    }
+
+    /// <summary>
+    /// The item's properties, each compared with the same one of the first piece of its kind that
+    /// player one has equipped; nothing for an empty slot or an actor that is not an item.
+    /// </summary>
+    protected override void loadTooltip(Tooltip tooltip)
+    {
+        Item item = m_actor as Item;
+        if (item == null)
+        {
+            return;
+        }
+        ActorPropertyCompareSummary comparisons = null;
+        Player player = Player.GetPlayer(Player.Index.One);
+        foreach (Actor equipped in player.Inventories.EnumerateActors(InventoryCollection.EnumerateOption.EquipmentInventories, Inventory.EnumerateOption.EquippedActors))
+        {
+            if (equipped != item && equipped.GetType() == item.GetType())
+            {
+                comparisons = new ActorPropertyCompareSummary();
+                comparisons.Compare(item, equipped, PropertyComparer.CompareFlag.None);
+                break;
+            }
+        }
+        PropertyDefinitionManager.Instance.OnTooltip(tooltip, item.Properties, comparisons);
     }
 
     /// <summary>

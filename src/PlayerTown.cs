@@ -75,6 +75,7 @@ public partial class Player
         int points = Properties.GetInt(Property.SpellPointsAvailable);
         if (spendPoint && points < 1)
         {
+            Debug.Log(TranslateDisplayName() + " has no spell point to learn " + spellPrefab.TranslateDisplayName());
             return null;
         }
         Spell spell = Create(new ActorSpec(spellPrefab), null) as Spell;
@@ -101,6 +102,25 @@ public partial class Player
         }
         Debug.Log(TranslateDisplayName() + " learned " + spell.TranslateDisplayName());
         return spell;
+    }
+
+    /// <summary>
+    /// Raises the spell's base rank by one for a spell point, as a level-up raises the player's;
+    /// the spell's rank may not pass the player's, as when it is learned. False, with nothing
+    /// spent, without a point or at that rank.
+    /// </summary>
+    public bool UpgradeSpell(Spell spell)
+    {
+        int points = Properties.GetInt(Property.SpellPointsAvailable);
+        if (points < 1 || spell.GetRankBase() >= GetRank())
+        {
+            Debug.LogFormat("{0} can't upgrade {1}: {2} spell points, rank {3}", TranslateDisplayName(), spell.TranslateDisplayName(), points, spell.GetRankBase());
+            return false;
+        }
+        spell.Properties.SetInt(Property.RankBase, spell.GetRankBase() + 1);
+        Properties.SetInt(Property.SpellPointsAvailable, points - 1);
+        Debug.Log(TranslateDisplayName() + " upgraded " + spell.TranslateDisplayName() + " to rank " + spell.GetRankBase());
+        return true;
     }
 
     /// <summary>

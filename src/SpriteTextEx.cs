@@ -51,6 +51,14 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
 
     private ColorPulse m_pulse;
 
+    /// <summary>
+    /// The text as it reads, without its colour tags.
+    /// </summary>
+    public string PlainText
+    {
+        get { return s_colorTag.Replace(Text, string.Empty); }
+    }
+
     public void SetTextAlignment(TextAlignment textAlignment)
     {
         SetAlignment((Alignment_Type)textAlignment);
@@ -76,7 +84,7 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
         if (string.IsNullOrEmpty(Text))
             return new Bounds(Vector3.zero, Vector3.zero);
 
-        string[] lines = s_colorTag.Replace(Text, string.Empty).Split('\n');
+        string[] lines = PlainText.Split('\n');
         float characterWidth = characterSize * kCharacterWidth;
         float width = 0f;
         int lineCount = 0;

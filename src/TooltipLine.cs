@@ -29,6 +29,15 @@ public class TooltipLine : MonoBehaviour, IFadable
         get { return m_text; }
     }
 
+    /// <summary>
+    /// The icon telling how the line's value compares with the one it is compared against; null
+    /// when there is none.
+    /// </summary>
+    public PropertyIcon ComparisonIcon
+    {
+        get { return m_comparisonIcon; }
+    }
+
     public int Indent
     {
         get { return m_indent; }

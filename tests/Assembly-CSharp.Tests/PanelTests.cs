@@ -16,7 +16,7 @@ public class PanelTests
     static Player start(bool clearBackpack = true)
     {
         Boot.Gauntlet(out s_prefabs);
-        foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats })
+        foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats, Tutorial.Id.Attributes })
             Tutorial.Instance.Complete(id, true);
         Player player = Player.GetPlayer(Player.Index.One);
         if (clearBackpack)
@@ -67,6 +67,11 @@ public class PanelTests
     {
         Input.PressKey(key);
         Boot.Frames(frames);
+    }
+
+    static UIButtonEx button(Component window, string method)
+    {
+        return window.GetComponentsInChildren<UIButtonEx>().Single(button => button.methodToInvoke == method);
     }
 
     [Fact]
@@ -140,6 +145,105 @@ public class PanelTests
         Assert.True(Tutorial.Instance.HasCompleted(Tutorial.Id.DungeonHeal));
         Assert.Null(shortcut.GetBoundActor());
         Assert.Equal(0, player.Inventories.GetCountOfType(loot[0], Inventory.Filter.OnPerson));
+    }
+
+    [Fact]
+    public void TheAttributesWindowRaisesAnAttributeForEachPointAndRefusesOnceNoneIsLeft()
+    {
+        Player player = start();
+        key(KeyCode.I, 1);
+        AttributeSummaryUI summary = AvatarUI.Instance.StatsUI.AttributeSummaryUI;
+        tap(summary.ButtonAttributes);
+        AttributesUI window = AttributesUI.Instance;
+        Assert.Equal("Attribute points: 2", window.TextPoints.Text);
+
+        tap(button(window, "OnPower"));
+        tap(button(window, "OnPower"));
+        tap(button(window, "OnStamina"));
+        Assert.Equal(2, player.Properties.GetInt(Property.AttributePowerBase));
+        Assert.Equal(0, player.Properties.GetInt(Property.AttributeStaminaBase));
+        Assert.Equal(0, player.Properties.GetInt(Property.AttributePointsAvailable));
+        Assert.Equal("2", summary.TextPower.Text);
+        tap(button(window, "OnClose"));
+        Assert.False(window.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheSpellTreeLearnsASpellForAPointAndUpgradesAnOwnedOneUpToThePlayersRank()
+    {
+        Player player = start();
+        key(KeyCode.I, 1);
+        tap(AvatarUI.Instance.StatsUI.SpellPointsUI.ButtonSpellTree);
+        SpellTreeUI tree = SpellTreeUI.Instance;
+        Assert.False(DualWindowUI.Instance.gameObject.activeSelf);
+
+        tap(tree.ButtonSpells[0]);
+        tap(tree.ButtonSpells[1]);
+        Spell spark = player.GetSpell(tree.SpellPrefabs[0]);
+        Assert.NotNull(spark);
+        Assert.Null(player.GetSpell(tree.SpellPrefabs[1]));
+        Assert.Equal(0, player.Properties.GetInt(Property.SpellPointsAvailable));
+        Assert.Equal("Spark (rank 1)", tree.ButtonSpells[0].Text);
+
+        player.LevelUp();
+        for (int i = 0; i < 2; i++)
+        {
+            tap(tree.ButtonSpells[0]);
+            tap(button(SpellUpgradeUI.Instance, "OnUpgrade"));
+            player.Properties.SetInt(Property.SpellPointsAvailable, 1);
+        }
+        // The second upgrade would take the spell past the player's rank 2.
+        Assert.Equal(2, spark.GetRankBase());
+        Assert.Equal("Spark (rank 2)", tree.ButtonSpells[0].Text);
+        tap(button(tree, "SpellTreeClose"));
+        Assert.True(AvatarUI.Instance.IsShown());
+    }
+
+    [Fact]
+    public void AStackDroppedOnAnEmptySlotSplitsAsChosenAndCancelMovesNothing()
+    {
+        Player player = start(false);
+        key(KeyCode.I, 1);
+        InventoryGrid backpack = BackpackUI.Instance.GridBackpack;
+        Item rations = (Item)backpack.GetInventorySlot(3).GetBoundActor();
+        StackSplitUI dialog = StackSplitUI.Instance;
+
+        drag(backpack.GetInventorySlot(3), backpack.GetInventorySlot(4));
+        Assert.Equal("2", dialog.CountText.Text);
+        tap(dialog.ButtonOk);
+        Actor split = backpack.GetInventorySlot(4).GetBoundActor();
+        Assert.Equal(3, rations.Properties.GetInt(Property.Quantity));
+        Assert.Equal(2, split.Properties.GetInt(Property.Quantity));
+        Assert.Same(rations.ParentPrefab, split.ParentPrefab);
+
+        drag(backpack.GetInventorySlot(3), backpack.GetInventorySlot(5));
+        tap(dialog.ButtonCancel);
+        Assert.Null(backpack.GetInventorySlot(5).GetBoundActor());
+        Assert.Equal(3, rations.Properties.GetInt(Property.Quantity));
+    }
+
+    [Fact]
+    public void AHeldItemShowsItsTooltipWithItsAttackComparedToTheEquippedWeaponUntilLetGo()
+    {
+        Player player = start(false);
+        ActorSpec spec = new ActorSpec(GauntletManager.Instance.StartingPlayerLoot.ItemPrefabs[1]);
+        spec.Rank = 3;
+        Weapon better = (Weapon)player.Map.CreateActor(spec);
+        better.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.HandWeapon), 0));
+        better.Equip(true, Equipment.EquipOption.None);
+        key(KeyCode.I, 1);
+        Vector3 sword = screen(BackpackUI.Instance.GridBackpack.GetInventorySlot(1));
+
+        Input.Press(sword);
+        Boot.Frames(20);
+        Assert.Null(TooltipManager.Instance.GetComponentInChildren<Tooltip>());
+        Boot.Frames(20);
+        Tooltip tooltip = TooltipManager.Instance.GetComponentInChildren<Tooltip>();
+        Assert.Equal(new[] { "Rank 1", "Attack 2: 2" }, Enumerable.Range(0, tooltip.NumLines).Select(i => tooltip.GetLine(i).Text.PlainText));
+        Assert.Equal("Lower(Clone)", tooltip.GetLine(1).ComparisonIcon.name);
+        Input.Release(sword);
+        Boot.Frames(1);
+        Assert.Null(TooltipManager.Instance.GetComponentInChildren<Tooltip>());
     }
 
     [Fact]
