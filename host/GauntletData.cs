@@ -226,6 +226,10 @@ public static class GauntletData
         floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
         floaties.TextResist = BootScene.NewText("Resist", prototypes.transform, "Resist");
         floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
+        floaties.TextHealed = BootScene.NewText("Healed", prototypes.transform, "Healed");
+        floaties.TextEquipped = BootScene.NewText("Equipped", prototypes.transform, "Equipped");
+        floaties.TextSkipTurn = BootScene.NewText("SkipTurn", prototypes.transform, "Skip turn");
+        floaties.TextNoTargets = BootScene.NewText("NoTargets", prototypes.transform, "No targets");
         GameLogicUI gameLogicUI = ui.AddComponent<GameLogicUI>();
         gameLogicUI.FloatyManagerPrefab = floaties;
         PanelData.BuildUI(gameLogicUI, prototypes.transform);

@@ -13,7 +13,7 @@ public class Consumable : MonoBehaviour
 
     /// <summary>
     /// The holder of the item drinks or eats one of its stack: with HealFully its health is back
-    /// to its maximum and the heal tip is done.
+    /// to its maximum, which shows over it, and the heal tip is done.
     /// </summary>
     public void Use()
     {
@@ -24,6 +24,7 @@ public class Consumable : MonoBehaviour
         {
             user.Properties.SetFloat(Property.Health, user.Properties.GetFloat(Property.HealthMax));
             Tutorial.Instance.Complete(Tutorial.Id.DungeonHeal);
+            FloatyManager.Instance.NewText(user, FloatyManager.TextId.Healed);
         }
         Debug.Log(user.TranslateDisplayName() + " used " + item.TranslateDisplayName() + ": health " +
             user.Properties.GetFloat(Property.Health).ToFloatDisplayString() + "/" + user.Properties.GetFloat(Property.HealthMax).ToFloatDisplayString());

@@ -102,7 +102,8 @@ public class DungeonInputListener : GameModeInputListener
 
 	/// <summary>
 	/// A skill action with the first of the player's equipped skills that can target the actor.
-	/// With none, the first skill's refusal is told and null returned.
+	/// With none, the first skill's refusal is told (a cost not met, else no target over the
+	/// player) and null returned.
 	/// </summary>
 	private TurnAction newAttack(Player player, Actor target)
 	{
@@ -124,7 +125,10 @@ public class DungeonInputListener : GameModeInputListener
 		if (refusedSkill != null && (refusal.Flags & Skill.CanTargetResult.Flag.CostNotMet) != 0)
 			player.SkillCostNotMet(refusedSkill, refusedSkill.UserMeetsCostRequirements(player, SkillCost.RequirementOption.None));
 		else if (refusedSkill != null)
+		{
 			Debug.Log(player + " cannot use " + refusedSkill + " on " + target + ": " + refusal.Flags);
+			FloatyManager.Instance.NewText(player, FloatyManager.TextId.NoTargets);
+		}
 		return null;
 	}
 }

@@ -157,7 +157,8 @@ public class InventoryGrid : MonoBehaviour
 
     /// <summary>
     /// Moves the actor to the slot's place in the bound inventory; equipment put into an
-    /// equipment inventory is equipped there. False when the slot is not empty or the move fails.
+    /// equipment inventory is equipped there, and says so over its wearer. False when the slot is
+    /// not empty or the move fails.
     /// </summary>
     public bool MoveActorToSlot(Actor actor, InventorySlot slot)
     {
@@ -171,9 +172,9 @@ public class InventoryGrid : MonoBehaviour
             return false;
         }
         Equipment equipment = actor as Equipment;
-        if (equipment != null && BoundInventory.Prototype.IsEquipment)
+        if (equipment != null && BoundInventory.Prototype.IsEquipment && !equipment.IsEquipped && equipment.Equip(true, Equipment.EquipOption.None))
         {
-            equipment.Equip(true, Equipment.EquipOption.None);
+            FloatyManager.Instance.NewText(BoundInventory.Owner, FloatyManager.TextId.Equipped);
         }
         return true;
     }

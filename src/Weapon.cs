@@ -45,8 +45,9 @@ public class Weapon : Equipment
     }
 
     /// <summary>
-    /// Moves the weapon into the preferred slot of the user's inventory and equips it there. No
-    /// equip animation is played, so it is on at once and equipAnim is Invalid.
+    /// Moves the weapon into the preferred slot of the user's inventory and equips it there, which
+    /// shows over the user. No equip animation is played, so it is on at once and equipAnim is
+    /// Invalid.
     /// </summary>
     public EquipResult BeginEquip(Actor user, EquipContext context, out Anim.Id equipAnim, InventoryLocation preferredLocation)
     {
@@ -55,6 +56,7 @@ public class Weapon : Equipment
         {
             return EquipResult.Failed;
         }
+        FloatyManager.Instance.NewText(user, FloatyManager.TextId.Equipped);
         return EquipResult.Equipped;
     }
 

@@ -1,7 +1,8 @@
 namespace AssemblyCSharp
 {
 	/// <summary>
-	/// The actor lets its turn go by, paying its action point for it or not.
+	/// The actor lets its turn go by, paying its action point for it or not; the skipped turn shows
+	/// over it.
 	/// </summary>
 	public class ActionPass : TurnAction
 	{
@@ -29,6 +30,7 @@ namespace AssemblyCSharp
 		public override Status Start(ActionManager actionManager)
 		{
 			base.Start(actionManager);
+			FloatyManager.Instance.NewText(Actor, FloatyManager.TextId.SkipTurn);
 			return Status.Completed;
 		}
 	}

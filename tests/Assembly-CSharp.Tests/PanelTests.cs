@@ -74,6 +74,11 @@ public class PanelTests
         return window.GetComponentsInChildren<UIButtonEx>().Single(button => button.methodToInvoke == method);
     }
 
+    static string[] floaties()
+    {
+        return ((FloatyText[])Object.FindObjectsOfType(typeof(FloatyText))).Select(floaty => floaty.SpriteText.Text).ToArray();
+    }
+
     [Fact]
     public void TheBackpackShowsTheGeneralInventoriesHighlightsAnItemAndMovesADraggedItem()
     {
@@ -128,6 +133,7 @@ public class PanelTests
         Assert.Equal(loot.Count, GameStats.Instance.ItemsPickedUp);
 
         drag(backpack.GetInventorySlot(1), avatar.GridHandWeapon.GetInventorySlot(0));
+        Assert.Equal(new[] { "Equipped" }, floaties());
         drag(backpack.GetInventorySlot(2), avatar.GridBody.GetInventorySlot(0));
         InventorySlot shortcut = ShortcutUI.Instance.GridShortcut.GetInventorySlot(0);
         drag(backpack.GetInventorySlot(0), shortcut);
@@ -140,7 +146,9 @@ public class PanelTests
 
         player.Properties.SetFloat(Property.Health, 10f);
         Assert.True(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
+        Boot.Frames(150);
         tap(shortcut);
+        Assert.Equal(new[] { "Healed" }, floaties());
         Assert.Equal(player.Properties.GetFloat(Property.HealthMax), player.Properties.GetFloat(Property.Health));
         Assert.True(Tutorial.Instance.HasCompleted(Tutorial.Id.DungeonHeal));
         Assert.Null(shortcut.GetBoundActor());
