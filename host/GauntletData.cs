@@ -64,7 +64,8 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The hero: of the Hero class, on the Heroes team, seeing six tiles around, and fighting with a melee strike.
+    /// The hero: of the Hero class, on the Heroes team, seeing six tiles around, and fighting with a melee strike; two
+    /// attribute points and a spell point to spend.
     /// </summary>
     static Player player(Transform prefabs, AutoPropertySet definitions, DamageType melee)
     {
@@ -94,6 +95,8 @@ public static class GauntletData
         {
             initialValue(definitions, Property.RankBase, 1),
             initialValue(definitions, Property.Health, 100),
+            initialValue(definitions, Property.AttributePointsAvailable, 2),
+            initialValue(definitions, Property.SpellPointsAvailable, 1),
         };
         return player;
     }
@@ -223,6 +226,10 @@ public static class GauntletData
         floaties.TextImmune = BootScene.NewText("Immune", prototypes.transform, "Immune");
         floaties.TextResist = BootScene.NewText("Resist", prototypes.transform, "Resist");
         floaties.TextSilenced = BootScene.NewText("Silenced", prototypes.transform, "Silenced");
+        floaties.TextHealed = BootScene.NewText("Healed", prototypes.transform, "Healed");
+        floaties.TextEquipped = BootScene.NewText("Equipped", prototypes.transform, "Equipped");
+        floaties.TextSkipTurn = BootScene.NewText("SkipTurn", prototypes.transform, "Skip turn");
+        floaties.TextNoTargets = BootScene.NewText("NoTargets", prototypes.transform, "No targets");
         GameLogicUI gameLogicUI = ui.AddComponent<GameLogicUI>();
         gameLogicUI.FloatyManagerPrefab = floaties;
         PanelData.BuildUI(gameLogicUI, prototypes.transform);

@@ -42,6 +42,15 @@ public class InventoryGrid : MonoBehaviour
     }
 
     /// <summary>
+    /// The slot's index in the grid, the slot of the bound inventory it shows; -1 for a slot the
+    /// grid doesn't have.
+    /// </summary>
+    public int IndexOf(InventorySlot slot)
+    {
+        return (m_slots != null) ? m_slots.IndexOf(slot) : -1;
+    }
+
+    /// <summary>
     /// Shows the inventory: each actor that getLocationToBind places is active and in its slot.
     /// </summary>
     public void Bind(Inventory inventory)
@@ -148,11 +157,12 @@ public class InventoryGrid : MonoBehaviour
 
     /// <summary>
     /// Moves the actor to the slot's place in the bound inventory; equipment put into an
-    /// equipment inventory is equipped there. False when the slot is not empty or the move fails.
+    /// equipment inventory is equipped there, and says so over its wearer. False when the slot is
+    /// not empty or the move fails.
     /// </summary>
     public bool MoveActorToSlot(Actor actor, InventorySlot slot)
     {
-        int index = (m_slots != null) ? m_slots.IndexOf(slot) : -1;
+        int index = IndexOf(slot);
         if (BoundInventory == null || index < 0 || slot.GetBoundActor() != null)
         {
             return false;
@@ -162,9 +172,9 @@ public class InventoryGrid : MonoBehaviour
             return false;
         }
         Equipment equipment = actor as Equipment;
-        if (equipment != null && BoundInventory.Prototype.IsEquipment)
+        if (equipment != null && BoundInventory.Prototype.IsEquipment && !equipment.IsEquipped && equipment.Equip(true, Equipment.EquipOption.None))
         {
-            equipment.Equip(true, Equipment.EquipOption.None);
+            FloatyManager.Instance.NewText(BoundInventory.Owner, FloatyManager.TextId.Equipped);
         }
         return true;
     }
