@@ -37,11 +37,11 @@ public class Minimap : MonoBehaviour, IPrefabSystem, IFadable
     }
 
     /// <summary>
-    /// The cell's place among the markers, at depth zero.
+    /// The cell's place among the markers, at depth zero, south down as the map draws its cells.
     /// </summary>
     public Vector3 CellToLocal(Cell cell)
     {
-        return new Vector3(cell.Coord.X * CellSize, cell.Coord.Y * CellSize, 0f);
+        return new Vector3(cell.Coord.X * CellSize, -cell.Coord.Y * CellSize, 0f);
     }
 
     /// <summary>

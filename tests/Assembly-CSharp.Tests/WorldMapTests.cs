@@ -137,8 +137,9 @@ public class WorldMapTests
         MinimapMarker hero = minimap.Markers.GetComponentInChildren<MinimapMarker>();
         Assert.True(hero.transform.localPosition + minimap.Markers.transform.localPosition == new Vector3(0f, 0f, -0.2f));
 
+        // South first: a monster south of the player shows below it.
         List<Cell> open = new List<Cell>();
-        for (int dy = -1; dy <= 1; dy++)
+        for (int dy = 1; dy >= -1; dy--)
             for (int dx = -1; dx <= 1; dx++)
             {
                 Cell cell = player.Map.GetCell(player.Coord.X + dx, player.Coord.Y + dy);
@@ -150,12 +151,14 @@ public class WorldMapTests
         MinimapMarker[] markers = minimap.Markers.GetComponentsInChildren<MinimapMarker>();
         Assert.Equal(2, markers.Length);
         MinimapMarker marker = markers.Single(m => m != hero);
-        Assert.True(marker.transform.localPosition == new Vector3(open[0].Coord.X, open[0].Coord.Y, -0.1f));
+        Assert.True(marker.transform.localPosition == new Vector3(open[0].Coord.X, -open[0].Coord.Y, -0.1f));
+        Assert.Equal(player.Coord.Y + 1, open[0].Coord.Y);
+        Assert.True(marker.transform.localPosition.y < hero.transform.localPosition.y);
         Assert.Equal(1f, marker.Sprite.FadableGetAlpha());
 
         monster.ChangeLocation(open[1], Actor.ChangeLocationFlag.None);
         Boot.Frames(1);
-        Assert.True(marker.transform.localPosition == new Vector3(open[1].Coord.X, open[1].Coord.Y, -0.1f));
+        Assert.True(marker.transform.localPosition == new Vector3(open[1].Coord.X, -open[1].Coord.Y, -0.1f));
 
         Hud.Instance.SetMode(Hud.Mode.ScrollNotification, false);
         Boot.Frames(8);
