@@ -1,9 +1,13 @@
 // Stands in for the engine's boot scene and the prefab assets it reaches: builds them in code, as GameObjects with components and field values.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class BootScene
 {
+    const string kTitleScene = "Title";
+    const string kGameOverScene = "GameOver";
+
     /// <summary>
     /// Builds the prefabs under an inactive holder, so they stay assets until the game instantiates
     /// them, then the boot objects, whose Awake runs once their fields are set.
@@ -68,6 +72,7 @@ public static class BootScene
         director.BugUIPrefab = NewBugUI(prefabs);
         director.CinematicManagerPrefab = NewObject<CinematicManager>("CinematicManager", prefabs);
         director.CinematicManagerPrefab.TextContinue = NewObject<SpriteTextEx>("TextContinue", director.CinematicManagerPrefab.transform);
+        director.CinematicManagerPrefab.TextContinue.gameObject.SetActive(false);
         director.CinematicManagerPrefab.InputBlocker = NewObject<UIButtonEx>("InputBlocker", director.CinematicManagerPrefab.transform);
         director.GameOverUIPrefab = NewGameOverUI(prefabs);
         director.MessageBoxPrefab = NewObject<MessageBox>("MessageBox", prefabs);
@@ -125,8 +130,53 @@ public static class BootScene
             hall.DataFolder = difficulty.ToString();
             game.HallsOfFame.Add(hall);
         }
+        game.TitleScene = kTitleScene;
+        game.GameOverScene = kGameOverScene;
+        SceneManager.Register(kTitleScene, buildTitleScene);
+        SceneManager.Register(kGameOverScene, buildGameOverScene);
         game.gameObject.SetActive(true);
         addPlayAchievements(achievements, game, prefabs);
+    }
+
+    /// <summary>
+    /// The title shows nothing of a game: its scene is empty.
+    /// </summary>
+    static void buildTitleScene()
+    {
+    }
+
+    /// <summary>
+    /// The game-over scene: its cinematic, one blank slide with one line, opens the game-over
+    /// screen at its end.
+    /// </summary>
+    static void buildGameOverScene()
+    {
+        CinematicPlayer player = NewObject<CinematicPlayer>("GameOver", null);
+        GameObject prototypes = new GameObject("ScenePrefabs");
+        prototypes.transform.SetParent(player.transform, false);
+        prototypes.SetActive(false);
+        player.CinematicPrefab = NewCinematic("GameOverCinematic", prototypes.transform, "Your tale ends here.");
+        player.CinematicPrefab.ShowGameOverAtEnd = true;
+        player.gameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// A cinematic of one blank slide whose lines are typed in one at a time.
+    /// </summary>
+    internal static Cinematic NewCinematic(string name, Transform parent, params string[] lines)
+    {
+        Cinematic cinematic = NewObject<Cinematic>(name, parent);
+        cinematic.TextNarrative = NewObject<SpriteTextEx>("Narrative", cinematic.transform);
+        Slide slide = NewObject<Slide>("Slide", cinematic.transform);
+        slide.Image = slide.gameObject.AddComponent<PackedSpriteEx>();
+        slide.DialogPrototype = slide.gameObject.AddComponent<DialogPrototype>();
+        slide.DialogPrototype.Lines = new List<LocalizedText>();
+        for (int i = 0; i < lines.Length; i++)
+        {
+            slide.DialogPrototype.Lines.Add(NewText(name + "Line" + (i + 1), slide.transform, lines[i]));
+        }
+        cinematic.Slides = new List<Slide> { slide };
+        return cinematic;
     }
 
     /// <summary>

@@ -202,6 +202,8 @@ public static class GauntletData
         gameLogic.WorldSoundManagerPrefab.WorldSoundPrefab = NewPrefab<WorldSound>("WorldSound", prototypes.transform);
         DungeonManager dungeon = NewPrefab<DungeonManager>("DungeonManager", prototypes.transform);
         dungeon.PickupManagerPrefab = NewPrefab<PickupManager>("PickupManager", prototypes.transform);
+        // At this size a cell is 72 pixels across.
+        dungeon.CameraZoom = 5f;
         dungeon.InputListenerPrefab = NewPrefab<DungeonInputListener>("DungeonInput", prototypes.transform);
         dungeon.GameModeUIPrefab = dungeonUI(prototypes.transform);
         gameLogic.GameModeManagerPrefab = dungeon;

@@ -178,7 +178,7 @@ public static class TownData
         town.ManageStructurePrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
         PanelData.button("ButtonFeedback", town.transform, 7.5f, 4.4f, town, "OnGiveFeedback", 2f, 1f).gameObject.SwitchToLayer(Render.Layer.UI, true);
         town.TownCinematics = PanelData.part<TownCinematics>("TownCinematics", prototypes);
-        town.TownCinematics.CinematicTownIntroPrefab = townIntro(prototypes);
+        town.TownCinematics.CinematicTownIntroPrefab = BootScene.NewCinematic("TownIntro", prototypes, "The harbour town wakes under a grey sky.", "Below it, the old dungeons stir.");
         Sound tap = PanelData.part<Sound>("SoundTap", prototypes);
         tap.AudioClips = new List<AudioClip> { new AudioClip { name = "Tap", length = 0.1f } };
         town.BuildableControlAudio = new ControlAudio { SoundActiveOn = tap, SoundActiveOff = tap };
@@ -212,6 +212,9 @@ public static class TownData
         ui.InnUIPrefab = inn;
         ui.QuestUIPrefab = PanelData.panel<QuestUI>("QuestUI", prototypes);
         ui.DialogUIPrefab = PanelData.panel<DialogUI>("DialogUI", prototypes);
+        ui.DialogUIPrefab.NextIcon = PanelData.part<DialogNextIcon>("NextIcon", ui.DialogUIPrefab.transform, 4f, -1f);
+        ui.DialogUIPrefab.NextIcon.Images = new List<PackedSpriteEx> { PanelData.sprite("Image", ui.DialogUIPrefab.NextIcon.transform, 0f, 0f, 0.5f, 0.5f) };
+        ui.DialogUIPrefab.NextIcon.FadableSetAlpha(0f);
         ui.ItemAdvancementUIPrefab = PanelData.panel<ItemAdvancementUI>("ItemAdvancementUI", prototypes);
         ui.VaultUIPrefab = PanelData.panel<VaultUI>("VaultUI", prototypes);
         ui.WorldMapPrefab = worldMap(prototypes);
@@ -385,24 +388,5 @@ public static class TownData
         dialog.Lines.Add(text("InnWelcome1", "Welcome to town, traveller."));
         dialog.Lines.Add(text("InnWelcome2", "Rest here whenever the dungeons wear you down."));
         return dialog;
-    }
-
-    /// <summary>
-    /// The town intro: one slide with two typed-in lines.
-    /// </summary>
-    static Cinematic townIntro(Transform prototypes)
-    {
-        Cinematic intro = PanelData.part<Cinematic>("TownIntro", prototypes);
-        intro.TextNarrative = PanelData.part<SpriteTextEx>("Narrative", intro.transform);
-        Slide slide = PanelData.part<Slide>("Slide", intro.transform);
-        slide.Image = slide.gameObject.AddComponent<PackedSpriteEx>();
-        slide.DialogPrototype = slide.gameObject.AddComponent<DialogPrototype>();
-        slide.DialogPrototype.Lines = new List<LocalizedText>
-        {
-            BootScene.NewText("IntroLine1", slide.transform, "The harbour town wakes under a grey sky."),
-            BootScene.NewText("IntroLine2", slide.transform, "Below it, the old dungeons stir."),
-        };
-        intro.Slides = new List<Slide> { slide };
-        return intro;
     }
 }

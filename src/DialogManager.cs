@@ -3,10 +3,10 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// Shows dialogs one after another, in the town's dialog panel when there is one. A line stays up
-/// until any input; after the last line the dialog is read, it is dismissed and its callback told,
-/// and a dialog may be chained after it. The conversation starts with the player's and the NPC's
-/// modifiers hearing of it.
+/// Shows dialogs one after another, in the town's dialog panel when there is one. A line stays up,
+/// the panel's next icon showing, until any input; after the last line the dialog is read, it is
+/// dismissed and its callback told, and a dialog may be chained after it. The conversation starts
+/// with the player's and the NPC's modifiers hearing of it.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
@@ -99,11 +99,21 @@ public class DialogManager : MonoBehaviour
         LocalizedText line = prototype.GetLine(dialog.CurrentLine);
         Debug.Log("Dialog: " + ((speaker != null) ? speaker.TranslateDisplayName() + ": " : "") + line.Translate());
         InputManager.Instance.WaitForAnyInput(onInput, dialog, InputManager.WaitTrigger.Release);
+        showNextIcon(true);
     }
 
     private void onInput(InputEvent inputEvent, object param)
     {
+        showNextIcon(false);
         showNextLine((Dialog)param);
+    }
+
+    private static void showNextIcon(bool show)
+    {
+        if (DialogUI.Instance != null)
+        {
+            DialogUI.Instance.ShowNextIcon(show);
+        }
     }
 
     /// <summary>

@@ -19,11 +19,24 @@ public class DialogUI : MonoBehaviour
     public Dialog Dialog { get; private set; }
 
     /// <summary>
+    /// Shown while a line waits for a tap.
+    /// </summary>
+    public DialogNextIcon NextIcon;
+
+    /// <summary>
     /// Shows the dialog; null hides the panel.
     /// </summary>
     public void Show(Dialog dialog)
     {
         Dialog = dialog;
         gameObject.SetActive(dialog != null);
+    }
+
+    /// <summary>
+    /// The next icon fully shown while a line waits for a tap, else hidden.
+    /// </summary>
+    public void ShowNextIcon(bool show)
+    {
+        NextIcon.FadableSetAlpha(show ? 1f : 0f);
     }
 }

@@ -40,12 +40,18 @@ public class DungeonManager : GameModeManager {
     }
 
     /// <summary>
-    /// The world camera is centred on the player; a dead player skips the rest of play setup and
-    /// gets the death dialog instead.
+    /// The world camera's orthographic size as play begins on the map.
+    /// </summary>
+    public float CameraZoom;
+
+    /// <summary>
+    /// The world camera is centred on the player at CameraZoom; a dead player skips the rest of
+    /// play setup and gets the death dialog instead.
     /// </summary>
     public override void OnBeginPlay(MapBase map, Player player) {
         base.OnBeginPlay(map, player);
 
+        CameraManager.Instance.SetCamerasOrthographicSize(CameraManager.CameraSet.World, CameraZoom);
         // The world camera starts centred on the player.
         Transform worldCamera = CameraManager.Instance.MainCamera.transform;
         worldCamera.position = new Vector3(player.Trans.position.x, player.Trans.position.y, worldCamera.position.z);

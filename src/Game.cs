@@ -171,7 +171,8 @@ public partial class Game : MonoBehaviour
     /// it), then peopled with the actors saved on it or, on a new map, with monsters, and the
     /// player put at its start, or where the player last stood when the location asks. The new map
     /// starts with input on, whatever a trip there left off, and its level's music (a track that
-    /// already plays goes on); with fadeSeconds the screen the trip faded out fades back in.
+    /// already plays goes on); with fadeSeconds the screen the trip faded out fades back in and the
+    /// build camera the trip switched on is let go.
     /// entranceActor is not used yet.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
@@ -257,6 +258,7 @@ public partial class Game : MonoBehaviour
         if (fadeSeconds > 0f)
         {
             CameraManager cameras = CameraManager.Instance;
+            cameras.BuildCamera.ReleaseRef();
             foreach (Camera camera in new Camera[] { cameras.UICamera, cameras.BuildCamera })
             {
                 cameras.FadeTo(camera, Color.black, Color.clear, fadeSeconds, cameras.DefaultEaseFade, null, null);
@@ -364,10 +366,16 @@ public partial class Game : MonoBehaviour
     }
 
     /// <summary>
+    /// The scene of the title, which holds nothing of a game.
+    /// </summary>
+    public string TitleScene;
+
+    /// <summary>
     /// Ends the game in play and goes back to the title. With save it is first saved to its slot,
-    /// since the app's quit saves no game once at the title. Its player is destroyed and its slot
-    /// let go, so the next game saves to one of its own. The second flag is not used: its one
-    /// caller passes false and nothing shows what it is for.
+    /// since the app's quit saves no game once at the title. Its player is destroyed, its slot
+    /// let go, so the next game saves to one of its own, and the title scene replaces the map's
+    /// with its mode's systems. The second flag is not used: its one caller passes false and
+    /// nothing shows what it is for.
     /// </summary>
     public void QuitToTitle(bool save, bool unused)
     {
@@ -383,6 +391,7 @@ public partial class Game : MonoBehaviour
         m_playing = false;
         m_saveGame = null;
         m_saveSlot = -1;
+        SceneManager.LoadScene(TitleScene);
         Debug.Log("Quit to the title");
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public partial class Game
 {
@@ -27,5 +28,37 @@ public partial class Game
             return;
         }
         LastEulogy = hall.TryInductPlayer(player, killer);
+    }
+
+    /// <summary>
+    /// The scene a dead player's game ends in: its cinematic shows the last eulogy, then quits to
+    /// the title.
+    /// </summary>
+    public string GameOverScene;
+
+    /// <summary>
+    /// The dead player's game is over: it is saved as it ended (a perma-death game marked
+    /// perma-dead), leaves play and the game-over scene replaces the map's. The last eulogy is the
+    /// player's: for a game continued after the death, the one its hall of fame keeps, if any.
+    /// </summary>
+    public void GameOver(Player player)
+    {
+        if (LastEulogy == null || LastEulogy.PlayerGuid != player.Guid)
+        {
+            LastEulogy = null;
+            foreach (HallOfFame hall in HallsOfFame)
+            {
+                foreach (Eulogy eulogy in hall.TopPlayers)
+                {
+                    if (eulogy.PlayerGuid == player.Guid)
+                    {
+                        LastEulogy = eulogy;
+                    }
+                }
+            }
+        }
+        Save();
+        m_playing = false;
+        SceneManager.LoadScene(GameOverScene);
     }
 }

@@ -101,6 +101,7 @@ public class InputManager : MonoBehaviour
     public void PushController(IInputController controller)
     {
         m_controllers.Add(controller);
+        restrictKitInput();
     }
 
     public void PushListenterWithController(IInputListener listener, IInputController controller)
@@ -122,6 +123,15 @@ public class InputManager : MonoBehaviour
         {
             Debug.LogError("Popping an input controller that is not on the stack " + controller);
         }
+        restrictKitInput();
+    }
+
+    /// <summary>
+    /// The UI kit's input is restricted as the top controller says; with none it is free.
+    /// </summary>
+    private void restrictKitInput()
+    {
+        EZUIManager.Instance.InputRestrictedTo = (m_controllers.Count > 0) ? m_controllers[m_controllers.Count - 1].InputRestrictedToObject : null;
     }
 
     /// <summary>

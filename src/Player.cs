@@ -222,7 +222,17 @@ public partial class Player : Actor
     }
 
     /// <summary>
-    /// Starts the death dialog over the dead player, who stays dead while it runs.
+    /// The death dialog tells of the death.
+    /// </summary>
+    public override void OnDie(Actor killer)
+    {
+        base.OnDie(killer);
+        ShowDeathDialog();
+    }
+
+    /// <summary>
+    /// Starts the death dialog over the dead player, who stays dead while it runs; once it is
+    /// dismissed the game is over.
     /// </summary>
     public void ShowDeathDialog()
     {
@@ -230,6 +240,12 @@ public partial class Player : Actor
         settings.Player = this;
         settings.ResurrectParticipants = false;
         settings.AllowDeadSpeakers = true;
+        settings.DismissCallback = onDeathDialogDismissed;
         settings.Start();
+    }
+
+    private void onDeathDialogDismissed(object unused)
+    {
+        Game.Instance.GameOver(this);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using AssemblyCSharp;
 using UnityEngine;
 using Xunit;
@@ -151,5 +152,63 @@ public class CinematicTests
         Assert.Null(playing());
         Assert.False(Game.IsPlaying);
         Assert.True(player == null);
+    }
+
+    static Actor foe(Player player)
+    {
+        foreach (Actor actor in MapBase.Instance.Actors)
+            if (actor.IsAlive() && actor.IsHostileTo(player, true))
+                return actor;
+        return null;
+    }
+
+    [Fact]
+    public void ThePlayersDeathInPlayGoesThroughTheDeathDialogAndTheGameOverScreenToTheTitleWithTheMapGone()
+    {
+        Player player = start();
+        Assert.False(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
+        Actor killer = foe(player);
+        string killerName = killer.TranslateDisplayName();
+        player.Kill(killer, Combat.ChangeHealthFlags.None);
+        Assert.Same(player.DeathDialog, DialogManager.Instance.CurrentDialog.DialogSettings.Prototype);
+        Assert.True(Game.IsPlaying);
+
+        // Dismissed, the game is saved as it ended and the game-over scene replaces the map's.
+        tap();
+        Assert.False(Game.IsPlaying);
+        Assert.True(MapBase.Instance == null);
+        Assert.True(File.Exists(Path.Combine(SaveGame.GetSaveGameFolder(), SaveGame.GetSaveGameFilename(0))));
+        CinematicPlayer gameOverScene = Object.FindObjectOfType<CinematicPlayer>();
+        Boot.Frames(200);
+        tap();
+        Boot.Frames(100);
+        tap();
+        Boot.Frames(100);
+        GameOverUI gameOver = GameOverUI.Instance;
+        Assert.True(gameOver.gameObject.activeSelf);
+        Assert.Equal(killerName, gameOver.TextKillerName.Text);
+
+        tap();
+        Boot.Frames(200);
+        Assert.True(gameOverScene == null);
+        Assert.True(GameLogicManager.Instance == null);
+        Assert.True(player == null);
+    }
+
+    [Fact]
+    public void AContinuedGameOfADeadPlayerShowsTheDeathDialogThenTheGameOverScreen()
+    {
+        Boot.NewDataFolder();
+        Assert.Equal(0, Program.Run(new[] { "gauntlet" }, new StringReader("")));
+        Player player = Player.GetPlayer(Player.Index.One);
+        Actor killer = foe(player);
+        string killerName = killer.TranslateDisplayName();
+        player.Kill(killer, Combat.ChangeHealthFlags.None);
+        Assert.True(Game.Instance.Save());
+
+        PlayerLoop.Reset();
+        Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("wait 30\ntap 10 10\nwait 200\ntap 10 10\nwait 100\ntap 10 10\nwait 100\n")));
+        Assert.True(GameOverUI.Instance.gameObject.activeSelf);
+        Assert.Equal(killerName, GameOverUI.Instance.TextKillerName.Text);
     }
 }

@@ -226,10 +226,12 @@ public class TownTests
         Assert.True(inn.Buildable.IsCenteredOnScreen());
         Assert.Equal("InnWelcome", DialogManager.Instance.CurrentDialog.DialogSettings.Prototype.name);
         Assert.True(TownUI.Instance.DialogUI.gameObject.activeSelf);
+        Assert.Equal(1f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
         Assert.Null(openMenu());
 
         tap(new Vector2(100f, 100f));
         tap(new Vector2(100f, 100f));
+        Assert.Equal(0f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
         Assert.Null(DialogManager.Instance.CurrentDialog);
         Assert.False(TownUI.Instance.DialogUI.gameObject.activeSelf);
         Assert.False(inn.GetComponentInChildren<InteractIndicator>(true).gameObject.activeSelf);
@@ -455,6 +457,9 @@ public class TownTests
         TravelUI travel = TravelUI.Instance;
         Assert.Equal("Crypt Depths", travel.TextDestination.Text);
         Assert.Equal("Travel to Crypt Depths", travel.QuestListingParent.GetComponentInChildren<QuestListing>().TextName.Text);
+        // The travel scroll restricts the UI to itself: the feedback button beside it is dead.
+        tap(new Vector2(1180f, 677f));
+        Assert.False(BugUI.Instance.gameObject.activeSelf);
 
         Level destination = Game.Instance.GetLevelById(markers[0].GetDestination());
         string log = logOf(() =>
@@ -465,6 +470,9 @@ public class TownTests
         Assert.Contains("Travelling to level: " + destination, log);
         Assert.Same(destination, MapBase.Instance.Level);
         Assert.True(player.IsInWorld());
+        // The dungeon's camera size, and the build camera the trip switched on is off again.
+        Assert.Equal(5f, CameraManager.Instance.MainCamera.orthographicSize);
+        Assert.False(CameraManager.Instance.BuildCamera.enabled);
         Quest permit = player.Quests.GetQuest(destination.LevelChain.QuestId);
         Assert.False(permit.IsComplete);
         // The permit is used up once the player acts there.

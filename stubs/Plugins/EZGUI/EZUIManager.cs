@@ -1,4 +1,4 @@
-// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings and its pointer input path, which hands the pointer to the control under it; nothing is drawn.
+// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings and its pointer input path, which hands the pointer to the control under it, or only to a restricting control and those in front of it; nothing is drawn.
 using UnityEngine;
 
 public class EZUIManager : MonoBehaviour
@@ -8,6 +8,12 @@ public class EZUIManager : MonoBehaviour
 
     /// <summary>The one in the scene, registered when it wakes; null until then.</summary>
     public static EZUIManager Instance { get; private set; }
+
+    /// <summary>
+    /// While set, the pointer goes only to this control and to those in front of it where it
+    /// covers the screen; null: to any control.
+    /// </summary>
+    public IUIObject InputRestrictedTo { get; set; }
 
     private UIButton m_pressed;
 
@@ -56,12 +62,14 @@ public class EZUIManager : MonoBehaviour
     /// <summary>
     /// The active button under the screen point that is nearest its camera, as seen by the
     /// enabled cameras that draw the button's layer, as the kit's ray would hit it; null when
-    /// there is none. A disabled button is hit too: it stops the ray and ignores the input.
+    /// there is none, or when input is restricted and the ray doesn't hit the restricting control
+    /// at or behind it. A disabled button is hit too: it stops the ray and ignores the input.
     /// </summary>
     public UIButton FindControl(Vector3 screenPoint)
     {
         UIButton nearest = null;
         float nearestDepth = float.MaxValue;
+        float restrictedDepth = float.MinValue;
         Object[] cameras = FindObjectsOfType(typeof(Camera));
         foreach (UIButton button in FindObjectsOfType(typeof(UIButton)))
         {
@@ -73,13 +81,20 @@ public class EZUIManager : MonoBehaviour
             {
                 float depth;
                 if (camera.enabled && (camera.cullingMask & (1 << button.gameObject.layer)) != 0 &&
-                    button.HitScreenPoint(camera, screenPoint, out depth) && depth < nearestDepth)
+                    button.HitScreenPoint(camera, screenPoint, out depth))
                 {
-                    nearest = button;
-                    nearestDepth = depth;
+                    if (depth < nearestDepth)
+                    {
+                        nearest = button;
+                        nearestDepth = depth;
+                    }
+                    if (ReferenceEquals(button, InputRestrictedTo))
+                    {
+                        restrictedDepth = Mathf.Max(restrictedDepth, depth);
+                    }
                 }
             }
         }
-        return nearest;
+        return (InputRestrictedTo == null || restrictedDepth >= nearestDepth) ? nearest : null;
     }
 }
