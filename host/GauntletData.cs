@@ -1,4 +1,4 @@
-// Stands in for the gauntlet's prefab assets (player, location themes, level chains, level prototypes, minimap markers) and the dungeon scene they load (with its HUD and dungeon UI), built in code.
+// Stands in for the gauntlet's prefab assets (player, location themes, level chains, level prototypes, the dungeon theme, cell set and gateways, minimap markers) and the dungeon scenes they load (cave, mine and lair, each with its HUD and dungeon UI), built in code.
 using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
@@ -7,10 +7,18 @@ using UnityEngine.SceneManagement;
 public static class GauntletData
 {
     const string kCaveScene = "Cave";
+    const string kMineScene = "Mine";
+    const string kLairScene = "Lair";
+
+    /// <summary>
+    /// The dungeon scenes' cell set, with the gateways placed on their maps.
+    /// </summary>
+    static CellSet s_cellSet;
 
     /// <summary>
     /// The player prefab and the gauntlet's chains under prefabs, the gauntlet manager prefab on
-    /// the game, and the cave scene registered for the chains' levels to load.
+    /// the game, and the dungeon scenes registered for the chains' levels to load: the first
+    /// chain's caves, the mines' rooms and the boss's lair.
     /// </summary>
     public static void Build(Game game, Transform prefabs, CellSetColors colors, DamageType melee)
     {
@@ -20,15 +28,10 @@ public static class GauntletData
         game.TutorialPrefab = NewPrefab<Tutorial>("Tutorial", prefabs);
         game.TutorialPrefab.MessageDungeonHeal = BootScene.NewText("MessageDungeonHeal", prefabs, "Low on health: drink a healing potion from your shortcuts.");
 
-        LevelPrototype cave = NewPrefab<LevelPrototype>("Cave", prefabs);
-        cave.SceneName = kCaveScene;
-        cave.IsDungeon = true;
-        cave.ParamSizePercent = 0.6f;
-        cave.FloorText = BootScene.NewText("FloorText", prefabs, "Floor {Value}");
-        cave.CellSetColors = cave.gameObject.AddComponent<CellSetColorsSet>();
-        cave.CellSetColors.Set = new List<CellSetColors> { colors };
-
-        cave.EnemyCount = 6;
+        Theme theme = dungeonTheme(prefabs);
+        s_cellSet = cellSet(theme.transform);
+        LocalizedText floorText = BootScene.NewText("FloorText", prefabs, "Floor {Value}");
+        LevelPrototype cave = dungeon("Cave", kCaveScene, theme, floorText, colors, prefabs);
         Team monsters = NewPrefab<Team>("Monsters", prefabs);
         LocationTheme crypt = NewPrefab<LocationTheme>("Crypt", prefabs);
         crypt.EnemyPrefabs = new List<Actor> { enemy("Skeleton", monsters, melee, monsterMarker, prefabs), enemy("Ghoul", monsters, melee, monsterMarker, prefabs) };
@@ -40,14 +43,74 @@ public static class GauntletData
         gauntlet.LevelChainPrefabs = new List<LevelChain>
         {
             chain("Crypt Depths", crypt, cave, 3, prefabs),
-            chain("Old Mines", mines, cave, 3, prefabs),
+            chain("Old Mines", mines, dungeon("Mine", kMineScene, theme, floorText, colors, prefabs), 3, prefabs),
         };
-        gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, cave, 1, prefabs) };
+        gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, dungeon("LairRoom", kLairScene, theme, floorText, colors, prefabs), 1, prefabs) };
         game.GauntletManagerPrefab = gauntlet;
         LootData.Build(game, prefabs, melee);
         PanelData.Build(game, prefabs);
 
         SceneManager.Register(kCaveScene, buildCaveScene);
+        SceneManager.Register(kMineScene, buildMineScene);
+        SceneManager.Register(kLairScene, buildLairScene);
+    }
+
+    /// <summary>
+    /// A dungeon level kind of 0.6 of its generator's largest size, dressed in the theme and
+    /// peopled with six monsters.
+    /// </summary>
+    static LevelPrototype dungeon(string name, string scene, Theme theme, LocalizedText floorText, CellSetColors colors, Transform prefabs)
+    {
+        LevelPrototype prototype = NewPrefab<LevelPrototype>(name, prefabs);
+        prototype.SceneName = scene;
+        prototype.IsDungeon = true;
+        prototype.ParamSizePercent = 0.6f;
+        prototype.FloorText = floorText;
+        prototype.CellSetColors = prototype.gameObject.AddComponent<CellSetColorsSet>();
+        prototype.CellSetColors.Set = new List<CellSetColors> { colors };
+        prototype.ThemePrefab = theme;
+        prototype.EnemyCount = 6;
+        return prototype;
+    }
+
+    /// <summary>
+    /// The dungeon scenes' cell set, with its gateways, blank actors that are used: the way back up
+    /// a chain (its entrance on the first level) and the way on (its exit on the last). It is part
+    /// of the theme, where the component store finds the gateways to save and load them by.
+    /// </summary>
+    static CellSet cellSet(Transform theme)
+    {
+        CellSet cellSet = NewPrefab<CellSet>("DungeonCells", theme);
+        cellSet.GatewaySet = new CellSet.Gateways
+        {
+            EntranceGatewayPrefab = gateway("Entrance gateway", Gateway.Way.Back, cellSet.transform),
+            PrevGatewayPrefab = gateway("Previous floor gateway", Gateway.Way.Back, cellSet.transform),
+            NextGatewayPrefab = gateway("Next floor gateway", Gateway.Way.On, cellSet.transform),
+            ExitGatewayPrefab = gateway("Exit gateway", Gateway.Way.On, cellSet.transform),
+        };
+        return cellSet;
+    }
+
+    static Gateway gateway(string name, Gateway.Way way, Transform prefabs)
+    {
+        Gateway gateway = NewPrefab<Actor>(name, prefabs).gameObject.AddComponent<Gateway>();
+        gateway.Leads = way;
+        return gateway;
+    }
+
+    /// <summary>
+    /// The dungeons' look: a blank waypoint, and one blank wall piece for every wall shape.
+    /// </summary>
+    static Theme dungeonTheme(Transform prefabs)
+    {
+        Theme theme = NewPrefab<Theme>("DungeonTheme", prefabs);
+        theme.Waypoints.Add(NewPrefab<Actor>("Waypoint", prefabs));
+        Wall wall = NewPrefab<Wall>("Wall", prefabs);
+        List<WallCollection> pieces = new List<WallCollection> { new WallCollection { Wall = wall, WallCut = wall, WallFront = wall } };
+        DirectionalWallSet walls = NewPrefab<DirectionalWallSet>("Walls", prefabs);
+        walls.EastT = walls.EastWest = walls.NorthEast = walls.NorthSouth = walls.NorthT = walls.NorthWest = walls.SouthEast = walls.SouthT = walls.SouthWest = walls.WestT = walls.X = pieces;
+        theme.WallSetPrefab = walls;
+        return theme;
     }
 
     internal static T NewPrefab<T>(string name, Transform prefabs) where T : Component
@@ -179,18 +242,42 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The cave scene: a map with its cave generator, the map's game logic in dungeon mode, and
-    /// its UI with the floating texts over actors.
+    /// The cave scene: a dungeon scene whose map a cave generator makes.
     /// </summary>
     static void buildCaveScene()
     {
-        Map map = new GameObject("Map").AddComponent<Map>();
-        CellularAutomataGenerator generator = map.gameObject.AddComponent<CellularAutomataGenerator>();
+        CellularAutomataGenerator generator = dungeonScene().AddComponent<CellularAutomataGenerator>();
         generator.Parameters = new List<CellularAutomataGenerator.GenerationParams>
         {
             new CellularAutomataGenerator.GenerationParams(),
             new CellularAutomataGenerator.GenerationParams { R1Cutoff = 5, R2Cutoff = -1, NumGenerations = 3 },
         };
+    }
+
+    /// <summary>
+    /// The mine scene: a dungeon scene of rooms joined by corridors.
+    /// </summary>
+    static void buildMineScene()
+    {
+        dungeonScene().AddComponent<RoomGridGenerator>();
+    }
+
+    /// <summary>
+    /// The lair scene: a dungeon scene of one open room.
+    /// </summary>
+    static void buildLairScene()
+    {
+        dungeonScene().AddComponent<DebugDungeonGenerator>();
+    }
+
+    /// <summary>
+    /// A dungeon scene: a map on the dungeon cell set, for the scene to add its generator to, the
+    /// map's game logic in dungeon mode, and its UI with the floating texts over actors.
+    /// </summary>
+    static GameObject dungeonScene()
+    {
+        Map map = new GameObject("Map").AddComponent<Map>();
+        map.DefaultCellSet = s_cellSet;
 
         GameObject logic = new GameObject("GameLogic");
         logic.SetActive(false);
@@ -227,6 +314,7 @@ public static class GauntletData
         gameLogicUI.FloatyManagerPrefab = floaties;
         PanelData.BuildUI(gameLogicUI, prototypes.transform);
         ui.SetActive(true);
+        return map.gameObject;
     }
 
     /// <summary>

@@ -96,6 +96,12 @@ public class Cell : MonoBehaviour
     public Color BaseColor { get; private set; }
 
     /// <summary>
+    /// The pieces a wall cell is drawn with, one per background state; null until the map's wall
+    /// set gives them.
+    /// </summary>
+    public WallCollection Walls { get; private set; }
+
+    /// <summary>
     /// Set on floor cells only while a WaypointPlacer runs.
     /// </summary>
     public WaypointPlacer.Node WaypointPlacerNode { get; set; }
@@ -135,6 +141,15 @@ public class Cell : MonoBehaviour
         m_kind = kind;
         CellSet = cellSet;
         BaseColor = baseColor;
+    }
+
+    /// <summary>
+    /// The wall cell takes its pieces; the one for the normal state stands on it.
+    /// </summary>
+    public void SetWalls(WallCollection walls)
+    {
+        Walls = walls;
+        Instantiate(walls.GetWall(Background.State.Normal), transform);
     }
 
     public void SetFlags(Flags flags, bool on)

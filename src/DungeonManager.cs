@@ -40,8 +40,8 @@ public class DungeonManager : GameModeManager {
     }
 
     /// <summary>
-    /// The world camera is centred on the player; a dead player skips the rest of play setup and
-    /// gets the death dialog instead.
+    /// The world camera is centred on the player and the gateways' cells are told; a dead player
+    /// skips the rest of play setup and gets the death dialog instead.
     /// </summary>
     public override void OnBeginPlay(MapBase map, Player player) {
         base.OnBeginPlay(map, player);
@@ -49,6 +49,11 @@ public class DungeonManager : GameModeManager {
         // The world camera starts centred on the player.
         Transform worldCamera = CameraManager.Instance.MainCamera.transform;
         worldCamera.position = new Vector3(player.Trans.position.x, player.Trans.position.y, worldCamera.position.z);
+
+        // Where the gateways stand, to find them by.
+        foreach( Actor actor in map.Actors )
+            if( actor.Usable is Gateway )
+                Debug.Log(actor.ParentPrefab.name + " at " + actor.Coord);
 
         if( player.TestStatus(Actor.Status.Dead) ) {
             player.ShowDeathDialog();

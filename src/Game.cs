@@ -172,7 +172,8 @@ public partial class Game : MonoBehaviour
     /// player put at its start, or where the player last stood when the location asks. The new map
     /// starts with input on, whatever a trip there left off, and its level's music (a track that
     /// already plays goes on); with fadeSeconds the screen the trip faded out fades back in.
-    /// entranceActor is not used yet.
+    /// A new dungeon map gets its gateways. The map left is saved first, so a way back finds it as
+    /// it was; a gateway taken as entranceActor back up a chain arrives on the way on there.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
     {
@@ -183,10 +184,17 @@ public partial class Game : MonoBehaviour
             return;
         }
 
+        Gateway entranceGateway = (entranceActor != null) ? entranceActor.Usable as Gateway : null;
+        bool arriveOnWayOn = entranceGateway != null && entranceGateway.Leads == Gateway.Way.Back;
+
         // The player lives with the game between maps.
         Player player = Player.GetPlayer(Player.Index.One);
         if (player != null)
         {
+            if (player.Map != null)
+            {
+                Save();
+            }
             player.ChangeMap(null, MapCoord.Invalid);
             player.transform.SetParent(transform, false);
         }
@@ -230,13 +238,17 @@ public partial class Game : MonoBehaviour
         }
         else if (player != null)
         {
+            if (level.IsDungeon)
+            {
+                map.PlaceGateways();
+            }
             map.PopulateEnemies(EnemySelector, player);
         }
         level.SetVisited();
         m_currentMapId = level.MapId;
         if (arriveAt == MapCoord.Invalid)
         {
-            arriveAt = map.GeneratorStartCoord;
+            arriveAt = arriveOnWayOn ? map.GetGatewayCoord(Gateway.Way.On) : map.GeneratorStartCoord;
         }
         // The town is looked at, not walked in: the player stands on none of its cells.
         if (level.IsTown)

@@ -10,6 +10,24 @@ public partial class Game
     /// </summary>
     public LevelChain TownLevelChainPrefab;
 
+    /// <summary>
+    /// The level of the town's chain once the story has made it; null in the gauntlet.
+    /// </summary>
+    public Level TownLevel
+    {
+        get
+        {
+            foreach (LevelChain chain in LevelChains.EnumerateLevelChains())
+            {
+                if (chain.LevelChainPrefab == TownLevelChainPrefab)
+                {
+                    return chain.RootLevel;
+                }
+            }
+            return null;
+        }
+    }
+
     private void newStory()
     {
         LevelChain town = LevelChains.CreateLevelChain(TownLevelChainPrefab, 1, LevelChain.Source.System, Player.GetPlayer(Player.Index.One), Quest.IID.Invalid, null, default(ActorLocation));

@@ -18,6 +18,10 @@ public class LevelPrototype : ArchivePrefabComponent
     public Gateway EntranceGatewayPrefabOverride;
     public Gateway ExitGatewayPrefabOverride;
     /// <summary>
+    /// The look of a dungeon level: its waypoints and wall pieces. None for the town.
+    /// </summary>
+    public Theme ThemePrefab;
+    /// <summary>
     /// The map's size as a fraction (0..1) of its generator's largest.
     /// </summary>
     public float ParamSizePercent = 1f;

@@ -77,6 +77,11 @@ public class Map : MapBase
     public CellSet DefaultCellSet;
 
     /// <summary>
+    /// How many waypoints a new dungeon map is given.
+    /// </summary>
+    private const int kWaypointCount = 2;
+
+    /// <summary>
     /// The current map when it is a grid map, else null.
     /// </summary>
     public static new Map Instance
@@ -260,6 +265,79 @@ public class Map : MapBase
             spec.QualityPrefab = CombatManager.Instance.AllCombatQualities.SelectQuality(Level.Rank, Game.Instance.Random, spec.Prefab, false, player.Properties);
             CreateActorAtCoord(spec, open[index].Coord);
             open.RemoveAt(index);
+        }
+    }
+
+    /// <summary>
+    /// Stands a new map's gateways, the level's entrance where play starts and its exit on the
+    /// open floor cell the most steps from there, then its theme's waypoints away from both.
+    /// </summary>
+    public void PlaceGateways()
+    {
+        Actor entrance = CreateActorAtCoord(new ActorSpec(Level.GetEntranceGatewayPrefab(this).GetComponent<Actor>()), m_generatorStartCoord);
+        Actor exit = CreateActorAtCoord(new ActorSpec(Level.GetExitGatewayPrefab(this).GetComponent<Actor>()), farthestOpenCoord(m_generatorStartCoord));
+        new WaypointPlacer(this, Level.Prototype.ThemePrefab, entrance, exit).Run(kWaypointCount);
+    }
+
+    /// <summary>
+    /// Where the gateway leading the way stands; Invalid when the map has none.
+    /// </summary>
+    public MapCoord GetGatewayCoord(Gateway.Way way)
+    {
+        foreach (Actor actor in Actors)
+        {
+            Gateway gateway = actor.Usable as Gateway;
+            if (gateway != null && gateway.Leads == way)
+            {
+                return actor.Coord;
+            }
+        }
+        return MapCoord.Invalid;
+    }
+
+    /// <summary>
+    /// The open floor cell reached last by a four-way walk over floor from the start.
+    /// </summary>
+    private MapCoord farthestOpenCoord(MapCoord start)
+    {
+        bool[] seen = new bool[m_cells.Length];
+        seen[start.Y * m_width + start.X] = true;
+        List<Cell> reached = new List<Cell> { GetCell(start) };
+        MapCoord farthest = start;
+        for (int i = 0; i < reached.Count; ++i)
+        {
+            if (reached[i].IsOpen())
+            {
+                farthest = reached[i].Coord;
+            }
+            for (Direction direction = Direction.North; direction <= Direction.West; ++direction)
+            {
+                Cell next = GetCell(reached[i].Coord + DirectionToCoord(direction));
+                if (next != null && next.IsFloor && !seen[next.Coord.Y * m_width + next.Coord.X])
+                {
+                    seen[next.Coord.Y * m_width + next.Coord.X] = true;
+                    reached.Add(next);
+                }
+            }
+        }
+        return farthest;
+    }
+
+    /// <summary>
+    /// Each wall cell takes its pieces from the wall set, chosen by which neighbours are walls.
+    /// </summary>
+    public void BuildWalls(WallSet wallSet, System.Random rand)
+    {
+        foreach (Cell cell in m_cells)
+        {
+            if (cell != null && cell.CellKind == Cell.Kind.Wall)
+            {
+                WallCollection walls = wallSet.GetWallCollection(cell, rand);
+                if (walls != null)
+                {
+                    cell.SetWalls(walls);
+                }
+            }
         }
     }
 

@@ -18,7 +18,8 @@ public abstract class MapGenerator : MonoBehaviour
     public LevelSpec LevelSpec { get { return (m_map != null) ? m_map.LevelSpec : null; } }
 
     /// <summary>
-    /// Runs the background pass, the object pass and the start coordinate pass in that order.
+    /// Runs the background pass, the object pass and the start coordinate pass in that order; then
+    /// the wall cells take their pieces from the level's theme, if it has one.
     /// The map must be initialized with its level, spec and random first.
     /// </summary>
     public bool Generate(Map map, System.Random random, Player player)
@@ -39,6 +40,11 @@ public abstract class MapGenerator : MonoBehaviour
             return false;
         }
         map.GeneratorStartCoord = postProcessStartCoord(map);
+        Theme theme = map.Level.Prototype.ThemePrefab;
+        if (theme != null)
+        {
+            map.BuildWalls(theme.WallSetPrefab, random);
+        }
         return true;
     }
 

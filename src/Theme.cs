@@ -10,4 +10,9 @@ public class Theme : MonoBehaviour
     /// Waypoint prefabs, one picked at random for each waypoint placed.
     /// </summary>
     public List<Actor> Waypoints = new List<Actor>();
+
+    /// <summary>
+    /// The pieces the map's wall cells are drawn with.
+    /// </summary>
+    public WallSet WallSetPrefab;
 }

@@ -68,7 +68,7 @@ public class MapTests
     /// <summary>
     /// Floor cells reached from the start, moving four ways.
     /// </summary>
-    static int reachableFloor(Map map, MapCoord start)
+    internal static int reachableFloor(Map map, MapCoord start)
     {
         var seen = new HashSet<MapCoord> { start };
         var queue = new Queue<MapCoord>(seen);
