@@ -222,7 +222,14 @@ public static class GauntletData
     internal static PropertyInitialValue initialValue(AutoPropertySet definitions, Property property, float value)
     {
         PropertyInitialValue initial = new PropertyInitialValue();
-        initial.Definition = definitions.Set.Find(definition => definition.EnumString == property.ToString());
+        foreach (PropertyDefinition definition in definitions.Set)
+        {
+            if (definition.EnumString == property.ToString())
+            {
+                initial.Definition = definition;
+                break;
+            }
+        }
         initial.IntValueMin = (int)value;
         initial.FloatValueMin = value;
         return initial;

@@ -318,7 +318,14 @@ public class ActionManager : MonoBehaviour
             }
         }
 
-        m_turnActors.RemoveAll(actor => actor == null || !actor.IsInWorld() || actor.TestStatus(Actor.Status.Dead));
+        for (int i = m_turnActors.Count - 1; i >= 0; i--)
+        {
+            Actor actor = m_turnActors[i];
+            if (actor == null || !actor.IsInWorld() || actor.TestStatus(Actor.Status.Dead))
+            {
+                m_turnActors.RemoveAt(i);
+            }
+        }
         m_turnActors.Sort(ActionActorSorter.Instance);
         foreach (Actor actor in m_turnActors)
         {

@@ -612,7 +612,17 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
                 return false;
             }
             ModifierPrototype ghostForm = CombatManager.Instance.GhostFormModPrototype;
-            return ghostForm != null && m_modifiers.Modifiers.Exists(modifier => modifier.Prototype == ghostForm);
+            if (ghostForm != null)
+            {
+                foreach (Modifier modifier in m_modifiers.Modifiers)
+                {
+                    if (modifier.Prototype == ghostForm)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
     }
 
@@ -1280,7 +1290,17 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     public bool IsHallucinating()
     {
-        return m_modifiers != null && m_modifiers.Modifiers.Exists(modifier => modifier is HallucinateModifier);
+        if (m_modifiers != null)
+        {
+            foreach (Modifier modifier in m_modifiers.Modifiers)
+            {
+                if (modifier is HallucinateModifier)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
     }
 
     /// <summary>
@@ -1306,7 +1326,17 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     public bool IsSilenced()
     {
-        return m_modifiers != null && m_modifiers.Modifiers.Exists(modifier => modifier is SilenceModifier);
+        if (m_modifiers != null)
+        {
+            foreach (Modifier modifier in m_modifiers.Modifiers)
+            {
+                if (modifier is SilenceModifier)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
     }
 
     public bool IsSpecialQuality()
@@ -1550,17 +1580,23 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         Debug.Log(TranslateDisplayName() + ": " + text);
         if (blocking)
         {
-            InputManager.Instance.WaitForAnyInput((inputEvent, param) =>
-            {
-                if (onDismiss != null)
-                {
-                    onDismiss(userParam);
-                }
-            }, null, InputManager.WaitTrigger.Release);
+            Dialog.Settings dismissal = new Dialog.Settings();
+            dismissal.DismissCallback = onDismiss;
+            dismissal.DismissParam = userParam;
+            InputManager.Instance.WaitForAnyInput(onSpeechInput, dismissal, InputManager.WaitTrigger.Release);
         }
         else if (onDismiss != null)
         {
             onDismiss(userParam);
+        }
+    }
+
+    private static void onSpeechInput(InputEvent inputEvent, object param)
+    {
+        Dialog.Settings dismissal = (Dialog.Settings)param;
+        if (dismissal.DismissCallback != null)
+        {
+            dismissal.DismissCallback(dismissal.DismissParam);
         }
     }
     #endregion

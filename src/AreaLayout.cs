@@ -14,12 +14,14 @@ public class AreaLayout
     /// </summary>
     public void UnlockArea(int areaId)
     {
-        Area area = Areas.Find(a => a != null && a.Id == areaId);
-        if (area == null)
+        foreach (Area area in Areas)
         {
-            Debug.LogError("No area " + areaId + " to unlock");
-            return;
+            if (area != null && area.Id == areaId)
+            {
+                area.Unlock();
+                return;
+            }
         }
-        area.Unlock();
+        Debug.LogError("No area " + areaId + " to unlock");
     }
 }

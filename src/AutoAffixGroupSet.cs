@@ -43,7 +43,14 @@ public class AutoAffixGroupSet : AutoPrefabSet<AffixGroup>
                 return;
             }
             affixSet.Add(chosen);
-            usedGroups.Add(Set.Find(group => group != null && group.Affixes.Contains(chosen)));
+            foreach (AffixGroup group in Set)
+            {
+                if (group != null && group.Affixes.Contains(chosen))
+                {
+                    usedGroups.Add(group);
+                    break;
+                }
+            }
         }
     }
 }

@@ -40,6 +40,26 @@ public class CameraManager : MonoBehaviour
     private Dictionary<Camera, PackedSpriteEx> m_fadeSprites = new Dictionary<Camera, PackedSpriteEx>();
     private Dictionary<Camera, Tween.IID> m_fadeTweens = new Dictionary<Camera, Tween.IID>();
 
+    /// <summary>
+    /// What a camera's tween tells as it ends: the camera, the running tweens it leaves and the
+    /// callback with its param.
+    /// </summary>
+    private class TweenDone
+    {
+        public Dictionary<Camera, Tween.IID> Tweens;
+        public Camera Camera;
+        public CameraCallback Callback;
+        public object Param;
+
+        public TweenDone(Dictionary<Camera, Tween.IID> tweens, Camera camera, CameraCallback callback, object param)
+        {
+            Tweens = tweens;
+            Camera = camera;
+            Callback = callback;
+            Param = param;
+        }
+    }
+
     public static CameraManager Instance
     {
         get { return Director.Instance.CameraManager; }
@@ -77,16 +97,9 @@ public class CameraManager : MonoBehaviour
         settings.ValueEnd = toSize;
         settings.DurationInSeconds = seconds;
         settings.Ease = ease;
-        settings.OnUpdate = (tween, unused) => camera.orthographicSize = tween.Value;
-        settings.OnComplete = (tween, unused) =>
-        {
-            m_targetZooms.Remove(camera);
-            m_zoomTweens.Remove(camera);
-            if (callback != null)
-            {
-                callback(camera, param);
-            }
-        };
+        settings.OnUpdate = onZoomUpdate;
+        settings.OnComplete = onZoomDone;
+        settings.OnCompleteParam = new TweenDone(m_zoomTweens, camera, callback, param);
         m_zoomTweens[camera] = TweenManager.Instance.StartTween(settings);
     }
 
@@ -112,7 +125,8 @@ public class CameraManager : MonoBehaviour
         settings.TweenSettings.DurationInSeconds = seconds;
         settings.TweenSettings.Ease = ease;
         settings.TweenSettings.OnUpdate = onUpdate;
-        settings.TweenSettings.OnComplete = onTweenDone(m_moveTweens, camera, callback, param);
+        settings.TweenSettings.OnComplete = onTweenDone;
+        settings.TweenSettings.OnCompleteParam = new TweenDone(m_moveTweens, camera, callback, param);
         m_moveTweens[camera] = TweenManager.Instance.StartPositionTween(settings);
     }
 
@@ -178,22 +192,42 @@ public class CameraManager : MonoBehaviour
         settings.End = to;
         settings.TweenSettings.DurationInSeconds = seconds;
         settings.TweenSettings.Ease = ease;
-        settings.TweenSettings.OnComplete = onTweenDone(m_fadeTweens, camera, callback, param);
+        settings.TweenSettings.OnComplete = onTweenDone;
+        settings.TweenSettings.OnCompleteParam = new TweenDone(m_fadeTweens, camera, callback, param);
         m_fadeTweens[camera] = TweenManager.Instance.StartColorTween(settings);
+    }
+
+    /// <summary>
+    /// A zoom's update sizes the camera it runs on.
+    /// </summary>
+    private void onZoomUpdate(Tween tween, object unused)
+    {
+        foreach (KeyValuePair<Camera, Tween.IID> zoom in m_zoomTweens)
+        {
+            if (zoom.Value == tween.Id)
+            {
+                zoom.Key.orthographicSize = tween.Value;
+                return;
+            }
+        }
+    }
+
+    private void onZoomDone(Tween tween, object param)
+    {
+        m_targetZooms.Remove(((TweenDone)param).Camera);
+        onTweenDone(tween, param);
     }
 
     /// <summary>
     /// Ends a camera's tween: the camera is taken off the running ones and the callback told.
     /// </summary>
-    private static Tween.TweenCallback onTweenDone(Dictionary<Camera, Tween.IID> tweens, Camera camera, CameraCallback callback, object param)
+    private static void onTweenDone(Tween tween, object param)
     {
-        return (tween, unused) =>
+        TweenDone done = (TweenDone)param;
+        done.Tweens.Remove(done.Camera);
+        if (done.Callback != null)
         {
-            tweens.Remove(camera);
-            if (callback != null)
-            {
-                callback(camera, param);
-            }
-        };
+            done.Callback(done.Camera, done.Param);
+        }
     }
 }

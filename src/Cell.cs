@@ -247,7 +247,18 @@ public class Cell : MonoBehaviour
     /// </summary>
     public int NumBlockingActors
     {
-        get { return m_actors.FindAll(actor => actor != null && !m_nonBlocking.Contains(actor)).Count; }
+        get
+        {
+            int count = 0;
+            foreach (Actor actor in m_actors)
+            {
+                if (actor != null && !m_nonBlocking.Contains(actor))
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
     }
 
     /// <summary>
@@ -278,6 +289,7 @@ public class Cell : MonoBehaviour
         return z;
     }
 
+    /// <summary>
     /// Whether the actor may stand here: Locomotor allows the cell and no other actor blocks it.
     /// Actors that fight (those with a Combat) block, unless they stopped blocking, as a ghost
     /// does; traps, fields and items lying here don't.
@@ -288,7 +300,14 @@ public class Cell : MonoBehaviour
         {
             return false;
         }
-        return !m_actors.Exists(other => other != null && other != actor && other.Combat != null && !m_nonBlocking.Contains(other));
+        foreach (Actor other in m_actors)
+        {
+            if (other != null && other != actor && other.Combat != null && !m_nonBlocking.Contains(other))
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     /// <summary>
@@ -297,7 +316,15 @@ public class Cell : MonoBehaviour
     /// </summary>
     public IEnumerable<Actor> EnumerateActors(EnumDirection direction, Inventory.ActorFilter filter = null)
     {
-        return m_actors.FindAll(actor => actor != null && (filter == null || filter(actor)));
+        List<Actor> actors = new List<Actor>();
+        foreach (Actor actor in m_actors)
+        {
+            if (actor != null && (filter == null || filter(actor)))
+            {
+                actors.Add(actor);
+            }
+        }
+        return actors;
     }
 
     /// <summary>
@@ -305,7 +332,18 @@ public class Cell : MonoBehaviour
     /// </summary>
     public int NumTraps
     {
-        get { return m_actors.FindAll(actor => actor != null && actor.Usable is TrapUse).Count; }
+        get
+        {
+            int count = 0;
+            foreach (Actor actor in m_actors)
+            {
+                if (actor != null && actor.Usable is TrapUse)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
     }
 
     /// <summary>

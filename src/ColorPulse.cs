@@ -82,9 +82,14 @@ public class ColorPulse
         settings.ValueStart = towardPulse ? 0f : 1f;
         settings.ValueEnd = towardPulse ? 1f : 0f;
         settings.DurationInSeconds = m_halfCycleSeconds;
-        settings.OnUpdate = (tween, param) => apply(tween.Value);
+        settings.OnUpdate = onHalfUpdate;
         settings.OnComplete = onHalfComplete;
         m_tweenId = TweenManager.Instance.StartTween(settings);
+    }
+
+    private void onHalfUpdate(Tween tween, object param)
+    {
+        apply(tween.Value);
     }
 
     private void onHalfComplete(Tween tween, object param)

@@ -1,4 +1,3 @@
-using System.Linq;
 using AssemblyCSharp;
 
 /// <summary>
@@ -18,9 +17,14 @@ public class CombatFollower : Combat
             return;
         }
         Inventory inventory = equipment.InventoryLocation.Inventory;
-        if (inventory != null && inventory.Prototype.IsEquipment && !inventory.EnumerateActors(Inventory.EnumerateOption.EquippedActors).Any())
+        if (inventory == null || !inventory.Prototype.IsEquipment)
         {
-            equipment.Equip(true, Equipment.EquipOption.None);
+            return;
         }
+        foreach (Actor equipped in inventory.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
+        {
+            return;
+        }
+        equipment.Equip(true, Equipment.EquipOption.None);
     }
 }

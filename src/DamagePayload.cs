@@ -14,6 +14,37 @@ public class DamagePayload
         public bool IsEnhanced;
     }
 
+    /// <summary>
+    /// Damages from the most to the least.
+    /// </summary>
+    private class HighToLowSorter : IComparer<Damage>
+    {
+        public static readonly HighToLowSorter Instance = new HighToLowSorter();
+
+        public int Compare(Damage a, Damage b)
+        {
+            return b.Amount.CompareTo(a.Amount);
+        }
+    }
+
+    /// <summary>
+    /// Indexes of the damages, from the least damage to the most.
+    /// </summary>
+    private class AmountOrder : IComparer<int>
+    {
+        private List<Damage> m_damages;
+
+        public AmountOrder(List<Damage> damages)
+        {
+            m_damages = damages;
+        }
+
+        public int Compare(int x, int y)
+        {
+            return m_damages[x].Amount.CompareTo(m_damages[y].Amount);
+        }
+    }
+
     private List<Damage> m_damages = new List<Damage>();
 
     public Actor Source { get; private set; }
@@ -29,14 +60,27 @@ public class DamagePayload
     /// <summary>
     /// Some of the damage comes from an enhancement.
     /// </summary>
-    public bool IsEnhanced { get { return m_damages.Exists(damage => damage.IsEnhanced); } }
+    public bool IsEnhanced
+    {
+        get
+        {
+            foreach (Damage damage in m_damages)
+            {
+                if (damage.IsEnhanced)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
 
     /// <summary>
     /// Orders the damage types from the most damage to the least.
     /// </summary>
     public void SortHighToLow()
     {
-        m_damages.Sort((a, b) => b.Amount.CompareTo(a.Amount));
+        m_damages.Sort(HighToLowSorter.Instance);
     }
 
     internal void Initialize(Actor source, Team team)
@@ -100,7 +144,7 @@ public class DamagePayload
         {
             order.Add(i);
         }
-        order.Sort((x, y) => m_damages[x].Amount.CompareTo(m_damages[y].Amount));
+        order.Sort(new AmountOrder(m_damages));
         float left = max;
         for (int n = 0; n < order.Count; ++n)
         {

@@ -30,7 +30,7 @@ public class DirectionalWallSet : WallSet
     /// <summary>
     /// Built from this instance's lists the first time it is asked for a wall collection.
     /// </summary>
-    private CollectionLookup[] s_collectionLookup = null;
+    private CollectionLookup[] m_collectionLookup = null;
 
     /// <summary>
     /// One bit per side with a wall neighbour. Together they give a 4-bit mask from 0 to 15.
@@ -45,7 +45,7 @@ public class DirectionalWallSet : WallSet
         // Holds all 16 masks exactly once, so any mask finds a match. Pieces are named for the
         // opposite side of the neighbours. For example, south|west = 0x04|0x02 = 0x06 selects
         // NorthEast.
-        s_collectionLookup = new CollectionLookup[]
+        m_collectionLookup = new CollectionLookup[]
         {
             new CollectionLookup { Bits = 0, Walls = X },
 
@@ -77,10 +77,10 @@ public class DirectionalWallSet : WallSet
 
     public override WallCollection GetWallCollection(Cell cell, System.Random rand)
     {
-        if (s_collectionLookup == null)
+        if (m_collectionLookup == null)
             buildLookup();
 
-        if (s_collectionLookup == null)
+        if (m_collectionLookup == null)
         {
             Debug.Log("Unable to build wall collection lookup");
             return null;
@@ -122,9 +122,9 @@ public class DirectionalWallSet : WallSet
         List<WallCollection> collection = null;
         // Because every mask is present, collection is null only when the matched list field
         // itself is null.
-        for (int i = 0, iend = s_collectionLookup.Length; i < iend; i++)
+        for (int i = 0, iend = m_collectionLookup.Length; i < iend; i++)
         {
-            CollectionLookup lookup = s_collectionLookup[i];
+            CollectionLookup lookup = m_collectionLookup[i];
             if (lookup.Bits == bits)
             {
                 collection = lookup.Walls;

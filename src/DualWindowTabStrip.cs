@@ -15,6 +15,13 @@ public class DualWindowTabStrip : MonoBehaviour
     /// </summary>
     public UITab GetTab(DualWindowUI.PageId pageId)
     {
-        return Tabs.Find(tab => tab.PageId == pageId);
+        foreach (UITab tab in Tabs)
+        {
+            if (tab.PageId == pageId)
+            {
+                return tab;
+            }
+        }
+        return null;
     }
 }

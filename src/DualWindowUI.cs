@@ -118,7 +118,14 @@ public class DualWindowUI : MonoBehaviour, IInputListener
 
     public DockPage GetPageById(PageId pageId)
     {
-        return m_pages.Find(page => page.Id == pageId);
+        foreach (DockPage page in m_pages)
+        {
+            if (page.Id == pageId)
+            {
+                return page;
+            }
+        }
+        return null;
     }
 
     public UITab GetTabByPageId(PageId pageId)
@@ -205,13 +212,13 @@ public class DualWindowUI : MonoBehaviour, IInputListener
             tab.Callback();
             return;
         }
-        int index = (m_settings.Pages != null) ? m_settings.Pages.FindIndex(page => page.Id == pageId) : -1;
+        int index = (m_settings.Pages != null) ? indexOfPage(m_settings.Pages, pageId) : -1;
         if (index < 0)
         {
             Debug.LogError("The dual window doesn't offer page " + pageId);
             return;
         }
-        if (m_shown.FindIndex(page => page.Id == pageId) < 0)
+        if (indexOfPage(m_shown, pageId) < 0)
         {
             showPage(m_settings.Pages[index]);
         }
@@ -301,7 +308,26 @@ public class DualWindowUI : MonoBehaviour, IInputListener
 
     private int findShown(Vector3 offset)
     {
-        return m_shown.FindIndex(page => GetPageById(page.Id).Offset == offset);
+        for (int i = 0; i < m_shown.Count; i++)
+        {
+            if (GetPageById(m_shown[i].Id).Offset == offset)
+            {
+                return i;
+            }
+        }
+        return -1;
+    }
+
+    private static int indexOfPage(List<PageSettings> pages, PageId pageId)
+    {
+        for (int i = 0; i < pages.Count; i++)
+        {
+            if (pages[i].Id == pageId)
+            {
+                return i;
+            }
+        }
+        return -1;
     }
 
     private void showPage(PageSettings page)

@@ -130,7 +130,10 @@ public partial class Game : MonoBehaviour
         Tutorial = (TutorialPrefab != null) ? PrefabSystem.InstanceSystem(TutorialPrefab, gameObject) : null;
         EffectManager = (EffectManagerPrefab != null) ? PrefabSystem.InstanceSystem(EffectManagerPrefab, gameObject) : null;
         InventoryManager = (InventoryManagerPrefab != null) ? PrefabSystem.InstanceSystem(InventoryManagerPrefab, gameObject) : null;
-        HallsOfFame.ForEach(hall => hall.Load());
+        foreach (HallOfFame hall in HallsOfFame)
+        {
+            hall.Load();
+        }
         SaveGame.CleanupTempFiles();
     }
 

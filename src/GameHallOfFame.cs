@@ -21,13 +21,15 @@ public partial class Game
     /// </summary>
     public void InductIntoHallOfFame(Player player, Actor killer)
     {
-        HallOfFame hall = HallsOfFame.Find(h => h.Difficulty == Settings.GameDifficulty);
-        if (hall == null)
+        foreach (HallOfFame hall in HallsOfFame)
         {
-            Debug.LogError("No hall of fame for difficulty " + Settings.GameDifficulty);
-            return;
+            if (hall.Difficulty == Settings.GameDifficulty)
+            {
+                LastEulogy = hall.TryInductPlayer(player, killer);
+                return;
+            }
         }
-        LastEulogy = hall.TryInductPlayer(player, killer);
+        Debug.LogError("No hall of fame for difficulty " + Settings.GameDifficulty);
     }
 
     /// <summary>

@@ -153,7 +153,16 @@ public class InputManager : MonoBehaviour
     /// </summary>
     public bool WaitForAnyInputCancel(WaitForInputCallback callback)
     {
-        return m_waits.RemoveAll(wait => wait.Callback == callback) > 0;
+        bool removed = false;
+        for (int i = m_waits.Count - 1; i >= 0; i--)
+        {
+            if (m_waits[i].Callback == callback)
+            {
+                m_waits.RemoveAt(i);
+                removed = true;
+            }
+        }
+        return removed;
     }
 
     void Update()
@@ -248,12 +257,15 @@ public class InputManager : MonoBehaviour
             inputEvent.Action == InputEvent.EventAction.Release || inputEvent.Action == InputEvent.EventAction.ReleaseOff;
         if (isPressOrRelease)
         {
-            Wait wait = m_waits.Find(w => w.Trigger == trigger);
-            if (wait != null)
+            for (int i = 0; i < m_waits.Count; i++)
             {
-                m_waits.Remove(wait);
-                wait.Callback(inputEvent, wait.Param);
-                return;
+                Wait wait = m_waits[i];
+                if (wait.Trigger == trigger)
+                {
+                    m_waits.RemoveAt(i);
+                    wait.Callback(inputEvent, wait.Param);
+                    return;
+                }
             }
         }
 

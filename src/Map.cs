@@ -131,10 +131,6 @@ public class Map : MapBase
     }
 
     /// <summary>
-    /// Binds the map to the level it is made for, that level's spec and the random it draws from.
-    /// Runs before a generator fills the map.
-    /// </summary>
-    /// <summary>
     /// The seed the map's random was made from, so the same map can be generated again.
     /// </summary>
     public int Seed { get; private set; }
@@ -183,7 +179,14 @@ public class Map : MapBase
         }
 
         // The actors standing on the map, other than the player, and where they stand.
-        List<Actor> actors = Actors.FindAll(actor => actor != null && actor != player && actor.IsInWorld() && actor.Saved);
+        List<Actor> actors = new List<Actor>();
+        foreach (Actor actor in Actors)
+        {
+            if (actor != null && actor != player && actor.IsInWorld() && actor.Saved)
+            {
+                actors.Add(actor);
+            }
+        }
         int count = actors.Count;
         archive.TransferInt(ref count);
         for (int i = 0; i < count; ++i)
@@ -351,6 +354,10 @@ public class Map : MapBase
         Initialize(level, levelSpec, new System.Random(seed));
     }
 
+    /// <summary>
+    /// Binds the map to the level it is made for, that level's spec and the random it draws from.
+    /// Runs before a generator fills the map.
+    /// </summary>
     public void Initialize(Level level, LevelSpec levelSpec, System.Random rand)
     {
         Instance = this;

@@ -77,7 +77,12 @@ public class MinimapMarker : MonoBehaviour
         settings.ValueStart = m_interactiveAlpha;
         settings.ValueEnd = alpha;
         settings.DurationInSeconds = ShowTimeInSeconds;
-        settings.OnUpdate = (tween, unused) => m_interactiveAlpha = tween.Value;
+        settings.OnUpdate = onInteractiveAlphaUpdate;
         m_interactiveTweenId = TweenManager.Instance.StartTween(settings);
+    }
+
+    private void onInteractiveAlphaUpdate(Tween tween, object unused)
+    {
+        m_interactiveAlpha = tween.Value;
     }
 }

@@ -14,7 +14,14 @@ public class QuestLog
     /// </summary>
     public Quest GetQuest(Quest.IID id)
     {
-        return m_quests.Find(quest => quest.Id == id);
+        foreach (Quest quest in m_quests)
+        {
+            if (quest.Id == id)
+            {
+                return quest;
+            }
+        }
+        return null;
     }
 
     /// <summary>
@@ -40,13 +47,23 @@ public class QuestLog
     public Quest.Query.Result SendQuery(Quest.Query query)
     {
         Quest.Query.Result result = new Quest.Query.Result();
-        result.IsRejected = m_quests.Exists(quest => quest.Rejects(query));
+        foreach (Quest quest in m_quests)
+        {
+            if (quest.Rejects(query))
+            {
+                result.IsRejected = true;
+                break;
+            }
+        }
         return result;
     }
 
     public void CompleteTownTriggeredQuests()
     {
-        m_quests.ForEach(quest => quest.IsComplete |= quest.TownTriggered);
+        foreach (Quest quest in m_quests)
+        {
+            quest.IsComplete |= quest.TownTriggered;
+        }
     }
 
     /// <summary>
@@ -54,7 +71,13 @@ public class QuestLog
     /// </summary>
     public void CloseTownTriggeredQuests()
     {
-        m_quests.RemoveAll(quest => quest.TownTriggered && quest.IsComplete);
+        for (int i = m_quests.Count - 1; i >= 0; i--)
+        {
+            if (m_quests[i].TownTriggered && m_quests[i].IsComplete)
+            {
+                m_quests.RemoveAt(i);
+            }
+        }
     }
 
     /// <summary>
@@ -62,7 +85,13 @@ public class QuestLog
     /// </summary>
     public void DestroyExternal()
     {
-        m_quests.RemoveAll(quest => quest.External);
+        for (int i = m_quests.Count - 1; i >= 0; i--)
+        {
+            if (m_quests[i].External)
+            {
+                m_quests.RemoveAt(i);
+            }
+        }
     }
 
     /// <summary>

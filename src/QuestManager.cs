@@ -42,7 +42,15 @@ public class QuestManager : MonoBehaviour
     /// </summary>
     public bool IsDialogQuestGiver(DialogPrototype dialogPrototype, out QuestPrototype questPrototype)
     {
-        questPrototype = AllQuestPrototypes.Find(prototype => prototype != null && prototype.GiverDialog == dialogPrototype);
-        return questPrototype != null;
+        foreach (QuestPrototype prototype in AllQuestPrototypes)
+        {
+            if (prototype != null && prototype.GiverDialog == dialogPrototype)
+            {
+                questPrototype = prototype;
+                return true;
+            }
+        }
+        questPrototype = null;
+        return false;
     }
 }

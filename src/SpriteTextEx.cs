@@ -198,7 +198,7 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
     {
         if (m_pulse == null)
         {
-            m_pulse = new ColorPulse(() => Color, SetColor);
+            m_pulse = new ColorPulse(getColor, SetColor);
         }
         m_pulse.Start(color, seconds);
     }
@@ -237,5 +237,10 @@ public class SpriteTextEx : SpriteText, IFadable, IColorable
         m_typeInText = null;
         if (onComplete != null)
             onComplete(tween, null);
+    }
+
+    private Color getColor()
+    {
+        return Color;
     }
 }

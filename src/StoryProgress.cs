@@ -20,7 +20,14 @@ public class StoryProgress : MonoBehaviour
         {
             return 0f;
         }
-        int reached = GoalStates.FindAll(state => Storyline.Instance.IsStateActivated(state)).Count;
+        int reached = 0;
+        foreach (StoryState state in GoalStates)
+        {
+            if (Storyline.Instance.IsStateActivated(state))
+            {
+                reached++;
+            }
+        }
         return (float)reached / GoalStates.Count;
     }
 }

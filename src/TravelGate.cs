@@ -25,7 +25,14 @@ public class TravelGate : Buildable
 
         public Quest GetQuest(Quest.IID id)
         {
-            return m_quests.Find(quest => quest.Id == id);
+            foreach (Quest quest in m_quests)
+            {
+                if (quest.Id == id)
+                {
+                    return quest;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ public class Tutorial : MonoBehaviour
         if (completed)
         {
             m_completed.Add(id);
-            int index = m_tasks.FindIndex(task => task.Id == id);
+            int index = findTask(id);
             if (index >= 0)
             {
                 m_tasks.RemoveAt(index);
@@ -125,7 +125,7 @@ public class Tutorial : MonoBehaviour
 
     public bool IsTaskCurrentOrQueued(Id id)
     {
-        return m_tasks.Exists(task => task.Id == id);
+        return findTask(id) >= 0;
     }
 
     /// <summary>
@@ -144,6 +144,21 @@ public class Tutorial : MonoBehaviour
         {
             showCurrent();
         }
+    }
+
+    /// <summary>
+    /// The index of the tip's task in the queue, or -1.
+    /// </summary>
+    private int findTask(Id id)
+    {
+        for (int i = 0; i < m_tasks.Count; i++)
+        {
+            if (m_tasks[i].Id == id)
+            {
+                return i;
+            }
+        }
+        return -1;
     }
 
     private void showCurrent()

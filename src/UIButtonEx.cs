@@ -28,7 +28,7 @@ public class UIButtonEx : UIButton
     {
         if (m_pulse == null)
         {
-            m_pulse = new ColorPulse(() => Color, SetColor);
+            m_pulse = new ColorPulse(getColor, SetColor);
         }
         if (!enabled)
         {
@@ -42,5 +42,10 @@ public class UIButtonEx : UIButton
         {
             m_pulse.Start(s_pulseColor, kPulseHalfCycleSeconds);
         }
+    }
+
+    private Color getColor()
+    {
+        return Color;
     }
 }

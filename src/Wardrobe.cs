@@ -108,7 +108,15 @@ public class Wardrobe : MonoBehaviour
             Debug.LogError("No wardrobe effect to show on " + this);
             return;
         }
-        ShownEffect shown = m_shownEffects.Find(effect => effect.SourceId == sourceId && effect.Prefab == effectPrefab);
+        ShownEffect shown = null;
+        foreach (ShownEffect effect in m_shownEffects)
+        {
+            if (effect.SourceId == sourceId && effect.Prefab == effectPrefab)
+            {
+                shown = effect;
+                break;
+            }
+        }
         if (shown == null)
         {
             shown = new ShownEffect();

@@ -92,7 +92,11 @@ namespace AssemblyCSharp
 			for (int i = 0; i < count; i++)
 				m_fades[i].Advance(deltaTime);
 
-			m_fades.RemoveAll(isFinished);
+			for (int i = m_fades.Count - 1; i >= 0; i--)
+			{
+				if (m_fades[i].IsFinished)
+					m_fades.RemoveAt(i);
+			}
 		}
 
 		private void startFade(IFadable fadable, FadeSettings settings, float alphaEnd)
@@ -125,11 +129,6 @@ namespace AssemblyCSharp
 			Fade fade = (Fade)param;
 			if (fade.FadeSettings.OnComplete != null)
 				fade.FadeSettings.OnComplete(fade.Value, fade.Fadable, fade.FadeSettings.OnCompleteParam);
-		}
-
-		private static bool isFinished(Fade fade)
-		{
-			return fade.IsFinished;
 		}
 	}
 }

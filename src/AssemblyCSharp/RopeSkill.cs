@@ -40,7 +40,11 @@ namespace AssemblyCSharp
 					other.Complete();
 				}
 			}
-			m_ropes.RemoveAll(isComplete);
+			for (int i = m_ropes.Count - 1; i >= 0; i--)
+			{
+				if (m_ropes[i].AnchorEnd == null)
+					m_ropes.RemoveAt(i);
+			}
 
 			Vector3 start = settings.Source.GetMissilePointWorld();
 			Vector3 end = (target.TargetActor != null) ? target.TargetActor.CenterOfGravityWorld() : target.TargetMap.MapToWorld(target.TargetCoord);
@@ -63,11 +67,6 @@ namespace AssemblyCSharp
 		private void onRopeArrived(Tween tween, object param)
 		{
 			onReachedTarget((Rope)param, null);
-		}
-
-		private static bool isComplete(Rope rope)
-		{
-			return rope.AnchorEnd == null;
 		}
 	}
 }

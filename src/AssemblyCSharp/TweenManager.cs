@@ -78,7 +78,11 @@ namespace AssemblyCSharp
 			for (int i = 0; i < count; i++)
 				m_tweens[i].Advance(deltaTime);
 
-			m_tweens.RemoveAll(isFinished);
+			for (int i = m_tweens.Count - 1; i >= 0; i--)
+			{
+				if (m_tweens[i].IsFinished)
+					m_tweens.RemoveAt(i);
+			}
 		}
 
 		private Tween.IID start(Tween tween, Tween.Settings settings)
@@ -98,11 +102,6 @@ namespace AssemblyCSharp
 			settings.ValueStart = 0f;
 			settings.ValueEnd = 1f;
 			return settings;
-		}
-
-		private static bool isFinished(Tween tween)
-		{
-			return tween.IsFinished;
 		}
 	}
 }

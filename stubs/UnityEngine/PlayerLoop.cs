@@ -73,7 +73,6 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>
         /// <summary>Sends OnApplicationQuit to every live behaviour, as the player does when it quits.</summary>
         public static void Quit()
         {

@@ -10,7 +10,12 @@ namespace Spine
         /// <summary>The animation of that name, or null.</summary>
         public Animation FindAnimation(string animationName)
         {
-            return Animations.Find(animation => animation.Name == animationName);
+            foreach (Animation animation in Animations)
+            {
+                if (animation.Name == animationName)
+                    return animation;
+            }
+            return null;
         }
     }
 }

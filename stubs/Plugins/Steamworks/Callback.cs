@@ -17,8 +17,13 @@ namespace Steamworks
         {
             Callback<T> callback = new Callback<T>();
             callback.m_func = func;
-            CallbackDispatcher.Register(typeof(T), answer => callback.m_func((T)answer));
+            CallbackDispatcher.Register(typeof(T), callback.dispatch);
             return callback;
+        }
+
+        private void dispatch(object answer)
+        {
+            m_func((T)answer);
         }
     }
 
@@ -29,19 +34,27 @@ namespace Steamworks
     internal static class CallbackDispatcher
     {
         private static readonly List<KeyValuePair<Type, Action<object>>> s_handlers = new List<KeyValuePair<Type, Action<object>>>();
-        private static readonly List<Func<object>> s_pending = new List<Func<object>>();
+        /// <summary>
+        /// Answers, and makers of answers (Func&lt;object&gt;) to be called as they are delivered.
+        /// </summary>
+        private static readonly List<object> s_pending = new List<object>();
 
         internal static void Register(Type type, Action<object> handler)
         {
             s_handlers.Add(new KeyValuePair<Type, Action<object>>(type, handler));
         }
 
-        /// <summary>
-        /// answer is made when the pump delivers it.
-        /// </summary>
-        internal static void Post(Func<object> answer)
+        internal static void Post(object answer)
         {
             s_pending.Add(answer);
+        }
+
+        /// <summary>
+        /// The answer is made when the pump delivers it.
+        /// </summary>
+        internal static void PostMadeOnDelivery(Func<object> makeAnswer)
+        {
+            s_pending.Add(makeAnswer);
         }
 
         /// <summary>
@@ -49,11 +62,12 @@ namespace Steamworks
         /// </summary>
         internal static void Run()
         {
-            Func<object>[] pending = s_pending.ToArray();
+            object[] pending = s_pending.ToArray();
             s_pending.Clear();
-            foreach (Func<object> post in pending)
+            foreach (object post in pending)
             {
-                object answer = post();
+                Func<object> makeAnswer = post as Func<object>;
+                object answer = (makeAnswer != null) ? makeAnswer() : post;
                 foreach (KeyValuePair<Type, Action<object>> handler in s_handlers.ToArray())
                 {
                     if (handler.Key == answer.GetType())

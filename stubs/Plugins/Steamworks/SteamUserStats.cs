@@ -47,22 +47,23 @@ namespace Steamworks
             {
                 return false;
             }
-            uint appId = SteamAPI.AppId;
-            CallbackDispatcher.Post(() =>
-            {
-                EResult result = EResult.k_EResultOK;
-                try
-                {
-                    s_current = File.Exists(storePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(storePath), s_json) : new Store();
-                }
-                catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException)
-                {
-                    Debug.LogError("Unable to read " + storePath + ": " + e.Message);
-                    result = EResult.k_EResultFail;
-                }
-                return new UserStatsReceived_t { m_nGameID = appId, m_eResult = result };
-            });
+            CallbackDispatcher.PostMadeOnDelivery(receiveStats);
             return true;
+        }
+
+        private static object receiveStats()
+        {
+            EResult result = EResult.k_EResultOK;
+            try
+            {
+                s_current = File.Exists(storePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(storePath), s_json) : new Store();
+            }
+            catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException)
+            {
+                Debug.LogError("Unable to read " + storePath + ": " + e.Message);
+                result = EResult.k_EResultFail;
+            }
+            return new UserStatsReceived_t { m_nGameID = SteamAPI.AppId, m_eResult = result };
         }
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
@@ -151,12 +152,12 @@ namespace Steamworks
                 result = EResult.k_EResultFail;
             }
             uint appId = SteamAPI.AppId;
-            CallbackDispatcher.Post(() => new UserStatsStored_t { m_nGameID = appId, m_eResult = result });
+            CallbackDispatcher.Post(new UserStatsStored_t { m_nGameID = appId, m_eResult = result });
             if (result == EResult.k_EResultOK)
             {
                 foreach (string name in s_achievedSinceStore)
                 {
-                    CallbackDispatcher.Post(() => new UserAchievementStored_t { m_nGameID = appId, m_rgchAchievementName = name });
+                    CallbackDispatcher.Post(new UserAchievementStored_t { m_nGameID = appId, m_rgchAchievementName = name });
                 }
                 s_achievedSinceStore.Clear();
             }
