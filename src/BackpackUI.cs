@@ -112,13 +112,13 @@ public class BackpackUI : DualWindowPanel, IPrefabSystem
 		var inv      = param as Inventory;
 		
 		// HighlightActor compares against this id to decide whether to switch pages. It is Invalid
-		// while hidden or without an inventory.
-		m_currentInventoryId = (show && inv != null) ? inv.Prototype.Id : Inventory.Id.Invalid;
+		// while hidden, and inv must be non-null when showing.
+		m_currentInventoryId = show ? inv.Prototype.Id : Inventory.Id.Invalid;
 
 		InventoryGrid grid;
 		// Only the General2 inventory uses the bag grid and colour. Any other inventory falls
 		// through to the backpack grid.
-		if (player != null && inv == player.Inventories.GetInventoryById(Inventory.Id.General2))
+		if (inv == player.Inventories.GetInventoryById(Inventory.Id.General2))
 		{
 			BackgroundImage.SetColor(ColorGeneral02);
 			grid = GridBag;

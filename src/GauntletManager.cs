@@ -109,8 +109,6 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
 
         // The first chain always starts at rank 1, whatever the player's rank.
         LevelChain levelChain = instanceLevelChain(levelChainPrefab, 1);
-        if( levelChain == null )
-            return;
 
         Player player = Player.GetPlayer(Player.Index.One);
         StartingPlayerLoot.SpawnLoot(player, player);

@@ -95,7 +95,7 @@ public class MinimapMarkerCollection : MonoBehaviour, IFadable
 			return false;
 		}
 
-		if( m_markers == null || !m_markers.Remove( marker ) )
+		if( !m_markers.Remove( marker ) )
 		{
 			Debug.LogError( "Trying to remove marker, but marker not found in collection. marker=" + marker );
 			return false;

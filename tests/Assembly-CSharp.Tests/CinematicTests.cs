@@ -39,10 +39,8 @@ public class CinematicTests
             slide.transform.SetParent(cinematic.transform, false);
             slide.Image = slide.gameObject.AddComponent<PackedSpriteEx>();
             slide.DialogPrototype = slide.gameObject.AddComponent<DialogPrototype>();
-            slide.DialogPrototype.Lines = null;
             if (lines != null)
             {
-                slide.DialogPrototype.Lines = new List<LocalizedText>();
                 foreach (string line in lines)
                     slide.DialogPrototype.Lines.Add(BootScene.NewText("Line", slide.transform, line));
             }

@@ -255,16 +255,6 @@ public class PanelTests
     }
 
     [Fact]
-    public void ABackpackShownForNoPlayerIsLeftUnboundWithAnError()
-    {
-        Player player = start();
-        BackpackUI backpack = BackpackUI.Instance;
-        backpack.ShowPanel(null, player.GetInventoryById(Inventory.Id.General1), true);
-        Assert.Null(backpack.GridBackpack.BoundInventory);
-        Assert.True(backpack.IsShown());
-    }
-
-    [Fact]
     public void TheCharacterPanelShowsTheEquipmentAndItsStatsFollowWhatIsPutOn()
     {
         Player player = start();

@@ -175,14 +175,6 @@ public class WorldMapTests
     }
 
     [Fact]
-    public void AMarkerCollectionWithNoMarkersRefusesARemoval()
-    {
-        Boot.Scene();
-        MinimapMarkerCollection markers = new GameObject("Markers").AddComponent<MinimapMarkerCollection>();
-        Assert.False(markers.RemoveMarker(new GameObject("Marker").AddComponent<MinimapMarker>()));
-    }
-
-    [Fact]
     public void AVerticalScrollUnrollsThenShowsItsContentAndClosesInTheReverseOrder()
     {
         Boot.Scene();
