@@ -162,24 +162,6 @@ public class ActionManager : MonoBehaviour
         return initialized(action, action.Initialize(newActionId(), actor, useCoord, method, runMode, cost));
     }
 
-    public TurnAction NewActionCeremony(Actor actor, Ceremony ceremonyPrefab, bool killActorOnComplete, Actor killer)
-    {
-        ActionCeremony action = ActionCeremonyPool.New();
-        return initialized(action, action.Initialize(newActionId(), actor, ceremonyPrefab, killActorOnComplete, killer));
-    }
-
-    public TurnAction NewActionCounterDamage(Actor actor, Actor target, float damage)
-    {
-        ActionCounterDamage action = ActionCounterDamagePool.New();
-        return initialized(action, action.Initialize(newActionId(), actor, target, damage));
-    }
-
-    public TurnAction NewActionDialog(Actor actor, DialogPrototype dialogPrototype, TurnAction.Run runMode)
-    {
-        ActionDialog action = ActionDialogPool.New();
-        return initialized(action, action.Initialize(newActionId(), actor, dialogPrototype, runMode));
-    }
-
     public TurnAction NewActionMove(Actor actor, Map.Direction direction, TurnAction.Run runMode, TurnAction.ActionPointCost cost)
     {
         ActionMove action = ActionMovePool.New();

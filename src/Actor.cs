@@ -1467,11 +1467,6 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         return Random.Next(100) < DetectHiddenPercent;
     }
 
-    /// <summary>
-    /// The way the actor faces.
-    /// </summary>
-    public Map.Direction Orientation { get { return m_orientation; } }
-
     public void OrientTo(MapCoord coord, OrientToFlag flags = OrientToFlag.None)
     {
         if (m_cell != null && coord != MapCoord.Invalid && coord != m_coord)

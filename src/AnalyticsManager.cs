@@ -1,23 +1,15 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's wrapper of an analytics service: it records the events it is given and logs them;
-/// nothing is sent anywhere.
+/// The game's wrapper of an analytics service: it logs the events it is given; nothing is sent
+/// anywhere.
 /// </summary>
 public class AnalyticsManager : MonoBehaviour
 {
-    private List<string> m_events = new List<string>();
-
     public static AnalyticsManager Instance
     {
         get { return Director.Instance.AnalyticsManager; }
     }
-
-    /// <summary>
-    /// The events recorded so far, oldest first.
-    /// </summary>
-    public IList<string> Events { get { return m_events; } }
 
     public void NewGauntlet()
     {
@@ -32,7 +24,6 @@ public class AnalyticsManager : MonoBehaviour
 
     private void record(string analyticsEvent)
     {
-        m_events.Add(analyticsEvent);
         Debug.Log("Analytics: " + analyticsEvent);
     }
 }

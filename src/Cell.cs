@@ -83,8 +83,6 @@ public class Cell : MonoBehaviour
     /// </summary>
     public Door.Direction DoorDirection { get; set; }
 
-    public Flags CellFlags { get { return m_flags; } }
-
     /// <summary>
     /// The art the cell is drawn from.
     /// </summary>

@@ -157,13 +157,6 @@ public class DamagePayload
         return max - left;
     }
 
-    internal void ScaleDamage(int index, float scale)
-    {
-        Damage damage = m_damages[index];
-        damage.Amount *= scale;
-        m_damages[index] = damage;
-    }
-
     public void Free()
     {
         Source = null;

@@ -30,11 +30,6 @@ public class DialogManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The dialog showing; null when none is.
-    /// </summary>
-    public Dialog CurrentDialog { get { return (m_dialogs.Count > 0) ? m_dialogs[0] : null; } }
-
-    /// <summary>
     /// Queues the dialog and returns it. Dead speakers are resurrected, or must be allowed, as the
     /// settings say; a dialog with a dead speaker it may not have doesn't start and null is
     /// returned.

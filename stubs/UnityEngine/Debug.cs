@@ -10,8 +10,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception exception) { LogError(exception); }
     }
 }

@@ -86,18 +86,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (GameObject go in GameObject.s_live.ToArray())
-            {
-                foreach (Component component in go.m_components.ToArray())
-                {
-                    if (component is Behaviour behaviour && !behaviour.m_destroyed)
-                        sendMessage(behaviour, "OnApplicationPause", paused, true);
-                }
-            }
-        }
-
         /// <summary>
         /// Calls the named method on the target; with an argument it prefers the one-parameter declaration, without one
         /// the parameterless one. Returns whether the target has such a method.

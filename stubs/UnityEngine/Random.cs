@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         private static System.Random s_random = new System.Random(0);
 
-        public static void InitState(int seed) { s_random = new System.Random(seed); }
-
         /// <summary>min inclusive, max exclusive (max itself when they are equal).</summary>
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
 

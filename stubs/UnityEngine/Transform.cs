@@ -161,21 +161,6 @@ namespace UnityEngine
             position = position + rotation * translation;
         }
 
-        /// <summary>Unparents every child, keeping its world placement.</summary>
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_children.ToArray())
-                child.setParent(null, true);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if ((object)m_parent == null)
-                return;
-            m_parent.m_children.Remove(this);
-            m_parent.m_children.Add(this);
-        }
-
         /// <summary>Enumerates a snapshot of the children.</summary>
         public IEnumerator GetEnumerator()
         {

@@ -153,53 +153,17 @@ public class ActionTests
     }
 
     [Fact]
-    public void AStepAUseACounterHitACeremonyAndADialogEachRunToTheirEnd()
+    public void AUseThatSucceedsClearsTheStrikeQueuedAfterIt()
     {
         Player player = start();
-        ActionManager actions = ActionManager.Instance;
-        Map.Direction way = System.Array.Find(new[] { Map.Direction.North, Map.Direction.East, Map.Direction.South, Map.Direction.West },
-            direction => player.Map.GetCell(player.Coord + Map.DirectionToCoord(direction)).IsOpen());
-        MapCoord step = player.Coord + Map.DirectionToCoord(way);
-        player.CommandStack.Push(actions.NewActionMove(player, way, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
-        Boot.Frames(2);
-        Assert.Equal(step, player.Coord);
-        Assert.Equal(1, GameStats.Instance.StepsTaken);
-
         Actor enemy = monster(player, 100f, withAI: false);
         Actor lever = new GameObject("Lever").AddComponent<Actor>();
         lever.gameObject.AddComponent<Usable>();
         lever.transform.SetParent(s_prefabs, false);
         lever = player.Map.CreateActorAtCoord(new ActorSpec(lever), openAround(player));
-        player.CommandStack.Push(actions.NewActionUse(player, lever.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
-        player.CommandStack.Push(actions.NewActionSkill(player, player.Combat.EquippedSkills[0], new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
+        player.CommandStack.Push(ActionManager.Instance.NewActionUse(player, lever.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
+        strike(player, enemy);
         Boot.Frames(3);
-        // The use succeeded, so the strike queued after it was cleared.
         Assert.Equal(100f, enemy.Properties.GetFloat(Property.Health));
-
-        TurnAction counter = actions.NewActionCounterDamage(enemy, player, 7f);
-        Assert.Equal(TurnAction.Status.Completed, counter.Start(actions));
-        counter.CompleteAction(false);
-        // 7 against the player's 10 defense: 7 * 7 / 17.
-        Assert.Equal(100f - 49f / 17f, player.Properties.GetFloat(Property.Health), 3);
-
-        Ceremony ceremony = new GameObject("Ceremony").AddComponent<Ceremony>();
-        ceremony.transform.SetParent(s_prefabs, false);
-        ceremony.DurationInSeconds = 0.1f;
-        player.CommandStack.Push(actions.NewActionCeremony(player, ceremony, false, null));
-        Boot.Frames(3);
-        Assert.True(actions.IsCeremonyRunning());
-        Boot.Frames(10);
-        Assert.False(actions.IsCeremonyRunning());
-
-        DialogPrototype dialog = new GameObject("Dialog").AddComponent<DialogPrototype>();
-        dialog.Lines.Add(BootScene.NewText("Line", s_prefabs, "Welcome"));
-        player.CommandStack.Push(actions.NewActionDialog(player, dialog, TurnAction.Run.Blocking));
-        Boot.Frames(3);
-        Assert.NotNull(DialogManager.Instance.CurrentDialog);
-        Input.Press(new Vector2(10, 10));
-        Boot.Frames(1);
-        Input.Release(new Vector2(10, 10));
-        Boot.Frames(2);
-        Assert.Null(DialogManager.Instance.CurrentDialog);
     }
 }

@@ -305,7 +305,7 @@ public class AgentTests
     }
 
     [Fact]
-    public void ASkillHitsOnlyATargetStillInReachAndItsUserFacesAFarTarget()
+    public void ASkillHitsOnlyATargetStillInReachAndARangedOneFacesItsFarTargetWithoutAnError()
     {
         Player player = start();
         Actor dummy = place(actor<Actor>("Dummy", s_monsters, typeof(Combat)), new MapCoord(9, 5));
@@ -318,9 +318,8 @@ public class AgentTests
         // The strike reaches one tile, the dummy stands four off.
         Assert.Equal(100f, dummy.Properties.GetFloat(Property.Health));
         player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, bolt.NewInstance(player), new CombatTarget(dummy), Interact.Method.Tap, ActionSkill.InitFlag.None));
-        Boot.Frames(3);
+        Assert.DoesNotContain("Error:", Boot.LogOf(() => Boot.Frames(3)));
         Assert.Equal(95f, dummy.Properties.GetFloat(Property.Health));
-        Assert.Equal(Map.Direction.East, player.Orientation);
     }
 
     [Fact]

@@ -71,6 +71,25 @@ static class Boot
         return Player.GetPlayer(Player.Index.One);
     }
 
+    /// <summary>
+    /// What the action logs.
+    /// </summary>
+    public static string LogOf(Action action)
+    {
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++)

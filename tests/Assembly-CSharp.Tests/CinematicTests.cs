@@ -167,8 +167,7 @@ public class CinematicTests
         Assert.False(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
         Actor killer = foe(player);
         string killerName = killer.TranslateDisplayName();
-        player.Kill(killer, Combat.ChangeHealthFlags.None);
-        Assert.Same(player.DeathDialog, DialogManager.Instance.CurrentDialog.DialogSettings.Prototype);
+        Assert.Contains("Dialog: You have fallen.", Boot.LogOf(() => player.Kill(killer, Combat.ChangeHealthFlags.None)));
         Assert.True(Game.IsPlaying);
 
         // Dismissed, the game is saved as it ended and the game-over scene replaces the map's.

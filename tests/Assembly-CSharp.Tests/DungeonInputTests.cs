@@ -67,6 +67,7 @@ public class DungeonInputTests
         Assert.Equal(0, Program.Run(new[] { "gauntlet" }, new Lines(wait, tapBeside, wait, tapWall, wait)));
         Assert.Equal(1, turn);
         Assert.Equal(step, player.Coord);
+        Assert.Equal(1, GameStats.Instance.StepsTaken);
         Assert.Equal(turn, ActionManager.Instance.CurrentTurn);
     }
 }

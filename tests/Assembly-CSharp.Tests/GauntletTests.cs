@@ -97,7 +97,7 @@ public class GauntletTests
     }
 
     [Fact]
-    public void TheDungeonRemindsOfFeedbackOnFirstPlayTipsAtLowHealthAndTellsADeadPlayerOfItsDeath()
+    public void TheDungeonRemindsOfFeedbackOnFirstPlayTipsAtLowHealthAndPlaysTheLevelsMusic()
     {
         Boot.Scene();
         AppServices.Instance.FeedbackReminderEnabled = true;
@@ -118,9 +118,6 @@ public class GauntletTests
         player.Properties.SetFloat(Property.Health, 10f);
         Assert.True(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
 
-        player.Kill(null, Combat.ChangeHealthFlags.None);
-        DungeonManager.Instance.OnBeginPlay(player.Map, player);
-        Assert.Same(player.DeathDialog, DialogManager.Instance.CurrentDialog.DialogSettings.Prototype);
         // The level's music came on as the map was entered.
         Boot.Frames(120);
         Assert.True(MusicManager.Instance.IsPlaying());

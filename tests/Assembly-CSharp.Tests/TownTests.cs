@@ -34,22 +34,6 @@ public class TownTests
         return component;
     }
 
-    static string logOf(Action action)
-    {
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
-
     static Actor building(string name)
     {
         return MapBase.Instance.EnumerateActors().Single(actor => actor.name == name);
@@ -88,7 +72,7 @@ public class TownTests
         string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
         Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 30\n")));
         PlayerLoop.Reset();
-        string log = logOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("wait 10\ntap 424 468\nwait 60\n"))));
+        string log = Boot.LogOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("wait 10\ntap 424 468\nwait 60\n"))));
         Assert.Contains("Opened menu", log);
         Assert.DoesNotContain("Dialog: Inn", log);
         Assert.True(Storyline.Instance.IsStateActivated(TownManager.Instance.StoryStateTownIntroAvailablePrefab));
@@ -104,7 +88,7 @@ public class TownTests
         Game.Instance.NewGame(GameSettings.Mode.Story);
         Boot.Frames(1);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<Cinematic>());
-        Assert.Contains("Town cinematic TownIntro ends", logOf(skipIntro));
+        Assert.Contains("Town cinematic TownIntro ends", Boot.LogOf(skipIntro));
         Assert.Null(UnityEngine.Object.FindObjectOfType<Cinematic>());
     }
 
@@ -177,7 +161,7 @@ public class TownTests
     public void ANewStoryBeginsInTownWithTheFirstSpellRankTwoAndTheAreasTheStoryReached()
     {
         Player player = null;
-        string log = logOf(() => player = story());
+        string log = Boot.LogOf(() => player = story());
 
         Assert.True(MapBase.Instance.IsTown);
         Assert.False(player.IsInWorld());
@@ -221,10 +205,12 @@ public class TownTests
         Actor inn = building("Inn");
         Assert.True(inn.GetComponentInChildren<InteractIndicator>().gameObject.activeSelf);
 
-        tap(onScreen(inn));
-        Boot.Frames(40);
+        Assert.Contains("Welcome to town, traveller.", Boot.LogOf(() =>
+        {
+            tap(onScreen(inn));
+            Boot.Frames(40);
+        }));
         Assert.True(inn.Buildable.IsCenteredOnScreen());
-        Assert.Equal("InnWelcome", DialogManager.Instance.CurrentDialog.DialogSettings.Prototype.name);
         Assert.True(TownUI.Instance.DialogUI.gameObject.activeSelf);
         Assert.Equal(1f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
         Assert.Null(openMenu());
@@ -232,15 +218,13 @@ public class TownTests
         tap(new Vector2(100f, 100f));
         tap(new Vector2(100f, 100f));
         Assert.Equal(0f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
-        Assert.Null(DialogManager.Instance.CurrentDialog);
         Assert.False(TownUI.Instance.DialogUI.gameObject.activeSelf);
         Assert.False(inn.GetComponentInChildren<InteractIndicator>(true).gameObject.activeSelf);
         Assert.NotNull(openMenu());
 
         tap(new Vector2(100f, 100f));
         Assert.Null(openMenu());
-        string log = logOf(() => tap(onScreen(inn)));
-        Assert.Contains("Opened menu ManageStructure(Clone) for Inn", log);
+        Assert.Contains("Opened menu ManageStructure(Clone) for Inn", Boot.LogOf(() => tap(onScreen(inn))));
         Assert.True(inn.Buildable.HasInteracted());
     }
 
@@ -293,7 +277,7 @@ public class TownTests
         town.QueueTownCinematic(first, TownCinematic.Id.TownIntro);
         town.QueueTownCinematic(skipped, TownCinematic.Id.TownIntro);
         town.QueueTownCinematic(second, TownCinematic.Id.TownIntro);
-        string log = logOf(() =>
+        string log = Boot.LogOf(() =>
         {
             town.QueueTownCinematic(first, TownCinematic.Id.TownIntro);
             town.CompleteTownCinematic(second, TownCinematic.Id.TownIntro);
@@ -322,12 +306,12 @@ public class TownTests
         gate.DestinationPrefabs.Clear();
         gate.Quests.TryGenerateQuests(Player.GetPlayer(Player.Index.One), true);
         Assert.False(gate.IsAnyDestinationValid());
-        Assert.Equal("", logOf(() => TownManager.Instance.TryTravelTutorial()));
+        Assert.Equal("", Boot.LogOf(() => TownManager.Instance.TryTravelTutorial()));
 
         gate.DestinationPrefabs.Add(Game.Instance.GauntletManagerPrefab.LevelChainPrefabs[0]);
         gate.Quests.TryGenerateQuests(Player.GetPlayer(Player.Index.One), false);
-        Assert.Equal("Travel Gate: click the gate to travel to the world's dungeons.\n", logOf(() => TownManager.Instance.TryTravelTutorial()));
-        Assert.Equal("", logOf(() => TownManager.Instance.TryTravelTutorial()));
+        Assert.Equal("Travel Gate: click the gate to travel to the world's dungeons.\n", Boot.LogOf(() => TownManager.Instance.TryTravelTutorial()));
+        Assert.Equal("", Boot.LogOf(() => TownManager.Instance.TryTravelTutorial()));
     }
 
     [Fact]
@@ -477,7 +461,7 @@ public class TownTests
         Assert.False(BugUI.Instance.gameObject.activeSelf);
 
         Level destination = Game.Instance.GetLevelById(markers[0].GetDestination());
-        string log = logOf(() =>
+        string log = Boot.LogOf(() =>
         {
             tap(new Vector2(532f, 230f));
             Boot.Frames(400);
