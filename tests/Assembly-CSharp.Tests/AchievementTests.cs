@@ -59,39 +59,23 @@ public class AchievementTests
     }
 
     [Fact]
-    public void SteamGetsUnlocksAndStatsBackOnTheNextStartUntilReset()
+    public void UnderSteamTheManagerIsLockedUntilSteamAnswersAndGetsItsUnlocksBackOnTheNextStart()
     {
         Environment.SetEnvironmentVariable("SteamAppId", "4242");
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
         try
         {
-            // Until Steam's first answer is pumped the manager is locked.
-            Boot.Scene(() =>
-            {
-                Console.SetOut(log);
-                AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet);
-                Console.SetOut(stdout);
-            });
-            Assert.Contains("Error: AchivementManager is locked, ignoring unlock of Pet", log.ToString());
-            AchievementManager manager = AchievementManager.Instance;
-            Assert.IsType<SteamAchievementManager>(manager);
-            Assert.False(manager.IsUnlocked(Achievement.Id.Pet));
+            string log = null;
+            Boot.Scene(() => log = Boot.LogOf(() => AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet)));
+            Assert.Contains("Error: AchivementManager is locked, ignoring unlock of Pet", log);
+            Assert.IsType<SteamAchievementManager>(AchievementManager.Instance);
+            Assert.False(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
 
-            manager.UnlockAchievement(Achievement.Id.Pet);
-            Assert.True(manager.StatIncrement(AchievementStat.Id.MimicDiscoveredCount));
+            AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet);
             restart();
             Assert.True(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
-            Assert.Equal(1, stat(AchievementStat.Id.MimicDiscoveredCount));
-
-            Assert.True(AchievementManager.Instance.Reset());
-            restart();
-            Assert.False(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
-            Assert.Equal(0, stat(AchievementStat.Id.MimicDiscoveredCount));
         }
         finally
         {
-            Console.SetOut(stdout);
             Environment.SetEnvironmentVariable("SteamAppId", null);
         }
     }

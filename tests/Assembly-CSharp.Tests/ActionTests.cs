@@ -9,51 +9,19 @@ public class ActionTests
     static Team s_monsters;
 
     /// <summary>
-    /// The first level of a new gauntlet, with the host's player standing on it.
-    /// </summary>
-    static Player start()
-    {
-        Boot.Gauntlet(out s_prefabs);
-        s_monsters = new GameObject("Monsters").AddComponent<Team>();
-        return Player.GetPlayer(Player.Index.One);
-    }
-
-    static MapCoord openAround(Actor actor, int skip = 0)
-    {
-        for (int dy = -1; dy <= 1; dy++)
-            for (int dx = -1; dx <= 1; dx++)
-            {
-                Cell cell = actor.Map.GetCell(actor.Coord.X + dx, actor.Coord.Y + dy);
-                if (cell != null && cell.IsOpen() && skip-- == 0)
-                    return cell.Coord;
-            }
-        return MapCoord.Invalid;
-    }
-
-    static SkillPrototype melee(string name)
-    {
-        SkillPrototype skill = new GameObject(name).AddComponent<SkillPrototype>();
-        skill.transform.SetParent(s_prefabs, false);
-        skill.Cost = new SkillCost();
-        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
-        return skill;
-    }
-
-    /// <summary>
     /// A monster of the Monsters team next to the player, fighting with a melee skill by its AI.
     /// </summary>
     static Actor monster(Player player, float health, int skip = 0, bool withAI = true, Actor beside = null)
     {
-        Actor prefab = new GameObject("Monster").AddComponent<Actor>();
-        prefab.transform.SetParent(s_prefabs, false);
+        Actor prefab = Boot.Prefab<Actor>("Monster", s_prefabs);
         prefab.ActorClassPrefab = player.ActorClassPrefab;
         prefab.TeamPrefab = s_monsters;
-        prefab.gameObject.AddComponent<Combat>().SkillPrototypes.Add(melee("Bite"));
+        prefab.gameObject.AddComponent<Combat>().SkillPrototypes.Add(Boot.Skill<SkillPrototype>("Bite", s_prefabs));
         if (withAI)
             prefab.gameObject.AddComponent<AI>();
         ActorSpec spec = new ActorSpec(prefab);
         spec.Rank = 1;
-        Actor actor = player.Map.CreateActorAtCoord(spec, openAround(beside ?? player, skip));
+        Actor actor = player.Map.CreateActorAtCoord(spec, Boot.OpenAround(beside ?? player, skip));
         actor.Properties.SetFloat(Property.Health, health);
         return actor;
     }
@@ -68,7 +36,7 @@ public class ActionTests
     [Fact]
     public void AStrikeOnAnAdjacentEnemyCutsItsHealthAndTheActionGoesBackToItsPool()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor enemy = monster(player, 100f, withAI: false);
         TurnAction action = strike(player, enemy);
         TurnAction.IID id = action.Id;
@@ -85,7 +53,7 @@ public class ActionTests
     [Fact]
     public void APlayerActsFirstAndAMonsterThenHitsBackWithItsNearestOption()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor weak = monster(player, 1f);
         Actor strong = monster(player, 100f, 1);
         strike(player, weak);
@@ -102,11 +70,11 @@ public class ActionTests
     [Fact]
     public void ASkillWhoseMaterialIsMissingIsRefusedAndPayingTakesTheMaterial()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor enemy = monster(player, 100f, withAI: false);
         Item gem = new GameObject("Gem").AddComponent<Item>();
         gem.transform.SetParent(s_prefabs, false);
-        SkillPrototype smite = melee("Smite");
+        SkillPrototype smite = Boot.Skill<SkillPrototype>("Smite", s_prefabs);
         smite.Cost.Materials = new List<SkillCost.MaterialCost> { new SkillCost.MaterialCost { MaterialPrefab = gem, Count = 1 } };
         Skill skill = smite.NewInstance(player);
         Inventory general = player.GetInventoryById(Inventory.Id.General1);
@@ -127,9 +95,9 @@ public class ActionTests
     [Fact]
     public void SkillDecisionsKeepOptionsInRangeNearestFirst()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor monsterActor = monster(player, 100f, withAI: false);
-        SkillPrototype bolt = melee("Bolt");
+        SkillPrototype bolt = Boot.Skill<SkillPrototype>("Bolt", s_prefabs);
         bolt.MaxRangeInTiles = 4;
         monsterActor.Combat.SkillPrototypes.Add(bolt);
         Actor ally = monster(player, 100f, 0, false, monsterActor);
@@ -140,9 +108,8 @@ public class ActionTests
 
         SkillDecisions decisions = new SkillDecisions();
         decisions.Collect(monsterActor, 6, null);
-        // The player (and the ally beside it, if in reach) are hostile; the bite reaches only
-        // what is adjacent, the bolt everything in four tiles.
-        // The player and the ally are both beside the monster and hostile to it.
+        // The player and the ally are both beside the monster and hostile to it, in reach of the
+        // bite and the bolt.
         Assert.Equal(2, decisions.GetNumOptions(SkillDecisions.OptionType.Ranged));
         Assert.Equal(2, decisions.GetNumOptions(SkillDecisions.OptionType.Melee));
         Actor nearest = decisions.GetClosestTargetForOptionByPath(ai, SkillDecisions.OptionType.Melee);
@@ -155,12 +122,12 @@ public class ActionTests
     [Fact]
     public void AUseThatSucceedsClearsTheStrikeQueuedAfterIt()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor enemy = monster(player, 100f, withAI: false);
         Actor lever = new GameObject("Lever").AddComponent<Actor>();
         lever.gameObject.AddComponent<Usable>();
         lever.transform.SetParent(s_prefabs, false);
-        lever = player.Map.CreateActorAtCoord(new ActorSpec(lever), openAround(player));
+        lever = player.Map.CreateActorAtCoord(new ActorSpec(lever), Boot.OpenAround(player));
         player.CommandStack.Push(ActionManager.Instance.NewActionUse(player, lever.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One));
         strike(player, enemy);
         Boot.Frames(3);

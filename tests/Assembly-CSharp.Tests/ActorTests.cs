@@ -67,8 +67,7 @@ public class ActorTests
         Boot.Scene(() =>
         {
             s_list = new GameObject("TestPrefabList").AddComponent<TestPrefabList>();
-            s_prefabs = new GameObject("TestPrefabs").transform;
-            s_prefabs.gameObject.SetActive(false);
+            s_prefabs = Boot.NewPrefabs();
             made.Player = prefab<Player>("Player");
             made.Player.InventoryPrototypes = new List<InventoryPrototype>
             {

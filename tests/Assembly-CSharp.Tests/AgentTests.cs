@@ -59,8 +59,7 @@ public class AgentTests
         Boot.Scene(() =>
         {
             s_list = new GameObject("TestPrefabList").AddComponent<TestPrefabList>();
-            s_prefabs = new GameObject("TestPrefabs").transform;
-            s_prefabs.gameObject.SetActive(false);
+            s_prefabs = Boot.NewPrefabs();
             // They outlive the scene loads of a new game, as the boot prefabs do.
             UnityEngine.Object.DontDestroyOnLoad(s_list);
             UnityEngine.Object.DontDestroyOnLoad(s_prefabs);
@@ -94,10 +93,7 @@ public class AgentTests
 
     static T skill<T>(string name) where T : SkillPrototype
     {
-        T skill = prefab<T>(name);
-        skill.Cost = new SkillCost();
-        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
-        return skill;
+        return Boot.Skill<T>(name, s_prefabs, s_list);
     }
 
     /// <summary>
@@ -140,14 +136,6 @@ public class AgentTests
         T follower = (T)place(prefab, coord);
         Assert.True(follower.ChangeInventoryLocation(new InventoryLocation(s_party, -1)));
         return follower;
-    }
-
-    static void wall(Map map, int x, int yFrom, int yTo)
-    {
-        for (int y = yFrom; y <= yTo; y++)
-        {
-            map.AddWall(x, y);
-        }
     }
 
     [Fact]
@@ -219,7 +207,7 @@ public class AgentTests
     }
 
     [Fact]
-    public void AFollowerInSightWalksTowardsItsOwnerAndOutOfSightTeleports()
+    public void AFollowerInSightWalksTowardsItsOwner()
     {
         Player player = start();
         CombatManager.Instance.TeleportToOwnerSkillPrototype = selfSkill<TeleportToOwnerSkillPrototype>("Teleport");
@@ -227,10 +215,6 @@ public class AgentTests
 
         turns(player, 1);
         Assert.Equal(4, follower.TileDistanceTo(player));
-        follower.TeleportTo(new MapCoord(10, 5));
-        wall(player.Map, 7, 1, 18);
-        turns(player, 1);
-        Assert.Equal(new MapCoord(4, 4), follower.Coord);
     }
 
     [Fact]

@@ -7,13 +7,6 @@ public class AudioTests
 {
     static Transform s_prefabs;
 
-    static Player start()
-    {
-        Boot.Gauntlet(out s_prefabs);
-        Boot.Frames(1);
-        return Player.GetPlayer(Player.Index.One);
-    }
-
     static Sound sound(string name, params float[] clipLengths)
     {
         Sound sound = new GameObject(name).AddComponent<Sound>();
@@ -119,7 +112,7 @@ public class AudioTests
     [Fact]
     public void AUISoundAndAWorldSoundPlayFromTheirPoolsOncePerFrameAndGoBackWhenDone()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         Sound click = sound("Click", 0.1f);
         Sound step = sound("Step", 0.1f);
 
@@ -141,7 +134,7 @@ public class AudioTests
     [Fact]
     public void AFailedPlayFreesItsContainerEvenWhenTheLastPlayKeptIt()
     {
-        start();
+        Boot.Gauntlet(out s_prefabs);
         Sound click = sound("Click", 0.1f);
         SoundContainer kept = click.Play(0, SoundContainer.Flag.DisableFreeOnComplete);
         kept.Stop();
@@ -156,7 +149,7 @@ public class AudioTests
     [Fact]
     public void AnActorsSkeletonPlaysTheStrikeAtItsTimeScalePausesAndRaisesContactToTheAction()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         Actor enemy = new GameObject("Dummy").AddComponent<Actor>();
         enemy.transform.SetParent(s_prefabs, false);
         enemy.ActorClassPrefab = player.ActorClassPrefab;
@@ -199,7 +192,7 @@ public class AudioTests
     [Fact]
     public void ALoopRaisesItsEventEachPassKeepsRunningWhenPlayedAgainAndEndsWhenReplaced()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         skeleton(player, animation(Anim.Id.Magic_Loop_01_Loop, 0.25f, 0.1f), animation(Anim.Id.Magic_Loop_01_End, 0.1f, 0f));
         Listener listener = new Listener();
         player.RegisterAnimationListener(listener);

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using AssemblyCSharp;
 using UnityEngine;
 using Xunit;
 
@@ -42,15 +44,25 @@ static class Boot
     }
 
     /// <summary>
-    /// A prefab component on an object of its own under parent. An archive prefab is named for
-    /// the component store and listed where the store finds it.
+    /// An inactive holder for a test's prefabs, so they don't wake.
     /// </summary>
-    public static T Prefab<T>(string name, Transform parent, TestPrefabList list) where T : Component
+    public static Transform NewPrefabs()
+    {
+        Transform prefabs = new GameObject("TestPrefabs").transform;
+        prefabs.gameObject.SetActive(false);
+        return prefabs;
+    }
+
+    /// <summary>
+    /// A prefab component on an object of its own under parent. With a list, an archive prefab is
+    /// named for the component store and listed where the store finds it.
+    /// </summary>
+    public static T Prefab<T>(string name, Transform parent, TestPrefabList list = null) where T : Component
     {
         T component = new GameObject(name).AddComponent<T>();
         component.transform.SetParent(parent, false);
-        AssemblyCSharp.ArchivePrefabComponent archivePrefab = component as AssemblyCSharp.ArchivePrefabComponent;
-        if (archivePrefab != null)
+        ArchivePrefabComponent archivePrefab = component as ArchivePrefabComponent;
+        if (archivePrefab != null && list != null)
         {
             archivePrefab.PrefabId = name;
             list.Prefabs.Add(component);
@@ -59,16 +71,38 @@ static class Boot
     }
 
     /// <summary>
-    /// A new gauntlet's first level with the host's player on it, and an inactive holder for the
-    /// test's prefabs, made after the level's scene has loaded so the load leaves it be.
+    /// A skill prefab under parent that costs nothing and hits with the first damage type.
+    /// </summary>
+    public static T Skill<T>(string name, Transform parent, TestPrefabList list = null) where T : SkillPrototype
+    {
+        T skill = Prefab<T>(name, parent, list);
+        skill.Cost = new SkillCost();
+        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
+        return skill;
+    }
+
+    /// <summary>
+    /// A new gauntlet's first level with the host's player on it, after its first frame, and an
+    /// inactive holder for the test's prefabs, made after the level's scene has loaded so the load
+    /// leaves it be.
     /// </summary>
     public static Player Gauntlet(out Transform prefabs)
     {
         Scene();
-        Game.Instance.NewGame(AssemblyCSharp.GameSettings.Mode.Gauntlet);
-        prefabs = new GameObject("TestPrefabs").transform;
-        prefabs.gameObject.SetActive(false);
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        prefabs = NewPrefabs();
+        PlayerLoop.RunFrame();
         return Player.GetPlayer(Player.Index.One);
+    }
+
+    /// <summary>
+    /// As Gauntlet, with a team for the test's monsters.
+    /// </summary>
+    public static Player Gauntlet(out Transform prefabs, out Team monsters)
+    {
+        Player player = Gauntlet(out prefabs);
+        monsters = new GameObject("Monsters").AddComponent<Team>();
+        return player;
     }
 
     /// <summary>
@@ -96,5 +130,66 @@ static class Boot
         {
             PlayerLoop.RunFrame();
         }
+    }
+
+    /// <summary>
+    /// The pointer pressed at the screen position for a frame, then released there for a frame.
+    /// </summary>
+    public static void Tap(Vector2 at)
+    {
+        Input.Press(at);
+        PlayerLoop.RunFrame();
+        Input.Release(at);
+        PlayerLoop.RunFrame();
+    }
+
+    /// <summary>
+    /// A tap where no control is.
+    /// </summary>
+    public static void Tap()
+    {
+        Tap(new Vector2(10f, 10f));
+    }
+
+    public static void Key(KeyCode key, int frames)
+    {
+        Input.PressKey(key);
+        Frames(frames);
+    }
+
+    /// <summary>
+    /// The first open cell around the actor, row by row from the north-west, after skipping skip
+    /// of them; Invalid when there is none.
+    /// </summary>
+    public static MapCoord OpenAround(Actor actor, int skip = 0)
+    {
+        for (int dy = -1; dy <= 1; dy++)
+            for (int dx = -1; dx <= 1; dx++)
+            {
+                Cell cell = actor.Map.GetCell(actor.Coord.X + dx, actor.Coord.Y + dy);
+                if (cell != null && cell.IsOpen() && skip-- == 0)
+                    return cell.Coord;
+            }
+        return MapCoord.Invalid;
+    }
+}
+
+/// <summary>
+/// An input listener that records the events it is given, consuming them when told to.
+/// </summary>
+class TestListener : IInputListener
+{
+    public List<InputEvent.EventAction> Seen = new List<InputEvent.EventAction>();
+    public List<Command.Id> Commands = new List<Command.Id>();
+    public bool Consume;
+
+    public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
+    {
+        Seen.Add(inputEvent.Action);
+        if (inputEvent.Action == InputEvent.EventAction.Command)
+        {
+            Commands.Add(inputEvent.Data[0].CommandId);
+        }
+        return Consume ? InputEvent.EventResult.Consumed : InputEvent.EventResult.Unused;
     }
 }

@@ -8,23 +8,8 @@ public class CinematicTests
 {
     static Transform s_prefabs;
 
-    static Player start()
-    {
-        Boot.Gauntlet(out s_prefabs);
-        Boot.Frames(1);
-        return Player.GetPlayer(Player.Index.One);
-    }
-
-    static void tap()
-    {
-        Input.Press(new Vector2(10, 10));
-        Boot.Frames(1);
-        Input.Release(new Vector2(10, 10));
-        Boot.Frames(1);
-    }
-
     /// <summary>
-    /// A slide for each list of lines; a null list is a dialog whose Lines are null.
+    /// A slide for each list of lines; a null list is a dialog with no lines.
     /// </summary>
     static Cinematic cinematic(params string[][] slideLines)
     {
@@ -57,7 +42,7 @@ public class CinematicTests
     [Fact]
     public void ACinematicHidesTheGameShowsEachSlideTypesItsLinesOnInputThenRestoresTheGameAndCallsBack()
     {
-        start();
+        Boot.Gauntlet(out s_prefabs);
         CameraManager cameras = CameraManager.Instance;
         IFadable minimap = Hud.Instance.MinimapParent.GetChild(0).GetComponent<IFadable>();
         string longLine = new string('x', 300);
@@ -83,17 +68,17 @@ public class CinematicTests
         Assert.True(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
 
         // The next line starts typing; a tap shows it whole, and the next tap moves to the next slide.
-        tap();
+        Boot.Tap();
         Assert.Equal("", running.TextNarrative.Text);
-        tap();
+        Boot.Tap();
         Assert.Equal(longLine, running.TextNarrative.Text);
-        tap();
+        Boot.Tap();
         Boot.Frames(67 + 10);
         Assert.False(running.Slides[0].gameObject.activeSelf);
         Assert.Equal("It ended.", running.TextNarrative.Text);
 
         // The last slide's fade out, then the fade to black and back.
-        tap();
+        Boot.Tap();
         Boot.Frames(66 + 60);
         Assert.Null(completed);
         Assert.Equal(Color.black, cameras.UIPostCamera.GetComponentInChildren<PackedSpriteEx>().Color);
@@ -108,7 +93,7 @@ public class CinematicTests
     [Fact]
     public void AGameOverCinematicOpensTheGameOverScreenAfterItsSlidesAndStopsWhenItCloses()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         Game.Instance.InductIntoHallOfFame(player, null);
         Cinematic prefab = cinematic(new string[][] { null });
         prefab.ShowGameOverAtEnd = true;
@@ -120,14 +105,14 @@ public class CinematicTests
         Assert.True(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
         GameOverUI gameOver = GameOverUI.Instance;
         Assert.False(gameOver.gameObject.activeSelf);
-        tap();
+        Boot.Tap();
         Boot.Frames(67);
         Assert.True(gameOver.gameObject.activeSelf);
         Assert.Equal(player.TranslateDisplayName(), gameOver.TextPlayerName.Text);
 
         Boot.Frames(300);
         Assert.False(completed);
-        tap();
+        Boot.Tap();
         Assert.False(gameOver.gameObject.activeSelf);
         Boot.Frames(120);
         Assert.True(completed);
@@ -136,7 +121,7 @@ public class CinematicTests
     [Fact]
     public void ACinematicPlayerPlaysItsCinematicWithMusicAndQuitsToTheTitleWhenItEnds()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         CinematicPlayer cinematicPlayer = new GameObject("CinematicPlayer").AddComponent<CinematicPlayer>();
         cinematicPlayer.CinematicPrefab = cinematic();
         cinematicPlayer.MusicPrefab = new AudioClip { name = "Theme", length = 100f };
@@ -163,7 +148,7 @@ public class CinematicTests
     [Fact]
     public void ThePlayersDeathInPlayGoesThroughTheDeathDialogAndTheGameOverScreenToTheTitleWithTheMapGone()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs);
         Assert.False(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
         Actor killer = foe(player);
         string killerName = killer.TranslateDisplayName();
@@ -171,21 +156,21 @@ public class CinematicTests
         Assert.True(Game.IsPlaying);
 
         // Dismissed, the game is saved as it ended and the game-over scene replaces the map's.
-        tap();
+        Boot.Tap();
         Assert.False(Game.IsPlaying);
         Assert.True(MapBase.Instance == null);
         Assert.True(File.Exists(Path.Combine(SaveGame.GetSaveGameFolder(), SaveGame.GetSaveGameFilename(0))));
         CinematicPlayer gameOverScene = Object.FindObjectOfType<CinematicPlayer>();
         Boot.Frames(200);
-        tap();
+        Boot.Tap();
         Boot.Frames(100);
-        tap();
+        Boot.Tap();
         Boot.Frames(100);
         GameOverUI gameOver = GameOverUI.Instance;
         Assert.True(gameOver.gameObject.activeSelf);
         Assert.Equal(killerName, gameOver.TextKillerName.Text);
 
-        tap();
+        Boot.Tap();
         Boot.Frames(200);
         Assert.True(gameOverScene == null);
         Assert.True(GameLogicManager.Instance == null);

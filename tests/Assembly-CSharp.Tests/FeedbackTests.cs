@@ -7,17 +7,6 @@ using Xunit;
 
 public class FeedbackTests
 {
-    class Counter : IInputListener
-    {
-        public int Seen;
-
-        public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
-        {
-            Seen++;
-            return InputEvent.EventResult.Unused;
-        }
-    }
-
     static string[] reports()
     {
         string folder = Path.Combine(Application.persistentDataPath, "HockeyApp");
@@ -56,7 +45,7 @@ public class FeedbackTests
     public void TheReminderYesOpensTheFormWhichTakesAllInputUntilClosed()
     {
         Boot.Scene();
-        var below = new Counter();
+        var below = new TestListener();
         InputManager.Instance.PushListener(below);
         BugUI.ShowFeedbackReminder();
         Object.FindObjectOfType<MessageBox>().OnYes();
@@ -66,10 +55,9 @@ public class FeedbackTests
         Assert.Null(Object.FindObjectOfType<MessageBox>());
 
         form.EditName.Text = new string('n', 200);
-        Input.PressKey(KeyCode.Escape);
-        Boot.Frames(1);
+        Boot.Key(KeyCode.Escape, 1);
         Assert.False(form.gameObject.activeSelf);
-        Assert.Equal(0, below.Seen);
+        Assert.Empty(below.Seen);
         Assert.Equal(128, AppSettings.Instance.FeedbackName.Length);
 
         // Without a HockeyApp instance neither the reminder nor the form shows.

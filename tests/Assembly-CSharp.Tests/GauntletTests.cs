@@ -15,9 +15,7 @@ public class GauntletTests
     [Fact]
     public void ANewGauntletEntersTheFirstChainAndContinueReturnsToIt()
     {
-        PlayerLoop.Reset();
-        string dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-        System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
+        Boot.NewDataFolder();
         Assert.Equal(0, Program.Run(new[] { "gauntlet" }, new StringReader("wait 5\n")));
         Assert.True(Game.IsPlaying);
         LevelChain chain = currentChain();

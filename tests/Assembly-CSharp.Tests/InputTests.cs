@@ -1,52 +1,25 @@
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class InputTests
 {
-    class Listener : IInputListener
-    {
-        public List<InputEvent.EventAction> Seen = new List<InputEvent.EventAction>();
-        public List<Command.Id> Commands = new List<Command.Id>();
-        public bool Consume;
-
-        public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
-        {
-            Seen.Add(inputEvent.Action);
-            if (inputEvent.Action == InputEvent.EventAction.Command)
-            {
-                Commands.Add(inputEvent.Data[0].CommandId);
-            }
-            return Consume ? InputEvent.EventResult.Consumed : InputEvent.EventResult.Unused;
-        }
-    }
-
-    static void tap(float x, float y)
-    {
-        Input.Press(new Vector2(x, y));
-        Boot.Frames(1);
-        Input.Release(new Vector2(x, y));
-        Boot.Frames(1);
-    }
-
     [Fact]
     public void EventsGoDownTheListenerStackUntilConsumed()
     {
         Boot.Scene();
         InputManager input = InputManager.Instance;
-        var bottom = new Listener();
-        var top = new Listener();
+        var bottom = new TestListener();
+        var top = new TestListener();
         input.PushListener(bottom);
         input.PushListener(top);
 
-        tap(10, 10);
+        Boot.Tap();
         Assert.Equal(new[] { InputEvent.EventAction.Press, InputEvent.EventAction.Tap }, top.Seen);
         Assert.Equal(top.Seen, bottom.Seen);
 
         top.Consume = true;
-        Input.PressKey(KeyCode.Escape);
-        Boot.Frames(1);
+        Boot.Key(KeyCode.Escape, 1);
         Assert.Equal(new[] { Command.Id.Close }, top.Commands);
         Assert.Empty(bottom.Commands);
 
@@ -65,23 +38,23 @@ public class InputTests
     {
         Boot.Scene();
         InputManager input = InputManager.Instance;
-        var listener = new Listener();
+        var listener = new TestListener();
         input.PushListener(listener);
 
         input.Enable(false);
         input.Enable(false);
         input.Enable(true);
-        tap(10, 10);
+        Boot.Tap();
         Assert.Empty(listener.Seen);
 
         object waited = null;
         input.WaitForAnyInput((inputEvent, param) => waited = param, "next", InputManager.WaitTrigger.Release);
-        tap(10, 10);
+        Boot.Tap();
         Assert.Equal("next", waited);
         Assert.Empty(listener.Seen);
 
         input.Enable(true);
-        tap(10, 10);
+        Boot.Tap();
         Assert.Equal(2, listener.Seen.Count);
     }
 

@@ -10,9 +10,7 @@ public class MapTests
 
     static T prefab<T>(string name) where T : Component
     {
-        GameObject gameObject = new GameObject(name);
-        gameObject.transform.SetParent(s_prefabs, false);
-        return gameObject.AddComponent<T>();
+        return Boot.Prefab<T>(name, s_prefabs);
     }
 
     /// <summary>
@@ -21,8 +19,7 @@ public class MapTests
     static void boot()
     {
         Boot.Scene();
-        s_prefabs = new GameObject("TestPrefabs").transform;
-        s_prefabs.gameObject.SetActive(false);
+        s_prefabs = Boot.NewPrefabs();
     }
 
     /// <summary>

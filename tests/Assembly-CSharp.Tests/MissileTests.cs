@@ -8,18 +8,9 @@ public class MissileTests
     static Transform s_prefabs;
     static Team s_monsters;
 
-    static Player start()
-    {
-        Boot.Gauntlet(out s_prefabs);
-        s_monsters = new GameObject("Monsters").AddComponent<Team>();
-        return Player.GetPlayer(Player.Index.One);
-    }
-
     static T prefab<T>(string name) where T : Component
     {
-        GameObject gameObject = new GameObject(name);
-        gameObject.transform.SetParent(s_prefabs, false);
-        return gameObject.AddComponent<T>();
+        return Boot.Prefab<T>(name, s_prefabs);
     }
 
     /// <summary>
@@ -28,25 +19,11 @@ public class MissileTests
     /// </summary>
     static T skill<T>(string name) where T : SkillPrototype
     {
-        T skill = prefab<T>(name);
+        T skill = Boot.Skill<T>(name, s_prefabs);
         if (skill is MissileSkillPrototype missiles)
             missiles.ScreenDecalPrefabs = new List<ScreenDecal>();
-        skill.Cost = new SkillCost();
         skill.ActionCompleteTrigger = SkillPrototype.ActionEndTrigger.Manual;
-        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
         return skill;
-    }
-
-    static MapCoord openAround(Actor actor, int skip = 0)
-    {
-        for (int dy = -1; dy <= 1; dy++)
-            for (int dx = -1; dx <= 1; dx++)
-            {
-                Cell cell = actor.Map.GetCell(actor.Coord.X + dx, actor.Coord.Y + dy);
-                if (cell != null && cell.IsOpen() && skip-- == 0)
-                    return cell.Coord;
-            }
-        return MapCoord.Invalid;
     }
 
     static Actor monster(Player player, SkillPrototype skill = null, Component extra = null)
@@ -62,7 +39,7 @@ public class MissileTests
         }
         ActorSpec spec = new ActorSpec(prefab);
         spec.Rank = 1;
-        Actor actor = player.Map.CreateActorAtCoord(spec, openAround(player));
+        Actor actor = player.Map.CreateActorAtCoord(spec, Boot.OpenAround(player));
         actor.Properties.SetFloat(Property.Health, 100f);
         return actor;
     }
@@ -86,7 +63,7 @@ public class MissileTests
     [Fact]
     public void AVolleyFliesToItsTargetOverFramesEachHitTakesItsShareAndTheLastCompletesTheAction()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor enemy = monster(player);
         MissileSkillPrototype volley = skill<MissileSkillPrototype>("Volley");
         volley.MissilePrefab = prefab<Missile>("Bolt");
@@ -122,7 +99,7 @@ public class MissileTests
     [Fact]
     public void AMonsterSwarmsThePlayerWhoseViewIsSpatteredForATurn()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         SwarmAttackSkillPrototype sting = skill<SwarmAttackSkillPrototype>("Sting");
         sting.MissilePrefab = prefab<Missile>("Wasp");
         // At rank 1 of 50 the swarm sends a fiftieth of the way from 2 to 62 wasps: 3.
@@ -172,7 +149,7 @@ public class MissileTests
     [Fact]
     public void AMonsterLeavesThroughAPortalAndThePlayerArrivesThroughOneToBeSeenAndTargetedAgain()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         PortalSkillPrototype leave = portalSkill(PortalSkillPrototype.Behavior.EnterPortal);
         leave.RequireTargetActor = true;
         Actor enemy = monster(player, leave);
@@ -200,7 +177,7 @@ public class MissileTests
     [Fact]
     public void WithNoPortalToArriveThroughThePlayerIsStillSeenAndTargetedWhenTheActionEnds()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         cast(player, portalSkill(PortalSkillPrototype.Behavior.ExitPortal, false), new CombatTarget(player.Map, player.Coord));
         Boot.Frames(5);
         Assert.False(emerging(player));
@@ -209,7 +186,7 @@ public class MissileTests
     [Fact]
     public void ASingularityPullsItsTargetsInHitsThemAndPushesTheSurvivorsOutOntoOpenCellsThenTheFloorIsRestored()
     {
-        Player player = start();
+        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
         Actor enemy = monster(player);
         MapCoord center = enemy.Coord;
         SingularitySkillPrototype gravity = skill<SingularitySkillPrototype>("Gravity");

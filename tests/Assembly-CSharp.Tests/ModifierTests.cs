@@ -20,8 +20,7 @@ public class ModifierTests
         Boot.Scene(() =>
         {
             s_list = new GameObject("TestPrefabList").AddComponent<TestPrefabList>();
-            s_prefabs = new GameObject("TestPrefabs").transform;
-            s_prefabs.gameObject.SetActive(false);
+            s_prefabs = Boot.NewPrefabs();
             Object.DontDestroyOnLoad(s_list);
             Object.DontDestroyOnLoad(s_prefabs);
             Team monsters = prefab<Team>("Monsters");
@@ -47,10 +46,7 @@ public class ModifierTests
         Agent agent = prefab<Agent>(name);
         agent.TeamPrefab = team;
         agent.ActorClassPrefab = Game.Instance.PlayerPrefab.ActorClassPrefab;
-        SkillPrototype bite = prefab<SkillPrototype>(name + "Bite");
-        bite.Cost = new SkillCost();
-        bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = CombatManager.Instance.AllDamageTypePrefabs[0] } };
-        agent.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
+        agent.gameObject.AddComponent<Combat>().SkillPrototypes.Add(Boot.Skill<SkillPrototype>(name + "Bite", s_prefabs, s_list));
         if (withAI)
             agent.gameObject.AddComponent<AI>();
         Transform wardrobe = new GameObject("Wardrobe", typeof(Wardrobe)).transform;
@@ -66,20 +62,11 @@ public class ModifierTests
 
     static Agent place(Player player, Agent prefab, int skip = 0)
     {
-        for (int dy = -1; dy <= 1; dy++)
-            for (int dx = -1; dx <= 1; dx++)
-            {
-                Cell cell = player.Map.GetCell(player.Coord.X + dx, player.Coord.Y + dy);
-                if (cell != null && cell.IsOpen() && skip-- == 0)
-                {
-                    ActorSpec spec = new ActorSpec(prefab);
-                    spec.Rank = 1;
-                    Agent agent = player.Map.CreateActorAtCoord<Agent>(spec, cell.Coord);
-                    agent.Properties.SetFloat(Property.Health, agent.Properties.GetFloat(Property.HealthMax));
-                    return agent;
-                }
-            }
-        return null;
+        ActorSpec spec = new ActorSpec(prefab);
+        spec.Rank = 1;
+        Agent agent = player.Map.CreateActorAtCoord<Agent>(spec, Boot.OpenAround(player, skip));
+        agent.Properties.SetFloat(Property.Health, agent.Properties.GetFloat(Property.HealthMax));
+        return agent;
     }
 
     static T modifier<T>(string name, params (Property, float)[] values) where T : ModifierPrototype

@@ -15,10 +15,9 @@ public class PanelTests
     /// </summary>
     static Player start(bool clearBackpack = true)
     {
-        Boot.Gauntlet(out s_prefabs);
+        Player player = Boot.Gauntlet(out s_prefabs);
         foreach (Tutorial.Id id in new[] { Tutorial.Id.Inventory, Tutorial.Id.InventoryShortcut, Tutorial.Id.SpellbookTab, Tutorial.Id.Spellbook, Tutorial.Id.Avatar, Tutorial.Id.AvatarStats, Tutorial.Id.Attributes })
             Tutorial.Instance.Complete(id, true);
-        Player player = Player.GetPlayer(Player.Index.One);
         if (clearBackpack)
             player.GetInventoryById(Inventory.Id.General1).DestroyContents();
         Boot.Frames(1);
@@ -27,8 +26,7 @@ public class PanelTests
 
     static T item<T>(string name, Inventory inventory, int slot, SpellFamily family = null) where T : Item
     {
-        T prefab = new GameObject(name).AddComponent<T>();
-        prefab.transform.SetParent(s_prefabs, false);
+        T prefab = Boot.Prefab<T>(name, s_prefabs);
         prefab.GoldValue = 10;
         if (family != null)
         {
@@ -47,10 +45,7 @@ public class PanelTests
 
     static void tap(Component component)
     {
-        Input.Press(screen(component));
-        Boot.Frames(1);
-        Input.Release(screen(component));
-        Boot.Frames(1);
+        Boot.Tap(screen(component));
     }
 
     static void drag(Component from, Component to)
@@ -61,12 +56,6 @@ public class PanelTests
         Boot.Frames(1);
         Input.Release(screen(to));
         Boot.Frames(1);
-    }
-
-    static void key(KeyCode key, int frames)
-    {
-        Input.PressKey(key);
-        Boot.Frames(frames);
     }
 
     static UIButtonEx button(Component window, string method)
@@ -89,7 +78,7 @@ public class PanelTests
         Item potion = item<Item>("Potion", general1, 2);
         item<Item>("Scroll", general2, 5);
 
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         BackpackUI backpack = BackpackUI.Instance;
         InventorySlot potionSlot = backpack.GridBackpack.GetInventorySlot(2);
         Assert.Same(general1, backpack.GridBackpack.BoundInventory);
@@ -114,7 +103,7 @@ public class PanelTests
         Assert.Null(potionSlot.GetBoundActor());
         Assert.Same(potion, backpack.GridTrash.GetInventorySlot(0).GetBoundActor());
 
-        key(KeyCode.Escape, 1);
+        Boot.Key(KeyCode.Escape, 1);
         Assert.False(backpack.gameObject.activeSelf);
         Assert.Null(trash.InventoryGrid);
     }
@@ -123,7 +112,7 @@ public class PanelTests
     public void TheStartingLootGoesOnFromTheBackpackAndThePotionTappedInTheShortcutBarHeals()
     {
         Player player = start(false);
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         InventoryGrid backpack = BackpackUI.Instance.GridBackpack;
         AvatarUI avatar = AvatarUI.Instance;
         List<Actor> loot = GauntletManager.Instance.StartingPlayerLoot.ItemPrefabs;
@@ -142,7 +131,7 @@ public class PanelTests
         Assert.Same(loot[0], shortcut.GetBoundActor().ParentPrefab);
         // Moves between the player's own inventories are no pickups.
         Assert.Equal(loot.Count, GameStats.Instance.ItemsPickedUp);
-        key(KeyCode.Escape, 1);
+        Boot.Key(KeyCode.Escape, 1);
 
         player.Properties.SetFloat(Property.Health, 10f);
         Assert.True(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.DungeonHeal));
@@ -159,7 +148,7 @@ public class PanelTests
     public void TheAttributesWindowRaisesAnAttributeForEachPointAndRefusesOnceNoneIsLeft()
     {
         Player player = start();
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         AttributeSummaryUI summary = AvatarUI.Instance.StatsUI.AttributeSummaryUI;
         tap(summary.ButtonAttributes);
         AttributesUI window = AttributesUI.Instance;
@@ -180,7 +169,7 @@ public class PanelTests
     public void TheSpellTreeLearnsASpellForAPointAndUpgradesAnOwnedOneUpToThePlayersRank()
     {
         Player player = start();
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         tap(AvatarUI.Instance.StatsUI.SpellPointsUI.ButtonSpellTree);
         SpellTreeUI tree = SpellTreeUI.Instance;
         Assert.False(DualWindowUI.Instance.gameObject.activeSelf);
@@ -211,7 +200,7 @@ public class PanelTests
     public void AStackDroppedOnAnEmptySlotSplitsAsChosenAndCancelMovesNothing()
     {
         Player player = start(false);
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         InventoryGrid backpack = BackpackUI.Instance.GridBackpack;
         Item rations = (Item)backpack.GetInventorySlot(3).GetBoundActor();
         StackSplitUI dialog = StackSplitUI.Instance;
@@ -239,7 +228,7 @@ public class PanelTests
         Weapon better = (Weapon)player.Map.CreateActor(spec);
         better.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.HandWeapon), 0));
         better.Equip(true, Equipment.EquipOption.None);
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         Vector3 sword = screen(BackpackUI.Instance.GridBackpack.GetInventorySlot(1));
 
         Input.Press(sword);
@@ -261,7 +250,7 @@ public class PanelTests
         Equipment armour = item<Equipment>("Armour", player.GetInventoryById(Inventory.Id.General1), 0);
         armour.Properties.SetFloat(Property.DefenseBonusOfRank, 0.5f);
 
-        key(KeyCode.I, 1);
+        Boot.Key(KeyCode.I, 1);
         AvatarUI avatar = AvatarUI.Instance;
         CombatStrip strip = avatar.StatsUI.CombatStrip;
         Assert.Same(player.GetInventoryById(Inventory.Id.Body), avatar.GridBody.BoundInventory);
@@ -288,7 +277,7 @@ public class PanelTests
         Spell spark = item<Spell>("Spark", general1, 2, combat.ElectricMagicFamilyPrefab);
         Spell ember = item<Spell>("Ember", shortcut, 0, combat.FireMagicFamilyPrefab);
 
-        key(KeyCode.B, 20);
+        Boot.Key(KeyCode.B, 20);
         SpellbookUI book = SpellbookUI.Instance;
         Assert.Equal(4, book.NumPages);
         Assert.Same(blaze, ((SpellbookPage)book.LeftPage).Spell);
@@ -299,7 +288,7 @@ public class PanelTests
         Assert.Equal(2, book.CurrentLeftPageIndex);
         Assert.Same(spark, ((SpellbookPage)book.LeftPage).Spell);
         Assert.Same(quake, ((SpellbookPage)book.RightPage).Spell);
-        key(KeyCode.Escape, 20);
+        Boot.Key(KeyCode.Escape, 20);
         Assert.False(book.gameObject.activeSelf);
 
         Spell frost = item<Spell>("Frost", general1, 3, combat.WaterMagicFamilyPrefab);

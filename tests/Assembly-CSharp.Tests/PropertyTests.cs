@@ -280,14 +280,13 @@ public class PropertyTests
     public void TheTesterChainComputesMaxHealthFromRankBase()
     {
         Boot.Scene();
-        StringWriter log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        new GameObject("Tester").AddComponent<PropertyCollectionTester>();
-        Boot.Frames(1);
-        Console.SetOut(stdout);
+        string log = Boot.LogOf(() =>
+        {
+            new GameObject("Tester").AddComponent<PropertyCollectionTester>();
+            Boot.Frames(1);
+        });
         // Rank 1 health plus 0.5 percent of it.
-        Assert.Contains("MaxHealth=" + (ProgressionManager.Instance.CalculateHealthByRank(1) * 1.005f), log.ToString());
+        Assert.Contains("MaxHealth=" + (ProgressionManager.Instance.CalculateHealthByRank(1) * 1.005f), log);
     }
 
     [Fact]

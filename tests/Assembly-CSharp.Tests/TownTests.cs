@@ -11,10 +11,7 @@ public class TownTests
     static Transform s_prefabs;
 
     /// <summary>
-    /// A new story game in the host's town, and a holder for the test's own prefabs.
-    /// </summary>
-    /// <summary>
-    /// A new story game, its town intro tapped through.
+    /// A new story game, its town intro tapped through, and a holder for the test's own prefabs.
     /// </summary>
     static Player story()
     {
@@ -22,16 +19,13 @@ public class TownTests
         Game.Instance.NewGame(GameSettings.Mode.Story);
         Boot.Frames(1);
         skipIntro();
-        s_prefabs = new GameObject("TestPrefabs").transform;
-        s_prefabs.gameObject.SetActive(false);
+        s_prefabs = Boot.NewPrefabs();
         return Player.GetPlayer(Player.Index.One);
     }
 
     static T prefab<T>(string name) where T : Component
     {
-        T component = new GameObject(name).AddComponent<T>();
-        component.transform.SetParent(s_prefabs, false);
-        return component;
+        return Boot.Prefab<T>(name, s_prefabs);
     }
 
     static Actor building(string name)
@@ -45,20 +39,12 @@ public class TownTests
         return new Vector2(centre.x, centre.y);
     }
 
-    static void tap(Vector2 at)
-    {
-        Input.Press(at);
-        Boot.Frames(1);
-        Input.Release(at);
-        Boot.Frames(1);
-    }
-
     static void skipIntro()
     {
         for (int i = 0; i < 20 && UnityEngine.Object.FindObjectOfType<Cinematic>() != null; i++)
         {
             Boot.Frames(100);
-            tap(new Vector2(10f, 10f));
+            Boot.Tap();
         }
         Boot.Frames(5);
     }
@@ -66,8 +52,7 @@ public class TownTests
     [Fact]
     public void AContinuedStoryKeepsTheStatesTipsAndDialogsItReachedAndDoesNotReplayThem()
     {
-        PlayerLoop.Reset();
-        System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        Boot.NewDataFolder();
         // Through the intro, then the inn's welcome is read.
         string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
         Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 30\n")));
@@ -134,17 +119,6 @@ public class TownTests
         return owner.GetInventoryByPrototype(prototype, true);
     }
 
-    class Listener : IInputListener
-    {
-        public int Seen;
-
-        public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
-        {
-            Seen++;
-            return InputEvent.EventResult.Consumed;
-        }
-    }
-
     class TestCinematic : ITownCinematic
     {
         public TownCinematic.State Answer = TownCinematic.State.Running;
@@ -207,7 +181,7 @@ public class TownTests
 
         Assert.Contains("Welcome to town, traveller.", Boot.LogOf(() =>
         {
-            tap(onScreen(inn));
+            Boot.Tap(onScreen(inn));
             Boot.Frames(40);
         }));
         Assert.True(inn.Buildable.IsCenteredOnScreen());
@@ -215,16 +189,16 @@ public class TownTests
         Assert.Equal(1f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
         Assert.Null(openMenu());
 
-        tap(new Vector2(100f, 100f));
-        tap(new Vector2(100f, 100f));
+        Boot.Tap(new Vector2(100f, 100f));
+        Boot.Tap(new Vector2(100f, 100f));
         Assert.Equal(0f, TownUI.Instance.DialogUI.NextIcon.FadableGetAlpha());
         Assert.False(TownUI.Instance.DialogUI.gameObject.activeSelf);
         Assert.False(inn.GetComponentInChildren<InteractIndicator>(true).gameObject.activeSelf);
         Assert.NotNull(openMenu());
 
-        tap(new Vector2(100f, 100f));
+        Boot.Tap(new Vector2(100f, 100f));
         Assert.Null(openMenu());
-        Assert.Contains("Opened menu ManageStructure(Clone) for Inn", Boot.LogOf(() => tap(onScreen(inn))));
+        Assert.Contains("Opened menu ManageStructure(Clone) for Inn", Boot.LogOf(() => Boot.Tap(onScreen(inn))));
         Assert.True(inn.Buildable.HasInteracted());
     }
 
@@ -268,7 +242,7 @@ public class TownTests
     {
         story();
         TownManager town = TownManager.Instance;
-        Listener listener = new Listener();
+        TestListener listener = new TestListener { Consume = true };
         InputManager.Instance.PushListener(listener);
         TestCinematic first = new TestCinematic();
         TestCinematic second = new TestCinematic();
@@ -285,16 +259,16 @@ public class TownTests
         Assert.Equal(new[] { 1, 0, 0 }, new[] { first.Begun, skipped.Begun, second.Begun });
         Assert.Contains("is already in queue", log);
         Assert.Contains("is not the head of queue", log);
-        tap(new Vector2(100f, 100f));
-        Assert.Equal(0, listener.Seen);
+        Boot.Tap(new Vector2(100f, 100f));
+        Assert.Empty(listener.Seen);
 
         town.CompleteTownCinematic(first, TownCinematic.Id.TownIntro);
         Assert.Equal(new[] { 1, 1, 1 }, new[] { first.Begun, skipped.Begun, second.Begun });
-        tap(new Vector2(100f, 100f));
-        Assert.Equal(0, listener.Seen);
+        Boot.Tap(new Vector2(100f, 100f));
+        Assert.Empty(listener.Seen);
         town.CompleteTownCinematic(second, TownCinematic.Id.TownIntro);
-        tap(new Vector2(100f, 100f));
-        Assert.Equal(2, listener.Seen);
+        Boot.Tap(new Vector2(100f, 100f));
+        Assert.Equal(2, listener.Seen.Count);
     }
 
     [Fact]
@@ -347,7 +321,7 @@ public class TownTests
         managePage(player, building("Inn"));
         Vector3 upgrade = CameraManager.Instance.UICamera.WorldToScreenPoint(TownUI.Instance.InnUI.UpgradeControl.transform.position);
 
-        tap(upgrade);
+        Boot.Tap(upgrade);
         Assert.Equal(2, building("Inn").GetRankBase());
         Assert.Equal(1, building("Enchantment Shrine").GetRankBase());
         Assert.Equal(50, player.Properties.GetInt(Property.Gold));
@@ -444,26 +418,25 @@ public class TownTests
     public void TheWorldMapShowsAMarkerPerDestinationAndItsTravelScrollsOkTravelsThere()
     {
         Player player = story();
-        Input.PressKey(KeyCode.M);
-        Boot.Frames(60);
+        Boot.Key(KeyCode.M, 60);
         WorldMap worldMap = WorldMap.Instance;
         Assert.True(worldMap.IsOpen);
         MapMarker[] markers = worldMap.MarkerParent.GetComponentsInChildren<MapMarker>();
         Assert.Equal(new[] { new Vector3(-2f, 0f, -0.1f), new Vector3(2f, 0f, -0.1f) }, markers.Select(marker => marker.transform.localPosition));
 
-        tap(new Vector2(496f, 360f));
+        Boot.Tap(new Vector2(496f, 360f));
         Boot.Frames(60);
         TravelUI travel = TravelUI.Instance;
         Assert.Equal("Crypt Depths", travel.TextDestination.Text);
         Assert.Equal("Travel to Crypt Depths", travel.QuestListingParent.GetComponentInChildren<QuestListing>().TextName.Text);
         // The travel scroll restricts the UI to itself: the feedback button beside it is dead.
-        tap(new Vector2(1180f, 677f));
+        Boot.Tap(new Vector2(1180f, 677f));
         Assert.False(BugUI.Instance.gameObject.activeSelf);
 
         Level destination = Game.Instance.GetLevelById(markers[0].GetDestination());
         string log = Boot.LogOf(() =>
         {
-            tap(new Vector2(532f, 230f));
+            Boot.Tap(new Vector2(532f, 230f));
             Boot.Frames(400);
         });
         Assert.Contains("Travelling to level: " + destination, log);
@@ -478,8 +451,7 @@ public class TownTests
         player.Quests.SendEvent(new Quest.Event(Quest.Event.Id.PlayerSkillCompleted, player));
         Assert.True(permit.IsComplete);
         // The dungeon takes input again: its Map key opens the full map.
-        Input.PressKey(KeyCode.M);
-        Boot.Frames(60);
+        Boot.Key(KeyCode.M, 60);
         Assert.True(DungeonUI.Instance.FullMap.IsOpen);
     }
 

@@ -9,17 +9,6 @@ public class WorldMapTests
     /// <summary>
     /// Counts what reaches it and passes everything on.
     /// </summary>
-    class Listener : IInputListener
-    {
-        public int Seen;
-
-        public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
-        {
-            Seen++;
-            return InputEvent.EventResult.Unused;
-        }
-    }
-
     class RecordingScroll : VerticalScroll
     {
         public List<string> Calls = new List<string>();
@@ -40,44 +29,30 @@ public class WorldMapTests
     /// <summary>
     /// The first level of a new gauntlet, with a listener under whatever the test opens.
     /// </summary>
-    static Listener start()
+    static TestListener start()
     {
         Boot.Scene();
         Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
-        Listener listener = new Listener();
+        TestListener listener = new TestListener();
         InputManager.Instance.PushListener(listener);
         return listener;
-    }
-
-    static void tap()
-    {
-        Input.Press(new Vector2(10, 10));
-        Boot.Frames(1);
-        Input.Release(new Vector2(10, 10));
-        Boot.Frames(1);
-    }
-
-    static void key(KeyCode keyCode, int frames)
-    {
-        Input.PressKey(keyCode);
-        Boot.Frames(frames);
     }
 
     [Fact]
     public void TheMapKeyUnrollsTheFullMapOverTheDungeonAndTakesEveryEventUntilItIsRolledUp()
     {
-        Listener below = start();
+        TestListener below = start();
         FullMap fullMap = DungeonUI.Instance.FullMap;
         Minimap minimap = DungeonUI.Instance.Minimap;
         Rect3D closedClip = fullMap.ContentClippingRectWorld;
 
-        key(KeyCode.M, 15);
+        Boot.Key(KeyCode.M, 15);
         Assert.True(fullMap.IsOpen);
         Assert.InRange(fullMap.CurrentAlpha, 0.01f, 0.99f);
         Assert.Equal(-1f, fullMap.ScrollLeft.Trans.position.x, 3);
-        int seen = below.Seen;
-        tap();
-        Assert.Equal(seen, below.Seen);
+        int seen = below.Seen.Count;
+        Boot.Tap();
+        Assert.Equal(seen, below.Seen.Count);
 
         Boot.Frames(30);
         Assert.Equal(1f, fullMap.CurrentAlpha);
@@ -89,21 +64,21 @@ public class WorldMapTests
         Assert.Equal(fullMap.ContentClippingRectWorld, fullMap.Background.ClippingRect);
         Assert.NotEqual(closedClip, fullMap.ContentClippingRectWorld);
         Assert.Equal(0f, minimap.FadableGetAlpha());
-        tap();
-        Assert.Equal(seen, below.Seen);
+        Boot.Tap();
+        Assert.Equal(seen, below.Seen.Count);
 
-        key(KeyCode.M, 100);
+        Boot.Key(KeyCode.M, 100);
         Assert.False(fullMap.IsOpen);
         Assert.False(fullMap.gameObject.activeSelf);
         Assert.Equal(1f, minimap.FadableGetAlpha());
-        tap();
-        Assert.Equal(seen + 2, below.Seen);
+        Boot.Tap();
+        Assert.Equal(seen + 2, below.Seen.Count);
     }
 
     [Fact]
     public void AScrollTurnedBackMidwayLeavesInputOnAndTheStackAsItWas()
     {
-        Listener below = start();
+        TestListener below = start();
         DungeonUI dungeonUI = DungeonUI.Instance;
 
         dungeonUI.FullMapToggle();
@@ -111,8 +86,8 @@ public class WorldMapTests
         dungeonUI.FullMapToggle();
         Boot.Frames(150);
         Assert.False(dungeonUI.FullMap.gameObject.activeSelf);
-        tap();
-        Assert.Equal(2, below.Seen);
+        Boot.Tap();
+        Assert.Equal(2, below.Seen.Count);
 
         dungeonUI.FullMapToggle();
         Boot.Frames(100);
@@ -121,10 +96,10 @@ public class WorldMapTests
         dungeonUI.FullMapToggle();
         Boot.Frames(100);
         Assert.True(dungeonUI.FullMap.IsOpen);
-        key(KeyCode.Escape, 150);
+        Boot.Key(KeyCode.Escape, 150);
         Assert.False(dungeonUI.FullMap.gameObject.activeSelf);
-        tap();
-        Assert.Equal(4, below.Seen);
+        Boot.Tap();
+        Assert.Equal(4, below.Seen.Count);
     }
 
     [Fact]
@@ -191,7 +166,7 @@ public class WorldMapTests
         text.transform.SetParent(prefab.Content, false);
         RecordingScroll scroll = PrefabSystem.InstanceSystem(prefab, new GameObject("UI"));
         text = scroll.GetComponentInChildren<SpriteTextEx>(true);
-        Listener below = new Listener();
+        TestListener below = new TestListener();
         InputManager.Instance.PushListener(below);
 
         Assert.True(scroll.Open(new Vector3(640f, 360f, 0f)));
@@ -202,15 +177,15 @@ public class WorldMapTests
         Boot.Frames(30);
         Assert.True(scroll.transform.position == new Vector3(2f, 1f, -5f));
         Assert.Equal(1f, text.FadableGetAlpha());
-        tap();
-        Assert.Equal(0, below.Seen);
+        Boot.Tap();
+        Assert.Empty(below.Seen);
 
-        key(KeyCode.Escape, 60);
+        Boot.Key(KeyCode.Escape, 60);
         Assert.Equal(new[] { "hidden", "closed" }, scroll.Calls);
         Assert.False(scroll.gameObject.activeSelf);
         Assert.Equal(0f, scroll.Background.Trans.localScale.y);
-        tap();
-        Assert.Equal(2, below.Seen);
+        Boot.Tap();
+        Assert.Equal(2, below.Seen.Count);
         Assert.True(scroll.Open(new Vector3(0f, 0f, 0f)));
     }
 
