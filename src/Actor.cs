@@ -1290,17 +1290,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     public bool IsHallucinating()
     {
-        if (m_modifiers != null)
-        {
-            foreach (Modifier modifier in m_modifiers.Modifiers)
-            {
-                if (modifier is HallucinateModifier)
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
+        return hasModifier<HallucinateModifier>();
     }
 
     /// <summary>
@@ -1308,17 +1298,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     public bool IsInvisible()
     {
-        if (m_modifiers != null)
-        {
-            foreach (Modifier modifier in m_modifiers.Modifiers)
-            {
-                if (modifier is InvisibleModifier)
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
+        return hasModifier<InvisibleModifier>();
     }
 
     /// <summary>
@@ -1326,11 +1306,19 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     /// </summary>
     public bool IsSilenced()
     {
+        return hasModifier<SilenceModifier>();
+    }
+
+    /// <summary>
+    /// One of the actor's modifiers is a T.
+    /// </summary>
+    private bool hasModifier<T>() where T : Modifier
+    {
         if (m_modifiers != null)
         {
             foreach (Modifier modifier in m_modifiers.Modifiers)
             {
-                if (modifier is SilenceModifier)
+                if (modifier is T)
                 {
                     return true;
                 }
