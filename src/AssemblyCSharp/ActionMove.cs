@@ -1,9 +1,10 @@
 namespace AssemblyCSharp
 {
 	/// <summary>
-	/// Steps the actor one cell in Direction. Whether the step can be made is asked again when the
-	/// action starts, since the actions before it may have moved others into the way; a step that
-	/// can't be made is cancelled. The player's steps are counted, and the world camera follows them.
+	/// Steps the actor one cell in Direction. Whether the step can be made is asked again just
+	/// before the action starts (CanStart), since the actions before it may have moved others into
+	/// the way; a step that can't be made is never started. The player's steps are counted, and the
+	/// world camera follows them.
 	/// </summary>
 	public class ActionMove : TurnAction
 	{
@@ -56,10 +57,6 @@ namespace AssemblyCSharp
 		public override Status Start(ActionManager actionManager)
 		{
 			base.Start(actionManager);
-			if (!CanMove(Actor, Direction))
-			{
-				return Status.Cancelled;
-			}
 			MapCoord coord = Actor.Coord + Map.DirectionToCoord(Direction);
 			Actor.OrientTo(coord);
 			Actor.ChangeLocation(coord, Actor.ChangeLocationFlag.None);
