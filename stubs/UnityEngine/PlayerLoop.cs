@@ -56,7 +56,7 @@ namespace UnityEngine
             return !behaviour.m_destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
         }
 
-        /// <summary>Destroys every live object at once, drops the pending destroys and resets Time and the instance ids.</summary>
+        /// <summary>Destroys every live object at once, drops the pending destroys and resets Time, the instance ids and the Random seed, as a new start of the player finds them.</summary>
         public static void Reset()
         {
             foreach (GameObject go in GameObject.s_live.ToArray())
@@ -69,6 +69,7 @@ namespace UnityEngine
             GameObject.s_live.Clear();
             Object.resetAll();
             Time.reset();
+            Random.reset();
             Input.Reset();
             SceneManagement.SceneManager.Reset();
         }

@@ -5,6 +5,8 @@ namespace UnityEngine
     {
         private static System.Random s_random = new System.Random(0);
 
+        internal static void reset() { s_random = new System.Random(0); }
+
         /// <summary>min inclusive, max exclusive (max itself when they are equal).</summary>
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
 
