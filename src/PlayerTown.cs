@@ -65,9 +65,9 @@ public partial class Player
     }
 
     /// <summary>
-    /// Makes the spell and puts it where the player's inventories take it. Unless the options say
-    /// otherwise, its rank must not be above the player's and a spell point is spent. Null, with
-    /// nothing spent, when it can't be had.
+    /// Makes the spell at rank 1 and puts it where the player's inventories take it. Unless the
+    /// options say otherwise, its rank must not be above the player's and a spell point is spent.
+    /// Null, with nothing spent, when it can't be had.
     /// </summary>
     public Spell AcquireSpell(Spell spellPrefab, AcquireSpellOption options)
     {
@@ -78,7 +78,9 @@ public partial class Player
             Debug.Log(TranslateDisplayName() + " has no spell point to learn " + spellPrefab.TranslateDisplayName());
             return null;
         }
-        Spell spell = Create(new ActorSpec(spellPrefab), null) as Spell;
+        ActorSpec spec = new ActorSpec(spellPrefab);
+        spec.Rank = 1;
+        Spell spell = Create(spec, null) as Spell;
         if (spell == null)
         {
             return null;

@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The spell tree, where spell points are spent. It keeps the dual window settings it was opened
 /// with and opens the dual window with them again when it closes. Each of its spells has a
-/// button: a spell player one doesn't have is learned for a point, an owned one opens the spell
-/// upgrade window.
+/// button: a spell player one doesn't have is learned for a point and shown in the spellbook as a
+/// new spell, in place of the tree until the book closes; an owned one opens the spell upgrade
+/// window.
 /// </summary>
 public class SpellTreeUI : MonoBehaviour
 {
@@ -101,9 +102,13 @@ public class SpellTreeUI : MonoBehaviour
         {
             SpellUpgradeUI.Instance.Open(spell);
         }
-        else if (player.AcquireSpell(SpellPrefabs[index], Actor.AcquireSpellOption.None) != null)
+        else
         {
-            Refresh();
+            spell = player.AcquireSpell(SpellPrefabs[index], Actor.AcquireSpellOption.None);
+            if (spell != null)
+            {
+                SpellbookUI.Instance.OpenSpellbook(player, new DualWindowUI.Settings(), spell, true);
+            }
         }
     }
 }

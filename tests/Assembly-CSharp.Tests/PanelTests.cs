@@ -166,7 +166,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void TheSpellTreeLearnsASpellForAPointAndUpgradesAnOwnedOneUpToThePlayersRank()
+    public void TheSpellTreeLearnsASpellAtRankOneForAPointOntoTheShortcutBarAndUpgradesAnOwnedOneUpToThePlayersRank()
     {
         Player player = start();
         Boot.Key(KeyCode.I, 1);
@@ -175,9 +175,13 @@ public class PanelTests
         Assert.False(DualWindowUI.Instance.gameObject.activeSelf);
 
         tap(tree.ButtonSpells[0]);
-        tap(tree.ButtonSpells[1]);
+        Boot.Frames(90);
         Spell spark = player.GetSpell(tree.SpellPrefabs[0]);
-        Assert.NotNull(spark);
+        Assert.Equal(1, spark.GetRank());
+        Assert.Same(spark, ShortcutUI.Instance.GridShortcut.GetInventorySlot(0).GetBoundActor());
+        Assert.True(spark.IsEquipped);
+        Boot.Key(KeyCode.Escape, 20);
+        tap(tree.ButtonSpells[1]);
         Assert.Null(player.GetSpell(tree.SpellPrefabs[1]));
         Assert.Equal(0, player.Properties.GetInt(Property.SpellPointsAvailable));
         Assert.Equal("Spark (rank 1)", tree.ButtonSpells[0].Text);
