@@ -79,8 +79,8 @@ public static class TownData
         TreeSpells = new List<Spell> { s_firstSpell, frost };
         s_firstSpell.DefenseMultiplier = 0f;
         frost.DefenseMultiplier = 0f;
-        s_firstSpell.ExecuteSkillPrototype = spellSkill("SparkSkill", game.CombatManagerPrefab.ElectricMagicFamilyPrefab);
-        frost.ExecuteSkillPrototype = spellSkill("FrostSkill", game.CombatManagerPrefab.WaterMagicFamilyPrefab);
+        s_firstSpell.ExecuteSkillPrototype = sparkSkill(game.CombatManagerPrefab);
+        frost.ExecuteSkillPrototype = frostSkill(game.CombatManagerPrefab);
         SceneManager.Register(kTownScene, buildTownScene);
     }
 
@@ -99,14 +99,47 @@ public static class TownData
     }
 
     /// <summary>
-    /// A spell's skill, of its magic family.
+    /// A spell's skill, of its magic family, cast with the attack animation and hitting with the
+    /// first damage type.
     /// </summary>
-    static SkillPrototype spellSkill(string name, SpellFamily family)
+    static T spellSkill<T>(string name, SpellFamily family, CombatManager combat) where T : SkillPrototype
     {
-        SkillPrototype skill = prefab<SkillPrototype>(name, s_prefabs);
+        T skill = prefab<T>(name, s_prefabs);
         skill.Cost = new SkillCost();
         skill.FamilyPrefab = family;
         skill.InteractPriority = Interact.Priority.Magic;
+        skill.AnimationExecute = Anim.Id.Attack_01;
+        skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = combat.AllDamageTypePrefabs[0] } };
+        return skill;
+    }
+
+    /// <summary>
+    /// Spark: a bolt flies to a foe up to five cells off and in sight, and hits it with twice the
+    /// damage of the spell's rank; its arrival ends the cast.
+    /// </summary>
+    static SkillPrototype sparkSkill(CombatManager combat)
+    {
+        MissileSkillPrototype skill = spellSkill<MissileSkillPrototype>("SparkSkill", combat.ElectricMagicFamilyPrefab, combat);
+        skill.MaxRangeInTiles = 5;
+        skill.PayloadPrefab[0].DamageScale = 2f;
+        skill.ActionCompleteTrigger = SkillPrototype.ActionEndTrigger.Manual;
+        skill.MissilePrefab = prefab<Missile>("SparkBolt", s_prefabs);
+        skill.ScreenDecalPrefabs = new List<ScreenDecal>();
+        return skill;
+    }
+
+    /// <summary>
+    /// Frost: a foe up to four cells off and in sight takes half the spell's rank damage and is
+    /// frozen for three turns, taking no step.
+    /// </summary>
+    static SkillPrototype frostSkill(CombatManager combat)
+    {
+        SkillPrototype skill = spellSkill<SkillPrototype>("FrostSkill", combat.WaterMagicFamilyPrefab, combat);
+        skill.MaxRangeInTiles = 4;
+        skill.PayloadPrefab[0].DamageScale = 0.5f;
+        FreezeModifierPrototype frozen = prefab<FreezeModifierPrototype>("Frozen", s_prefabs);
+        frozen.DurationInTurnsDefault = 3;
+        skill.OnHitModifiers = new List<ModifierPrototype> { frozen };
         return skill;
     }
 

@@ -78,8 +78,8 @@ public class Combat : MonoBehaviour
     }
 
     /// <summary>
-    /// The actor's own skills, then the skill of each weapon it holds equipped. The list is
-    /// refilled on each read.
+    /// The actor's own skills, then the skill of each weapon it holds equipped, then that of each
+    /// spell equipped in its shortcut bar. The list is refilled on each read.
     /// </summary>
     public List<Skill> EquippedSkills
     {
@@ -107,6 +107,18 @@ public class Combat : MonoBehaviour
                     }
                 }
             }
+            Inventory shortcuts = Actor.GetInventoryById(Inventory.Id.Shortcut);
+            if (shortcuts != null)
+            {
+                foreach (Actor actor in shortcuts.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
+                {
+                    Spell spell = actor as Spell;
+                    if (spell != null && spell.ExecuteSkill != null)
+                    {
+                        m_equippedSkills.Add(spell.ExecuteSkill);
+                    }
+                }
+            }
             return m_equippedSkills;
         }
     }
@@ -124,7 +136,7 @@ public class Combat : MonoBehaviour
     /// if the actor is immune, half if it resists, double if it is weak, and is cut by its
     /// defense unless the flags say not: damage d against defense f does d*d/(d+f); immunity or
     /// resistance shows in floating text over the actor. Health drops
-    /// by the sum, and at 0 the actor is killed.
+    /// by the sum, which is told, and at 0 the actor is killed.
     /// </summary>
     public Result DoCombat(Actor source, Actor instrument, DamagePayload payload, CombatFlag flags)
     {
@@ -197,6 +209,8 @@ public class Combat : MonoBehaviour
         {
             float health = Mathf.Max(target.Properties.GetFloat(Property.Health) - total, 0f);
             target.Properties.SetFloat(Property.Health, health);
+            Actor by = (instrument != null) ? instrument : source;
+            Debug.Log(target.TranslateDisplayName() + " took " + total.ToFloatDisplayString() + " damage" + ((by != null) ? " from " + by.TranslateDisplayName() : "") + ", health " + health.ToFloatDisplayString());
             if (health <= 0f)
             {
                 target.Kill(source, ChangeHealthFlags.None);

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
 /// The dungeon's input. A tap on the map gives player one its next command: on a hostile actor
 /// an attack with the first equipped skill that can target it, on something usable within reach
-/// its use, on another floor cell a step along the path to it. A drag pans the world camera
+/// its use, on another floor cell a step along the path to it; while a spell is selected in the
+/// shortcut bar, a cast of it at the hostile actor, else at the cell. A drag pans the world camera
 /// within the map.
 /// </summary>
 public class DungeonInputListener : GameModeInputListener
@@ -82,13 +84,16 @@ public class DungeonInputListener : GameModeInputListener
 	private TurnAction newCommand(Player player, Cell cell)
 	{
 		ActionManager actionManager = ActionManager.Instance;
+		Spell spell = ShortcutSlot.GetSelectedSpell(player);
 		bool usable = false;
 		foreach (Actor actor in cell.EnumerateActors())
 		{
 			if (actor.IsAlive() && player.IsHostileTo(actor, true))
-				return newAttack(player, actor);
+				return newAttack(player, new CombatTarget(actor), spell);
 			usable |= actor.Usable != null;
 		}
+		if (spell != null)
+			return newAttack(player, new CombatTarget(cell), spell);
 		if (usable && cell.TileDistanceTo(player.Coord) <= 1)
 			return actionManager.NewActionUse(player, cell.Coord, Interact.Method.Tap, TurnAction.Run.Blocking, TurnAction.ActionPointCost.One);
 
@@ -101,21 +106,26 @@ public class DungeonInputListener : GameModeInputListener
 	}
 
 	/// <summary>
-	/// A skill action with the first of the player's equipped skills that can target the actor.
+	/// A skill action at the target: with a spell selected that spell's, whose slot's using mark
+	/// clears as it executes, else the first of the player's equipped skills that can target it.
 	/// With none, the first skill's refusal is told (a cost not met, else no target over the
 	/// player) and null returned.
 	/// </summary>
-	private TurnAction newAttack(Player player, Actor target)
+	private TurnAction newAttack(Player player, CombatTarget combatTarget, Spell spell)
 	{
-		CombatTarget combatTarget = new CombatTarget(target);
 		Skill refusedSkill = null;
 		Skill.CanTargetResult refusal = new Skill.CanTargetResult();
-		foreach (Skill skill in player.Combat.EquippedSkills)
+		foreach (Skill skill in (spell != null) ? new List<Skill> { spell.ExecuteSkill } : player.Combat.EquippedSkills)
 		{
 			Skill.TargetQuery query = new Skill.TargetQuery(combatTarget);
 			query.Context = Interact.Method.Tap;
 			if (skill.CanTarget(ref query))
-				return ActionManager.Instance.NewActionSkill(player, skill, combatTarget, Interact.Method.Tap, ActionSkill.InitFlag.None);
+			{
+				ActionSkill action = ActionManager.Instance.NewActionSkill(player, skill, combatTarget, Interact.Method.Tap, ActionSkill.InitFlag.None) as ActionSkill;
+				if (action != null && spell != null)
+					action.ClearShortcutVisualOnExecute(spell.InventoryLocation);
+				return action;
+			}
 			if (refusedSkill == null)
 			{
 				refusedSkill = skill;
@@ -126,7 +136,7 @@ public class DungeonInputListener : GameModeInputListener
 			player.SkillCostNotMet(refusedSkill, refusedSkill.UserMeetsCostRequirements(player, SkillCost.RequirementOption.None));
 		else if (refusedSkill != null)
 		{
-			Debug.Log(player + " cannot use " + refusedSkill + " on " + target + ": " + refusal.Flags);
+			Debug.Log(player + " cannot use " + refusedSkill + " on " + combatTarget + ": " + refusal.Flags);
 			FloatyManager.Instance.NewText(player, FloatyManager.TextId.NoTargets);
 		}
 		return null;

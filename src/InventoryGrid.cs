@@ -103,6 +103,15 @@ public class InventoryGrid : MonoBehaviour
     }
 
     /// <summary>
+    /// The active slot of the kind of selection; -1 when there is none.
+    /// </summary>
+    public int GetActiveSlot(SelectionType type)
+    {
+        int slot;
+        return m_activeSlots.TryGetValue(type, out slot) ? slot : -1;
+    }
+
+    /// <summary>
     /// Makes the slot the active one of its kind of selection, in place of the one before; -1
     /// leaves none. With toggle, the slot that is already the active one is cleared instead.
     /// </summary>

@@ -27,6 +27,7 @@ namespace AssemblyCSharp
         {
             // Runs in both branches, so animations freeze and unfreeze with the modifier.
             Owner.FreezeAnimations(enable);
+            Debug.Log(Owner.TranslateDisplayName() + (enable ? " is frozen" : " thaws"));
 
 			if (enable)
             {

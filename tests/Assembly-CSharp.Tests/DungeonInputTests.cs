@@ -70,4 +70,40 @@ public class DungeonInputTests
         Assert.Equal(1, GameStats.Instance.StepsTaken);
         Assert.Equal(turn, ActionManager.Instance.CurrentTurn);
     }
+
+    [Fact]
+    public void ASpellSelectedInTheShortcutBarIsCastAtAMonsterOutOfReachAndItsSlotsMarkClearsAsItExecutes()
+    {
+        Player player = Boot.Gauntlet(out Transform prefabs, out Team monsters);
+        Spell spark = player.AcquireSpell(TownData.TreeSpells[0], Actor.AcquireSpellOption.None);
+        spark.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.Shortcut), 0));
+        spark.Equip(true, Equipment.EquipOption.None);
+        MapCoord offset = MapCoord.Invalid;
+        for (int dy = -3; dy <= 3 && offset == MapCoord.Invalid; dy++)
+            for (int dx = -3; dx <= 3; dx++)
+            {
+                MapCoord coord = player.Coord + new MapCoord(dx, dy);
+                Cell cell = player.Map.GetCell(coord);
+                if (new MapCoord(dx, dy).Length == 3 && cell != null && cell.IsOpen() && player.ClearLineOfSightTo(coord))
+                {
+                    offset = new MapCoord(dx, dy);
+                    break;
+                }
+            }
+        Actor prefab = Boot.Prefab<Actor>("Monster", prefabs);
+        prefab.ActorClassPrefab = player.ActorClassPrefab;
+        prefab.TeamPrefab = monsters;
+        prefab.gameObject.AddComponent<Combat>();
+        Actor monster = player.Map.CreateActorAtCoord(new ActorSpec(prefab), player.Coord + offset);
+        monster.Properties.SetFloat(Property.Health, 100f);
+        InventorySlot slot = ShortcutUI.Instance.GridShortcut.GetInventorySlot(0);
+
+        Boot.Tap(CameraManager.Instance.UICamera.WorldToScreenPoint(slot.transform.position));
+        Assert.True(slot.UsingImage.activeSelf);
+        Boot.Tap(new Vector2(640 + 72 * offset.X, 360 - 72 * offset.Y));
+        Boot.Frames(60);
+        Assert.True(monster.Properties.GetFloat(Property.Health) < 100f);
+        Assert.Equal(1, ActionManager.Instance.CurrentTurn);
+        Assert.False(slot.UsingImage.activeSelf);
+    }
 }
