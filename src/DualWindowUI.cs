@@ -6,9 +6,10 @@ using UnityEngine;
 /// <summary>
 /// The window of the player's panels. Its pages (backpack, character, buildables, ...) are docked
 /// at two places, the bag side and the scroll side, and one page shows at each; a tab turns its
-/// side to another page. While open it takes all input: the Close command closes it, and an actor
-/// dragged from a slot of a shown grid or of the shortcut bar to an empty slot of one moves there;
-/// a stack of more than one item dropped there first asks how many of it go.
+/// side to another page. While open it takes all input: the Close command cancels an open stack
+/// split, else closes the window, and an actor dragged from a slot of a shown grid or of the
+/// shortcut bar to an empty slot of one moves there; a stack of more than one item dropped there
+/// first asks how many of it go.
 /// </summary>
 public class DualWindowUI : MonoBehaviour, IInputListener
 {
@@ -229,7 +230,11 @@ public class DualWindowUI : MonoBehaviour, IInputListener
         switch (inputEvent.Action)
         {
             case InputEvent.EventAction.Command:
-                if (inputEvent.Data[0].CommandId == Command.Id.Close)
+                if (inputEvent.Data[0].CommandId == Command.Id.Close && StackSplitUI.Instance.gameObject.activeSelf)
+                {
+                    StackSplitUI.Instance.OnCancel();
+                }
+                else if (inputEvent.Data[0].CommandId == Command.Id.Close)
                 {
                     Close(CloseFlag.None);
                 }

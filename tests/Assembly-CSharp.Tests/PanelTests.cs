@@ -197,7 +197,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void AStackDroppedOnAnEmptySlotSplitsAsChosenAndCancelMovesNothing()
+    public void AStackDroppedOnAnEmptySlotSplitsAsChosenAndCancelOrEscapeMovesNothing()
     {
         Player player = start(false);
         Boot.Key(KeyCode.I, 1);
@@ -216,6 +216,12 @@ public class PanelTests
         drag(backpack.GetInventorySlot(3), backpack.GetInventorySlot(5));
         tap(dialog.ButtonCancel);
         Assert.Null(backpack.GetInventorySlot(5).GetBoundActor());
+        Assert.Equal(3, rations.Properties.GetInt(Property.Quantity));
+
+        drag(backpack.GetInventorySlot(3), backpack.GetInventorySlot(5));
+        Boot.Key(KeyCode.Escape, 1);
+        Assert.False(dialog.gameObject.activeSelf);
+        Assert.True(BackpackUI.Instance.IsShown());
         Assert.Equal(3, rations.Properties.GetInt(Property.Quantity));
     }
 
