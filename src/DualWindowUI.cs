@@ -201,6 +201,17 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     }
 
     /// <summary>
+    /// A window destroyed while open, as its map is left, leaves the input stack with it.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (m_settings.Pages != null)
+        {
+            InputManager.Instance.PopListener(this);
+        }
+    }
+
+    /// <summary>
     /// As though the page's tab was pressed: a tab with a callback runs it; otherwise the page
     /// shows on its side in place of the one there. A page the open window doesn't offer is an
     /// error.

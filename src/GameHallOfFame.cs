@@ -40,8 +40,9 @@ public partial class Game
 
     /// <summary>
     /// The dead player's game is over: it is saved as it ended (a perma-death game marked
-    /// perma-dead), leaves play and the game-over scene replaces the map's. The last eulogy is the
-    /// player's: for a game continued after the death, the one its hall of fame keeps, if any.
+    /// perma-dead), leaves play with its queued tips dropped, and the game-over scene replaces the
+    /// map's. The last eulogy is the player's: for a game continued after the death, the one its
+    /// hall of fame keeps, if any.
     /// </summary>
     public void GameOver(Player player)
     {
@@ -61,6 +62,10 @@ public partial class Game
         }
         Save();
         m_playing = false;
+        if (Tutorial != null)
+        {
+            Tutorial.ClearQueue();
+        }
         SceneManager.LoadScene(GameOverScene);
     }
 }

@@ -473,6 +473,15 @@ public class Parchment : MonoBehaviour, IInputController, IInputListener, IPrefa
 		gameObject.SetActive(false);
 	}
 
+	/// <summary>
+	/// A parchment destroyed while open, as its map is left, leaves the input stack with it.
+	/// </summary>
+	void OnDestroy()
+	{
+		if(gameObject.activeSelf)
+			InputManager.Instance.PopListenerController(this, this);
+	}
+
 	//CLOSING========================================
 	void startClose()
 	{

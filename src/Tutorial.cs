@@ -175,6 +175,16 @@ public class Tutorial : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Drops the queued tips, the one showing too, as play ends; none of them is done, so each
+    /// shows again when its panel next opens.
+    /// </summary>
+    public void ClearQueue()
+    {
+        m_tasks.Clear();
+        InputManager.Instance.WaitForAnyInputCancel(onDismissed);
+    }
+
     private void onDismissed(InputEvent inputEvent, object param)
     {
         Complete(((TutorialTask)param).Id, true);

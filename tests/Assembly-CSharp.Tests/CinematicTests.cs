@@ -178,6 +178,17 @@ public class CinematicTests
     }
 
     [Fact]
+    public void APanelOpenedAsTheDeathDialogWaitsLeavesWithTheMapAndItsTipsWithThePlay()
+    {
+        Player player = Boot.Gauntlet(out s_prefabs);
+        player.Kill(foe(player), Combat.ChangeHealthFlags.None);
+        Boot.Key(KeyCode.I, 1);
+        Boot.Tap();
+        Assert.False(Tutorial.Instance.IsTaskCurrentOrQueued(Tutorial.Id.AvatarStats));
+        Assert.DoesNotContain("Closed the dual window", Boot.LogOf(() => Boot.Key(KeyCode.Escape, 1)));
+    }
+
+    [Fact]
     public void AContinuedGameOfADeadPlayerShowsTheDeathDialogThenTheGameOverScreen()
     {
         Boot.NewDataFolder();
