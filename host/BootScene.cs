@@ -85,8 +85,9 @@ public static class BootScene
         director.MessageBoxPrefab = NewObject<MessageBox>("MessageBox", prefabs);
         director.MessageBoxPrefab.Text = NewObject<SpriteTextEx>("Text", director.MessageBoxPrefab.transform);
         director.MessageBoxPrefab.Text.maxWidth = 20f;
-        director.MessageBoxPrefab.ButtonYes = NewButton("ButtonYes", director.MessageBoxPrefab, "OnYes", "OK");
-        director.MessageBoxPrefab.ButtonNo = NewButton("ButtonNo", director.MessageBoxPrefab, "OnNo", "No");
+        director.MessageBoxPrefab.ButtonYes = NewButton("ButtonYes", director.MessageBoxPrefab, "OnYes", "OK", -1.25f, -1.5f);
+        director.MessageBoxPrefab.ButtonNo = NewButton("ButtonNo", director.MessageBoxPrefab, "OnNo", "No", 1.25f, -1.5f);
+        director.MessageBoxPrefab.gameObject.SwitchToLayer(Render.Layer.UI, true);
 
         Object.DontDestroyOnLoad(new GameObject("EZUIManager").AddComponent<EZUIManager>());
         director.CameraManager = new GameObject("Cameras").AddComponent<CameraManager>();
@@ -231,17 +232,29 @@ public static class BootScene
     {
         BugUI bugUI = NewObject<BugUI>("BugUI", prefabs);
         bugUI.gameObject.SetActive(false);
-        bugUI.EditDescription = NewObject<UITextFieldEx>("EditDescription", bugUI.transform);
-        bugUI.EditName = NewObject<UITextFieldEx>("EditName", bugUI.transform);
-        bugUI.EditEmail = NewObject<UITextFieldEx>("EditEmail", bugUI.transform);
-        bugUI.ButtonSubmit = NewButton("ButtonSubmit", bugUI, "OnSubmit", "Send");
+        bugUI.EditDescription = NewField("EditDescription", bugUI, 0f, 1.5f, 10f, 2f);
+        bugUI.EditName = NewField("EditName", bugUI, -2.5f, -1f, 4f, 1f);
+        bugUI.EditEmail = NewField("EditEmail", bugUI, 2.5f, -1f, 4f, 1f);
+        bugUI.ButtonSubmit = NewButton("ButtonSubmit", bugUI, "OnSubmit", "Send", 0f, -2.5f);
         bugUI.EnterText = NewText("EnterText", prefabs, "Describe what happened.");
         bugUI.ReportCreationOk = NewText("ReportCreationOk", prefabs, "Thank you, your report was filed.");
         bugUI.ReportCreationError = NewText("ReportCreationError", prefabs, "Your report could not be filed.");
         bugUI.ButtonTextSendFeedback = NewText("ButtonTextSendFeedback", prefabs, "Send feedback");
         bugUI.FeedbackReminders = NewObject<AutoLocalizedTextSet>("FeedbackReminders", prefabs);
         bugUI.FeedbackReminders.Set = new List<LocalizedText> { NewText("FeedbackReminder", prefabs, "Found a bug or have an idea? Tell us.") };
+        bugUI.gameObject.SwitchToLayer(Render.Layer.UI, true);
         return bugUI;
+    }
+
+    /// <summary>
+    /// A text field of the form, width by height at x, y in it.
+    /// </summary>
+    static UITextFieldEx NewField(string name, BugUI bugUI, float x, float y, float width, float height)
+    {
+        UITextFieldEx field = PanelData.part<UITextFieldEx>(name, bugUI.transform, x, y);
+        field.width = width;
+        field.height = height;
+        return field;
     }
 
     /// <summary>
@@ -271,13 +284,12 @@ public static class BootScene
     }
 
     /// <summary>
-    /// A button under the script's object that calls the script's method by name when clicked.
+    /// A button two by one at x, y under the script's object that calls the script's method by name
+    /// when clicked.
     /// </summary>
-    static UIButtonEx NewButton(string name, MonoBehaviour script, string method, string text)
+    static UIButtonEx NewButton(string name, MonoBehaviour script, string method, string text, float x, float y)
     {
-        UIButtonEx button = NewObject<UIButtonEx>(name, script.transform);
-        button.scriptWithMethodToInvoke = script;
-        button.methodToInvoke = method;
+        UIButtonEx button = PanelData.button(name, script.transform, x, y, script, method, 2f, 1f);
         button.Text = text;
         return button;
     }
