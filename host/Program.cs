@@ -54,7 +54,7 @@ public static class Program
         string line;
         while ((line = input.ReadLine()) != null)
         {
-            if (!play(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
+            if (!(line.StartsWith("type ") ? type(line.Substring(5)) : play(line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))))
             {
                 Console.Error.WriteLine("Unknown input line: " + line);
             }
@@ -78,6 +78,16 @@ public static class Program
     static float number(string text)
     {
         return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// Types the text, as it stands after `type `, in a frame; `\b` is a backspace.
+    /// </summary>
+    static bool type(string text)
+    {
+        Input.Type(text.Replace("\\b", "\b"));
+        frames(1);
+        return true;
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input: the input device. The host feeds it (Press, Release, Scroll, PressKey, SetTouches); each frame the game reads it through the engine's calls.
+// Stand-in for the engine's Input: the input device. The host feeds it (Press, Release, Scroll, PressKey, Type, SetTouches); each frame the game reads it through the engine's calls.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +12,8 @@ namespace UnityEngine
         private static float s_scrollThisFrame;
         private static HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> s_keysThisFrame = new HashSet<KeyCode>();
+        private static string s_typed = string.Empty;
+        private static string s_typedThisFrame = string.Empty;
         private static List<Vector2> s_touchPositions = new List<Vector2>();
         private static Touch[] s_touches = new Touch[0];
 
@@ -39,6 +41,9 @@ namespace UnityEngine
         {
             return s_keysThisFrame.Contains(key);
         }
+
+        /// <summary>The characters typed this frame; '\b' is a backspace.</summary>
+        public static string inputString { get { return s_typedThisFrame; } }
 
         public static int touchCount { get { return s_touches.Length; } }
 
@@ -73,6 +78,12 @@ namespace UnityEngine
             s_keys.Add(key);
         }
 
+        /// <summary>Host: the text is typed in the next frame.</summary>
+        public static void Type(string text)
+        {
+            s_typed += text;
+        }
+
         /// <summary>Host: the fingers on the screen from the next frame on; none to lift them all.</summary>
         public static void SetTouches(params Vector2[] positions)
         {
@@ -86,6 +97,8 @@ namespace UnityEngine
             s_scroll = 0f;
             s_keysThisFrame = s_keys;
             s_keys = new HashSet<KeyCode>();
+            s_typedThisFrame = s_typed;
+            s_typed = string.Empty;
 
             Touch[] touches = new Touch[s_touchPositions.Count];
             for (int i = 0; i < touches.Length; i++)
@@ -110,6 +123,8 @@ namespace UnityEngine
             s_scrollThisFrame = 0f;
             s_keys.Clear();
             s_keysThisFrame.Clear();
+            s_typed = string.Empty;
+            s_typedThisFrame = string.Empty;
             s_touchPositions.Clear();
             s_touches = new Touch[0];
         }

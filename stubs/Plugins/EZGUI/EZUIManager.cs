@@ -1,4 +1,4 @@
-// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings and its pointer input path, which hands the pointer to the control under it, or only to a restricting control and those in front of it; nothing is drawn.
+// Stand-in for the sprite-UI kit's EZUIManager: the kit's scene-wide input settings and its pointer input path, which hands the pointer to the control under it, or only to a restricting control and those in front of it, and gives the focus for typing to the text field the pointer goes down on; nothing is drawn.
 using UnityEngine;
 
 public class EZUIManager : MonoBehaviour
@@ -14,6 +14,9 @@ public class EZUIManager : MonoBehaviour
     /// covers the screen; null: to any control.
     /// </summary>
     public IUIObject InputRestrictedTo { get; set; }
+
+    /// <summary>The text field that typed text goes to: the one the pointer last went down on; null for none.</summary>
+    public UITextField FocusObject { get; set; }
 
     private UIButton m_pressed;
 
@@ -33,6 +36,7 @@ public class EZUIManager : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             m_pressed = FindControl(Input.mousePosition);
+            FocusObject = findField(Input.mousePosition);
             ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
         }
         else if (Input.GetMouseButton(0))
@@ -57,6 +61,31 @@ public class EZUIManager : MonoBehaviour
         {
             target.OnInput(ref ptr);
         }
+    }
+
+    /// <summary>
+    /// The active text field under the screen point that is nearest its camera, as seen by the
+    /// enabled cameras that draw the field's layer; null when there is none.
+    /// </summary>
+    private UITextField findField(Vector3 screenPoint)
+    {
+        UITextField nearest = null;
+        float nearestDepth = float.MaxValue;
+        Object[] cameras = FindObjectsOfType(typeof(Camera));
+        foreach (UITextField field in FindObjectsOfType(typeof(UITextField)))
+        {
+            foreach (Camera camera in cameras)
+            {
+                float depth;
+                if (camera.enabled && (camera.cullingMask & (1 << field.gameObject.layer)) != 0 &&
+                    field.HitScreenPoint(camera, screenPoint, out depth) && depth < nearestDepth)
+                {
+                    nearest = field;
+                    nearestDepth = depth;
+                }
+            }
+        }
+        return nearest;
     }
 
     /// <summary>
