@@ -32,6 +32,34 @@ public static class PanelData
             prototype.OnPerson = prototype.IsEquipment || id == Inventory.Id.General2;
             game.PlayerPrefab.InventoryPrototypes.Add(prototype);
         }
+        kinds(game, prefabs);
+    }
+
+    /// <summary>
+    /// The kinds of the equipment: the starting loot's weapon and armour are of the actor manager's
+    /// weapon and armour classes, the hand for the weapon takes only a weapon, and the other
+    /// equipment slots but the shortcut bar only armour.
+    /// </summary>
+    static void kinds(Game game, Transform prefabs)
+    {
+        ActorClass weapon = GauntletData.NewPrefab<ActorClass>("Weapon", prefabs);
+        ActorClass armour = GauntletData.NewPrefab<ActorClass>("Armour", prefabs);
+        game.ActorManagerPrefab.WeaponActorClassPrefab = weapon;
+        game.ActorManagerPrefab.ArmorActorClassPrefab = armour;
+        foreach (Actor item in game.GauntletManagerPrefab.StartingPlayerLoot.ItemPrefabs)
+        {
+            if (item is Equipment)
+            {
+                item.ActorClassPrefab = (item is Weapon) ? weapon : armour;
+            }
+        }
+        foreach (InventoryPrototype prototype in game.PlayerPrefab.InventoryPrototypes)
+        {
+            if (prototype.IsEquipment && prototype.Id != Inventory.Id.Shortcut)
+            {
+                prototype.ActorClassPrefab = (prototype.Id == Inventory.Id.HandWeapon) ? weapon : armour;
+            }
+        }
     }
 
     /// <summary>

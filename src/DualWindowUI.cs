@@ -8,8 +8,8 @@ using UnityEngine;
 /// at two places, the bag side and the scroll side, and one page shows at each; a tab turns its
 /// side to another page. While open it takes all input: the Close command cancels an open stack
 /// split, else closes the window, and an actor dragged from a slot of a shown grid or of the
-/// shortcut bar to an empty slot of one moves there; a stack of more than one item dropped there
-/// first asks how many of it go.
+/// shortcut bar to an empty slot of one that takes its kind moves there; a stack of more than one
+/// item dropped there first asks how many of it go.
 /// </summary>
 public class DualWindowUI : MonoBehaviour, IInputListener
 {
@@ -257,7 +257,7 @@ public class DualWindowUI : MonoBehaviour, IInputListener
                 InventoryGrid grid;
                 InventorySlot slot = findSlot(inputEvent.ScreenPosition, out grid);
                 Actor dragged = (m_dragSlot != null && slot != null) ? m_dragSlot.GetBoundActor() : null;
-                if (dragged is Item && slot != m_dragSlot && slot.GetBoundActor() == null && dragged.Properties.GetInt(Property.Quantity) > 1)
+                if (dragged is Item && slot != m_dragSlot && slot.GetBoundActor() == null && grid.BoundInventory.Takes(dragged) && dragged.Properties.GetInt(Property.Quantity) > 1)
                 {
                     showStackSplit((Item)dragged, grid, slot, inputEvent.ScreenPosition);
                 }

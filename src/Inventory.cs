@@ -118,6 +118,14 @@ public class Inventory
     }
 
     /// <summary>
+    /// True when the actor is of the kind the prototype names, or the prototype names none.
+    /// </summary>
+    public bool Takes(Actor actor)
+    {
+        return Prototype.ActorClassPrefab == null || actor.IsA(Prototype.ActorClassPrefab);
+    }
+
+    /// <summary>
     /// The actor in the slot, or null.
     /// </summary>
     public Actor GetActor(int slot)
@@ -146,8 +154,8 @@ public class Inventory
     /// inventory it was in; a move between slots of this inventory keeps it equipped. With
     /// allowStacking an item joins a stack of items from the same prefab (in that slot, or with -1
     /// in any) when the whole quantity fits under its InventoryLimit, and is destroyed. Returns
-    /// the actor that now holds it: itself or the stack; null, with an error, when the slot is
-    /// taken or the inventory is full.
+    /// the actor that now holds it: itself or the stack; null, with an error, when the inventory
+    /// doesn't take its kind, the slot is taken or the inventory is full.
     /// </summary>
     public Actor Add(Actor actor, int slot, bool allowStacking)
     {
@@ -163,6 +171,11 @@ public class Inventory
                 Debug.LogError("Actor " + actor + " cannot go into its own " + this);
                 return null;
             }
+        }
+        if (!Takes(actor))
+        {
+            Debug.LogError(this + " doesn't take " + actor);
+            return null;
         }
 
         if (allowStacking)

@@ -158,12 +158,12 @@ public class InventoryGrid : MonoBehaviour
     /// <summary>
     /// Moves the actor to the slot's place in the bound inventory; equipment put into an
     /// equipment inventory is equipped there, and says so over its wearer. False when the slot is
-    /// not empty or the move fails.
+    /// not empty, the inventory doesn't take the actor's kind or the move fails.
     /// </summary>
     public bool MoveActorToSlot(Actor actor, InventorySlot slot)
     {
         int index = IndexOf(slot);
-        if (BoundInventory == null || index < 0 || slot.GetBoundActor() != null)
+        if (BoundInventory == null || index < 0 || slot.GetBoundActor() != null || !BoundInventory.Takes(actor))
         {
             return false;
         }

@@ -18,6 +18,11 @@ public class InventoryPrototype : PropertyKeyComponent
     public bool IsEquipment;
 
     /// <summary>
+    /// The kind of actor it takes; null for any.
+    /// </summary>
+    public ActorClass ActorClassPrefab;
+
+    /// <summary>
     /// At most one of its actors is equipped at a time; equipping one unequips the other.
     /// </summary>
     public bool SingleEquipped;

@@ -80,6 +80,7 @@ public class ActorTests
         });
         made.Player.InitialProperties = initial(made.Player.gameObject, (Property.RankBase, 3), (Property.Gold, 50));
         made.Armor.InitialProperties = initial(made.Armor.gameObject, (Property.AttributeStaminaBonus, 4));
+        made.Armor.ActorClassPrefab = ActorManager.Instance.ArmorActorClassPrefab;
         prefabs = made;
 
         LevelPrototype prototype = prefab<LevelPrototype>("Prototype");

@@ -109,7 +109,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void TheStartingLootGoesOnFromTheBackpackAndThePotionTappedInTheShortcutBarHeals()
+    public void TheStartingLootGoesOnFromTheBackpackEachPieceOnlyIntoItsKindsSlotAndThePotionTappedInTheShortcutBarHeals()
     {
         Player player = start(false);
         Boot.Key(KeyCode.I, 1);
@@ -121,6 +121,13 @@ public class PanelTests
         Assert.Same(LootManager.Instance.HealingItemPrefab, loot[0]);
         Assert.Equal(loot.Count, GameStats.Instance.ItemsPickedUp);
 
+        // Each equipment slot takes only its kind: armour is no weapon, a potion or rations no armour.
+        drag(backpack.GetInventorySlot(2), avatar.GridHandWeapon.GetInventorySlot(0));
+        drag(backpack.GetInventorySlot(0), avatar.GridHead.GetInventorySlot(0));
+        drag(backpack.GetInventorySlot(3), avatar.GridBody.GetInventorySlot(0));
+        Assert.False(StackSplitUI.Instance.gameObject.activeSelf);
+        for (int i = 0; i < loot.Count; i++)
+            Assert.Same(loot[i], backpack.GetInventorySlot(i).GetBoundActor().ParentPrefab);
         drag(backpack.GetInventorySlot(1), avatar.GridHandWeapon.GetInventorySlot(0));
         Assert.Equal(new[] { "Equipped" }, floaties());
         drag(backpack.GetInventorySlot(2), avatar.GridBody.GetInventorySlot(0));
@@ -255,6 +262,7 @@ public class PanelTests
         Player player = start();
         Equipment armour = item<Equipment>("Armour", player.GetInventoryById(Inventory.Id.General1), 0);
         armour.Properties.SetFloat(Property.DefenseBonusOfRank, 0.5f);
+        armour.ActorClassPrefab = ActorManager.Instance.ArmorActorClassPrefab;
 
         Boot.Key(KeyCode.I, 1);
         AvatarUI avatar = AvatarUI.Instance;
