@@ -77,7 +77,11 @@ public static class PanelData
         ui.ShortcutUIPrefab.GridShortcut = grid<ShortcutGrid, ShortcutSlot>("GridShortcut", ui.ShortcutUIPrefab.transform, 0f, -4.3f, 4, 4);
         foreach (ShortcutSlot slot in ui.ShortcutUIPrefab.GridShortcut.GetComponentsInChildren<ShortcutSlot>(true))
         {
-            button("Button", slot.transform, 0f, 0f, slot, "OnTap");
+            UIButtonEx tap = slot.gameObject.AddComponent<UIButtonEx>();
+            tap.width = 1f;
+            tap.height = 1f;
+            tap.scriptWithMethodToInvoke = slot;
+            tap.methodToInvoke = "OnTap";
         }
         ui.DualWindowUIPrefab = dualWindow(prototypes);
         ui.BackpackUIPrefab = backpack(prototypes);
