@@ -263,7 +263,8 @@ public partial class Game : MonoBehaviour
         {
             player.ChangeMap(map, arriveAt);
         }
-        Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt);
+        Debug.Log(level.IsTown ? "Entered " + level.GetDisplayName() : string.Format("Entered {0}, {1}: {2}x{3} map, player at {4}",
+            level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt));
         InputManager.Instance.EnableAll();
         AudioClip music = level.MusicPrefab;
         if (music != null && AudioManager.Instance != null)

@@ -46,7 +46,8 @@ public class TooltipHandler : MonoBehaviour
 
     /// <summary>
     /// Does nothing while a tooltip is on show. A tooltip that loadTooltip leaves empty is
-    /// destroyed, not shown; a shown one is logged line by line, each after its comparison icon.
+    /// destroyed, not shown; a shown one is logged line by line, each after its comparison icon's
+    /// name (its prefab's, without the clone's mark).
     /// </summary>
     public void ShowTooltip()
     {
@@ -76,7 +77,7 @@ public class TooltipHandler : MonoBehaviour
         for (int i = 0; i < tooltip.NumLines; i++)
         {
             TooltipLine line = tooltip.GetLine(i);
-            lines.Add((line.ComparisonIcon != null) ? line.ComparisonIcon.name + " " + line.Text.PlainText : line.Text.PlainText);
+            lines.Add((line.ComparisonIcon != null) ? line.ComparisonIcon.name.Replace("(Clone)", "") + " " + line.Text.PlainText : line.Text.PlainText);
         }
         Debug.Log("Tooltip: " + string.Join(" | ", lines));
     }
