@@ -6,9 +6,10 @@ using UnityEngine;
 /// <summary>
 /// The window of the player's panels. Its pages (backpack, character, buildables, ...) are docked
 /// at two places, the bag side and the scroll side, and one page shows at each; a tab turns its
-/// side to another page. While open it takes all input: the Close command closes it, and an actor
-/// dragged from a slot of a shown grid or of the shortcut bar to an empty slot of one moves there;
-/// a stack of more than one item dropped there first asks how many of it go.
+/// side to another page. While open it takes all input: the Close command cancels an open stack
+/// split, else closes the window, and an actor dragged from a slot of a shown grid or of the
+/// shortcut bar to an empty slot of one that takes its kind moves there; a stack of more than one
+/// item dropped there first asks how many of it go.
 /// </summary>
 public class DualWindowUI : MonoBehaviour, IInputListener
 {
@@ -200,6 +201,17 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     }
 
     /// <summary>
+    /// A window destroyed while open, as its map is left, leaves the input stack with it.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (m_settings.Pages != null)
+        {
+            InputManager.Instance.PopListener(this);
+        }
+    }
+
+    /// <summary>
     /// As though the page's tab was pressed: a tab with a callback runs it; otherwise the page
     /// shows on its side in place of the one there. A page the open window doesn't offer is an
     /// error.
@@ -229,7 +241,11 @@ public class DualWindowUI : MonoBehaviour, IInputListener
         switch (inputEvent.Action)
         {
             case InputEvent.EventAction.Command:
-                if (inputEvent.Data[0].CommandId == Command.Id.Close)
+                if (inputEvent.Data[0].CommandId == Command.Id.Close && StackSplitUI.Instance.gameObject.activeSelf)
+                {
+                    StackSplitUI.Instance.OnCancel();
+                }
+                else if (inputEvent.Data[0].CommandId == Command.Id.Close)
                 {
                     Close(CloseFlag.None);
                 }
@@ -241,7 +257,7 @@ public class DualWindowUI : MonoBehaviour, IInputListener
                 InventoryGrid grid;
                 InventorySlot slot = findSlot(inputEvent.ScreenPosition, out grid);
                 Actor dragged = (m_dragSlot != null && slot != null) ? m_dragSlot.GetBoundActor() : null;
-                if (dragged is Item && slot != m_dragSlot && slot.GetBoundActor() == null && dragged.Properties.GetInt(Property.Quantity) > 1)
+                if (dragged is Item && slot != m_dragSlot && slot.GetBoundActor() == null && grid.BoundInventory.Takes(dragged) && dragged.Properties.GetInt(Property.Quantity) > 1)
                 {
                     showStackSplit((Item)dragged, grid, slot, inputEvent.ScreenPosition);
                 }
