@@ -3,11 +3,17 @@ using AssemblyCSharp;
 public partial class Player
 {
     /// <summary>
-    /// The party's experience is kept on the player.
+    /// The party's experience is kept on the player, who levels up for each rank whose experience
+    /// it reaches.
     /// </summary>
     public void GivePartyExperience(int experience)
     {
-        Properties.SetInt(Property.Experience, Properties.GetInt(Property.Experience) + experience);
+        int total = Properties.GetInt(Property.Experience) + experience;
+        Properties.SetInt(Property.Experience, total);
+        while (total >= ProgressionManager.Instance.CalculateExperienceForRank(GetRankBase() + 1))
+        {
+            LevelUp();
+        }
     }
 
     /// <summary>

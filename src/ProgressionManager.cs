@@ -20,6 +20,12 @@ public class ProgressionManager : MonoBehaviour
     public int KillExperienceAtRank1 = 10;
     public int KillExperiencePerRank = 5;
     /// <summary>
+    /// The experience that takes a player from rank 1 to 2; each rank after needs
+    /// ExperiencePerRank more than the one before it.
+    /// </summary>
+    public int ExperienceToRank2 = 100;
+    public int ExperiencePerRank = 200;
+    /// <summary>
     /// Percent added per point of stamina to max health, and per point of power to damage.
     /// </summary>
     public float HealthPercentPerStamina = 2f;
@@ -54,6 +60,14 @@ public class ProgressionManager : MonoBehaviour
     public int CalculateKillExperience(int rank)
     {
         return KillExperienceAtRank1 + KillExperiencePerRank * (rank - 1);
+    }
+
+    /// <summary>
+    /// The experience in all that a player has on reaching the rank.
+    /// </summary>
+    public int CalculateExperienceForRank(int rank)
+    {
+        return ExperienceToRank2 * (rank - 1) + ExperiencePerRank * (rank - 1) * (rank - 2) / 2;
     }
 
     public float GetAttribMaxHealthMultiplier(IPropertyOwner owner)

@@ -81,7 +81,7 @@ public class AchievementTests
     }
 
     [Fact]
-    public void KillingEveryFoeOfAMapGivesItsAwardOnceUnlessTheLevelKindSwitchesItOff()
+    public void KillingEveryFoeOfAMapGivesItsAwardOnceUnlessTheLevelKindSwitchesItOffAndItsExperienceRaisesTheRank()
     {
         Player player = newGame();
         ProgressionManager.Instance.KillExperienceAtRank1 = 50;
@@ -100,6 +100,8 @@ public class AchievementTests
             foe.Kill(player, Combat.ChangeHealthFlags.None);
         // 50 kill experience times 10, times the 3 levels of the chain so far.
         Assert.Equal(1500, player.Properties.GetInt(Property.Experience));
+        // Ranks 2, 3 and 4 need 100, 400 and 900 experience, rank 5 1600.
+        Assert.Equal(4, player.GetRankBase());
         AwardManager.Instance.GiveAward(AwardManager.AwardId.EnemiesKilled);
         Assert.Equal(1500, player.Properties.GetInt(Property.Experience));
     }
