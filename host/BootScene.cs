@@ -128,6 +128,7 @@ public static class BootScene
         game.InventoryManagerPrefab.EffectnventoryPrototype.PrefabId = "inventory-effect";
         game.PropertyDefinitionManagerPrefab = NewObject<PropertyDefinitionManager>("PropertyDefinitionManager", prefabs);
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
+        melee.AttributePropertyDef = PropertyData.find(game.PropertyDefinitionManagerPrefab.PropertyDefinitions, Property.AttributePower);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
         TownData.Build(game, prefabs);
         foreach (AssemblyCSharp.GameSettings.Difficulty difficulty in new[] { AssemblyCSharp.GameSettings.Difficulty.Normal, AssemblyCSharp.GameSettings.Difficulty.Hard })

@@ -214,7 +214,7 @@ public static class PropertyData
         return definition;
     }
 
-    static PropertyDefinition find(AutoPropertySet set, Property property)
+    internal static PropertyDefinition find(AutoPropertySet set, Property property)
     {
         foreach (PropertyDefinition definition in set.Set)
         {
