@@ -311,6 +311,7 @@ public static class GauntletData
         enemiesKilled.AwardId = AwardManager.AwardId.EnemiesKilled;
         enemiesKilled.MapFlagPropertyDef = PropertyDefinitionManager.Instance.GetDefinition(Property.AwardEnemiesKilled);
         enemiesKilled.NoticeText = BootScene.NewText("EnemiesKilledNotice", prototypes.transform, "Every foe on this floor has fallen: {Experience} experience");
+        enemiesKilled.LootTablePrefab = LootData.FloorAwardLoot;
         gameLogic.AwardManagerPrefab.Awards = new List<AwardSettings> { enemiesKilled };
         logic.SetActive(true);
 

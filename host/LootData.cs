@@ -6,6 +6,11 @@ using UnityEngine;
 public static class LootData
 {
     /// <summary>
+    /// The loot of a dungeon floor's enemies-killed award.
+    /// </summary>
+    public static LootTable FloorAwardLoot { get; private set; }
+
+    /// <summary>
     /// The starting loot on the gauntlet manager: a healing potion, which is the loot manager's
     /// healing item, a sword, which strikes as the hero does, a leather armour and a stack of five
     /// rations. On the combat manager, the qualities a monster is given one of, plain three times
@@ -44,6 +49,7 @@ public static class LootData
             item.DefenseMultiplier = 0f;
         }
         game.GauntletManagerPrefab.StartingPlayerLoot = loot;
+        FloorAwardLoot = floorAwardLoot(potion, sword, prefabs);
 
         CombatManager combat = game.CombatManagerPrefab;
         CombatQuality plain = GauntletData.NewPrefab<CombatQuality>("Plain", prefabs);
@@ -62,6 +68,17 @@ public static class LootData
         toughness.Affixes.Add(stout);
         combat.AllCombatAffixGroups = GauntletData.NewPrefab<AutoAffixGroupSet>("AffixGroups", prefabs);
         combat.AllCombatAffixGroups.Set = new List<AffixGroup> { toughness };
+    }
+
+    /// <summary>
+    /// The floor award's loot: a healing potion and a sword, made at the rank of the player it is
+    /// given to.
+    /// </summary>
+    static LootTable floorAwardLoot(Item potion, Weapon sword, Transform prefabs)
+    {
+        LootTable loot = GauntletData.NewPrefab<LootTable>("FloorAwardLoot", prefabs);
+        loot.ItemPrefabs = new List<Actor> { potion, sword };
+        return loot;
     }
 
     static void initialValues(Actor item, PropertyInitialValue value)
