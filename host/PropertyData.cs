@@ -67,7 +67,8 @@ public static class PropertyData
         new Row("Generation", Int, saved: true),
         new Row("SourceSkill", Prefab, saved: true),
         new Row("EnemiesKilledCount", Int, saved: true, param: typeof(Actor)),
-        new Row("Gold", Int, saved: true, notify: true),
+        // A hero starts with 60 gold: enough for the inn's upgrade and the enchanting of a rank 1 item.
+        new Row("Gold", Int, saved: true, notify: true, defaultValue: 60),
         new Row("Experience", Int, saved: true, notify: true),
         new Row("AwardEnemiesKilled", Bool, saved: true),
         new Row("Quantity", Int, saved: true, defaultValue: 1f),

@@ -365,6 +365,7 @@ public class PanelTests
     {
         Player player = start();
         Item gems = item<Item>("Gems", player.GetInventoryById(Inventory.Id.General1), 0);
+        player.Properties.SetInt(Property.Gold, 5);
         bool bought = false;
         StackSplitUI.Settings settings = new StackSplitUI.Settings
         {

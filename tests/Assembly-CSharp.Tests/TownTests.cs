@@ -301,6 +301,7 @@ public class TownTests
         Assert.Equal("Rank 1", page.ExperienceUI.TextRank.Text);
         Assert.Equal("Upgrade: 40 gold", page.UpgradeControl.TextPrimary.Text);
 
+        player.Properties.SetInt(Property.Gold, 30);
         page.OnUpgrade();
         Assert.Equal(1, smithy.GetRankBase());
         player.Properties.SetInt(Property.Gold, 50);
