@@ -9,7 +9,7 @@ public static class PanelData
 
     /// <summary>
     /// The magic families on the combat manager, and the player's inventories the panels show
-    /// besides the host's: the bag, the other equipment, the trash, the two transfer grids and the
+    /// besides the host's: the bag, the other equipment, the trash (emptied on entering the town), the two transfer grids and the
     /// roster of followers the inn lists.
     /// </summary>
     public static void Build(Game game, Transform prefabs)
@@ -30,6 +30,7 @@ public static class PanelData
             prototype.Capacity = (id == Inventory.Id.General2) ? 12 : (id == Inventory.Id.FollowerRoster) ? 3 : 1;
             prototype.IsEquipment = id >= Inventory.Id.Neck && id != Inventory.Id.FollowerRoster;
             prototype.OnPerson = prototype.IsEquipment || id == Inventory.Id.General2;
+            prototype.DestroyContentsInTown = id == Inventory.Id.Trash;
             game.PlayerPrefab.InventoryPrototypes.Add(prototype);
         }
     }
