@@ -39,7 +39,7 @@ public static class GauntletData
         mines.EnemyPrefabs = new List<Actor> { enemy("Spider", monsters, melee, monsterMarker, prefabs), enemy("Kobold", monsters, melee, monsterMarker, prefabs) };
         GauntletManager gauntlet = NewPrefab<GauntletManager>("GauntletManager", prefabs);
         gauntlet.FirstLocationThemePrefab = crypt;
-        gauntlet.NumLocationsBetweenBosses = 3;
+        gauntlet.NumLocationsBetweenBosses = 1;
         gauntlet.LevelChainPrefabs = new List<LevelChain>
         {
             chain("Crypt Depths", crypt, cave, 3, prefabs),
@@ -273,11 +273,14 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The lair scene: a dungeon scene of one open room.
+    /// The lair scene: a dungeon scene of one open room, 14 cells across within its border, so
+    /// that its monsters stand beyond the player's sight from the middle.
     /// </summary>
     static void buildLairScene()
     {
-        dungeonScene().AddComponent<DebugDungeonGenerator>();
+        DebugDungeonGenerator generator = dungeonScene().AddComponent<DebugDungeonGenerator>();
+        generator.Width = 16;
+        generator.Height = 16;
     }
 
     /// <summary>
