@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's growth curves: health, damage and experience by rank, and the attributes' effect.
-/// Each curve is linear from its value at rank 1.
+/// Each curve is linear from its value at rank 1, as is the experience each next rank needs.
 /// </summary>
 public class ProgressionManager : MonoBehaviour
 {
