@@ -165,7 +165,7 @@ public class AgentTests
         // Back in a pool, the agent loses its affixes and is drawn at its own size again.
         agent.OnReturningToPool();
         Assert.Equal(1f, agent.Trans.localScale.y);
-        Assert.Equal(0, agent.Properties.GetInt(Property.Gold));
+        Assert.False(agent.Properties.HasProperty(Property.Gold));
     }
 
     [Fact]

@@ -81,6 +81,7 @@ public class GauntletTests
         Player player = Player.GetPlayer(Player.Index.One);
         player.Properties.SetInt(Property.RankBase, 4);
         GauntletManager gauntlet = GauntletManager.Instance;
+        gauntlet.NumLocationsBetweenBosses = 3;
 
         LevelChain second = gauntlet.CreateNextLevelChain(player);
         Assert.Equal(4, second.RootLevel.Rank);
