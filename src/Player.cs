@@ -79,10 +79,14 @@ public partial class Player : Actor
         m_quests = new QuestLog();
     }
 
+    /// <summary>
+    /// The player acts first in each turn, before its followers.
+    /// </summary>
     public override void OnCreate()
     {
         base.OnCreate();
         m_guid = Guid.NewGuid();
+        ChangeActionPriority(Priority.Player);
     }
 
     /// <summary>
