@@ -130,6 +130,7 @@ public static class BootScene
         game.PropertyDefinitionManagerPrefab.PropertyDefinitions = PropertyData.Build(game.PropertyDefinitionManagerPrefab.gameObject, melee);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
         TownData.Build(game, prefabs);
+        FollowerData.Build(game, prefabs, melee);
         foreach (AssemblyCSharp.GameSettings.Difficulty difficulty in new[] { AssemblyCSharp.GameSettings.Difficulty.Normal, AssemblyCSharp.GameSettings.Difficulty.Hard })
         {
             HallOfFame hall = NewObject<HallOfFame>("HallOfFame" + difficulty, game.transform);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,11 @@ public partial class Game
     /// The town's level chain, of one level.
     /// </summary>
     public LevelChain TownLevelChainPrefab;
+
+    /// <summary>
+    /// The followers a new story's player has in the roster, rested, as the inn's first guests.
+    /// </summary>
+    public List<Follower> StartingRosterPrefabs = new List<Follower>();
 
     /// <summary>
     /// The level of the town's chain once the story has made it; null in the gauntlet.
@@ -35,6 +41,15 @@ public partial class Game
         {
             Debug.LogError("No town to start the story in");
             return;
+        }
+        Player player = Player.GetPlayer(Player.Index.One);
+        Inventory roster = player.GetInventoryById(Inventory.Id.FollowerRoster);
+        foreach (Follower prefab in StartingRosterPrefabs)
+        {
+            Follower follower = (Follower)Actor.Create(new ActorSpec(prefab), null);
+            follower.OnReady(false);
+            follower.MakeReadyNow();
+            follower.ChangeInventoryLocation(new InventoryLocation(roster, -1));
         }
         GotoMap(StartLocation.Create(town.RootLevel.MapId));
     }

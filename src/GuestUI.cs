@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One guest slot of the inn: a follower of the roster, marked when the follower is the player's
-/// next recruit. With no follower the slot is hidden.
+/// next recruit, told in the log. With no follower the slot is hidden.
 /// </summary>
 public class GuestUI : MonoBehaviour
 {
@@ -17,5 +17,9 @@ public class GuestUI : MonoBehaviour
         gameObject.SetActive(follower != null);
         TextName.Text = (follower != null) ? follower.TranslateDisplayName() : string.Empty;
         NextRecruitMark.SetActive(follower != null && isNextRecruit);
+        if (follower != null)
+        {
+            Debug.Log("Guest " + TextName.Text + (isNextRecruit ? ", the next recruit" : string.Empty));
+        }
     }
 }

@@ -5,12 +5,10 @@ using Xunit;
 
 public class GatewayTests
 {
-    static InventoryPrototype s_party;
     static Follower s_follower;
 
     /// <summary>
-    /// A party inventory and a follower, prefabs the component store finds and the scene loads
-    /// leave be.
+    /// A follower, a prefab the component store finds and the scene loads leave be.
     /// </summary>
     static void followerPrefabs()
     {
@@ -18,9 +16,6 @@ public class GatewayTests
         Transform prefabs = new GameObject("TestPrefabs").transform;
         prefabs.gameObject.SetActive(false);
         Object.DontDestroyOnLoad(prefabs);
-        s_party = Boot.Prefab<InventoryPrototype>("Party", prefabs, list);
-        s_party.Id = Inventory.Id.Followers;
-        s_party.Capacity = 1;
         s_follower = Boot.Prefab<Follower>("Follower", prefabs, list);
     }
 
@@ -42,7 +37,7 @@ public class GatewayTests
         Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
         Player player = Player.GetPlayer(Player.Index.One);
         Follower follower = (Follower)player.Map.CreateActorAtCoord(new ActorSpec(s_follower), player.Coord);
-        Assert.True(follower.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryByPrototype(s_party, true), -1)));
+        Assert.True(follower.ChangeInventoryLocation(new InventoryLocation(player.PlayerInventories.Followers, -1)));
         Level first = player.Map.Level;
         MapCoord wayOn = player.Map.GetGatewayCoord(Gateway.Way.On);
         int floor = player.Map.GetCellCount(Cell.Kind.Floor);

@@ -334,7 +334,8 @@ public class TownTests
         Inventory roster = player.GetInventoryById(Inventory.Id.FollowerRoster);
         Follower followerPrefab = prefab<Follower>("Guest");
         followerPrefab.TeamPrefab = player.TeamPrefab;
-        Follower ada = (Follower)give(followerPrefab, roster);
+        // The story starts with a guest in the roster.
+        Follower ada = (Follower)roster.GetActor(0);
         Follower bo = (Follower)give(followerPrefab, roster);
 
         player.MarkDialogRead(building("Inn").Buildable.InteractDialogs[0]);
