@@ -177,7 +177,8 @@ public partial class Game : MonoBehaviour
     /// already plays goes on); with fadeSeconds the screen the trip faded out fades back in and the
     /// build camera the trip switched on is let go.
     /// A new dungeon map gets its gateways. The map left is saved first, so a way back finds it as
-    /// it was; a gateway taken as entranceActor back up a chain arrives on the way on there.
+    /// it was; a gateway taken as entranceActor back up a chain arrives on the way on there. The
+    /// player's party goes along, off the map left before it is saved, and stands beside the player.
     /// </summary>
     public void GotoMap(StartLocation location, Actor entranceActor = null, float fadeSeconds = 0f)
     {
@@ -197,6 +198,7 @@ public partial class Game : MonoBehaviour
         {
             if (player.Map != null)
             {
+                player.FollowersChangeMap(null);
                 Save();
             }
             player.ChangeMap(null, MapCoord.Invalid);
@@ -264,6 +266,10 @@ public partial class Game : MonoBehaviour
             player.ChangeMap(map, arriveAt);
         }
         Debug.LogFormat("Entered {0}, {1}: {2}x{3} map, player at {4}", level.GetDisplayName(), level.GetDisplayFloorText(), map.Width, map.Height, arriveAt);
+        if (player != null)
+        {
+            player.FollowersChangeMap(map);
+        }
         InputManager.Instance.EnableAll();
         AudioClip music = level.MusicPrefab;
         if (music != null && AudioManager.Instance != null)

@@ -178,11 +178,12 @@ public class Map : MapBase
             return false;
         }
 
-        // The actors standing on the map, other than the player, and where they stand.
+        // The actors standing on the map, other than the player and its party, which are saved
+        // with it, and where they stand.
         List<Actor> actors = new List<Actor>();
         foreach (Actor actor in Actors)
         {
-            if (actor != null && actor != player && actor.IsInWorld() && actor.Saved)
+            if (actor != null && actor.GetUltimateContainer() != player && actor.IsInWorld() && actor.Saved)
             {
                 actors.Add(actor);
             }

@@ -108,8 +108,9 @@ public partial class Player : Actor
     }
 
     /// <summary>
-    /// The followers still in the party leave through the exit one after another: the first
-    /// departs now, and each departure calls this again once it is done.
+    /// The followers still in the party that are no recruits leave through the exit one after
+    /// another: the first departs now, and each departure calls this again once it is done.
+    /// Recruits travel on with the player, back to the roster in town.
     /// </summary>
     public void FollowersTemporaryDepart(Gateway exit)
     {
@@ -121,10 +122,35 @@ public partial class Player : Actor
         foreach (Actor actor in followers.EnumerateActors())
         {
             Follower follower = actor as Follower;
-            if (follower != null)
+            if (follower != null && !follower.Recruitable)
             {
                 follower.Depart(exit);
                 return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The party's followers go where the player goes: off the map it leaves (null), so they are
+    /// saved with the player, and onto the map it enters, beside it where there is room.
+    /// </summary>
+    public void FollowersChangeMap(MapBase map)
+    {
+        Inventory followers = GetInventoryById(Inventory.Id.Followers);
+        if (followers == null)
+        {
+            return;
+        }
+        foreach (Actor follower in followers.EnumerateActors())
+        {
+            follower.ChangeMap(map, MapCoord.Invalid);
+            if (map != null)
+            {
+                follower.TeleportTo(follower.FindFollowerCoordAroundOwner());
+            }
+            if (follower.IsInWorld())
+            {
+                Debug.LogFormat("{0} arrives at {1}", follower.TranslateDisplayName(), follower.Coord);
             }
         }
     }

@@ -3,7 +3,8 @@ using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
-/// What the town asks of the player: spells, levelling up, the dialogs read and the next recruit.
+/// What the town asks of the player: spells, levelling up, the dialogs read and the next recruit,
+/// who joins the party as the player leaves for a dungeon.
 /// </summary>
 public partial class Player
 {
@@ -21,6 +22,35 @@ public partial class Player
     public void SetNextRecruit(Follower follower)
     {
         m_nextRecruitId = (follower != null) ? follower.Id : IID.Invalid;
+    }
+
+    /// <summary>
+    /// The next recruit leaves the roster for the party, unless it is still recovering there.
+    /// </summary>
+    public void JoinNextRecruit()
+    {
+        Inventory roster = GetInventoryById(Inventory.Id.FollowerRoster);
+        Inventory party = PlayerInventories.Followers;
+        if (roster == null || party == null)
+        {
+            return;
+        }
+        foreach (Actor actor in roster.EnumerateActors())
+        {
+            Follower follower = actor as Follower;
+            if (follower == null || follower.Id != m_nextRecruitId)
+            {
+                continue;
+            }
+            if (follower.RecoveryTimeRemaining > System.TimeSpan.Zero)
+            {
+                Debug.LogFormat("{0} is still recovering: {1:mm\\:ss} left", follower.TranslateDisplayName(), follower.RecoveryTimeRemaining);
+            }
+            else if (follower.ChangeInventoryLocation(new InventoryLocation(party, -1)))
+            {
+                Debug.Log(follower.TranslateDisplayName() + " joins " + TranslateDisplayName());
+            }
+        }
     }
 
     public bool HasReadDialog(DialogPrototype dialog)

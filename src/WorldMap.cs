@@ -429,6 +429,7 @@ public class WorldMap : Parchment
 
 		m_destinationTravelToLevel = null;
 
+		Player.GetPlayer( Player.Index.One ).JoinNextRecruit();
 		Game.Instance.GotoMap( destinationMap, null, 0.25f );
 	}
 

@@ -361,6 +361,21 @@ public class TownTests
     }
 
     [Fact]
+    public void TheGuestChosenAtTheInnJoinsThePartyAsThePlayerTravelsAndArrivesBesideThePlayer()
+    {
+        Boot.NewDataFolder();
+        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
+        string inn = "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 60\ntap 640 432\nwait 30\ntap 316 324\nkey Escape\nwait 10\n";
+        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(intro + inn + "key M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\n")));
+        Assert.Contains("Guest Wren, the next recruit", log);
+        Player player = Player.GetPlayer(Player.Index.One);
+        Assert.Equal(0, player.GetInventoryById(Inventory.Id.FollowerRoster).ActorCount);
+        Actor wren = player.PlayerInventories.Followers.GetActor(0);
+        Assert.True(player.Map.Level.IsDungeon);
+        Assert.Equal(1, wren.TileDistanceTo(player));
+    }
+
+    [Fact]
     public void TheShrineChecksAnItemAgainstItsRankLimitThenEnchantsItForGold()
     {
         Player player = story();
