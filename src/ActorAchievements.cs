@@ -5,8 +5,8 @@ public partial class Actor
     /// <summary>
     /// Tells of a death Kill brought: the player's is counted and goes to the achievements and the
     /// hall of fame; a kill by the player is counted, told in the log and goes to the achievements
-    /// with the victim's prefab; and when the last of
-    /// the player's foes on the map falls, the map's enemies-killed award is given.
+    /// with the victim's prefab, and one by a follower of the player's told in the log; and when the
+    /// last of the player's foes on the map falls, the map's enemies-killed award is given.
     /// </summary>
     private void reportDeath(Actor killer)
     {
@@ -30,6 +30,10 @@ public partial class Actor
             {
                 achievements.OnKill(ParentPrefab);
             }
+        }
+        else if (killer is Follower && killer.GetOwnerPlayer() != null)
+        {
+            Debug.Log(TranslateDisplayName() + " killed by " + killer.TranslateDisplayName());
         }
 
         player = Player.GetPlayer(Player.Index.One);
