@@ -132,6 +132,7 @@ public static class BootScene
         melee.AttributePropertyDef = PropertyData.find(game.PropertyDefinitionManagerPrefab.PropertyDefinitions, Property.AttributePower);
         GauntletData.Build(game, prefabs, NewObject<CellSetColors>("CaveColors", prefabs), melee);
         TownData.Build(game, prefabs);
+        FollowerData.Build(game, prefabs, melee);
         foreach (AssemblyCSharp.GameSettings.Difficulty difficulty in new[] { AssemblyCSharp.GameSettings.Difficulty.Normal, AssemblyCSharp.GameSettings.Difficulty.Hard })
         {
             HallOfFame hall = NewObject<HallOfFame>("HallOfFame" + difficulty, game.transform);
