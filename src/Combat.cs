@@ -64,6 +64,11 @@ public class Combat : MonoBehaviour
     private Actor m_actor;
     private List<Skill> m_skills;
     private List<Skill> m_equippedSkills = new List<Skill>();
+    /// <summary>
+    /// The inventories whose equipped weapons' skills are the actor's: the hands, then the
+    /// shortcut bar, whose weapons are spells.
+    /// </summary>
+    private static readonly Inventory.Id[] s_skillInventories = { Inventory.Id.HandWeapon, Inventory.Id.Shortcut };
 
     public Actor Actor
     {
@@ -95,27 +100,19 @@ public class Combat : MonoBehaviour
             }
             m_equippedSkills.Clear();
             m_equippedSkills.AddRange(m_skills);
-            Inventory handWeapons = Actor.GetInventoryById(Inventory.Id.HandWeapon);
-            if (handWeapons != null)
+            foreach (Inventory.Id id in s_skillInventories)
             {
-                foreach (Actor actor in handWeapons.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
+                Inventory inventory = Actor.GetInventoryById(id);
+                if (inventory == null)
+                {
+                    continue;
+                }
+                foreach (Actor actor in inventory.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
                 {
                     Weapon weapon = actor as Weapon;
                     if (weapon != null && weapon.ExecuteSkill != null)
                     {
                         m_equippedSkills.Add(weapon.ExecuteSkill);
-                    }
-                }
-            }
-            Inventory shortcuts = Actor.GetInventoryById(Inventory.Id.Shortcut);
-            if (shortcuts != null)
-            {
-                foreach (Actor actor in shortcuts.EnumerateActors(Inventory.EnumerateOption.EquippedActors))
-                {
-                    Spell spell = actor as Spell;
-                    if (spell != null && spell.ExecuteSkill != null)
-                    {
-                        m_equippedSkills.Add(spell.ExecuteSkill);
                     }
                 }
             }
