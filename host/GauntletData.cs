@@ -47,6 +47,7 @@ public static class GauntletData
         };
         gauntlet.BossLevelChainPrefabs = new List<LevelChain> { chain("Lair", crypt, dungeon("LairRoom", kLairScene, theme, floorText, colors, prefabs), 1, prefabs) };
         game.GauntletManagerPrefab = gauntlet;
+        MonsterData.Build(gauntlet, game.PropertyDefinitionManagerPrefab.PropertyDefinitions, melee, monsterMarker, prefabs);
         LootData.Build(game, prefabs, melee);
         PanelData.Build(game, prefabs);
 
@@ -140,6 +141,7 @@ public static class GauntletData
         strike.Cost = new SkillCost();
         strike.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
         strike.AnimationExecute = Anim.Id.Attack_01;
+        strike.OnCastEffects = MonsterData.Sound("Strike", prefabs);
         player.gameObject.AddComponent<Combat>().SkillPrototypes.Add(strike);
         skeleton(player);
         player.InventoryPrototypes = new List<InventoryPrototype>
@@ -167,7 +169,7 @@ public static class GauntletData
     /// <summary>
     /// A monster of the Monsters team that walks and bites in melee on its own turns.
     /// </summary>
-    static Agent enemy(string name, Team team, DamageType melee, MinimapMarker marker, Transform prefabs)
+    internal static Agent enemy(string name, Team team, DamageType melee, MinimapMarker marker, Transform prefabs)
     {
         Agent enemy = NewPrefab<Agent>(name, prefabs);
         enemy.MinimapMarkerPrefab = marker;
@@ -179,6 +181,7 @@ public static class GauntletData
         bite.AllowTargetInvisible = false;
         bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
         bite.AnimationExecute = Anim.Id.Attack_01;
+        bite.OnCastEffects = MonsterData.Sound(name + "Bite", prefabs);
         enemy.gameObject.AddComponent<Combat>().SkillPrototypes.Add(bite);
         skeleton(enemy);
         enemy.gameObject.AddComponent<AI>();
@@ -191,7 +194,7 @@ public static class GauntletData
     /// idles a monster plays as it is put on a map, the attack the actors' skills play, …), half a
     /// second long, whose deed lands (Contact) halfway through.
     /// </summary>
-    static void skeleton(Actor actor)
+    internal static void skeleton(Actor actor)
     {
         SkeletonDataAssetEx data = new SkeletonDataAssetEx { name = actor.name + "Skeleton" };
         foreach (Anim.Id id in System.Enum.GetValues(typeof(Anim.Id)))

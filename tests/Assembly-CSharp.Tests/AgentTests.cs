@@ -336,24 +336,36 @@ public class AgentTests
         Assert.True(player.Properties.GetFloat(Property.Health) < 100f);
     }
 
+    /// <summary>
+    /// The host's egg, whose hatch has only the one effect.
+    /// </summary>
+    static HatchAI egg(HatchAI.EffectId effect)
+    {
+        foreach (Actor kind in Game.Instance.GauntletManagerPrefab.LevelChainPrefabs[1].LocationThemePrefab.EnemyPrefabs)
+        {
+            HatchAI hatch = kind.GetComponent<HatchAI>();
+            if (hatch != null)
+            {
+                hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = effect, Weight = 1 } };
+                return hatch;
+            }
+        }
+        return null;
+    }
+
     [Fact]
     public void EggsHatchThreeToFiveTurnsAfterTheyAreReadyInFieldsOrASummonedEnemy()
     {
         Player player = start();
-        Actor field = actor<Actor>("Field", s_monsters, typeof(TileLight));
         Actor wolf = actor<Actor>("Wolf", s_monsters, typeof(Combat));
         player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
-        Actor eggPrefab = actor<Actor>("Egg", s_monsters, typeof(Combat));
-        HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
-        hatch.HatchSkillPrototype = selfSkill<HatchSkillPrototype>("Hatch");
-        hatch.HatchSkillPrototype.RequiresRank = false;
-        hatch.ElectricFieldPrefab = field;
-        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.ElectricFields, Weight = 1 } };
+        HatchAI hatch = egg(HatchAI.EffectId.ElectricFields);
+        Actor field = hatch.ElectricFieldPrefab;
 
-        Actor seen = place(eggPrefab, new MapCoord(7, 7));
-        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.SummonEnemy, Weight = 1 } };
+        Actor seen = place(hatch.Actor, new MapCoord(7, 7));
+        egg(HatchAI.EffectId.SummonEnemy);
         // Beyond the player's sight: it hatches at the start of its turn, unseen.
-        Actor unseen = place(eggPrefab, new MapCoord(16, 16));
+        Actor unseen = place(hatch.Actor, new MapCoord(16, 16));
         turns(player, 2);
         Assert.True(seen.IsAlive() && unseen.IsAlive());
         turns(player, 3);
@@ -373,29 +385,20 @@ public class AgentTests
     [Fact]
     public void AnEggKilledUnhatchedSplatsAndACopyKeepsItsHatchTurn()
     {
-        Actor eggPrefab = null;
-        Player player = start(() =>
-        {
-            eggPrefab = prefab<Actor>("Egg");
-            eggPrefab.gameObject.AddComponent<Combat>();
-        });
-        Actor splat = actor<Actor>("Splat", s_monsters);
+        Player player = start();
         Actor wolf = actor<Actor>("Wolf", s_monsters, typeof(Combat));
         player.Map.GeneratorPopulatedEnemyPrefabs.Add(wolf);
-        HatchAI hatch = eggPrefab.gameObject.AddComponent<HatchAI>();
-        hatch.HatchSkillPrototype = selfSkill<HatchSkillPrototype>("Hatch");
+        HatchAI hatch = egg(HatchAI.EffectId.SummonEnemy);
         hatch.HatchInTurnsMax = 3;
-        hatch.SplatEffectPrefab = splat;
-        hatch.Effects = new List<HatchAI.Effect> { new HatchAI.Effect { EffectId = HatchAI.EffectId.SummonEnemy, Weight = 1 } };
 
-        Actor killed = place(eggPrefab, new MapCoord(7, 7));
+        Actor killed = place(hatch.Actor, new MapCoord(7, 7));
         killed.Kill(null, Combat.ChangeHealthFlags.None);
-        Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == splat && a.Coord == new MapCoord(7, 7));
+        Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == hatch.SplatEffectPrefab && a.Coord == new MapCoord(7, 7));
 
-        Actor egg = place(eggPrefab, new MapCoord(16, 16));
+        Actor laid = place(hatch.Actor, new MapCoord(16, 16));
         turns(player, 2);
-        Actor copy = egg.Clone();
-        egg.Destroy();
+        Actor copy = laid.Clone();
+        laid.Destroy();
         copy.ChangeMap(player.Map, new MapCoord(16, 16));
         // Due on turn 3 as saved, not three turns after the copy was made.
         turns(player, 1);
