@@ -112,6 +112,7 @@ public static class BootScene
 
         AudioManager audioManager = NewObject<AudioManager>("AudioManager", null);
         audioManager.MusicManagerPrefab = NewObject<MusicManager>("MusicManager", prefabs);
+        audioManager.MusicManagerPrefab.TransitionTimeInSeconds = 1f;
         audioManager.gameObject.SetActive(true);
 
         Game game = NewObject<Game>("Game", null);
@@ -154,7 +155,7 @@ public static class BootScene
 
     /// <summary>
     /// The game-over scene: its cinematic, one blank slide with one line, opens the game-over
-    /// screen at its end.
+    /// screen at its end; its track plays meanwhile.
     /// </summary>
     static void buildGameOverScene()
     {
@@ -164,6 +165,7 @@ public static class BootScene
         prototypes.SetActive(false);
         player.CinematicPrefab = NewCinematic("GameOverCinematic", prototypes.transform, "Your tale ends here.");
         player.CinematicPrefab.ShowGameOverAtEnd = true;
+        player.MusicPrefab = new AudioClip { name = "Game Over Music", length = 60f };
         player.gameObject.SetActive(true);
     }
 

@@ -35,6 +35,8 @@ public static class MonsterData
         Agent silencer = GauntletData.enemy("Silencer", monsters, melee, marker, prefabs);
         silencer.Family = spirits;
         SilenceSkillPrototype hush = skill<SilenceSkillPrototype>("Hush", null, 0f, 4, silencer, prefabs);
+        // The hush ends its cast itself, once its loop is over.
+        hush.ActionCompleteTrigger = SkillPrototype.ActionEndTrigger.Manual;
         modifierSkill(hush, GauntletData.NewPrefab<SilenceModifierPrototype>("Silence", prefabs), 3, 8);
         crypt.EnemyPrefabs.Add(silencer);
 

@@ -121,6 +121,7 @@ public static class TownData
         chain.DisplayName = text(name + " Name", name);
         LevelSpec spec = PanelData.part<LevelSpec>("Level 1", chain.transform);
         spec.LevelPrototype = prototype;
+        spec.MusicBackground.Add(new AudioClip { name = name + " Music", length = 90f });
         chain.LevelSpecs.Add(spec);
         return chain;
     }

@@ -125,7 +125,8 @@ public class CinematicTests
         CinematicPlayer cinematicPlayer = new GameObject("CinematicPlayer").AddComponent<CinematicPlayer>();
         cinematicPlayer.CinematicPrefab = cinematic();
         cinematicPlayer.MusicPrefab = new AudioClip { name = "Theme", length = 100f };
-        Boot.Frames(2);
+        // The dungeon's track fades out over the music manager's second first.
+        Boot.Frames(62);
         AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
         Assert.Same(cinematicPlayer.MusicPrefab, music.clip);
         Assert.True(music.isPlaying);
