@@ -9,8 +9,8 @@ public static class PanelData
 
     /// <summary>
     /// The magic families on the combat manager, and the player's inventories the panels show
-    /// besides the host's: the bag, the other equipment, the trash (emptied on entering the town), the two transfer grids and the
-    /// roster of followers the inn lists.
+    /// besides the host's: the bag, the other equipment, the trash (emptied on entering the town),
+    /// the two transfer grids and the roster of followers the inn lists.
     /// </summary>
     public static void Build(Game game, Transform prefabs)
     {
