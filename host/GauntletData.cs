@@ -35,6 +35,8 @@ public static class GauntletData
         Team monsters = NewPrefab<Team>("Monsters", prefabs);
         LocationTheme crypt = NewPrefab<LocationTheme>("Crypt", prefabs);
         crypt.EnemyPrefabs = new List<Actor> { enemy("Skeleton", monsters, melee, monsterMarker, prefabs), enemy("Ghoul", monsters, melee, monsterMarker, prefabs) };
+        // The ghoul, of every new gauntlet's first-floor pack, has three quarters of a monster's health.
+        crypt.EnemyPrefabs[1].GetComponent<Combat>().HealthMaxMultiplier = 0.75f;
         LocationTheme mines = NewPrefab<LocationTheme>("Mines", prefabs);
         mines.EnemyPrefabs = new List<Actor> { enemy("Spider", monsters, melee, monsterMarker, prefabs), enemy("Kobold", monsters, melee, monsterMarker, prefabs) };
         GauntletManager gauntlet = NewPrefab<GauntletManager>("GauntletManager", prefabs);

@@ -65,7 +65,7 @@ public class GauntletTests
             enemies++;
             Assert.Same(champion, enemy.QualityPrefab);
             Assert.Equal(champion.ActorScale, enemy.Trans.localScale.y);
-            Assert.Equal(champion.HealthMaxMultiplier * ProgressionManager.Instance.CalculateHealthByRank(1), enemy.Properties.GetFloat(Property.HealthMax));
+            Assert.Equal(champion.HealthMaxMultiplier * enemy.Combat.HealthMaxMultiplier * ProgressionManager.Instance.CalculateHealthByRank(1), enemy.Properties.GetFloat(Property.HealthMax));
             Assert.Equal(enemy.Properties.GetFloat(Property.HealthMax), enemy.Properties.GetFloat(Property.Health));
             // The champion's one affix, from the host's one group.
             Assert.Equal(0.5f, enemy.Properties.GetFloat(Property.DefenseBonusOfRank));
