@@ -6,6 +6,11 @@ using UnityEngine;
 public static class MonsterData
 {
     /// <summary>
+    /// The mines' golem, which the spells' data makes immune to the freeze.
+    /// </summary>
+    public static Agent Golem { get; private set; }
+
+    /// <summary>
     /// The crypt's caster and silencer, between its skeleton and ghoul and after them: in this
     /// order every new gauntlet's first floor still draws its ghoul pack. The mines' other kinds,
     /// four of them drawn for each of its floors.
@@ -71,13 +76,14 @@ public static class MonsterData
         caller.Family = cultists;
         mines.EnemyPrefabs.Add(caller);
 
-        // The golem shrugs off half of every blow and all of the fire.
+        // The golem shrugs off half of every blow and all of the fire (and, through the spells' data, the freeze).
         Agent golem = GauntletData.enemy("Golem", monsters, melee, marker, prefabs);
         Combat stone = golem.GetComponent<Combat>();
         stone.DamageResistances.Add(melee);
         stone.DamageImmunities.Add(fire);
         golem.ModifierImmunities.Add(burn);
         mines.EnemyPrefabs.Add(golem);
+        Golem = golem;
     }
 
     /// <summary>

@@ -130,16 +130,17 @@ public static class TownData
 
     /// <summary>
     /// Frost: a foe up to four cells off and in sight takes half the spell's rank damage and is
-    /// frozen for three turns, taking no step.
+    /// frozen for three turns, taking no step; the mines' golem is immune to the freeze.
     /// </summary>
     static SkillPrototype frostSkill(CombatManager combat)
     {
-        SkillPrototype skill = spellSkill<SkillPrototype>("FrostSkill", combat.WaterMagicFamilyPrefab, combat);
+        ModifierSkillPrototype skill = spellSkill<ModifierSkillPrototype>("FrostSkill", combat.WaterMagicFamilyPrefab, combat);
         skill.MaxRangeInTiles = 4;
         skill.PayloadPrefab[0].DamageScale = 0.5f;
         FreezeModifierPrototype frozen = prefab<FreezeModifierPrototype>("Frozen", s_prefabs);
         frozen.DurationInTurnsDefault = 3;
-        skill.OnHitModifiers = new List<ModifierPrototype> { frozen };
+        skill.ModifierPrototype = frozen;
+        MonsterData.Golem.ModifierImmunities.Add(frozen);
         return skill;
     }
 

@@ -258,6 +258,7 @@ public class FloatyManager : MonoBehaviour, IPrefabSystem
 			return;
 		}
 		textSettings.Text = localizedText.Translate(LocalizedText.TranslateFlag.None);
+		Debug.Log(textSettings.Text + ((actor != null) ? " over " + actor.TranslateDisplayName() : " at " + cell.Coord));
 		textSettings.Alignment = SpriteTextEx.TextAlignment.Center;
 		textSettings.Anchor = SpriteTextEx.TextAnchor.MiddleCenter;
 		CreateText(textSettings);
