@@ -84,6 +84,7 @@ namespace AssemblyCSharp
 
 		protected override void onModifierEnabled(bool enable)
 		{
+			Debug.Log(Owner.TranslateDisplayName() + (enable ? " is silenced" : " may cast again"));
 			doSilencePlayerLogic(enable);
 
 			// Inform child equipment to raise/lower VillageMode depending
