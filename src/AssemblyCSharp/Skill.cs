@@ -203,7 +203,7 @@ namespace AssemblyCSharp
 				result |= CanExecuteResultFlags.Silenced;
 			if (!Prototype.AllowActionsRestricted && user.Properties.GetInt(Property.ActionsRestricted) > 0)
 				result |= CanExecuteResultFlags.ActionsRestricted;
-			if (Prototype.CooldownInTurns > 0 && m_lastActionTurn >= ActionManager.Instance.CurrentTurn - Prototype.CooldownInTurns)
+			if (Prototype.CooldownInTurns > 0 && CurrentActionId == TurnAction.IID.Invalid && m_lastActionTurn >= ActionManager.Instance.CurrentTurn - Prototype.CooldownInTurns)
 				result |= CanExecuteResultFlags.Cooldown;
 			if (!Prototype.HallucinationCanUse && user.IsHallucination())
 				result |= CanExecuteResultFlags.Hallucination;

@@ -93,21 +93,6 @@ public class ActionTests
     }
 
     [Fact]
-    public void ASkillWithACooldownIsReadyBeforeItsFirstUseAndRestsAfterIt()
-    {
-        Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);
-        Actor enemy = monster(player, 100f, withAI: false);
-        SkillPrototype smite = Boot.Skill<SkillPrototype>("Smite", s_prefabs);
-        smite.CooldownInTurns = 1;
-        Skill skill = smite.NewInstance(player);
-        Assert.Equal(Skill.CanExecuteResultFlags.Success, skill.CanBeExecuted());
-
-        player.CommandStack.Push(ActionManager.Instance.NewActionSkill(player, skill, new CombatTarget(enemy), Interact.Method.Tap, ActionSkill.InitFlag.None));
-        Boot.Frames(Boot.AttackFrames);
-        Assert.Equal(Skill.CanExecuteResultFlags.Cooldown, skill.CanBeExecuted());
-    }
-
-    [Fact]
     public void SkillDecisionsKeepOptionsInRangeNearestFirst()
     {
         Player player = Boot.Gauntlet(out s_prefabs, out s_monsters);

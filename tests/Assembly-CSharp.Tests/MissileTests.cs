@@ -194,6 +194,8 @@ public class MissileTests
         gravity.GravityRadiusMin = gravity.GravityRadiusMax = 3;
         gravity.LifetimeInSeconds = 0.1f;
         gravity.GravityWarpMagnitude = 1f;
+        // A cooldown holds back neither the first cast nor the cast's own pull.
+        gravity.CooldownInTurns = 3;
         gravity.DynamicRevealerPrefab = prefab<Actor>("Revealer");
         gravity.PortalPrefab = prefab<Portal>("Rift");
         gravity.SingularityPrefab = prefab<Singularity>("Singularity");
