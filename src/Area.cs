@@ -24,9 +24,10 @@ public class Area : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows its buildings, which join the map. Unlocking an unlocked area does nothing.
+    /// Shows its buildings, which join the map; with announce it is told and its sound plays.
+    /// Unlocking an unlocked area does nothing.
     /// </summary>
-    public void Unlock()
+    public void Unlock(bool announce = true)
     {
         if (IsUnlocked)
         {
@@ -35,6 +36,10 @@ public class Area : MonoBehaviour
         IsUnlocked = true;
         Buildings.gameObject.SetActive(true);
         MapBase.Instance.AddSceneActors(Buildings);
+        if (!announce)
+        {
+            return;
+        }
         Debug.Log("Area " + name + " unlocked");
         TownManager town = TownManager.Instance;
         if (town != null && town.SoundAreaUnlocked != null)
@@ -44,14 +49,14 @@ public class Area : MonoBehaviour
     }
 
     /// <summary>
-    /// Brings the area up to the story: unlocked if the story reached its state, and with
+    /// Brings the area up to the story: unlocked, untold, if the story reached its state, and with
     /// includeGlyph its gem's glyph shown when its goal is complete.
     /// </summary>
     public void SyncProgress(Player player, bool includeGlyph)
     {
         if (UnlockAtStoryState != null && Storyline.Instance.IsStateActivated(UnlockAtStoryState))
         {
-            Unlock();
+            Unlock(false);
         }
         if (StoryProgress != null && includeGlyph)
         {
