@@ -241,13 +241,16 @@ public class DualWindowUI : MonoBehaviour, IInputListener
         switch (inputEvent.Action)
         {
             case InputEvent.EventAction.Command:
-                if (inputEvent.Data[0].CommandId == Command.Id.Close && StackSplitUI.Instance.gameObject.activeSelf)
+                if (inputEvent.Data[0].CommandId == Command.Id.Close)
                 {
-                    StackSplitUI.Instance.OnCancel();
-                }
-                else if (inputEvent.Data[0].CommandId == Command.Id.Close)
-                {
-                    Close(CloseFlag.None);
+                    if (StackSplitUI.Instance.gameObject.activeSelf)
+                    {
+                        StackSplitUI.Instance.OnCancel();
+                    }
+                    else
+                    {
+                        Close(CloseFlag.None);
+                    }
                 }
                 break;
             case InputEvent.EventAction.Press:
