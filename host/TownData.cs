@@ -237,6 +237,7 @@ public static class TownData
         TownManager town = PanelData.part<TownManager>("TownManager", prototypes);
         town.StoryStateTownIntroAvailablePrefab = s_townIntro;
         town.FirstSpellPrefab = s_firstSpell;
+        town.CameraZoom = 5f;
         town.InteractIndicatorPrefab = PanelData.part<InteractIndicator>("InteractIndicator", prototypes);
         town.ManageStructurePrefab = PanelData.part<ContextMenu>("ManageStructure", prototypes);
         PanelData.button("ButtonManage", town.ManageStructurePrefab.transform, 0f, 1f, town.ManageStructurePrefab, "OnManage");

@@ -27,6 +27,10 @@ public class TownManager : GameModeManager
 	public Color ColorProgressGemComplete = Color.green;
 	public float BuildableInteractMoveInSeconds = 0.5f;
 	public Tween.Ease BuildableInteractMoveEase = Tween.Ease.ExpoOut;
+	/// <summary>
+	/// The world camera's orthographic size as play begins in town.
+	/// </summary>
+	public float CameraZoom;
 
 	private List<RunningCinematic> m_townCinematics = new List<RunningCinematic>();
 
@@ -191,6 +195,11 @@ public class TownManager : GameModeManager
 
 		// Always start a new game in the town
 		base.OnBeginPlay(map, player);
+
+		// The world camera starts over the middle of the scene at CameraZoom.
+		CameraManager.Instance.SetCamerasOrthographicSize(CameraManager.CameraSet.World, CameraZoom);
+		Transform worldCamera = CameraManager.Instance.MainCamera.transform;
+		worldCamera.position = new Vector3(map.SceneWorldBounds.center.x, map.SceneWorldBounds.center.y, worldCamera.position.z);
 
 		// Destroy any quests triggered in the town. These will show up next time the building is interacted with
 		player.Quests.CompleteTownTriggeredQuests();

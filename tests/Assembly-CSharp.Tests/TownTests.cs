@@ -377,6 +377,17 @@ public class TownTests
     }
 
     [Fact]
+    public void BackInTownFromADungeonTheCameraStandsWhereTheTownStartsIt()
+    {
+        Boot.NewDataFolder();
+        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
+        string trip = "wait 200\nkey M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\ntap 640 360\nwait 400\n";
+        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(intro + trip + "tap 424 468\nwait 60\n")));
+        Assert.Contains("Entered Crypt Depths", log);
+        Assert.Contains("Dialog: Inn: Welcome to town, traveller.", log);
+    }
+
+    [Fact]
     public void TheShrineChecksAnItemAgainstItsRankLimitThenEnchantsItForGold()
     {
         Player player = story();
