@@ -80,6 +80,14 @@ public class BookUI : MonoBehaviour, IPrefabSystem, IInputListener
         return true;
     }
 
+    void OnDestroy()
+    {
+        if (m_open)
+        {
+            InputManager.Instance.PopListener(this);
+        }
+    }
+
     public void OnNextPage()
     {
         if (m_leftPageIndex + 2 < NumPages)
