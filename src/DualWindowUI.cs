@@ -254,7 +254,7 @@ public class DualWindowUI : MonoBehaviour, IInputListener
                 }
                 break;
             case InputEvent.EventAction.Press:
-                m_dragSlot = findSlot(inputEvent.ScreenPosition, out _);
+                m_dragSlot = StackSplitUI.Instance.gameObject.activeSelf ? null : findSlot(inputEvent.ScreenPosition, out _);
                 break;
             case InputEvent.EventAction.Release:
                 InventoryGrid grid;
@@ -305,6 +305,11 @@ public class DualWindowUI : MonoBehaviour, IInputListener
     /// </summary>
     private static void onStackSplit(Item item, int quantity, InventoryLocation invLoc, object param)
     {
+        InventoryGrid grid = invLoc.Inventory.InventoryGrid;
+        if (grid.GetInventorySlot(invLoc.Slot).GetBoundActor() != null)
+        {
+            return;
+        }
         int left = item.Properties.GetInt(Property.Quantity) - quantity;
         Actor moved = item;
         if (left > 0)
@@ -315,7 +320,6 @@ public class DualWindowUI : MonoBehaviour, IInputListener
             moved.Properties.SetInt(Property.Quantity, quantity);
             item.Properties.SetInt(Property.Quantity, left);
         }
-        InventoryGrid grid = invLoc.Inventory.InventoryGrid;
         grid.MoveActorToSlot(moved, grid.GetInventorySlot(invLoc.Slot));
         Debug.LogFormat("Moved {0} x{1} to {2} slot {3}, {4} left", item.TranslateDisplayName(), quantity, invLoc.Inventory.Prototype.Id, invLoc.Slot, left);
     }

@@ -237,6 +237,27 @@ public class PanelTests
     }
 
     [Fact]
+    public void WhileTheSplitDialogIsOpenADragMovesNothingAndASplitOntoATakenSlotLosesNothing()
+    {
+        Player player = start(false);
+        Boot.Key(KeyCode.I, 1);
+        InventoryGrid backpack = BackpackUI.Instance.GridBackpack;
+        Item sword = (Item)backpack.GetInventorySlot(1).GetBoundActor();
+        Item rations = (Item)backpack.GetInventorySlot(3).GetBoundActor();
+
+        drag(backpack.GetInventorySlot(3), backpack.GetInventorySlot(4));
+        drag(backpack.GetInventorySlot(1), backpack.GetInventorySlot(5));
+        Assert.Same(sword, backpack.GetInventorySlot(1).GetBoundActor());
+
+        sword.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.General1), 4));
+        string log = Boot.LogOf(() => tap(StackSplitUI.Instance.ButtonOk));
+        Assert.DoesNotContain("Moved", log);
+        Assert.Same(sword, backpack.GetInventorySlot(4).GetBoundActor());
+        Assert.Equal(5, rations.Properties.GetInt(Property.Quantity));
+        Assert.Same(rations, backpack.GetInventorySlot(3).GetBoundActor());
+    }
+
+    [Fact]
     public void AHeldItemShowsItsTooltipWithItsAttackComparedToTheEquippedWeaponUntilLetGo()
     {
         Player player = start(false);
