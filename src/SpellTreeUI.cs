@@ -7,9 +7,9 @@ using UnityEngine;
 /// with and opens the dual window with them again when it closes. Each of its spells has a
 /// button: a spell player one doesn't have is learned for a point and shown in the spellbook as a
 /// new spell, in place of the tree until the book closes; an owned one opens the spell upgrade
-/// window.
+/// window. While open it takes all input.
 /// </summary>
-public class SpellTreeUI : MonoBehaviour
+public class SpellTreeUI : MonoBehaviour, IInputListener
 {
     /// <summary>
     /// The spells the tree offers, each shown by the button of the same index.
@@ -35,6 +35,7 @@ public class SpellTreeUI : MonoBehaviour
     {
         m_settingsOnClose = settingsOnClose;
         gameObject.SetActive(true);
+        InputManager.Instance.PushListener(this);
         Refresh();
     }
 
@@ -48,12 +49,18 @@ public class SpellTreeUI : MonoBehaviour
             return false;
         }
         gameObject.SetActive(false);
+        InputManager.Instance.PopListener(this);
         DualWindowUI.Settings settings = CancelDualWindowUIOnClose();
         if (settings.Pages != null)
         {
             DualWindowUI.Instance.Open(settings);
         }
         return true;
+    }
+
+    public InputEvent.EventResult ProcessInputEvent(InputEvent inputEvent)
+    {
+        return InputEvent.EventResult.Consumed;
     }
 
     /// <summary>
