@@ -39,6 +39,11 @@ public class TooltipHandler : MonoBehaviour
                 }
                 break;
             default:
+                // A hold that showed the tooltip lets go without the button's tap.
+                if (m_tooltip != null && pointerInfo.evt == POINTER_INFO.INPUT_EVENT.TAP)
+                {
+                    pointerInfo.evt = POINTER_INFO.INPUT_EVENT.RELEASE;
+                }
                 HideTooltip();
                 break;
         }

@@ -282,6 +282,28 @@ public class PanelTests
     }
 
     [Fact]
+    public void APotionHeldInTheShortcutBarShowsItsTooltipAndIsNotDrunk()
+    {
+        Player player = start(false);
+        InventorySlot shortcut = ShortcutUI.Instance.GridShortcut.GetInventorySlot(0);
+        Actor potion = player.GetInventoryById(Inventory.Id.General1).GetActor(0);
+        potion.ChangeInventoryLocation(new InventoryLocation(player.GetInventoryById(Inventory.Id.Shortcut), 0));
+        Boot.Frames(1);
+
+        string log = Boot.LogOf(() =>
+        {
+            Input.Press(screen(shortcut));
+            Boot.Frames(40);
+            Input.Release(screen(shortcut));
+            Boot.Frames(1);
+        });
+        Assert.Contains("Tooltip:", log);
+        Assert.Same(potion, shortcut.GetBoundActor());
+        tap(shortcut);
+        Assert.Null(shortcut.GetBoundActor());
+    }
+
+    [Fact]
     public void TheCharacterPanelShowsTheEquipmentAndItsStatsFollowWhatIsPutOn()
     {
         Player player = start();
