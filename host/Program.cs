@@ -101,6 +101,11 @@ public static class Program
             frames(1);
             return true;
         }
+        // Past its first word, every line but a key's is numbers.
+        for (int i = 1; i < words.Length && words[0] != "key"; i++)
+        {
+            if (!float.TryParse(words[i], CultureInfo.InvariantCulture, out _)) return false;
+        }
         switch (words[0])
         {
             case "tap":
