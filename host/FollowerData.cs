@@ -7,8 +7,8 @@ public static class FollowerData
 {
     /// <summary>
     /// A new story's player has Wren in the roster, and a party of three places. A fallen
-    /// follower's ghost form lasts ten turns, five on levels that shorten it; the recall skill
-    /// is aimed at its user.
+    /// follower's ghost form, a flock, lasts ten turns, five on levels that shorten it, and ends
+    /// with the follower healed; the recall skill is aimed at its user.
     /// </summary>
     public static void Build(Game game, Transform prefabs, DamageType melee)
     {
@@ -16,6 +16,10 @@ public static class FollowerData
         combat.GhostFormModPrototype = GauntletData.NewPrefab<GhostFormModifierPrototype>("GhostForm", prefabs);
         combat.GhostFormModPrototype.DurationInTurnsDefault = 10;
         combat.GhostFormShortDurationInTurns = 5;
+        GhostFormModifierPrototype ghostForm = (GhostFormModifierPrototype)combat.GhostFormModPrototype;
+        ghostForm.HealOwnerOnDisable = true;
+        ghostForm.GhostFormPrefab = GauntletData.NewPrefab<GhostForm>("GhostFlock", prefabs);
+        ghostForm.GhostFormPrefab.FlockAnimator = ghostForm.GhostFormPrefab.gameObject.AddComponent<FlockAnimator>();
         combat.TeleportToOwnerSkillPrototype = GauntletData.NewPrefab<TeleportToOwnerSkillPrototype>("Recall", prefabs);
         combat.TeleportToOwnerSkillPrototype.Cost = new SkillCost();
         combat.TeleportToOwnerSkillPrototype.AllowTargetSelf = true;
@@ -45,7 +49,14 @@ public static class FollowerData
         SkillPrototype strike = GauntletData.NewPrefab<SkillPrototype>("WrenStrike", prefabs);
         strike.Cost = new SkillCost();
         strike.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
+        strike.AnimationExecute = Anim.Id.Attack_01;
+        strike.OnCastEffects = MonsterData.Sound("WrenStrike", prefabs);
         wren.gameObject.AddComponent<CombatFollower>().SkillPrototypes.Add(strike);
+        GauntletData.skeleton(wren);
+        // Wren is drawn by a wardrobe of one part, which its ghost form hides.
+        Transform wardrobe = new GameObject("Wardrobe", typeof(Wardrobe)).transform;
+        wardrobe.SetParent(wren.transform, false);
+        new GameObject("Body").transform.SetParent(wardrobe, false);
         wren.gameObject.AddComponent<FollowerAI>();
         wren.gameObject.AddComponent<Locomotor>();
         wren.InventoryPrototypes = new List<InventoryPrototype> { inventory("WrenBody", Inventory.Id.Body, 1, prefabs) };
