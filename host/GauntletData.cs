@@ -356,8 +356,8 @@ public static class GauntletData
     }
 
     /// <summary>
-    /// The dungeon's UI: the minimap, and the full map's scroll, 8 by 6, whose rolls 1 wide stand
-    /// at x -1 and 1 closed and part by 4 more each way open.
+    /// The dungeon's UI: the minimap, the full map's scroll, 8 by 6, whose rolls 1 wide stand
+    /// at x -1 and 1 closed and part by 4 more each way open, and the dialog panel.
     /// </summary>
     static DungeonUI dungeonUI(Transform prototypes)
     {
@@ -373,6 +373,9 @@ public static class GauntletData
         fullMap.ContentParent = child("Content", fullMap.transform);
         fullMap.ContentClipped = fullMap.ContentParent;
         ui.FullMapPrefab = fullMap;
+        DialogUI dialog = PanelData.panel<DialogUI>("DialogUI", ui.transform);
+        dialog.NextIcon = PanelData.part<DialogNextIcon>("NextIcon", dialog.transform, 4f, -1f);
+        dialog.NextIcon.Images = new List<PackedSpriteEx> { PanelData.sprite("Image", dialog.NextIcon.transform, 0f, 0f, 0.5f, 0.5f) };
         return ui;
     }
 

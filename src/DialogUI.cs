@@ -1,16 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// The town's dialog panel: shown while a dialog plays, hidden when none is left.
+/// The dialog panel of the town's or the dungeon's UI: shown while a dialog plays, hidden when none is left.
 /// </summary>
 public class DialogUI : MonoBehaviour
 {
     /// <summary>
-    /// Null outside the town.
+    /// The dialog panel of the game mode's UI, in town or dungeon; null between maps.
     /// </summary>
     public static DialogUI Instance
     {
-        get { return (TownUI.Instance != null) ? TownUI.Instance.DialogUI : null; }
+        get
+        {
+            GameModeManager manager = GameModeManager.Instance;
+            return (manager != null && manager.GameModeUI != null) ? manager.GameModeUI.GetComponentInChildren<DialogUI>(true) : null;
+        }
     }
 
     /// <summary>
