@@ -191,7 +191,7 @@ public partial class Player : Actor
     }
 
     /// <summary>
-    /// Layout: the actor's data, then the guid.
+    /// Layout: the actor's data, then the guid, the next recruit, the dialogs read and the quests.
     /// </summary>
     public override bool Transfer(Archive archive)
     {
@@ -200,7 +200,8 @@ public partial class Player : Actor
             return false;
         }
         archive.TransferGuid(ref m_guid);
-        return transferReadDialogs(archive);
+        archive.TransferActorId(ref m_nextRecruitId);
+        return transferReadDialogs(archive) && m_quests.Transfer(archive, this);
     }
 
     /// <summary>

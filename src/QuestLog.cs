@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AssemblyCSharp;
 using UnityEngine;
 
 /// <summary>
@@ -92,6 +93,46 @@ public class QuestLog
                 m_quests.RemoveAt(i);
             }
         }
+    }
+
+    /// <summary>
+    /// The quests: the count, then each one's prototype, id, target name and state. On read the
+    /// log is emptied first, and each target name is kept by a text on the player.
+    /// </summary>
+    public bool Transfer(Archive archive, Player player)
+    {
+        int count = m_quests.Count;
+        archive.TransferInt(ref count);
+        if (archive.IsRead())
+        {
+            m_quests.Clear();
+        }
+        for (int i = 0; i < count; i++)
+        {
+            Quest quest = archive.IsWrite() ? m_quests[i] : new Quest();
+            string target = quest.GetTargetName();
+            bool complete = quest.IsComplete;
+            if (!archive.TransferPrefabReference(ref quest.Prototype))
+            {
+                return false;
+            }
+            archive.TransferEnum(ref quest.Id);
+            archive.TransferString(ref target);
+            archive.TransferBool(ref complete);
+            archive.TransferBool(ref quest.TownTriggered);
+            archive.TransferBool(ref quest.External);
+            if (archive.IsRead())
+            {
+                quest.IsComplete = complete;
+                if (target != null)
+                {
+                    quest.TargetName = player.gameObject.AddComponent<LocalizedText>();
+                    quest.TargetName.Text = target;
+                }
+                m_quests.Add(quest);
+            }
+        }
+        return true;
     }
 
     /// <summary>
