@@ -289,6 +289,27 @@ public class AgentTests
     }
 
     [Fact]
+    public void AFollowersFallInTheDungeonIsToldOnlyTheFirstTime()
+    {
+        Player player = start();
+        GameSettings.Instance.SetGameMode(GameSettings.Mode.Story);
+        Follower follower = follower<Follower>(player, new MapCoord(4, 5));
+        follower.GhostOnDie = true;
+        string log = Boot.LogOf(() =>
+        {
+            follower.Kill(null, Combat.ChangeHealthFlags.None);
+            Boot.Tap();
+            // Ten turns of ghost form, then a second fall.
+            turns(player, 10);
+            Assert.False(follower.IsGhost);
+            follower.Kill(null, Combat.ChangeHealthFlags.None);
+            Boot.Frames(5);
+        });
+        Assert.Single(log.Split('\n'), line => line.Contains("A fallen companion lingers as a ghost"));
+        Assert.True(follower.IsGhost);
+    }
+
+    [Fact]
     public void ASkillHitsOnlyATargetStillInReachAndARangedOneFacesItsFarTargetWithoutAnError()
     {
         Player player = start();

@@ -501,4 +501,30 @@ public class TownTests
         gem.StoryProgress.GoalStates.Add(prefab<StoryState>("HarbourRebuilt"));
         Assert.Equal(new[] { "Clear the harbour", "Complete" }, lines());
     }
+
+    [Fact]
+    public void APlayersSaveKeepsItsNextRecruitAndItsOpenQuests()
+    {
+        Player player = story();
+        player.SetNextRecruit((Follower)player.GetInventoryById(Inventory.Id.FollowerRoster).GetActor(0));
+        TravelGate gate = MapBase.Instance.TownTravelGate;
+        Quest permit = Game.Instance.LevelChains.EnumerateLevelChains().Select(chain => gate.Quests.GetQuest(chain.QuestId)).First(quest => quest != null);
+        Assert.True(permit.Accept(player.Quests));
+
+        var stream = new MemoryStream();
+        Assert.True(Player.TransferPlayerToFromArchive(new GameArchive(null, Game.Instance, Archive.Mode.Write, stream, ArchiveComponentStore.Instance), ref player));
+        Player copy = null;
+        Assert.True(Player.TransferPlayerToFromArchive(new GameArchive(null, Game.Instance, Archive.Mode.Read, new MemoryStream(stream.ToArray()), ArchiveComponentStore.Instance, null, Archive.Flag.AssignNewActorIds), ref copy));
+        Assert.Equal(copy.GetInventoryById(Inventory.Id.FollowerRoster).GetActor(0).Id, copy.NextRecruitId);
+        Assert.NotEqual(player.NextRecruitId, copy.NextRecruitId);
+        Quest loaded = copy.Quests.GetQuest(permit.Id);
+        Assert.Same(permit.Prototype, loaded.Prototype);
+        Assert.Equal(permit.GetTargetName(), loaded.GetTargetName());
+        Assert.True(loaded.External);
+        Assert.False(loaded.IsComplete);
+        // The loaded permit is used up once the player acts, as the saved one would be.
+        copy.Quests.SendEvent(new Quest.Event(Quest.Event.Id.PlayerSkillCompleted, copy));
+        Assert.True(loaded.IsComplete);
+        copy.Destroy();
+    }
 }
