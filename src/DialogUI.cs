@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The dialog panel of the town's or the dungeon's UI: shown while a dialog plays, hidden when none is left.
+/// The dialog panel of the town's or the dungeon's UI: shown while a dialog plays, hidden when
+/// none is left.
 /// </summary>
 public class DialogUI : MonoBehaviour
 {
