@@ -235,13 +235,14 @@ public static class MonsterData
     }
 
     /// <summary>
-    /// As modifierSkill, for a skill its user casts on itself.
+    /// As modifierSkill, for a skill its user casts on itself or a friend, never on a foe.
     /// </summary>
     static void selfSkill(ModifierSkillPrototype skill, ModifierPrototype modifier, int min, int max)
     {
         modifierSkill(skill, modifier, min, max);
         skill.AllowTargetSelf = true;
         skill.RequireHostileToTargetActor = false;
+        skill.RequireFriendlyToTargetActor = true;
     }
 
     /// <summary>

@@ -99,8 +99,8 @@ public static class TownData
     }
 
     /// <summary>
-    /// A spell's skill, of its magic family, cast with the attack animation and hitting with the
-    /// first damage type.
+    /// A spell's skill, of its magic family, cast with the attack animation and its sound and
+    /// hitting with the first damage type.
     /// </summary>
     static T spellSkill<T>(string name, SpellFamily family, CombatManager combat) where T : SkillPrototype
     {
@@ -110,6 +110,7 @@ public static class TownData
         skill.InteractPriority = Interact.Priority.Magic;
         skill.AnimationExecute = Anim.Id.Attack_01;
         skill.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = combat.AllDamageTypePrefabs[0] } };
+        skill.OnCastEffects = MonsterData.Sound(name, s_prefabs);
         return skill;
     }
 

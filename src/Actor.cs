@@ -338,9 +338,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Instances the spec's prefab under the map (when given), gives it its random, initial
-    /// values, rank, generation, colour override and quality, then runs OnCreate, fills a
-    /// fighter's health and sends OnActorCreated to its components. The caller places it and
-    /// makes it ready. Null, with an error, for a spec with no prefab.
+    /// values, rank (for a fighter on a map, the map's level rank when the spec gives none),
+    /// generation, colour override and quality, then runs OnCreate, fills a fighter's health and
+    /// sends OnActorCreated to its components. The caller places it and makes it ready. Null,
+    /// with an error, for a spec with no prefab.
     /// </summary>
     internal static Actor Create(ActorSpec spec, MapBase map)
     {
@@ -358,9 +359,10 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
         Actor actor = (map != null) ? Object.Instantiate(spec.Prefab, map.transform) : Object.Instantiate(spec.Prefab);
         actor.setMap(map);
         actor.initialize(spec.Prefab, rand);
-        if (spec.Rank > 0)
+        int rank = (spec.Rank == 0 && gridMap != null && actor.Combat != null) ? gridMap.Level.Rank : spec.Rank;
+        if (rank > 0)
         {
-            actor.Properties.SetInt(Property.RankBase, spec.Rank);
+            actor.Properties.SetInt(Property.RankBase, rank);
         }
         if (spec.Generation > 0)
         {
@@ -402,11 +404,15 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
 
     /// <summary>
     /// Takes the actor and everything it carries out of play: its inventories' actors are
-    /// destroyed, it leaves its inventory slot and its cell, and its id no longer finds it. The
-    /// object itself goes at the end of the frame.
+    /// destroyed, it leaves its inventory slot and its cell, and its id no longer finds it; a
+    /// hallucination tells that it vanishes. The object itself goes at the end of the frame.
     /// </summary>
     public virtual void Destroy()
     {
+        if (IsHallucination())
+        {
+            Debug.Log(TranslateDisplayName() + " hallucination vanishes");
+        }
         orphanFloaties();
         if (m_inventories != null)
         {

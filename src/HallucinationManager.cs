@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the hallucinations: actors with the Hallucination status, which only those who
-/// hallucinate can see.
+/// Makes and keeps the hallucinations: actors with the Hallucination status, which only those
+/// who hallucinate can see.
 /// </summary>
 public class HallucinationManager : MonoBehaviour
 {
@@ -15,6 +15,25 @@ public class HallucinationManager : MonoBehaviour
         {
             Game game = Game.Instance;
             return (game != null) ? game.HallucinationManager : null;
+        }
+    }
+
+    /// <summary>
+    /// Stands a hallucination of each monster kind of the hallucinator's map on an open cell in
+    /// sight within two cells of it, and tells of each.
+    /// </summary>
+    public void CreateHallucinations(Actor hallucinator)
+    {
+        Map map = hallucinator.Map as Map;
+        foreach (Actor prefab in map.GeneratorPopulatedEnemyPrefabs)
+        {
+            Cell cell = map.FindCellAround(hallucinator.Coord, 2, Map.FindCellFlag.IsOpen | Map.FindCellFlag.ClearLOSToCenter, Map.FindCellBias.None);
+            if (cell != null)
+            {
+                Actor actor = map.CreateActorAtCoord(new ActorSpec(prefab), cell.Coord);
+                actor.SetStatus(Actor.Status.Hallucination, true);
+                Debug.Log(actor.TranslateDisplayName() + " hallucination appears at " + actor.Coord);
+            }
         }
     }
 

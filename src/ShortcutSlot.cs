@@ -33,13 +33,14 @@ public class ShortcutSlot : InventorySlot
     }
 
     /// <summary>
-    /// The button's tap: an equipped spell in the slot is selected, its slot marked as using, or
-    /// when it already is, deselected; a consumable in the slot is used; anything else is left be.
+    /// The button's tap: a spell in the slot, equipped first unless its holder is silenced, is
+    /// selected, its slot marked as using, or when it already is, deselected; a consumable in the
+    /// slot is used; anything else is left be.
     /// </summary>
     public void OnTap()
     {
         Spell spell = GetBoundActor() as Spell;
-        if (spell != null && spell.IsEquipped)
+        if (spell != null && (spell.IsEquipped || (!spell.GetUltimateContainer().IsSilenced() && spell.Equip(true, Equipment.EquipOption.None))))
         {
             InventoryLocation invLoc = spell.InventoryLocation;
             invLoc.Inventory.InventoryGrid.SetActiveSlot(InventoryGrid.SelectionType.Using, invLoc.Slot, true);

@@ -27,6 +27,8 @@ namespace AssemblyCSharp
 
             if (enable == false)
                 HallucinationManager.Instance.DestroyHallucinations();
+            else
+                HallucinationManager.Instance.CreateHallucinations(Owner);
         }
     }
 }

@@ -336,6 +336,24 @@ public class AgentTests
         Assert.True(player.Properties.GetFloat(Property.Health) < 100f);
     }
 
+    [Fact]
+    public void AShadesFadeIsAimedAtItselfOrAFriendButNeverAtItsFoe()
+    {
+        Player player = start();
+        Actor kind = Game.Instance.GauntletManagerPrefab.LevelChainPrefabs[1].LocationThemePrefab.EnemyPrefabs.Find(a => a.name == "Shade");
+        Actor shade = place(kind, new MapCoord(6, 5));
+        Actor friend = place(kind, new MapCoord(7, 5));
+        Skill fade = shade.Combat.EquippedSkills[1];
+        shade.AddModifier(((ModifierSkillPrototype)fade.Prototype).ModifierPrototype, shade, 3);
+
+        Skill.TargetQuery foe = new Skill.TargetQuery(new CombatTarget(player));
+        fade.CanTarget(ref foe);
+        Assert.False(foe.Result.IsSuccess());
+        Skill.TargetQuery other = new Skill.TargetQuery(new CombatTarget(friend));
+        fade.CanTarget(ref other);
+        Assert.True(other.Result.IsSuccess());
+    }
+
     /// <summary>
     /// The host's egg, whose hatch has only the one effect.
     /// </summary>
@@ -403,6 +421,22 @@ public class AgentTests
         // Due on turn 3 as saved, not three turns after the copy was made.
         turns(player, 1);
         Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == wolf && a.Coord == new MapCoord(16, 16));
+    }
+
+    [Fact]
+    public void AMonsterHatchedOnAMapTakesTheMapsRankAndItsHealth()
+    {
+        Player player = start();
+        Actor dreamer = Game.Instance.GauntletManagerPrefab.LevelChainPrefabs[1].LocationThemePrefab.EnemyPrefabs.Find(a => a.name == "Dreamer");
+        player.Map.GeneratorPopulatedEnemyPrefabs.Add(dreamer);
+        HatchAI hatch = egg(HatchAI.EffectId.SummonEnemy);
+        hatch.HatchInTurnsMax = 3;
+
+        place(hatch.Actor, new MapCoord(16, 16));
+        turns(player, 3);
+        Actor hatched = player.Map.Actors.First(a => a != null && a.ParentPrefab == dreamer);
+        Assert.Equal(player.Map.Level.Rank, hatched.GetRankBase());
+        Assert.True(hatched.Properties.GetFloat(Property.Health) > 0f);
     }
 
     [Fact]

@@ -106,4 +106,31 @@ public class DungeonInputTests
         Assert.Equal(1, ActionManager.Instance.CurrentTurn);
         Assert.False(slot.UsingImage.activeSelf);
     }
+
+    [Fact]
+    public void ATapOnAnUnequippedSpellsSlotEquipsAndSelectsItUnlessThePlayerIsSilenced()
+    {
+        Player player = Boot.Gauntlet(out Transform prefabs);
+        Inventory shortcuts = player.GetInventoryById(Inventory.Id.Shortcut);
+        Spell spark = player.AcquireSpell(TownData.TreeSpells[0], Actor.AcquireSpellOption.None);
+        Spell frost = player.AcquireSpell(TownData.TreeSpells[1], Actor.AcquireSpellOption.IgnoreSpellpoints);
+        spark.ChangeInventoryLocation(new InventoryLocation(shortcuts, 0));
+        frost.ChangeInventoryLocation(new InventoryLocation(shortcuts, 1));
+        frost.Equip(true, Equipment.EquipOption.None);
+        ShortcutSlot sparkSlot = (ShortcutSlot)ShortcutUI.Instance.GridShortcut.GetInventorySlot(0);
+        ShortcutSlot frostSlot = (ShortcutSlot)ShortcutUI.Instance.GridShortcut.GetInventorySlot(1);
+
+        sparkSlot.OnTap();
+        Assert.True(spark.IsEquipped && !frost.IsEquipped);
+        Assert.Same(spark, ShortcutSlot.GetSelectedSpell(player));
+        frostSlot.OnTap();
+        Assert.True(frost.IsEquipped && !spark.IsEquipped);
+        Assert.Same(frost, ShortcutSlot.GetSelectedSpell(player));
+
+        // Silenced, the spells are put away and a tap puts none back on.
+        player.AddModifier(Boot.Prefab<SilenceModifierPrototype>("Silence", prefabs), null, 3);
+        sparkSlot.OnTap();
+        Assert.False(spark.IsEquipped || frost.IsEquipped);
+        Assert.Null(ShortcutSlot.GetSelectedSpell(player));
+    }
 }

@@ -395,10 +395,16 @@ public class ModifierTests
 
         player.AddModifier(hallucinate, null, 1);
         Assert.True(player.IsHallucinating());
+        // A hallucination of each monster kind of the floor appears near the player and goes for it.
+        Map map = (Map)player.Map;
+        List<Actor> appeared = new List<Actor>(map.Actors).FindAll(a => a != phantom && a.IsHallucination());
+        Assert.Equal(map.GeneratorPopulatedEnemyPrefabs.Count, appeared.Count);
+        Assert.All(appeared, a => Assert.True(map.GeneratorPopulatedEnemyPrefabs.Contains(a.ParentPrefab) && a.TileDistanceTo(player) <= 2));
         Assert.Null(phantom.AddModifier(hallucinate, null, 1));
         turns(player, bag, 1);
         Assert.False(player.IsHallucinating());
         Assert.False(phantom.IsInWorld());
+        Assert.All(appeared, a => Assert.False(a.IsInWorld()));
         Assert.True(bag.IsInWorld());
     }
 
