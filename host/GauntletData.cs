@@ -181,6 +181,8 @@ public static class GauntletData
         bite.Cost = new SkillCost();
         // A monster does not see an invisible foe to bite.
         bite.AllowTargetInvisible = false;
+        // A hallucination of the monster bites too, and vanishes as it does.
+        bite.HallucinationCanUse = true;
         bite.PayloadPrefab = new List<SkillPrototype.Payload> { new SkillPrototype.Payload { DamageTypePrefab = melee } };
         bite.AnimationExecute = Anim.Id.Attack_01;
         bite.OnCastEffects = MonsterData.Sound(name + "Bite", prefabs);

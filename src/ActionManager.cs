@@ -191,13 +191,21 @@ public class ActionManager : MonoBehaviour
     #region turns
     void Update()
     {
-        recycleDestroyed();
         Player player = Player.GetPlayer(Player.Index.One);
         if (player == null || player.Map == null)
         {
             return;
         }
         runQueue(player);
+    }
+
+    /// <summary>
+    /// The actions done with this frame are reset and pooled before the frame's destroys take
+    /// their actors.
+    /// </summary>
+    void LateUpdate()
+    {
+        recycleDestroyed();
     }
 
     private void recycleDestroyed()
