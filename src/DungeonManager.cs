@@ -40,21 +40,14 @@ public class DungeonManager : GameModeManager {
     }
 
     /// <summary>
-    /// The world camera's orthographic size as play begins on the map.
-    /// </summary>
-    public float CameraZoom;
-
-    /// <summary>
     /// The world camera is centred on the player at CameraZoom and the gateways' cells are told;
     /// a dead player skips the rest of play setup and gets the death dialog instead.
     /// </summary>
     public override void OnBeginPlay(MapBase map, Player player) {
         base.OnBeginPlay(map, player);
 
-        CameraManager.Instance.SetCamerasOrthographicSize(CameraManager.CameraSet.World, CameraZoom);
         // The world camera starts centred on the player.
-        Transform worldCamera = CameraManager.Instance.MainCamera.transform;
-        worldCamera.position = new Vector3(player.Trans.position.x, player.Trans.position.y, worldCamera.position.z);
+        PlaceWorldCamera(player.Trans.position.x, player.Trans.position.y);
 
         // Where the gateways stand, to find them by.
         foreach( Actor actor in map.Actors )

@@ -9,6 +9,10 @@ public class GameModeManager : MonoBehaviour
 {
     public GameModeUI GameModeUIPrefab;
     public GameModeInputListener InputListenerPrefab;
+    /// <summary>
+    /// The world camera's orthographic size as play begins on the map.
+    /// </summary>
+    public float CameraZoom;
 
     private GameModeInputListener m_inputListener;
 
@@ -64,6 +68,16 @@ public class GameModeManager : MonoBehaviour
     /// </summary>
     public virtual void OnBeginPlay(MapBase map, Player player)
     {
+    }
+
+    /// <summary>
+    /// Sets the world camera to CameraZoom over the point x, y.
+    /// </summary>
+    protected void PlaceWorldCamera(float x, float y)
+    {
+        CameraManager.Instance.SetCamerasOrthographicSize(CameraManager.CameraSet.World, CameraZoom);
+        Transform worldCamera = CameraManager.Instance.MainCamera.transform;
+        worldCamera.position = new Vector3(x, y, worldCamera.position.z);
     }
 
     /// <summary>

@@ -27,10 +27,6 @@ public class TownManager : GameModeManager
 	public Color ColorProgressGemComplete = Color.green;
 	public float BuildableInteractMoveInSeconds = 0.5f;
 	public Tween.Ease BuildableInteractMoveEase = Tween.Ease.ExpoOut;
-	/// <summary>
-	/// The world camera's orthographic size as play begins in town.
-	/// </summary>
-	public float CameraZoom;
 
 	private List<RunningCinematic> m_townCinematics = new List<RunningCinematic>();
 
@@ -197,9 +193,7 @@ public class TownManager : GameModeManager
 		base.OnBeginPlay(map, player);
 
 		// The world camera starts over the middle of the scene at CameraZoom.
-		CameraManager.Instance.SetCamerasOrthographicSize(CameraManager.CameraSet.World, CameraZoom);
-		Transform worldCamera = CameraManager.Instance.MainCamera.transform;
-		worldCamera.position = new Vector3(map.SceneWorldBounds.center.x, map.SceneWorldBounds.center.y, worldCamera.position.z);
+		PlaceWorldCamera(map.SceneWorldBounds.center.x, map.SceneWorldBounds.center.y);
 
 		// Destroy any quests triggered in the town. These will show up next time the building is interacted with
 		player.Quests.CompleteTownTriggeredQuests();
