@@ -19,6 +19,11 @@ static class Boot
     public const int AttackFrames = 35;
 
     /// <summary>
+    /// Input lines that play a new story's intro cinematic through, until the town takes input.
+    /// </summary>
+    public const string StoryIntro = "wait 100\ntap 10 10\nwait 100\ntap 10 10\nwait 100\ntap 10 10\nwait 100\ntap 10 10\nwait 200\n";
+
+    /// <summary>
     /// addToScene runs before the first frame, so what it makes is in the scene the component
     /// store is built from.
     /// </summary>

@@ -72,8 +72,7 @@ public class FeedbackTests
     public void TheTownsFeedbackButtonOpensTheForm()
     {
         Boot.NewDataFolder();
-        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
-        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 1180 677\nwait 5\n")));
+        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(Boot.StoryIntro + "tap 1180 677\nwait 5\n")));
         Assert.True(BugUI.Instance.gameObject.activeSelf);
     }
 

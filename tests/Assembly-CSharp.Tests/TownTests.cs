@@ -54,8 +54,7 @@ public class TownTests
     {
         Boot.NewDataFolder();
         // Through the intro, then the inn's welcome is read.
-        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
-        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(intro + "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 30\n")));
+        Assert.Equal(0, Program.Run(new[] { "story" }, new StringReader(Boot.StoryIntro + "tap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 30\n")));
         PlayerLoop.Reset();
         string log = Boot.LogOf(() => Assert.Equal(0, Program.Run(new[] { "continue", "0" }, new StringReader("wait 10\ntap 424 468\nwait 60\n"))));
         Assert.Contains("Opened menu", log);
@@ -365,9 +364,8 @@ public class TownTests
     public void TheGuestChosenAtTheInnJoinsThePartyAsThePlayerTravelsAndArrivesBesideThePlayer()
     {
         Boot.NewDataFolder();
-        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
-        string inn = "wait 200\ntap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 60\ntap 640 432\nwait 30\ntap 316 324\nkey Escape\nwait 10\n";
-        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(intro + inn + "key M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\n")));
+        string inn = "tap 424 468\nwait 60\ntap 10 10\nwait 30\ntap 10 10\nwait 60\ntap 640 432\nwait 30\ntap 316 324\nkey Escape\nwait 10\n";
+        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(Boot.StoryIntro + inn + "key M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\n")));
         Assert.Contains("Guest Wren, the next recruit", log);
         Player player = Player.GetPlayer(Player.Index.One);
         Assert.Equal(0, player.GetInventoryById(Inventory.Id.FollowerRoster).ActorCount);
@@ -380,9 +378,8 @@ public class TownTests
     public void BackInTownFromADungeonTheCameraStandsWhereTheTownStartsIt()
     {
         Boot.NewDataFolder();
-        string intro = string.Concat(Enumerable.Repeat("wait 100\ntap 10 10\n", 4));
-        string trip = "wait 200\nkey M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\ntap 640 360\nwait 400\n";
-        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(intro + trip + "tap 424 468\nwait 60\n")));
+        string trip = "key M\nwait 60\ntap 496 360\nwait 60\ntap 532 230\nwait 400\ntap 640 360\nwait 400\n";
+        string log = Boot.LogOf(() => Program.Run(new[] { "story" }, new StringReader(Boot.StoryIntro + trip + "tap 424 468\nwait 60\n")));
         Assert.Contains("Entered Crypt Depths", log);
         Assert.Contains("Dialog: Inn: Welcome to town, traveller.", log);
     }
