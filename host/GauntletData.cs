@@ -375,9 +375,7 @@ public static class GauntletData
         fullMap.ContentParent = child("Content", fullMap.transform);
         fullMap.ContentClipped = fullMap.ContentParent;
         ui.FullMapPrefab = fullMap;
-        DialogUI dialog = PanelData.panel<DialogUI>("DialogUI", ui.transform);
-        dialog.NextIcon = PanelData.part<DialogNextIcon>("NextIcon", dialog.transform, 4f, -1f);
-        dialog.NextIcon.Images = new List<PackedSpriteEx> { PanelData.sprite("Image", dialog.NextIcon.transform, 0f, 0f, 0.5f, 0.5f) };
+        PanelData.dialog(ui.transform);
         return ui;
     }
 

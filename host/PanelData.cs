@@ -355,6 +355,17 @@ public static class PanelData
         return panel;
     }
 
+    /// <summary>
+    /// The dialog panel, inactive until shown, with its next icon at its lower right.
+    /// </summary>
+    internal static DialogUI dialog(Transform parent)
+    {
+        DialogUI dialog = panel<DialogUI>("DialogUI", parent);
+        dialog.NextIcon = part<DialogNextIcon>("NextIcon", dialog.transform, 4f, -1f);
+        dialog.NextIcon.Images = new List<PackedSpriteEx> { sprite("Image", dialog.NextIcon.transform, 0f, 0f, 0.5f, 0.5f) };
+        return dialog;
+    }
+
     internal static PackedSpriteEx sprite(string name, Transform parent, float x, float y, float width, float height)
     {
         PackedSpriteEx sprite = part<PackedSpriteEx>(name, parent, x, y);

@@ -280,9 +280,7 @@ public static class TownData
         }
         ui.InnUIPrefab = inn;
         ui.QuestUIPrefab = PanelData.panel<QuestUI>("QuestUI", prototypes);
-        ui.DialogUIPrefab = PanelData.panel<DialogUI>("DialogUI", prototypes);
-        ui.DialogUIPrefab.NextIcon = PanelData.part<DialogNextIcon>("NextIcon", ui.DialogUIPrefab.transform, 4f, -1f);
-        ui.DialogUIPrefab.NextIcon.Images = new List<PackedSpriteEx> { PanelData.sprite("Image", ui.DialogUIPrefab.NextIcon.transform, 0f, 0f, 0.5f, 0.5f) };
+        ui.DialogUIPrefab = PanelData.dialog(prototypes);
         ui.DialogUIPrefab.NextIcon.FadableSetAlpha(0f);
         ui.ItemAdvancementUIPrefab = PanelData.panel<ItemAdvancementUI>("ItemAdvancementUI", prototypes);
         ui.VaultUIPrefab = PanelData.panel<VaultUI>("VaultUI", prototypes);
