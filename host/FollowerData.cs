@@ -53,10 +53,7 @@ public static class FollowerData
         strike.OnCastEffects = MonsterData.Sound("WrenStrike", prefabs);
         wren.gameObject.AddComponent<CombatFollower>().SkillPrototypes.Add(strike);
         GauntletData.skeleton(wren);
-        // Wren is drawn by a wardrobe of one part, which its ghost form hides.
-        Transform wardrobe = new GameObject("Wardrobe", typeof(Wardrobe)).transform;
-        wardrobe.SetParent(wren.transform, false);
-        new GameObject("Body").transform.SetParent(wardrobe, false);
+        GauntletData.wardrobe(wren);
         wren.gameObject.AddComponent<FollowerAI>();
         wren.gameObject.AddComponent<Locomotor>();
         wren.InventoryPrototypes = new List<InventoryPrototype> { inventory("WrenBody", Inventory.Id.Body, 1, prefabs) };

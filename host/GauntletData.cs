@@ -216,6 +216,17 @@ public static class GauntletData
         body.AddComponent<SkeletonAnimationEx>().skeletonDataAsset = data;
     }
 
+    /// <summary>
+    /// The actor is drawn by a wardrobe of one part on a child, which its invisibility or ghost
+    /// form hides.
+    /// </summary>
+    internal static void wardrobe(Actor actor)
+    {
+        Transform wardrobe = new GameObject("Wardrobe", typeof(Wardrobe)).transform;
+        wardrobe.SetParent(actor.transform, false);
+        new GameObject("Body").transform.SetParent(wardrobe, false);
+    }
+
     static InventoryPrototype inventory(Inventory.Id id, int capacity, bool onPerson, bool isEquipment, Transform prefabs)
     {
         InventoryPrototype prototype = NewPrefab<InventoryPrototype>("Inventory" + id, prefabs);

@@ -54,10 +54,7 @@ public static class MonsterData
 
         Agent shade = GauntletData.enemy("Shade", monsters, melee, marker, prefabs);
         shade.Family = spirits;
-        // The shade is drawn by a wardrobe of one part, which its invisibility hides.
-        Transform wardrobe = new GameObject("Wardrobe", typeof(Wardrobe)).transform;
-        wardrobe.SetParent(shade.transform, false);
-        new GameObject("Body").transform.SetParent(wardrobe, false);
+        GauntletData.wardrobe(shade);
         selfSkill(skill<ModifierSkillPrototype>("Fade", null, 0f, 1, shade, prefabs), GauntletData.NewPrefab<InvisibleModifierPrototype>("Invisible", prefabs), 3, 8);
         mines.EnemyPrefabs.Add(shade);
 
