@@ -241,6 +241,7 @@ public partial class Game : MonoBehaviour
         if (loaded)
         {
             map.PlaceLoadedActors();
+            level.GetPopulatedEnemies(map.GeneratorPopulatedEnemyPrefabs);
         }
         else if (player != null)
         {

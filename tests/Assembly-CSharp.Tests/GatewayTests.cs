@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AssemblyCSharp;
 using UnityEngine;
 using Xunit;
@@ -31,7 +32,7 @@ public class GatewayTests
     }
 
     [Fact]
-    public void TheNextFloorGatewayLeadsToFloorTwoWithTheFollowersDepartedAndItsWayBackToTheSameFloorOnesNextFloorGateway()
+    public void TheNextFloorGatewayLeadsToFloorTwoWithTheFollowersDepartedAndItsWayBackToTheSameFloorOnesNextFloorGatewayWithItsMonsterKinds()
     {
         Boot.Scene(followerPrefabs);
         Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
@@ -41,6 +42,7 @@ public class GatewayTests
         Level first = player.Map.Level;
         MapCoord wayOn = player.Map.GetGatewayCoord(Gateway.Way.On);
         int floor = player.Map.GetCellCount(Cell.Kind.Floor);
+        List<Actor> kinds = new List<Actor>(player.Map.GeneratorPopulatedEnemyPrefabs);
 
         // A monster beside the gateway has a bite queued for the turn the player leaves in.
         Map map = player.Map;
@@ -66,6 +68,9 @@ public class GatewayTests
         Assert.Same(first, player.Map.Level);
         Assert.Equal(floor, player.Map.GetCellCount(Cell.Kind.Floor));
         Assert.Equal(wayOn, player.Coord);
+        // The floor gone back to has its kinds, for hallucinations and hatching eggs.
+        Assert.NotEmpty(kinds);
+        Assert.Equal(kinds.Distinct(), player.Map.GeneratorPopulatedEnemyPrefabs);
     }
 
     [Fact]
