@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// A book shown a spread at a time: the even page on the left, the next on the right. Opening
 /// fades its cover in, and the first spread is viewed once the cover is shown; closing fades the
-/// cover out, then reopens the dual window with the settings the book was opened with. While open
-/// it takes all input: the Close command closes it.
+/// cover out, then reopens the dual window with the settings the book was opened with. From its
+/// opening until its cover is hidden it takes all input: the Close command closes it.
 /// </summary>
 public class BookUI : MonoBehaviour, IPrefabSystem, IInputListener
 {
@@ -75,14 +75,13 @@ public class BookUI : MonoBehaviour, IPrefabSystem, IInputListener
             return false;
         }
         m_open = false;
-        InputManager.Instance.PopListener(this);
         fadeCover(0f, m_onCoverHidden);
         return true;
     }
 
     void OnDestroy()
     {
-        if (m_open)
+        if (m_open || m_subject != null)
         {
             InputManager.Instance.PopListener(this);
         }
@@ -139,11 +138,12 @@ public class BookUI : MonoBehaviour, IPrefabSystem, IInputListener
     }
 
     /// <summary>
-    /// The cover has faded out: the book is put away and the dual window opens again with the
-    /// settings it was opened with, when they have pages.
+    /// The cover has faded out: the book leaves the input stack, is put away and the dual window
+    /// opens again with the settings it was opened with, when they have pages.
     /// </summary>
     protected virtual void onCoverHidden(float alpha, IFadable fadable, object callbackParam)
     {
+        InputManager.Instance.PopListener(this);
         gameObject.SetActive(false);
         Debug.Log(GetType().Name + " closed");
         DualWindowUI.Settings settings = m_settingsOnClose;

@@ -173,7 +173,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void TheSpellTreeLearnsASpellAtRankOneForAPointOntoTheShortcutBarAndUpgradesAnOwnedOneUpToThePlayersRank()
+    public void TheSpellTreeLearnsASpellAtRankOneForAPointOntoTheShortcutBarAndUpgradesAnOwnedOneUpToThePlayersRankAndTheClosingBookHoldsInput()
     {
         Player player = start();
         Boot.Key(KeyCode.I, 1);
@@ -187,7 +187,13 @@ public class PanelTests
         Assert.Equal(1, spark.GetRank());
         Assert.Same(spark, ShortcutUI.Instance.GridShortcut.GetInventorySlot(0).GetBoundActor());
         Assert.True(spark.IsEquipped);
-        Boot.Key(KeyCode.Escape, 20);
+        // Until the book's cover is hidden and the tree back, a tap on the map is the book's.
+        MapCoord at = player.Coord;
+        MapCoord open = Boot.OpenAround(player);
+        Boot.Key(KeyCode.Escape, 5);
+        Boot.Tap(new Vector2(640f + 72f * (open.X - at.X), 360f - 72f * (open.Y - at.Y)));
+        Boot.Frames(20);
+        Assert.Equal(at, player.Coord);
         tap(tree.ButtonSpells[1]);
         Assert.Null(player.GetSpell(tree.SpellPrefabs[1]));
         Assert.Equal(0, player.Properties.GetInt(Property.SpellPointsAvailable));
