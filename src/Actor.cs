@@ -1410,7 +1410,9 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
     }
 
     /// <summary>
-    /// Reveals the floor and walls around the actor, in its sight, as far as its reveal radius.
+    /// Reveals the floor and walls around the actor, in its sight, as far as its reveal radius. A
+    /// cell is in sight when the line from it to the actor is clear, the line a monster there sees
+    /// the actor by.
     /// </summary>
     public void RefreshReveal()
     {
@@ -1425,7 +1427,7 @@ public partial class Actor : PropertyKeyComponent, IPropertyOwner, IPropertyList
             for (int x = m_coord.X - radius; x <= m_coord.X + radius; ++x)
             {
                 Cell cell = map.GetCell(x, y);
-                if (cell != null && map.ClearLineOfSightTo(m_coord, cell.Coord, true))
+                if (cell != null && map.ClearLineOfSightTo(cell.Coord, m_coord, true))
                 {
                     cell.Reveal();
                 }

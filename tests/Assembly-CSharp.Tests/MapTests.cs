@@ -186,6 +186,29 @@ public class MapTests
     }
 
     [Fact]
+    public void ThePlayersRevealReachesEveryCellAMonsterSeesItFrom()
+    {
+        Player player = Boot.Gauntlet(out s_prefabs);
+        Map map = player.Map;
+        int radius = player.RevealRadiusInTiles;
+        for (int y = 0; y < map.Height; y += 5)
+            for (int x = 0; x < map.Width; x += 5)
+            {
+                Cell at = map.GetCell(x, y);
+                if (at == null || !at.IsOpen())
+                    continue;
+                player.TeleportTo(at.Coord);
+                // A monster sees the player along the line from its own cell.
+                for (int dy = -radius; dy <= radius; dy++)
+                    for (int dx = -radius; dx <= radius; dx++)
+                    {
+                        Cell cell = map.GetCell(x + dx, y + dy);
+                        Assert.True(cell == null || !cell.ClearLineOfSightTo(at.Coord) || cell.IsRevealingOrRevealed);
+                    }
+            }
+    }
+
+    [Fact]
     public void DebugAndTownMapsStartWhereTheirGeneratorsSay()
     {
         boot();
