@@ -111,7 +111,7 @@ public class Agent : Actor, IAffixOwner, IPropertyListener {
 			foreach(var actor in Inventories.EnumerateActors(InventoryCollection.EnumerateOption.EquipmentInventories, Inventory.EnumerateOption.EquippedActors, null))
 			{
 				var weapon = actor as Weapon;
-				if(weapon != null && weapon.WardrobeEffectPrefab != null)
+				if(weapon != null && weapon.WardrobeEffectPrefab != null && m_wardrobe != null)
 					m_wardrobe.HideEffect(weapon.Id, null);
 			}
 		}

@@ -118,7 +118,7 @@ public class BackpackUI : DualWindowPanel, IPrefabSystem
 		InventoryGrid grid;
 		// Only the General2 inventory uses the bag grid and colour. Any other inventory falls
 		// through to the backpack grid.
-		if (inv == player.Inventories.GetInventoryById(Inventory.Id.General2))
+		if (player != null && inv == player.Inventories.GetInventoryById(Inventory.Id.General2))
 		{
 			BackgroundImage.SetColor(ColorGeneral02);
 			grid = GridBag;

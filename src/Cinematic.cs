@@ -215,7 +215,7 @@ public class Cinematic : MonoBehaviour
 
 		if(dialogPrototype !=  null)
 		{
-			if(dialogPrototype.Lines.Count > 0)
+			if(dialogPrototype.Lines != null && dialogPrototype.Lines.Count > 0)
 			{
                 // While more lines remain, the next input advances to the next line of this slide.
                 // Otherwise it moves on to the next slide.

@@ -262,7 +262,7 @@ public class HatchAI : AI
 
                             if (actor != null)
                             {
-                                int lifetimeInTurns = this.Actor.Random.Next(FieldLifetimeInTurnsMin, FieldLifetimeInTurnsMax);
+                                int lifetimeInTurns = this.Actor.Random.Next(FieldLifetimeInTurnsMin, FieldLifetimeInTurnsMax + 1);
         
                                 actor.SetTurnLifetime(lifetimeInTurns);
                             }

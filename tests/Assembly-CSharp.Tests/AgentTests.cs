@@ -139,7 +139,7 @@ public class AgentTests
     }
 
     [Fact]
-    public void AnEnemyAgentTakesItsQualitysScaleAndAffixesAndStrikesOnItsTurn()
+    public void AnEnemyAgentTakesItsQualitysScaleAndAffixesStrikesOnItsTurnAndDiesHoldingAWeaponItHasNoWardrobeFor()
     {
         Player player = start();
         AffixPrototype rich = prefab<AffixPrototype>("Rich");
@@ -166,6 +166,17 @@ public class AgentTests
         agent.OnReturningToPool();
         Assert.Equal(1f, agent.Trans.localScale.y);
         Assert.False(agent.Properties.HasProperty(Property.Gold));
+
+        InventoryPrototype hand = player.GetInventoryById(Inventory.Id.HandWeapon).Prototype;
+        wolf.InventoryPrototypes = new List<InventoryPrototype> { hand };
+        Agent armed = (Agent)place(wolf, new MapCoord(7, 5));
+        Weapon blade = prefab<Weapon>("Blade");
+        blade.ActorClassPrefab = hand.ActorClassPrefab;
+        blade.WardrobeEffectPrefab = prefab<WardrobeEffect>("Glow");
+        Weapon held = (Weapon)player.Map.CreateActor(new ActorSpec(blade));
+        Assert.True(held.ChangeInventoryLocation(new InventoryLocation(armed.GetInventoryById(Inventory.Id.HandWeapon), 0)) && held.Equip(true, Equipment.EquipOption.None));
+        armed.Kill(player, Combat.ChangeHealthFlags.None);
+        Assert.False(armed.IsAlive());
     }
 
     [Fact]
@@ -416,7 +427,7 @@ public class AgentTests
         Assert.Contains(fields, a => a.Coord == new MapCoord(7, 7));
         Assert.All(fields, a => Assert.True((a.Coord - new MapCoord(7, 7)).Length <= 1 && a.TileLight.Color == hatch.ElectricFieldColor));
         Assert.Contains(player.Map.Actors, a => a != null && a.ParentPrefab == wolf && a.Coord == new MapCoord(16, 16));
-        // The fields live FieldLifetimeInTurnsMin turns.
+        // The fields live FieldLifetimeInTurnsMin to FieldLifetimeInTurnsMax turns, counted from the hatch.
         turns(player, 3);
         Assert.DoesNotContain(player.Map.Actors, a => a != null && a.ParentPrefab == field);
     }

@@ -96,11 +96,12 @@ public class CinematicTests
         Player player = Boot.Gauntlet(out s_prefabs);
         Game.Instance.InductIntoHallOfFame(player, null);
         Cinematic prefab = cinematic(new string[][] { null });
+        prefab.Slides[0].DialogPrototype.Lines = null;
         prefab.ShowGameOverAtEnd = true;
         bool completed = false;
         CinematicManager.Instance.Play(new Cinematic.Settings { Prefab = prefab, OnComplete = (c, p) => completed = true });
 
-        // A slide whose dialog has no lines waits for input like any other.
+        // A slide whose dialog has no line list waits for input like any other.
         Boot.Frames(60 + 60 + 67 + 2);
         Assert.True(CinematicManager.Instance.TextContinue.gameObject.activeSelf);
         GameOverUI gameOver = GameOverUI.Instance;

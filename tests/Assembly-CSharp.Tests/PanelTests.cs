@@ -106,6 +106,10 @@ public class PanelTests
         Boot.Key(KeyCode.Escape, 1);
         Assert.False(backpack.gameObject.activeSelf);
         Assert.Null(trash.InventoryGrid);
+
+        // Shown for no player, it tells so and binds nothing.
+        Assert.Contains("No player for bind to inventory ui", Boot.LogOf(() => backpack.ShowPanel(null, general1, true)));
+        Assert.Null(general1.InventoryGrid);
     }
 
     [Fact]
