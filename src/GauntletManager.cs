@@ -43,7 +43,11 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
     }
 
     public void Clear() {
+        m_numLevelChainsTotal = 0;
+        m_numLevelChainsStandard = 0;
+        m_cpuRankAdvantage = 0;
         m_locationSelector.Clear();
+        m_bossLevelChainSelector.Clear();
     }
 
     /// <summary>
@@ -94,8 +98,8 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
 
     public void NewGauntlet() {
 
-        // Only the location history is reset here. The chain counters, the cpu rank advantage and
-        // the boss history keep their values.
+        // The chain counters, the cpu rank advantage and the location and boss histories of an
+        // earlier run start again.
         Clear();
 
         LevelChain levelChainPrefab = selectLevelChainPrefabInLocation(FirstLocationThemePrefab);
@@ -109,6 +113,8 @@ public class GauntletManager : MonoBehaviour, IPrefabSystem {
 
         // The first chain always starts at rank 1, whatever the player's rank.
         LevelChain levelChain = instanceLevelChain(levelChainPrefab, 1);
+        if( levelChain == null )
+            return;
 
         Player player = Player.GetPlayer(Player.Index.One);
         StartingPlayerLoot.SpawnLoot(player, player);

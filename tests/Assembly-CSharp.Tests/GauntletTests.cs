@@ -74,7 +74,7 @@ public class GauntletTests
     }
 
     [Fact]
-    public void NextChainsTakeThePlayersRankPlusTheAdvantageWithABossEveryThird()
+    public void NextChainsTakeThePlayersRankPlusTheAdvantageWithABossEveryThirdCountedAfreshInANewRun()
     {
         Boot.Scene();
         Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
@@ -93,6 +93,15 @@ public class GauntletTests
         LevelChain boss = gauntlet.CreateNextLevelChain(player);
         Assert.Contains(boss.LevelChainPrefab, gauntlet.BossLevelChainPrefabs);
         Assert.Equal(3, Game.Instance.LevelChains.EnumerateLevelChains().Count(c => gauntlet.LevelChainPrefabs.Contains(c.LevelChainPrefab)));
+
+        // With a boss every second chain, a new run's first next chain is a standard one.
+        Game.Instance.NewGame(GameSettings.Mode.Gauntlet);
+        gauntlet.NumLocationsBetweenBosses = 2;
+        Assert.Contains(gauntlet.CreateNextLevelChain(Player.GetPlayer(Player.Index.One)).LevelChainPrefab, gauntlet.LevelChainPrefabs);
+
+        // A first chain that makes no level stops the new run, its error told.
+        gauntlet.LevelChainPrefabs[0].LevelSpecs.Clear();
+        Assert.Contains("has no root level for new gauntlet", Boot.LogOf(() => Game.Instance.NewGame(GameSettings.Mode.Gauntlet)));
     }
 
     [Fact]
