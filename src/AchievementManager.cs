@@ -269,7 +269,10 @@ public class AchievementManager
 
         message(String.Format("Achievement {0} unlocked", prefab));
 
-        saveAchievements();
+        if ( save )
+        {
+            saveAchievements();
+        }
     }
 
     /// <summary>
@@ -435,14 +438,17 @@ public class AchievementManager
         }
 
         // SetInt reports true whenever the type matches, even for the same value. So each accepted
-        // set logs and saves.
+        // set logs, and saves when asked.
         bool changed = instance.SetInt( intValue );
 
         // If a change occured save it back to the platform
         if ( changed )
         {
             message(String.Format("Achievement stat {0} set to {1}", statId, instance.IntValue));
-            saveAchievements();
+            if ( save )
+            {
+                saveAchievements();
+            }
         }
 
         return changed;
@@ -477,7 +483,10 @@ public class AchievementManager
         if ( changed )
         {
             message(String.Format("Achievement stat {0} set to {1}", statId, instance.FloatValue));
-            saveAchievements();
+            if ( save )
+            {
+                saveAchievements();
+            }
         }
 
         return changed;

@@ -230,13 +230,12 @@ public class SteamAchievementManager : AchievementManager
             return false;
         }
 
-        // Stays locked until Steam answers, so nothing changes locally before Clear replaces it
-        // with Steam's state. Without Steam no answer arrives and the manager stays locked.
-        allowChanges(false);
-
         // Request the latest stats from Steam
         if ( SteamManager.IsInitialized )
         {
+            // Stays locked until Steam answers, so nothing changes locally before Clear replaces
+            // it with Steam's state. Without Steam no answer comes, so it is not locked.
+            allowChanges(false);
             SteamUserStats.RequestCurrentStats();
         }
 
@@ -261,6 +260,8 @@ public class SteamAchievementManager : AchievementManager
             if ( callbackData.m_eResult != EResult.k_EResultOK )
             {
                 Debug.LogErrorFormat( "RequestStats failed, result = {0}", callbackData.m_eResult );
+                // No state comes from Steam, so the local one is kept and changes go on.
+                allowChanges(true);
                 return;
             }
 

@@ -73,6 +73,13 @@ public class AchievementTests
             AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet);
             restart();
             Assert.True(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
+
+            // A store Steam can't read fails the request; the manager then takes changes again.
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Steam", "UserStats-4242.json"), "{");
+            restart();
+            Assert.False(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
+            AchievementManager.Instance.UnlockAchievement(Achievement.Id.Pet);
+            Assert.True(AchievementManager.Instance.IsUnlocked(Achievement.Id.Pet));
         }
         finally
         {
