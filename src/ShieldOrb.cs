@@ -95,6 +95,7 @@ public class ShieldOrb : MonoBehaviour
 		if(parent.Inventories == null && !parent.AddInventoryCollection())
 		{
 			Debug.LogErrorFormat("Unable to add inventory collection to actor {0} for shield orb", parent);
+			m_actor.Destroy();
 			return;
 		}
 

@@ -20,7 +20,7 @@ public class Sound : MonoBehaviour
     public bool Loop = false;
     public List<AudioClip> AudioClips;
 
-    private int m_lastSoundFramePlayed = 0;
+    private int m_lastSoundFramePlayed = -1;
 
     public int LastSoundFramePlayed
     {

@@ -12,8 +12,7 @@ public class SoundManager : MonoBehaviour
 
     public void Update()
     {
-        // Both counters start at 0, so a never-played prefab counts as played until the first
-        // Update.
+        // A never-played prefab holds frame -1, so it is never taken as played this frame.
         m_soundFrame++;
     }
 
