@@ -32,7 +32,7 @@ namespace AssemblyCSharp
 			// Find all Game objects (include inactive). Recursively look for Archive components
 			// which are MonoBehaviours in each object. Within the behaviour recursively consider 
 			// any serializable fields. Record all found Archive components and Archive prefab components.
-			GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
+			GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject), true) as GameObject[];
 			foreach (GameObject gameObject in gameObjects) {
 				considerGameObject (gameObject);
 			}

@@ -304,13 +304,13 @@ namespace UnityEngine
             s_nextInstanceId = 0;
         }
 
-        /// <summary>Every live object of the type in an active hierarchy, in an array whose element type is that type.</summary>
-        public static Object[] FindObjectsOfType(Type type)
+        /// <summary>Every live object of the type in an active hierarchy, or in any with includeInactive, in an array whose element type is that type.</summary>
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
         {
             var found = new List<Object>();
             foreach (GameObject go in GameObject.s_live)
             {
-                if (go.m_destroyed || !go.activeInHierarchy)
+                if (go.m_destroyed || (!includeInactive && !go.activeInHierarchy))
                     continue;
                 if (type.IsInstanceOfType(go))
                     found.Add(go);

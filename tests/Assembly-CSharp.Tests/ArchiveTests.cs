@@ -89,4 +89,16 @@ public class ArchiveTests
         Assert.Null(result);
         Assert.False(read.TransferPrefabReference(ref result));
     }
+
+    [Fact]
+    public void TheComponentStoreRecordsPrefabsUnderAnInactiveRoot()
+    {
+        LevelChain chain = null;
+        Boot.Scene(() =>
+        {
+            chain = Boot.Prefab<LevelChain>("Chain", Boot.NewPrefabs());
+            chain.PrefabId = "chain";
+        });
+        Assert.Same(chain, ArchiveComponentStore.Instance.GetPrefabComponentByKey("chain"));
+    }
 }
