@@ -103,8 +103,11 @@ namespace AssemblyCSharp
 				// reparent
 				if (m_childModifier != null)
 				{
-					// track child modifier
-					m_parentCollection.TrackModifier(m_childModifier, true);
+					// track child modifier, which becomes the root when this instance is one
+					if (m_parentModifier == null)
+					{
+						m_parentCollection.TrackModifier(m_childModifier, true);
+					}
 
 					// The child's properties are moved to the grandparent (a modifier or the
 					// owner), so its values keep applying after this instance leaves.

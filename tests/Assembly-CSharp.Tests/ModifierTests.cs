@@ -178,6 +178,22 @@ public class ModifierTests
     }
 
     [Fact]
+    public void AMiddleStackedModifierLeavesItsChain()
+    {
+        Player player = start();
+        Agent bag = place(player, s_bag);
+        ModifierPrototype bleed = modifier<ModifierPrototype>("Bleed");
+        bleed.StackingBehavior = ModifierPrototype.Stacking.Stack;
+
+        Modifier root = bag.AddModifier(bleed, null, 5);
+        Modifier middle = bag.AddModifier(bleed, null, 2);
+        bag.AddModifier(bleed, null, 4);
+        middle.DestroyModifier();
+        Assert.Same(root, Assert.Single(bag.GetModifiers().Modifiers));
+        Assert.Equal(4, root.FindChildModifier(Actor.IID.Invalid).TurnsRemaining);
+    }
+
+    [Fact]
     public void ModifiersCountDownEachTurnAndAnActorThatActedGetsOneMore()
     {
         Player player = start();
