@@ -964,7 +964,8 @@ namespace AssemblyCSharp
 			if (Modifiers.Count > 0)
 			{
 				// Backwards, because disabling untracks and swaps the last element into the
-				// current slot.
+				// current slot. A promoted stacked child is tracked at the end, so the walk
+				// starts again from the end after each removal.
 				for (int i = Modifiers.Count - 1; i >= 0; i--)
 				{
 					Modifier modifier = Modifiers[i];
@@ -972,6 +973,7 @@ namespace AssemblyCSharp
 					if (modifier != null && modifier.Prototype.ModifierStyle == ModifierPrototype.Style.Negative)
 					{
 						modifier.Enable(false);
+						i = Modifiers.Count;
 					}
 				}
 			}

@@ -178,7 +178,7 @@ public class ModifierTests
     }
 
     [Fact]
-    public void AMiddleStackedModifierLeavesItsChain()
+    public void AMiddleStackedModifierLeavesItsChainAndRemovingNegativesTakesTheWholeStack()
     {
         Player player = start();
         Agent bag = place(player, s_bag);
@@ -191,6 +191,10 @@ public class ModifierTests
         middle.DestroyModifier();
         Assert.Same(root, Assert.Single(bag.GetModifiers().Modifiers));
         Assert.Equal(4, root.FindChildModifier(Actor.IID.Invalid).TurnsRemaining);
+
+        bag.GetModifiers().RemoveNegative();
+        Assert.Empty(bag.GetModifiers().Modifiers);
+        Assert.Equal(0, count(bag, bleed));
     }
 
     [Fact]
