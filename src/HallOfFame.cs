@@ -47,7 +47,7 @@ public class HallOfFame : MonoBehaviour
 
         // Hall of fame
         string hallOfFameFolderPath = GetHallOfFameFolderPath();
-        string fileSearchPattern = string.Format("*.{0}", Eulogy.TopPlayerExtension);
+        string fileSearchPattern = string.Format("*{0}", Eulogy.TopPlayerExtension);
         string[] eulogyFiles = Directory.GetFiles(hallOfFameFolderPath, fileSearchPattern, SearchOption.TopDirectoryOnly);
         if( eulogyFiles != null )
             for( int iFile = 0; iFile < eulogyFiles.Length; iFile++ ) {

@@ -196,7 +196,7 @@ public class Eulogy {
         string folderPath = hallOfFame.GetHallOfFameFolderPath(true);
         // Name plus guid keeps files unique per hero. The duplicate check in TryInductPlayer
         // relies on the guid.
-        string filename = string.Format("{0} {1}.{2}", m_playerName, m_playerGuid.ToString(), TopPlayerExtension);
+        string filename = string.Format("{0} {1}{2}", m_playerName, m_playerGuid.ToString(), TopPlayerExtension);
         m_dataFilepath = Path.Combine(folderPath, filename);
 
         // An existing record is never overwritten, so the save fails instead.
