@@ -117,7 +117,7 @@ namespace AssemblyCSharp
             {
                 for (int ii = 0; ii < source.Count; ii++)
                 {
-                    if (source[ii].Equals(test[ii]) == false)
+                    if (Equals(source[ii], test[ii]) == false)
                         return false;
                 }
             }
