@@ -215,7 +215,7 @@ namespace AssemblyCSharp
 			// by then the action is already Running.
 			if (completActionOnFailure)
 			{
-				this.completeAction(true);
+				this.completeSingularitySkill();
 			}
 			// Each successful call opens the portal and closes it after OpenSustainTime, so a cast
 			// calls this twice. The open and close counters tell the first cycle (show
