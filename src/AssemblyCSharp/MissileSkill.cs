@@ -295,7 +295,7 @@ namespace AssemblyCSharp
 
 					var min = m_missileSkillPrototype.ScreenDecalTurnsMin;
 					var max = m_missileSkillPrototype.ScreenDecalTurnsMax;
-					var turns = random.Next(min, max);
+					var turns = random.Next(min, max + 1);
 				
 					var decalPrefab = m_missileSkillPrototype.ScreenDecalPrefabs.Random(random);
 					player.AddScreenDecal(decalPrefab, turns);
