@@ -103,8 +103,11 @@ namespace AssemblyCSharp
 				// reparent
 				if (m_childModifier != null)
 				{
-					// track child modifier
-					m_parentCollection.TrackModifier(m_childModifier, true);
+					// track child modifier, which becomes the root when this instance is one
+					if (m_parentModifier == null)
+					{
+						m_parentCollection.TrackModifier(m_childModifier, true);
+					}
 
 					// The child's properties are moved to the grandparent (a modifier or the
 					// owner), so its values keep applying after this instance leaves.
@@ -961,7 +964,8 @@ namespace AssemblyCSharp
 			if (Modifiers.Count > 0)
 			{
 				// Backwards, because disabling untracks and swaps the last element into the
-				// current slot.
+				// current slot. A promoted stacked child is tracked at the end, so the walk
+				// starts again from the end after each removal.
 				for (int i = Modifiers.Count - 1; i >= 0; i--)
 				{
 					Modifier modifier = Modifiers[i];
@@ -969,6 +973,7 @@ namespace AssemblyCSharp
 					if (modifier != null && modifier.Prototype.ModifierStyle == ModifierPrototype.Style.Negative)
 					{
 						modifier.Enable(false);
+						i = Modifiers.Count;
 					}
 				}
 			}
