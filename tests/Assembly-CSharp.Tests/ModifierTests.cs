@@ -159,7 +159,7 @@ public class ModifierTests
     }
 
     [Fact]
-    public void AThirdStackedModifierJoinsTheEndOfTheChain()
+    public void AThirdStackedModifierJoinsTheEndOfTheChainAMiddleOneLeavesItAndRemovingNegativesTakesTheWholeStack()
     {
         Player player = start();
         Agent bag = place(player, s_bag);
@@ -175,22 +175,12 @@ public class ModifierTests
         Assert.Equal(2, second.TurnsRemaining);
         Assert.Equal(4, second.FindChildModifier(Actor.IID.Invalid).TurnsRemaining);
         Assert.Equal(2, count(bag, bleed));
-    }
 
-    [Fact]
-    public void AMiddleStackedModifierLeavesItsChainAndRemovingNegativesTakesTheWholeStack()
-    {
-        Player player = start();
-        Agent bag = place(player, s_bag);
-        ModifierPrototype bleed = modifier<ModifierPrototype>("Bleed");
-        bleed.StackingBehavior = ModifierPrototype.Stacking.Stack;
-
-        Modifier root = bag.AddModifier(bleed, null, 5);
-        Modifier middle = bag.AddModifier(bleed, null, 2);
-        bag.AddModifier(bleed, null, 4);
+        Modifier middle = second.FindChildModifier(Actor.IID.Invalid);
+        bag.AddModifier(bleed, null, 3);
         middle.DestroyModifier();
-        Assert.Same(root, Assert.Single(bag.GetModifiers().Modifiers));
-        Assert.Equal(4, root.FindChildModifier(Actor.IID.Invalid).TurnsRemaining);
+        Assert.Same(second, Assert.Single(bag.GetModifiers().Modifiers));
+        Assert.Equal(3, second.FindChildModifier(Actor.IID.Invalid).TurnsRemaining);
 
         bag.GetModifiers().RemoveNegative();
         Assert.Empty(bag.GetModifiers().Modifiers);
