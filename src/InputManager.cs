@@ -31,8 +31,8 @@ public class InputManager : MonoBehaviour
     private List<IInputController> m_controllers = new List<IInputController>();
     /// <summary>
     /// Enable(false) calls not yet undone by Enable(true). Nested, so a sequence that turns input
-    /// off stays off until every part of it has turned input back on (WorldMap.cs:338-342 relies
-    /// on this while Parchment.cs:449-456 turns it off and on around its close).
+    /// off stays off until every part of it has turned input back on (WorldMap relies on this
+    /// while Parchment turns it off and on around its close).
     /// </summary>
     private int m_disableCount;
 
