@@ -70,7 +70,7 @@ public class EffectManager : MonoBehaviour
     /// </summary>
     public void PlayUpgradeEffect(Transform parent, Vector3 localPosition, bool playAudio)
     {
-        CreateOneShotSprite(UpgradeEffectPrefab, parent, localPosition, System.TimeSpan.FromSeconds(1), parent.gameObject.layer, UpgradeEffectPrefab.Color);
+        CreateOneShotSprite(UpgradeEffectPrefab, parent, localPosition, System.TimeSpan.FromSeconds(kEffectSeconds), parent.gameObject.layer, UpgradeEffectPrefab.Color);
         if (playAudio && SoundUpgrade != null)
         {
             SoundUpgrade.Play();
