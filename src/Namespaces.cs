@@ -1,8 +1,4 @@
-// The scripts name these namespaces in using directives; none of their types is among them.
-namespace Assets.Events
-{
-}
-
+// The scripts name this namespace in using directives; none of its types is among them.
 namespace WardrobeExt
 {
 }
