@@ -39,12 +39,12 @@ public class Follower : Agent
 			// Clamped at zero: a follower added at 10:00 has 15 minutes left at 10:05 and zero
 			// from 10:20 on.
 			DateTime now = DateTime.Now;
-			DateTime dateTime = this.m_addedToRosterTime + Follower.s_recoveryTime;
-			if (dateTime < now)
+			DateTime recoveredTime = this.m_addedToRosterTime + Follower.s_recoveryTime;
+			if (recoveredTime < now)
 			{
 				return TimeSpan.Zero;
 			}
-			return dateTime - now;
+			return recoveredTime - now;
 		}
 	}
 	/// <summary>
@@ -152,7 +152,7 @@ public class Follower : Agent
 	/// </summary>
 	private bool ghostForm(bool doEffects, bool ghostFormActive)
 	{
-		CombatManager instance = CombatManager.Instance;
+		CombatManager combatManager = CombatManager.Instance;
 		if (ghostFormActive)
 		{
 			if (this.IsGhost)
@@ -172,8 +172,8 @@ public class Follower : Agent
 				});
 				return false;
 			}
-			int durationInTurnsDefault = instance.GhostFormModPrototype.DurationInTurnsDefault;
-			Modifier modifier = modifiers.AddModifier(instance.GhostFormModPrototype, this, durationInTurnsDefault);
+			int durationInTurnsDefault = combatManager.GhostFormModPrototype.DurationInTurnsDefault;
+			Modifier modifier = modifiers.AddModifier(combatManager.GhostFormModPrototype, this, durationInTurnsDefault);
 			if (modifier == null)
 			{
 				Debug.LogErrorFormat("Error adding ghost form modifier to {0}", new object[]
@@ -192,8 +192,8 @@ public class Follower : Agent
 				Debug.LogErrorFormat("Trying to turn off ghost form, but actor {0} is not a ghost", this);
 				return false;
 			}
-			ModifierCollection modifiers2 = base.GetModifiers(false);
-			if (modifiers2 == null)
+			ModifierCollection modifiers = base.GetModifiers(false);
+			if (modifiers == null)
 			{
 				Debug.LogErrorFormat("No modifier collection for {0} when removing ghost form", new object[]
 				{
@@ -201,8 +201,8 @@ public class Follower : Agent
 				});
 				return false;
 			}
-			Modifier modifier2 = modifiers2.GetModifier(this.Id, instance.GhostFormModPrototype);
-			if (modifier2 == null)
+			Modifier modifier = modifiers.GetModifier(this.Id, combatManager.GhostFormModPrototype);
+			if (modifier == null)
 			{
 				Debug.LogErrorFormat("Ghost form modifier not found on actor {0} when disabling ghost form", new object[]
 				{
@@ -210,7 +210,7 @@ public class Follower : Agent
 				});
 				return false;
 			}
-			modifier2.DestroyModifier();
+			modifier.DestroyModifier();
 		}
 		return true;
 	}
@@ -233,18 +233,18 @@ public class Follower : Agent
 			archive.TransferDateTime(ref this.m_addedToRosterTime);
 			// Dead is a status flag, so it goes through a local and is set back after the
 			// transfer.
-			bool flag = base.TestStatus(Actor.Status.Dead);
-			archive.TransferBool(ref flag);
-			base.SetStatus(Actor.Status.Dead, flag);
+			bool isDead = base.TestStatus(Actor.Status.Dead);
+			archive.TransferBool(ref isDead);
+			base.SetStatus(Actor.Status.Dead, isDead);
 			archive.TransferBool(ref this.m_restartRecoveryOnTownLoad);
 		}
 		if (archive.Version >= SaveGameVersion.RandomFollowerNames)
 		{
 			// A presence flag is written first so an unnamed follower stores no prefab reference;
 			// a reference that cannot be resolved fails the whole load.
-			bool flag2 = this.m_selectedName != null;
-			archive.TransferBool(ref flag2);
-			if (flag2 && !archive.TransferPrefabReference<SavedLocalizedText>(ref this.m_selectedName, true))
+			bool hasSelectedName = this.m_selectedName != null;
+			archive.TransferBool(ref hasSelectedName);
+			if (hasSelectedName && !archive.TransferPrefabReference<SavedLocalizedText>(ref this.m_selectedName, true))
 			{
 				Debug.LogErrorFormat("Unable to resolve NPC selected name prefab reference", new object[0]);
 				return false;
@@ -279,15 +279,13 @@ public class Follower : Agent
 			if (player != null)
 			{
 				ActorClass autoPickupClass = ActorManager.Instance.AutoPickupClass;
-				Inventory.FindLocationOption isPickupOperation = Inventory.FindLocationOption.IsPickupOperation;
-				InventoryCollection.EnumerateOption onPersonInventories = InventoryCollection.EnumerateOption.OnPersonInventories;
 				// Only auto-pickup items carried on the follower's person move to the player; an
 				// item with no valid pickup location stays with the follower.
-				foreach (Actor actor in this.Inventories.EnumerateActors(onPersonInventories, Inventory.EnumerateOption.None, null))
+				foreach (Actor actor in this.Inventories.EnumerateActors(InventoryCollection.EnumerateOption.OnPersonInventories, Inventory.EnumerateOption.None, null))
 				{
 					if (actor.IsA(autoPickupClass))
 					{
-						InventoryLocation inventoryLocation = player.Inventories.FindPickupLocation(actor, isPickupOperation, default(InventoryLocation));
+						InventoryLocation inventoryLocation = player.Inventories.FindPickupLocation(actor, Inventory.FindLocationOption.IsPickupOperation, default(InventoryLocation));
 						if (inventoryLocation.IsValid())
 						{
 							actor.ChangeInventoryLocation(inventoryLocation);
@@ -323,10 +321,10 @@ public class Follower : Agent
 		}
 		// With a depart line, the exit goes to the dialog and departure finishes on dismissal;
 		// without one it finishes immediately.
-		LocalizedText localizedText = (this.QuipSetPrefab != null) ? this.QuipSetPrefab.Depart.Random(this.Random, null) : null;
-		if (localizedText != null)
+		LocalizedText departText = (this.QuipSetPrefab != null) ? this.QuipSetPrefab.Depart.Random(this.Random, null) : null;
+		if (departText != null)
 		{
-			this.SpeakNotLocalized(localizedText.Translate(LocalizedText.TranslateFlag.None), true, this.m_onDismissFollowerDepartDialog, exit);
+			this.SpeakNotLocalized(departText.Translate(LocalizedText.TranslateFlag.None), true, this.m_onDismissFollowerDepartDialog, exit);
 		}
 		else
 		{
@@ -386,8 +384,8 @@ public class Follower : Agent
 				inventoryLocation
 			});
 		}
-		Inventory inventoryById = ownerPlayer.GetInventoryById(Inventory.Id.FollowerRoster);
-		if (inventoryById == null)
+		Inventory rosterInventory = ownerPlayer.GetInventoryById(Inventory.Id.FollowerRoster);
+		if (rosterInventory == null)
 		{
 			Debug.LogErrorFormat("Cannot move {0} to roster, container {1} does not have dest inventory", new object[]
 			{
@@ -397,7 +395,7 @@ public class Follower : Agent
 			return false;
 		}
 		// Slot -1 is passed for the roster location.
-		InventoryLocation invLoc = new InventoryLocation(inventoryById, -1);
+		InventoryLocation invLoc = new InventoryLocation(rosterInventory, -1);
 		if (!this.ChangeInventoryLocation(invLoc))
 		{
 			Debug.LogErrorFormat("Unable to move {0} to dest invLoc {1}", new object[]
@@ -447,21 +445,21 @@ public class Follower : Agent
 		InventoryLocation inventoryLocation = this.InventoryLocation;
 		if (this.GhostOnDie && GameSettings.Instance.IsStory)
 		{
-			CombatManager instance = CombatManager.Instance;
-			ModifierPrototype ghostFormModPrototype = instance.GhostFormModPrototype;
+			CombatManager combatManager = CombatManager.Instance;
+			ModifierPrototype ghostFormModPrototype = combatManager.GhostFormModPrototype;
 			Level level = global::Map.Instance.Level;
 			// Levels flagged for short ghost form use the shorter duration from CombatManager.
-			int durationInTurns = (!level.Prototype.GhostFormShortDuration) ? ghostFormModPrototype.DurationInTurnsDefault : instance.GhostFormShortDurationInTurns;
+			int durationInTurns = (!level.Prototype.GhostFormShortDuration) ? ghostFormModPrototype.DurationInTurnsDefault : combatManager.GhostFormShortDurationInTurns;
 			Modifier modifier = base.AddModifier(ghostFormModPrototype, this, durationInTurns);
 			if (modifier != null)
 			{
 				this.Properties.SetFloat(Property.Health, 1f, default(PropertyParam), default(PropertyParam));
-				Tutorial instance2 = Tutorial.Instance;
+				Tutorial tutorial = Tutorial.Instance;
 				// The death tutorial plays only until it completes once; after that the death quip
 				// is said instead.
-				if (instance2 != null && !instance2.HasCompleted(Tutorial.Id.DungeonFollowerDeath))
+				if (tutorial != null && !tutorial.HasCompleted(Tutorial.Id.DungeonFollowerDeath))
 				{
-					Dialog.Settings settings = new Dialog.Settings(instance2.DialogDungeonFollowerDeath);
+					Dialog.Settings settings = new Dialog.Settings(tutorial.DialogDungeonFollowerDeath);
 					settings.NpcA = this;
 					settings.Player = Player.GetPlayer(Player.Index.One);
 					settings.Style = DialogPrototype.Style.Bubble;
@@ -469,7 +467,7 @@ public class Follower : Agent
 					settings.AllowDeadSpeakers = true;
 					if (settings.Start() != null)
 					{
-						instance2.Complete(Tutorial.Id.DungeonFollowerDeath, true);
+						tutorial.Complete(Tutorial.Id.DungeonFollowerDeath, true);
 					}
 				}
 				else if (this.QuipSetPrefab != null)
@@ -571,12 +569,12 @@ public class Follower : Agent
 		Picker<SavedLocalizedText> picker = PickerManager.Instance.NewPicker<SavedLocalizedText>(player.Random, null, true);
 		for (int i = 0; i < names.Count; i++)
 		{
-			SavedLocalizedText savedLocalizedText = names[i];
+			SavedLocalizedText savedName = names[i];
 			// Names already used by the player's followers are excluded; each remaining name has
 			// weight 1.
-			if (!(savedLocalizedText == null) && !player.FollowerHasName(savedLocalizedText))
+			if (!(savedName == null) && !player.FollowerHasName(savedName))
 			{
-				picker.Add(savedLocalizedText, 1);
+				picker.Add(savedName, 1);
 			}
 		}
 		picker.Choose(out this.m_selectedName, false);
