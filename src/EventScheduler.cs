@@ -44,12 +44,12 @@ public class EventScheduler : MonoBehaviour
 
     public ScheduledEvent GetEvent(EventHandle handle)
     {
-        ScheduledEvent monitoredHandle;
+        ScheduledEvent scheduledEvent;
         // The lookup succeeds only until the event fires or is removed. After that a handle with
         // the same id finds nothing.
-        if (m_eventsByEventId.TryGetValue((uint)handle.Id, out monitoredHandle))
+        if (m_eventsByEventId.TryGetValue((uint)handle.Id, out scheduledEvent))
         {
-            return monitoredHandle;
+            return scheduledEvent;
         }
         return null;
     }
@@ -407,7 +407,7 @@ public class EventScheduler : MonoBehaviour
                     removeEvent(event_, ref handle);
 
                     // Execute the callback if we are a global callback or we are still alive
-                    if ((int)actorId == 0 || actorManager == null || actorManager.GetActor(actorId) != null)
+                    if (actorId == Actor.IID.Invalid || actorManager == null || actorManager.GetActor(actorId) != null)
                     {
                         // The event is already removed here, so the callback may add or cancel
                         // events. Its own handle is no longer valid.
