@@ -74,7 +74,7 @@ public class NumericOnePropertyTooltip : PropertyTooltip
                 // Convert.ToInt32 rounds half to even: 2.5 gives 2 and 3.5 gives 4.
                 int displayValue = Convert.ToInt32(calculateDisplayValue(value, propertyDef, properties));
                 if (ClampFinalValue)
-                    displayValue = Mathf.Clamp((int)displayValue, (int)ClampMin, (int)ClampMax);
+                    displayValue = Mathf.Clamp(displayValue, (int)ClampMin, (int)ClampMax);
 
                 valueString = displayValue.ToIntDisplayString(displayOption);
             }
