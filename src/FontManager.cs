@@ -28,11 +28,11 @@ public class FontManager : MonoBehaviour, IPrefabSystem
 	/// </summary>
 	public GameFont FindGameFont(TextAsset fontDefinition)
 	{
-		foreach (GameFont allFont in m_allFonts)
+		foreach (GameFont font in m_allFonts)
 		{
-			if (allFont.TextAsset == fontDefinition)
+			if (font.TextAsset == fontDefinition)
 			{
-				return allFont;
+				return font;
 			}
 		}
 		return null;
