@@ -12,7 +12,7 @@ public class AttackBonusFormula : Formula
 	{
 		value = new PropertyCollection.PropertyValue();
 		
-		bool foundRankValue = false;
+		bool valueFound = false;
 		value.Float = 0f;
 
 		float attackBonusOfRank;
@@ -27,7 +27,7 @@ public class AttackBonusFormula : Formula
 				ProgressionManager pman = ProgressionManager.Instance;
 				float baseDamage = pman.GetDamageAtRank(rank, 1.0f);
 				value.Float += baseDamage * attackBonusOfRank;
-				foundRankValue = true;
+				valueFound = true;
 			}
 		}
 
@@ -38,7 +38,7 @@ public class AttackBonusFormula : Formula
 		{
 			float accumulatedBaseValue = 0f;
 			List<DamageType> allTypes = CombatManager.Instance.AllDamageTypePrefabs;
-			for (int i = 0, nums = allTypes.Count; i < nums; i++)
+			for (int i = 0, numTypes = allTypes.Count; i < numTypes; i++)
 			{
 				DamageType damageType = allTypes[i];
 				float damageValue = 0f;
@@ -52,10 +52,10 @@ public class AttackBonusFormula : Formula
 			if (accumulatedBaseValue > 0f)
 			{
 				value.Float += attackBonusOfAttackBaseAllTypes * accumulatedBaseValue;
-				foundRankValue = true;
+				valueFound = true;
 			}
 		}
 		
-		return (foundRankValue);
+		return (valueFound);
 	}
 }
