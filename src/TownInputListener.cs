@@ -76,8 +76,8 @@ public class TownInputListener : GameModeInputListener
 					float offsetFromAnchor = (m_scrollAnchorScreenPos - inputEvent.ScreenPosition).magnitude;
 					// A release counts as a tap if the camera never scrolled, or if the finger
 					// ended within the drag threshold of the press point.
-					bool success = (m_hasScrolled == false || (offsetFromAnchor < EZUIManager.Instance.dragThreshold));
-					if (success)
+					bool isTap = (m_hasScrolled == false || (offsetFromAnchor < EZUIManager.Instance.dragThreshold));
+					if (isTap)
 					{
 						Actor actor = inputEvent.MapBase.FindActorUnderPoint(inputEvent.ScreenPosition, player);
 						if (actor != null)
