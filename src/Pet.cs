@@ -21,11 +21,11 @@ public class Pet : Follower
 		// through base.Transfer, so each archive transfers them once.
 		if (archive.Version < SaveGameVersion.FollowerRecruits)
 		{
-			archive.TransferDateTime(ref this.m_addedToRosterTime);
-			bool flag = base.TestStatus(Actor.Status.Dead);
-			archive.TransferBool(ref flag);
-			base.SetStatus(Actor.Status.Dead, flag);
-			archive.TransferBool(ref this.m_restartRecoveryOnTownLoad);
+			archive.TransferDateTime(ref m_addedToRosterTime);
+			bool isDead = TestStatus(Actor.Status.Dead);
+			archive.TransferBool(ref isDead);
+			SetStatus(Actor.Status.Dead, isDead);
+			archive.TransferBool(ref m_restartRecoveryOnTownLoad);
 		}
 		return true;
 	}
