@@ -8,9 +8,9 @@ public class GhostForm : MonoBehaviour
 	/// </summary>
 	public void InitializeFlock(Color color)
 	{
-		if (this.FlockAnimator != null)
+		if (FlockAnimator != null)
 		{
-			this.FlockAnimator.SetBaseColor(color);
+			FlockAnimator.SetBaseColor(color);
 		}
 	}
 }

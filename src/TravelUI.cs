@@ -68,7 +68,7 @@ public class TravelUI : VerticalScroll
 			m_destinationMarker.transform.localPosition = Vector3.zero;
 
 			// Matches this panel's layer so the icon renders with the panel.
-			m_destinationMarker.gameObject.SwitchToLayer( this.gameObject.layer );
+			m_destinationMarker.gameObject.SwitchToLayer( gameObject.layer );
 
 			UIButtonEx destinationIconButton = m_destinationMarker.GetComponent<UIButtonEx>();
 

@@ -24,7 +24,7 @@ public class UISoundManager : SoundManager
         }
 
         UISound sound = GameObjectPools.Instance.NewObject<UISound>(UISoundPrefab);
-        sound.transform.parent = this.transform;
+        sound.transform.parent = transform;
 
         // Set the position to the listener position
         AudioListener listener = Director.Instance.GetActiveAudioListener();
