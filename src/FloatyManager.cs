@@ -121,27 +121,27 @@ public class FloatyManager : MonoBehaviour, IPrefabSystem
 		if (newFloaty.Actor != null)
 		{
 			// Unit width and zero depth, so only floaties at the same z can overlap.
-			Bounds bounds = new Bounds(newFloaty.transform.position, new Vector3(1f, newFloaty.Height, 0f));
+			Bounds baseBounds = new Bounds(newFloaty.transform.position, new Vector3(1f, newFloaty.Height, 0f));
 			Quaternion rotation = newFloaty.transform.rotation;
-			for (int num = m_activeFloaties.Count - 1; num >= 0; num--)
+			for (int i = m_activeFloaties.Count - 1; i >= 0; i--)
 			{
-				Floaty floaty = m_activeFloaties[num];
+				Floaty floaty = m_activeFloaties[i];
 				// Floaties of other actors are not moved.
-				if (!(floaty.Actor != newFloaty.Actor))
+				if (floaty.Actor == newFloaty.Actor)
 				{
 					// All floaties of this actor take the rotation of the new one.
 					floaty.transform.rotation = rotation;
-					Bounds bounds2 = new Bounds(floaty.transform.position, new Vector3(1f, floaty.Height, 0f));
-					if (bounds2.Intersects(bounds))
+					Bounds floatyBounds = new Bounds(floaty.transform.position, new Vector3(1f, floaty.Height, 0f));
+					if (floatyBounds.Intersects(baseBounds))
 					{
 						// Pushes the older floaty up until its bottom sits on the top of the one
 						// below. Example: base at y 0 with height 1 (top 0.5), older at y 0.2 with
 						// height 1 (bottom -0.3), so it moves up 0.8 to y 1.0.
-						Vector3 vector = new Vector3(0f, bounds.max.y - bounds2.min.y, 0f);
-						floaty.transform.position += vector;
-						bounds2.center += vector;
+						Vector3 offset = new Vector3(0f, baseBounds.max.y - floatyBounds.min.y, 0f);
+						floaty.transform.position += offset;
+						floatyBounds.center += offset;
 					}
-					bounds = bounds2;
+					baseBounds = floatyBounds;
 				}
 			}
 			newFloaty.transform.rotation = rotation;
@@ -152,7 +152,7 @@ public class FloatyManager : MonoBehaviour, IPrefabSystem
 	public void OnFloatyComplete(Floaty floaty)
 	{
 		// Null is ignored. A floaty missing from the list is still returned to the pool.
-		if (!(floaty == null))
+		if (floaty != null)
 		{
 			if (!m_activeFloaties.Remove(floaty))
 			{
@@ -169,10 +169,10 @@ public class FloatyManager : MonoBehaviour, IPrefabSystem
 		{
 			return;
 		}
-		Vector3 vector = ((actor != null) ? actor.CenterOfGravityWorld() : cell.Trans.position);
+		Vector3 position = ((actor != null) ? actor.CenterOfGravityWorld() : cell.Trans.position);
 		// Uses the foremost actor's z on the cell, then moves 0.1 toward negative z.
-		vector.z = cell.GetForemostActorWorldZ();
-		vector += new Vector3(0f, 0f, -0.1f);
+		position.z = cell.GetForemostActorWorldZ();
+		position += new Vector3(0f, 0f, -0.1f);
 		FloatyText.TextSettings textSettings = new FloatyText.TextSettings
 		{
 			TextSize = 0.5f,
@@ -180,7 +180,7 @@ public class FloatyManager : MonoBehaviour, IPrefabSystem
 			{
 				Actor = actor,
 				Color = Color.white,
-				WorldPosition = vector,
+				WorldPosition = position,
 				Lifetime = System.TimeSpan.FromSeconds(2.0),
 				FadeOutOverLifetime = true,
 				FloatOverLifetime = true,
