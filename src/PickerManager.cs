@@ -93,11 +93,11 @@ public class PickerManager : MonoBehaviour
 
         // We want a valid, empty picker every time we get one, so we need to pull from several pools
         var picker = getPickerFromPool<ContentType>();
-        var list = m_weightListPool.New();
+        var weightList = m_weightListPool.New();
         var contentList = getContentListFromPool<ContentType>();
 
         // Actually initialie and bind the picker!
-        picker.Initialize(rand, invalidElement, contentList, list, this);
+        picker.Initialize(rand, invalidElement, contentList, weightList, this);
 
         return picker;
     }
@@ -122,14 +122,14 @@ public class PickerManager : MonoBehaviour
 
         var pickerPool = (ObjectPool<Picker<ContentType>>)objectPool;
 
-        IObjectPool objectPool2;
-        if (!m_contentListPoolCollection.TryGetValue(typeof(ContentType), out objectPool2))
+        IObjectPool contentListObjectPool;
+        if (!m_contentListPoolCollection.TryGetValue(typeof(ContentType), out contentListObjectPool))
         {
             Debug.LogError("Freeing picker, but there is no associated content list pool " + picker);
             return;
         }
 
-        var listPool = (ObjectPool<List<ContentType>>)objectPool2;
+        var listPool = (ObjectPool<List<ContentType>>)contentListObjectPool;
 
         
         List<int> weightList;
