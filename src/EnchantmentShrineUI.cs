@@ -315,11 +315,11 @@ public class EnchantmentShrineUI : DualWindowPanel, IPrefabSystem
 				playUpgradeEffect(EnchantControl.transform, m_effectLocalPos, false);
 				playUpgradeEffect(GridTarget.transform, m_effectLocalPos, true);
                 
-                UseShrine m_useShrine = m_subject.Usable as UseShrine;
+                UseShrine useShrine = m_subject.Usable as UseShrine;
                 // Only a UseShrine usable counts uses.
-                if(null != m_useShrine)
+                if(null != useShrine)
                 {
-                    m_useShrine.RecordSingleUse(m_player);
+                    useShrine.RecordSingleUse(m_player);
                 }
 
                 updateControls();
