@@ -299,8 +299,8 @@ public class BuildableUI : DualWindowPanel, IPrefabSystem
             m_propertyTooltip = TooltipManager.Instance.CreateTooltip(tooltipSettings);
         }
 
-        int line = 0;
-        propertyDef.Tooltip.AddTooltip(line, propertyDef, PropertyParam.Default,
+        int indent = 0;
+        propertyDef.Tooltip.AddTooltip(indent, propertyDef, PropertyParam.Default,
             PropertyParam.Default, properties, m_propertyTooltip, null, null);
     }
 
