@@ -200,10 +200,10 @@ public class CellularAutomataGenerator : MapGenerator
         {
             for (int x = 1; x < m_width - 1; ++x)
             {
-                // num is 0..99, so a value of 40 makes about 40% of interior cells walls. 0 gives
+                // roll is 0..99, so a value of 40 makes about 40% of interior cells walls. 0 gives
                 // all floor and 100 gives all wall.
-                int num = random.Next(100);
-                if (num < wallPercent)
+                int roll = random.Next(100);
+                if (roll < wallPercent)
                 {
                     m_elements[x, y] = wallTemplate;
                 }
