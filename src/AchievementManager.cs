@@ -320,7 +320,7 @@ public class AchievementManager
         }
 
         // Instantiate the stat prefab
-        instance = UnityEngine.Object.Instantiate(prefab) as AchievementStat;
+        instance = UnityEngine.Object.Instantiate(prefab);
         if ( instance == null )
         {
             Debug.LogErrorFormat( "Unable to instance state from prefab {0}", prefab );

@@ -282,7 +282,7 @@ public class Agent : Actor, IAffixOwner, IPropertyListener {
 				Debug.LogError(string.Format("Expected null avatar on {0} but found {1}", this, m_avatar));
 				destroyAvatar();
 			}
-			m_avatar = UnityEngine.Object.Instantiate(avatarPrefab) as Avatar;
+			m_avatar = UnityEngine.Object.Instantiate(avatarPrefab);
 			
 			if(m_avatar.LightRadiusInTiles > 0)
 			{

@@ -228,7 +228,7 @@ public class BuildableUI : DualWindowPanel, IPrefabSystem
             return portrait;
         }
 
-        portrait = (PackedSpriteEx) Instantiate(buildable.UIPortraitPrefab);
+        portrait = Instantiate(buildable.UIPortraitPrefab);
         m_portraitsByActorPrefab.Add(parentActor, portrait);
 
         return portrait;

@@ -32,7 +32,7 @@ public class PickerManager : MonoBehaviour
     {
         // The pools are created here and not in Awake. An instance made any other way has null
         // pools and cannot hand out pooled pickers.
-        var instance = UnityEngine.Object.Instantiate(pickerManagerPrefab) as PickerManager;
+        var instance = UnityEngine.Object.Instantiate(pickerManagerPrefab);
 
         if (instance == null)
         {
