@@ -22,7 +22,7 @@ public class Slide : MonoBehaviour
     /// Image fades last the text fade plus 0.1 s, which is 1.1 s with the default of 1. The value
     /// is read once per slide instance.
     /// </summary>
-    System.TimeSpan s_fadeTime = System.TimeSpan.FromSeconds(Cinematic.TextFadeTimeInSeconds + 0.1);
+    System.TimeSpan m_fadeTime = System.TimeSpan.FromSeconds(Cinematic.TextFadeTimeInSeconds + 0.1);
 
     #region Unity
 
@@ -54,7 +54,7 @@ public class Slide : MonoBehaviour
         Image.FadableSetAlpha(0f);
 
         FadableManager.FadeSettings fadeSettings = new FadableManager.FadeSettings();
-        fadeSettings.FadeTime = s_fadeTime;
+        fadeSettings.FadeTime = m_fadeTime;
         fadeSettings.OnComplete = m_onImageAlphaInComplete;
 
         FadableManager.Instance.AlphaIn(Image, fadeSettings);
@@ -93,7 +93,7 @@ public class Slide : MonoBehaviour
         m_onHiddenUserCallback = onHideUserCallback;
         
         FadableManager.FadeSettings fadeSettings = new FadableManager.FadeSettings();
-        fadeSettings.FadeTime = s_fadeTime;
+        fadeSettings.FadeTime = m_fadeTime;
         fadeSettings.OnComplete = m_onImageAlphaOutComplete;
 
         FadableManager.Instance.AlphaOut(Image, fadeSettings);
