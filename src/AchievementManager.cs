@@ -23,7 +23,7 @@ public class AchievementManager
     /// <summary>
     /// Written into the Version stat by SteamAchievementManager each time stats arrive from Steam.
     /// </summary>
-    protected const int m_currentVersion = 1;
+    protected const int kCurrentVersion = 1;
 
     /// <summary>
     /// Gets the singleton instance of the achivement manager

@@ -336,7 +336,7 @@ public class SteamAchievementManager : AchievementManager
             }
 
             // this will be point to go online and see what has changed in case the build is different
-            SetStatInt( AchievementStat.Id.Version, m_currentVersion );
+            SetStatInt( AchievementStat.Id.Version, kCurrentVersion );
         }
     }
 
