@@ -15,8 +15,7 @@ public class BlockChanceBonusFormula : Formula
 		if (collection.TryGetFloat(out blockChanceBonusPercent, Property.BlockChanceBonusPercent, param0, param1))
 		{
 			float variance = collection.Variance;
-			float result = blockChanceBonusPercent * variance;
-			value.Float = result;
+			value.Float = blockChanceBonusPercent * variance;
 			return (true);
 		}
 		return (false);
