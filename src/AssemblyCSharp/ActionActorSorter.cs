@@ -19,9 +19,9 @@ namespace AssemblyCSharp
         /// </summary>
         public int Compare( Actor subject, Actor target )
         {
-            int comparison = (int)subject.ActionPriority;
-            int targetComparison = (int)target.ActionPriority;
-            int compareResult = comparison.CompareTo( targetComparison );
+            int subjectPriority = (int)subject.ActionPriority;
+            int targetPriority = (int)target.ActionPriority;
+            int compareResult = subjectPriority.CompareTo( targetPriority );
             if ( 0 == compareResult )
             {
                 //the actors are both of the same original action priority.

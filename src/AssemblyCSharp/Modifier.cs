@@ -704,10 +704,10 @@ namespace AssemblyCSharp
 				{
 					for (int i = Modifiers.Count-1; i >= 0; i--)
 					{
-						Modifier childMod = Modifiers[i];
-						if (childMod.Prototype == modifier.Prototype.NullifyModifierPrototype)
+						Modifier rootModifier = Modifiers[i];
+						if (rootModifier.Prototype == modifier.Prototype.NullifyModifierPrototype)
 						{
-							childMod.DestroyModifier();
+							rootModifier.DestroyModifier();
 						}
 					}
 				}

@@ -36,8 +36,8 @@ namespace AssemblyCSharp
 		public static string ToFloatDisplayString (this float   number, DisplayOption options = 0)
 		{
 			// RoundToInt sends halves to the even integer: 2.5 becomes 2 and 3.5 becomes 4.
-			int number2 = Mathf.RoundToInt(number);
-			return ToIntDisplayString (number2, options);
+			int roundedNumber = Mathf.RoundToInt(number);
+			return ToIntDisplayString (roundedNumber, options);
 		}
 
 		public static string ToClockDisplayString(this TimeSpan time)

@@ -303,10 +303,10 @@ namespace AssemblyCSharp
         {
             for (int i = 0; i < m_mapDataMarkers.Count; i++)
             {
-                MapDataMarker markers = m_mapDataMarkers[i];
-                if (markers.MapId == mapId)
+                MapDataMarker marker = m_mapDataMarkers[i];
+                if (marker.MapId == mapId)
                 {
-                    return markers;
+                    return marker;
                 }
             }
 
@@ -393,15 +393,15 @@ namespace AssemblyCSharp
             {
                 // Writing sends the existing entries. Reading fills a fresh struct and appends it
                 // once it has been transferred.
-                MapDataMarker markers = archive.IsWrite() ? m_mapDataMarkers[i] : new MapDataMarker();
-                if (!markers.Transfer(archive))
+                MapDataMarker marker = archive.IsWrite() ? m_mapDataMarkers[i] : new MapDataMarker();
+                if (!marker.Transfer(archive))
                 {
                     return false;
                 }
 
                 if (archive.IsRead())
                 {
-                    m_mapDataMarkers.Add(markers);
+                    m_mapDataMarkers.Add(marker);
                 }
             }
 
