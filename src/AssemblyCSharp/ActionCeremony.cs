@@ -51,7 +51,7 @@ namespace AssemblyCSharp
             m_killActorOnComplete = killActorOnComplete;
             m_killer = killer;
             // This instance belongs to the action and is destroyed on completion, cancel or Reset.
-            m_ceremony = Object.Instantiate( ceremonyPrefab ) as Ceremony;
+            m_ceremony = Object.Instantiate( ceremonyPrefab );
             m_ceremony.InitializeCeremony( actor, this, ceremonyPrefab );
 
             return initialize( actionId, actor, ActionPointCost.One, Run.Blocking );

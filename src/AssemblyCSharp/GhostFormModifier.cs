@@ -35,7 +35,7 @@ namespace AssemblyCSharp
                 // disabling does nothing either.
                 if (m_ghostForm == null && m_ghostFormModPrototype.GhostFormPrefab != null && Owner.Wardrobe != null)
                 {
-                    m_ghostForm = UnityEngine.Object.Instantiate(m_ghostFormModPrototype.GhostFormPrefab) as GhostForm;
+                    m_ghostForm = UnityEngine.Object.Instantiate(m_ghostFormModPrototype.GhostFormPrefab);
                     if (m_ghostForm != null)
                     {
                         m_ghostForm.transform.parent = Owner.Trans;

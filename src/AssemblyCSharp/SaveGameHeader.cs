@@ -75,7 +75,7 @@ namespace AssemblyCSharp
 					Debug.LogErrorFormat ("Game mode value {0} not in allowed range", m_gameMode);
 					return false;
 				}
-				byte gameMode = (byte)(int)m_gameMode;
+				byte gameMode = (byte)m_gameMode;
 				archive.TransferByte (ref gameMode);
 				m_gameMode = (GameSettings.Mode)gameMode;
 				// Only Story and Gauntlet are accepted, on both read and write.
@@ -85,7 +85,7 @@ namespace AssemblyCSharp
 					// OK
 					break;
 				default:
-					Debug.LogErrorFormat ("GameMode {0} from value {1} is not valid", (GameSettings.Mode)m_gameMode, gameMode);
+					Debug.LogErrorFormat ("GameMode {0} from value {1} is not valid", m_gameMode, gameMode);
 					return false;
 				}
 			}
