@@ -428,7 +428,7 @@ namespace AssemblyCSharp
 		/// </summary>
 		private void addPersistentEffectActorId(Actor.IID actorId)
 		{
-			if (actorId == 0)
+			if (actorId == Actor.IID.Invalid)
 			{
 				Debug.LogErrorFormat("Invalid persistent effect actor id for modifier {0}", this);
 				return;
@@ -729,7 +729,7 @@ namespace AssemblyCSharp
 
 				if (modifier.Prototype == modifierPrototype)
 				{
-					if (sourceActorId == 0 || modifier.SourceActorId == sourceActorId)
+					if (sourceActorId == Actor.IID.Invalid || modifier.SourceActorId == sourceActorId)
 					{
 						return modifier;
 					}

@@ -33,7 +33,7 @@ namespace AssemblyCSharp
 			return processOptions (number, numberAsString, options);
 		}
 
-		public static string ToFloatDisplayString (this float   number, DisplayOption options = 0)
+		public static string ToFloatDisplayString (this float   number, DisplayOption options = DisplayOption.None)
 		{
 			// RoundToInt sends halves to the even integer: 2.5 becomes 2 and 3.5 becomes 4.
 			int roundedNumber = Mathf.RoundToInt(number);

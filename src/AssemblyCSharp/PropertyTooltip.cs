@@ -148,7 +148,7 @@ public class QuantityPropertyTooltip : PropertyTooltip
         {
             int quantity;
             // The quantity is read with default params, whatever param0 and param1 were passed in.
-            if (properties.TryGetInt(out quantity, propertyDef.Enum, default(PropertyParam), default(PropertyParam)))
+            if (properties.TryGetInt(out quantity, propertyDef.Enum, PropertyParam.Default, PropertyParam.Default))
             {
                 var quantityString = StringConstruction.Replace(StringConstruction.Token.Value, quantity.ToIntDisplayString(), TextQuantity.Translate());
                 Item item = properties.Owner as Item;

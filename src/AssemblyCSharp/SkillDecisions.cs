@@ -154,7 +154,7 @@ namespace AssemblyCSharp
             int bestTargetTileDist = -1;
             // -2 means "not computed yet", kept apart from -1 (no path), so the first target's
             // path is only looked up once a second tied target shows up.
-            int numPathTilesToBestTarget = -2;
+            int numPathTilesToBestTarget = NavPath.LengthUninitialized;
             for ( int i = 0; i < numOptions; ++i )
             {
                 Actor target = m_optionSets[(int)optionType].Options[i].Target.TargetActor;
@@ -173,18 +173,18 @@ namespace AssemblyCSharp
                     break;
                 }
 
-                if ( -2 == numPathTilesToBestTarget ) //start off with using high value so we see if paths exist to both
+                if ( NavPath.LengthUninitialized == numPathTilesToBestTarget ) //start off with using high value so we see if paths exist to both
                 {
                     numPathTilesToBestTarget = ownerAI.PathLengthTo( bestTarget );
                 }
 
                 int numTilesToTarget = ownerAI.PathLengthTo( target );
-                if ( -1 != numTilesToTarget )
+                if ( NavPath.LengthNone != numTilesToTarget )
                 {
                     // Any reachable target beats a best with no path. An equal path keeps the
                     // earlier target, e.g. best 4 and target 4 keeps best, best -1 and target 5
                     // takes target.
-                    if ( -1 == numPathTilesToBestTarget || numTilesToTarget < numPathTilesToBestTarget )
+                    if ( NavPath.LengthNone == numPathTilesToBestTarget || numTilesToTarget < numPathTilesToBestTarget )
                     {
                         //the target is closer than the best known target.  rembmer it as best
                         bestTarget = target;
