@@ -70,18 +70,18 @@ namespace AssemblyCSharp
 
             // The same Connection object goes into both rooms' lists, so IsConnectedTo gives the
             // same answer from either side.
-            this.addConnection(connection);
+            addConnection(connection);
             otherRoom.addConnection(connection);
         }
 
         private void addConnection(Connection connection)
         {
-            if (this.Connections == null)
+            if (Connections == null)
             {
-                this.Connections = new LinkedList<Connection>();
+                Connections = new LinkedList<Connection>();
             }
 
-            this.Connections.AddLast(connection);
+            Connections.AddLast(connection);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace AssemblyCSharp
             {
                 Cell.Kind wallKind = Cell.Kind.Wall;
                 {
-                    MapRect cellBounds = this.BoundingBox;
+                    MapRect cellBounds = BoundingBox;
 
                     foreach (Cell cell in cellBounds.EnumerateCells(m_map))
                     {
@@ -245,7 +245,7 @@ namespace AssemblyCSharp
             {
                 // This is a nested full scan. It passes null userData because removeDoors keeps no
                 // run state.
-                this.scanBorders(removeDoors, null);
+                scanBorders(removeDoors, null);
                 m_open = true;
                 return BorderResult.Stop;
             }
@@ -266,7 +266,7 @@ namespace AssemblyCSharp
         /// </summary>
         private void scanBorders(RoomBorderCallback callback, BorderCallbackData userData)
         {
-            MapRect bounds = this.BoundingBox;
+            MapRect bounds = BoundingBox;
             BorderResult result = BorderResult.Continue;
 
             // NewBorder before each side keeps a door run from carrying across a corner.
@@ -338,18 +338,18 @@ namespace AssemblyCSharp
         public void PostProcess(System.Random rand, CellSetColors colors)
         {
             DoorRunData data = new DoorRunData();
-            this.scanBorders(processWalls, data);
+            scanBorders(processWalls, data);
 
-            this.scanBorders(convertRoomToOpen, null);
+            scanBorders(convertRoomToOpen, null);
 
             if (!m_open)
             {
                 ArchesData archesData = new ArchesData();
                 archesData.CellSet = m_map.DefaultCellSet;
 
-                this.scanBorders(addArches, archesData);
+                scanBorders(addArches, archesData);
 
-                MapRect bounds = this.BoundingBox;
+                MapRect bounds = BoundingBox;
 
                 // This is the ring just inside the wall ring. For bounds 10..20 it is x or y equal
                 // to 11 or 19.

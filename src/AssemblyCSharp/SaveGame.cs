@@ -63,7 +63,7 @@ namespace AssemblyCSharp
 		// Useful for debugging.
 		public override string ToString ()
 		{
-			return string.Format ("SaveGame {0} version={1}, slot={2}, file={3}", m_header.HD ? "HD" : string.Empty, this.Version, this.SlotIndex, this.FilePath);
+			return string.Format ("SaveGame {0} version={1}, slot={2}, file={3}", m_header.HD ? "HD" : string.Empty, Version, SlotIndex, FilePath);
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace AssemblyCSharp
 			m_createTime = DateTime.Now;
 			m_lastModifiedTime = m_createTime;
 			m_header = new SaveGameHeader ();
-			this.Markers = new SaveGameMarkers();
+			Markers = new SaveGameMarkers();
 			m_filePath = filePath;
 			if (m_filePath == null) {
 				m_filePath = getSaveFilepath(slotIndex, out m_slotIndex); // Returns null if it could not find an appropriate save slot
@@ -99,7 +99,7 @@ namespace AssemblyCSharp
 		// Tells us if this save game object is setup with a compatible header version number.
 		public bool CanBeVersioned ()
 		{
-			if (this.Version < SaveGameVersion.BackwardsCompatible) {
+			if (Version < SaveGameVersion.BackwardsCompatible) {
 				return false;
 			}
 			return true;
@@ -191,7 +191,7 @@ namespace AssemblyCSharp
 			// So instead we do code which mimics what is in the GameState.Transfer() method, but does the bare
 			// minimum required for a summary and uses static serializers.
 			archive.Seek (m_header.SaveMarkersDataPos, SeekOrigin.Begin);
-			if (!this.Markers.Transfer (archive)) {
+			if (!Markers.Transfer (archive)) {
 				return false;
 			}
 
@@ -253,7 +253,7 @@ namespace AssemblyCSharp
 			}
 
 			m_header.SetSaveMarkersDataPos (archive.Position);
-			if (!this.Markers.Transfer (archive)) {
+			if (!Markers.Transfer (archive)) {
 				return false;
 			}
 
@@ -459,7 +459,7 @@ namespace AssemblyCSharp
 		{
 			m_loadPlayerResult = null;
 
-			SaveGameMarkers.DataMarker playerMarker = this.Markers.GetPlayerDataMarker ();
+			SaveGameMarkers.DataMarker playerMarker = Markers.GetPlayerDataMarker ();
 			if (!playerMarker.IsValid ()) {
 				return false;
 			}
@@ -504,7 +504,7 @@ namespace AssemblyCSharp
 			}
 			// Relies on Markers having been filled by LoadSummary or Transfer; otherwise no map
 			// position is known.
-			SaveGameMarkers.MapDataMarker mapMarker = this.Markers.GetMapDataMarker (map.Id);
+			SaveGameMarkers.MapDataMarker mapMarker = Markers.GetMapDataMarker (map.Id);
 			if (!mapMarker.IsValid ()) {
 				Debug.LogError ("Loading map, but map location not found in save file " + map);
 				return false;
@@ -525,7 +525,7 @@ namespace AssemblyCSharp
 				Debug.LogError ("Invalid dest archive to copy map to");
 				return false;
 			}
-			SaveGameMarkers.MapDataMarker mapMarker = this.Markers.GetMapDataMarker (mapId);
+			SaveGameMarkers.MapDataMarker mapMarker = Markers.GetMapDataMarker (mapId);
 			// A map absent from this save counts as success and copies nothing.
 			if (!mapMarker.IsValid ()) {
 				// It's legit if the map doesn't exist.
