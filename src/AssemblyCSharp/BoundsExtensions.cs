@@ -105,8 +105,7 @@ namespace AssemblyCSharp
         /// </summary>
         public static Bounds ToScreen(this Bounds bounds, Camera camera)
         {
-            Bounds screenBounds;
-            screenBounds = new Bounds();
+            Bounds screenBounds = new Bounds();
             screenBounds.SetMinMax(camera.WorldToScreenPoint(bounds.min), camera.WorldToScreenPoint(bounds.max));
             return screenBounds;
         }
