@@ -295,8 +295,8 @@ namespace AssemblyCSharp
 			string[] allFiles = Directory.GetFiles (m_saveGameFolder, "*" + FileExtension);
 			if (allFiles != null) {
 				for (int fileIndex = 0; fileIndex < allFiles.Length; ++fileIndex) {
-					string filename = allFiles [fileIndex];
-					int fileSlot = GetSlotFromFilepath (filename);
+					string filePath = allFiles [fileIndex];
+					int fileSlot = GetSlotFromFilepath (filePath);
 					if (fileSlot != -1) {
 						if (foundSlot == fileSlot) {
 							foundSlot += 1;
