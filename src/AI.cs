@@ -180,18 +180,18 @@ public class AI : ArchiveComponent
     }
 
     /// <summary>
-    /// Steps on the shortest walk to the target's cell; -1 when there is no way.
+    /// Steps on the shortest walk to the target's cell; NavPath.LengthNone when there is no way.
     /// </summary>
     public int PathLengthTo(Actor target)
     {
         Map map = Actor.Map;
         if (map == null || target == null || !Actor.IsInWorld() || !target.IsInWorld())
         {
-            return -1;
+            return NavPath.LengthNone;
         }
         if (!map.Pathfinder.FindPath(Actor, Actor.Coord, target.Coord, m_path))
         {
-            return -1;
+            return NavPath.LengthNone;
         }
         return m_path.Length;
     }
