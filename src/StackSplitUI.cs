@@ -147,36 +147,36 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 			Debug.LogError("Invalid labels for stack split ui");
 			return;
 		}
-		int @int = settings.Item.Properties.GetInt(Property.Quantity);
-		if (@int <= 0)
+		int quantity = settings.Item.Properties.GetInt(Property.Quantity);
+		if (quantity <= 0)
 		{
 			Debug.LogError("Actor has no quantity to split " + settings.Item);
 			return;
 		}
 		m_settings = settings;
-		Camera uICamera = CameraManager.Instance.UICamera;
-		Vector3 vector = uICamera.ScreenToWorldPoint(settings.ScreenPosition);
-		float stackSplitUI = UIZLayers.StackSplitUI;
-		vector.z = stackSplitUI;
+		Camera uiCamera = CameraManager.Instance.UICamera;
+		Vector3 okButtonPosition = uiCamera.ScreenToWorldPoint(settings.ScreenPosition);
+		float dialogZ = UIZLayers.StackSplitUI;
+		okButtonPosition.z = dialogZ;
 		// This offset places the OK button, not the dialog root, under the requested screen
 		// position.
-		Vector3 b = ButtonOk.transform.position - base.transform.position;
-		Vector3 vector2 = vector - b;
-		vector2.z = stackSplitUI;
-		base.transform.position = vector2;
+		Vector3 okButtonOffset = ButtonOk.transform.position - base.transform.position;
+		Vector3 position = okButtonPosition - okButtonOffset;
+		position.z = dialogZ;
+		base.transform.position = position;
 		// The dialog is activated before its background's screen bounds are measured and pulled
 		// back on screen.
 		base.gameObject.SetActive(value: true);
-		Bounds bounds = Background.DrawableScreenBounds(uICamera);
+		Bounds bounds = Background.DrawableScreenBounds(uiCamera);
 		bounds = ScreenUtils.BringBoundsInsideScreen(bounds);
-		vector2 = uICamera.ScreenToWorldPoint(bounds.center);
-		vector2.z = stackSplitUI;
-		base.transform.position = vector2;
+		position = uiCamera.ScreenToWorldPoint(bounds.center);
+		position.z = dialogZ;
+		base.transform.position = position;
 		// The stack quantity is capped by QuantityLimit only when the limit is positive.
-		m_maxCount = @int;
+		m_maxCount = quantity;
 		if (settings.QuantityLimit > 0)
 		{
-			m_maxCount = Mathf.Min(@int, settings.QuantityLimit);
+			m_maxCount = Mathf.Min(quantity, settings.QuantityLimit);
 		}
 		// A non-positive QuantityInitial means the maximum. For example, quantity 20, limit 5 and
 		// initial 0 give a maximum of 5 and a start of 5.
@@ -248,15 +248,15 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 				if (now >= m_nextValueChange)
 				{
 					setCountToSplit(m_countToSplit + m_changingValueIncrement);
-					TimeSpan timeSpan = now - m_startValueChange;
+					TimeSpan heldTime = now - m_startValueChange;
 					// The repeat interval falls linearly from max to min over
 					// SecondsUntilMaxSpeedChange. With the defaults, after holding 2.5 s: t = 0.5,
 					// interval = 0.38 × 0.5 + 0.02 = 0.21 s. From 5 s on it stays at 0.02 s.
-					float t = 1f - Mathf.Clamp((float)(timeSpan.TotalMilliseconds / TimeSpan.FromSeconds(SecondsUntilMaxSpeedChange).TotalMilliseconds), 0f, 1f);
-					TimeSpan ts = TimeSpan.FromSeconds(SecondsBetweenChangeMax - SecondsBetweenChangeMin);
-					double num = ts.TotalMilliseconds * t;
-					System.TimeSpan timeSpan2 = TimeSpan.FromMilliseconds(num + TimeSpan.FromSeconds(SecondsBetweenChangeMin).TotalMilliseconds);
-					m_nextValueChange = now + timeSpan2;
+					float t = 1f - Mathf.Clamp((float)(heldTime.TotalMilliseconds / TimeSpan.FromSeconds(SecondsUntilMaxSpeedChange).TotalMilliseconds), 0f, 1f);
+					TimeSpan intervalRange = TimeSpan.FromSeconds(SecondsBetweenChangeMax - SecondsBetweenChangeMin);
+					double intervalAboveMinMs = intervalRange.TotalMilliseconds * t;
+					TimeSpan interval = TimeSpan.FromMilliseconds(intervalAboveMinMs + TimeSpan.FromSeconds(SecondsBetweenChangeMin).TotalMilliseconds);
+					m_nextValueChange = now + interval;
 				}
 			}
 			break;
