@@ -132,7 +132,7 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 	{
 		// A second Show while the dialog is open is logged and ignored, leaving the current
 		// settings untouched.
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			Debug.LogError("Stack split UI already active");
 			return;
@@ -160,18 +160,18 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 		okButtonPosition.z = dialogZ;
 		// This offset places the OK button, not the dialog root, under the requested screen
 		// position.
-		Vector3 okButtonOffset = ButtonOk.transform.position - base.transform.position;
+		Vector3 okButtonOffset = ButtonOk.transform.position - transform.position;
 		Vector3 position = okButtonPosition - okButtonOffset;
 		position.z = dialogZ;
-		base.transform.position = position;
+		transform.position = position;
 		// The dialog is activated before its background's screen bounds are measured and pulled
 		// back on screen.
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		Bounds bounds = Background.DrawableScreenBounds(uiCamera);
 		bounds = ScreenUtils.BringBoundsInsideScreen(bounds);
 		position = uiCamera.ScreenToWorldPoint(bounds.center);
 		position.z = dialogZ;
-		base.transform.position = position;
+		transform.position = position;
 		// The stack quantity is capped by QuantityLimit only when the limit is positive.
 		m_maxCount = quantity;
 		if (settings.QuantityLimit > 0)
@@ -189,12 +189,12 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 		m_itemCopy.SizeForInventory();
 		m_itemCopy.Trans.parent = ActorPosition;
 		m_itemCopy.Trans.localPosition = Vector3.zero;
-		m_itemCopy.gameObject.SetActive(value: true);
+		m_itemCopy.gameObject.SetActive(true);
 		ButtonOk.Text = settings.OkLabel;
 		ButtonCancel.Text = settings.CancelLabel;
-		base.gameObject.SetActive(value: true);
-		ForegroundInputBlocker.gameObject.SetActive(value: true);
-		BackgroundInputBlocker.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
+		ForegroundInputBlocker.gameObject.SetActive(true);
+		BackgroundInputBlocker.gameObject.SetActive(true);
 		InputManager.Instance.PushController(this);
 		// Calling the fade-in handler here turns the foreground blocker off straight away.
 		m_onFadeIn(0f, this, null);
@@ -206,14 +206,14 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 		// closing. The fade-out handler then calls Hide(true).
 		if (!immediate)
 		{
-			BackgroundInputBlocker.gameObject.SetActive(value: false);
-			ForegroundInputBlocker.gameObject.SetActive(value: true);
+			BackgroundInputBlocker.gameObject.SetActive(false);
+			ForegroundInputBlocker.gameObject.SetActive(true);
 			m_onFadeOut(0f, this, null);
 			return;
 		}
 		InputManager.Instance.PopListenerController(null, this);
-		BackgroundInputBlocker.gameObject.SetActive(value: false);
-		ForegroundInputBlocker.gameObject.SetActive(value: false);
+		BackgroundInputBlocker.gameObject.SetActive(false);
+		ForegroundInputBlocker.gameObject.SetActive(false);
 		m_settings = default(Settings);
 		if (m_itemCopy != null)
 		{
@@ -225,7 +225,7 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 		m_countToSplit = 0;
 		m_maxCount = -1;
 		m_cantAffordBuy = false;
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	private void valueButtonDelegate(ref POINTER_INFO pointerInfo, int increment)
@@ -291,9 +291,9 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 			switch (m_settings.Context)
 			{
 			case ValueContext.None:
-				ValueText.gameObject.SetActive(value: false);
-				IconValueExperience.gameObject.SetActive(value: false);
-				IconValueGold.gameObject.SetActive(value: false);
+				ValueText.gameObject.SetActive(false);
+				IconValueExperience.gameObject.SetActive(false);
+				IconValueGold.gameObject.SetActive(false);
 				break;
 			case ValueContext.Buy:
 			{
@@ -321,9 +321,9 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 				{
 					ValueText.Color = LootManager.Instance.ColorMoneyValue;
 				}
-				ValueText.gameObject.SetActive(value: true);
-				IconValueExperience.gameObject.SetActive(value: false);
-				IconValueGold.gameObject.SetActive(value: true);
+				ValueText.gameObject.SetActive(true);
+				IconValueExperience.gameObject.SetActive(false);
+				IconValueGold.gameObject.SetActive(true);
 				break;
 			}
 			case ValueContext.Sell:
@@ -331,9 +331,9 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 				int sellValue = m_settings.Item.GetSellValue(m_countToSplit);
 				ValueText.Text = sellValue.ToIntDisplayString();
 				ValueText.Color = LootManager.Instance.ColorMoneyValue;
-				ValueText.gameObject.SetActive(value: true);
-				IconValueExperience.gameObject.SetActive(value: false);
-				IconValueGold.gameObject.SetActive(value: true);
+				ValueText.gameObject.SetActive(true);
+				IconValueExperience.gameObject.SetActive(false);
+				IconValueGold.gameObject.SetActive(true);
 				break;
 			}
 			case ValueContext.Donate:
@@ -341,9 +341,9 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 				int donateValue = m_settings.Item.GetDonateValue(m_countToSplit);
 				ValueText.Text = donateValue.ToIntDisplayString();
 				ValueText.Color = LootManager.Instance.ColorDonateValue;
-				ValueText.gameObject.SetActive(value: true);
-				IconValueExperience.gameObject.SetActive(value: true);
-				IconValueGold.gameObject.SetActive(value: false);
+				ValueText.gameObject.SetActive(true);
+				IconValueExperience.gameObject.SetActive(true);
+				IconValueGold.gameObject.SetActive(false);
 				break;
 			}
 			}
@@ -393,7 +393,7 @@ public class StackSplitUI : MonoBehaviour, IInputController, IFadable, IPrefabSy
 
 	private void onFadeIn(float alpha, IFadable fadable, object callbackParam)
 	{
-		ForegroundInputBlocker.gameObject.SetActive(value: false);
+		ForegroundInputBlocker.gameObject.SetActive(false);
 	}
 
 	private void onFadeOut(float alpha, IFadable fadable, object callbackParam)
