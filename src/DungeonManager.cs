@@ -70,10 +70,10 @@ public class DungeonManager : GameModeManager {
         if( tutorial.HasCompleted(Tutorial.Id.DungeonHeal) )
             return;
 
-        float healthFrac = player.Properties.GetFloat(Property.Health);
-        float healthMaxFrac = player.Properties.GetFloat(Property.HealthMax);
+        float health = player.Properties.GetFloat(Property.Health);
+        float healthMax = player.Properties.GetFloat(Property.HealthMax);
         // For example, 9/100 = 0.09 shows the tip, while 11/100 = 0.11 returns here.
-        if( healthFrac / healthMaxFrac > 0.1f )
+        if( health / healthMax > 0.1f )
             return;
 
         Inventory shortcutInventory = player.Inventories.GetInventoryById(Inventory.Id.Shortcut);
