@@ -259,11 +259,11 @@ public class BackpackUI : DualWindowPanel, IPrefabSystem
 
 		// See if the actor is in the current inventory
 		// If not, switch to that inventory
-		Inventory.Id playerId = loc.Inventory.Prototype.Id;
+		Inventory.Id inventoryId = loc.Inventory.Prototype.Id;
 		// The page switches only when the item sits in a different inventory from the one shown.
-		if (playerId != m_currentInventoryId)
+		if (inventoryId != m_currentInventoryId)
 		{
-			DualWindowUI.PageId pageId = getInventoryUIPageId(playerId);
+			DualWindowUI.PageId pageId = getInventoryUIPageId(inventoryId);
 			if (pageId != DualWindowUI.PageId.Invalid)
 			{
 				DualWindowUI.Instance.PressTab(pageId);
