@@ -423,14 +423,14 @@ public class WorldMap : Parchment
 		Debug.Log( "Travelling to level: " + m_destinationTravelToLevel );
 
 		// Remember the current map, where to arrive, etc.
-		StartLocation destinationMap = StartLocation.Create( m_destinationTravelToLevel.MapId );
+		StartLocation startLocation = StartLocation.Create( m_destinationTravelToLevel.MapId );
 		// Arrival uses the last recorded player coordinate on that map.
-		destinationMap.ArriveAtLastPlayerCoord = true;
+		startLocation.ArriveAtLastPlayerCoord = true;
 
 		m_destinationTravelToLevel = null;
 
 		Player.GetPlayer( Player.Index.One ).JoinNextRecruit();
-		Game.Instance.GotoMap( destinationMap, null, 0.25f );
+		Game.Instance.GotoMap( startLocation, null, 0.25f );
 	}
 
 	public override InputEvent.EventResult ProcessInputEvent( InputEvent inputEvent )
