@@ -133,7 +133,7 @@ public abstract class Floaty : MonoBehaviour, IFadable
 		// The scale time is 20% of the lifetime in seconds. For 2 s it is 0.4 s: scale in over 0.4
 		// s, fade from 0.4 s for 1.6 s, then scale out from 1.6 s for 0.4 s. With no lifetime the
 		// scale-in takes 1 s and nothing expires.
-		var scalePercent = (settings.Lifetime > TimeSpan.Zero) ? (float)settings.Lifetime.TotalSeconds * 0.2f : 1.0f;
+		var scaleTimeInSeconds = (settings.Lifetime > TimeSpan.Zero) ? (float)settings.Lifetime.TotalSeconds * 0.2f : 1.0f;
 
 		// Update runs only while floating, so the cell-light tint is also applied only then.
 		enabled = false;
@@ -151,7 +151,7 @@ public abstract class Floaty : MonoBehaviour, IFadable
 			{
                 FadableManager.FadeSettings fadeSettings;
 				fadeSettings = new FadableManager.FadeSettings();
-				fadeSettings.StartDelayTime = TimeSpan.FromSeconds(scalePercent);
+				fadeSettings.StartDelayTime = TimeSpan.FromSeconds(scaleTimeInSeconds);
 				fadeSettings.FadeTime = settings.Lifetime - fadeSettings.StartDelayTime;
 
 				FadableManager.Instance.AlphaOut(this, fadeSettings);
@@ -167,10 +167,10 @@ public abstract class Floaty : MonoBehaviour, IFadable
 			scaleSettings = new ScaleTween.ScaleSettings();
 			scaleSettings.Transform = transform;
 			scaleSettings.TargetScale = Vector3.zero;
-			scaleSettings.TweenSettings.DurationInSeconds = scalePercent;
-			// The scale-out waits until the last scalePercent seconds, so it does not overlap the
+			scaleSettings.TweenSettings.DurationInSeconds = scaleTimeInSeconds;
+			// The scale-out waits until the last scaleTimeInSeconds, so it does not overlap the
 			// scale-in.
-			scaleSettings.TweenSettings.DelayInSeconds = (float)settings.Lifetime.TotalSeconds - scalePercent;
+			scaleSettings.TweenSettings.DelayInSeconds = (float)settings.Lifetime.TotalSeconds - scaleTimeInSeconds;
 			scaleSettings.TweenSettings.Ease = Tween.Ease.BackIn;
 
 			m_scaleOutTweenId = TweenManager.Instance.StartScaleTween(scaleSettings);
@@ -179,14 +179,14 @@ public abstract class Floaty : MonoBehaviour, IFadable
 		// The floaty starts at zero scale so that it grows in.
 		transform.localScale = Vector3.zero;
 
-        ScaleTween.ScaleSettings ScaleTweenSettings;
-        ScaleTweenSettings = new ScaleTween.ScaleSettings();
-		ScaleTweenSettings.Transform = transform;
-		ScaleTweenSettings.TargetScale = Vector3.one;
-        ScaleTweenSettings.TweenSettings.DurationInSeconds = scalePercent;
-		ScaleTweenSettings.TweenSettings.Ease = Tween.Ease.BackOut;
+        ScaleTween.ScaleSettings scaleInSettings;
+        scaleInSettings = new ScaleTween.ScaleSettings();
+		scaleInSettings.Transform = transform;
+		scaleInSettings.TargetScale = Vector3.one;
+        scaleInSettings.TweenSettings.DurationInSeconds = scaleTimeInSeconds;
+		scaleInSettings.TweenSettings.Ease = Tween.Ease.BackOut;
 
-		m_scaleInTweenId = TweenManager.Instance.StartScaleTween(ScaleTweenSettings);
+		m_scaleInTweenId = TweenManager.Instance.StartScaleTween(scaleInSettings);
 
 		if(settings.RandomZRotation)
 		{
