@@ -229,11 +229,11 @@ public class Pathfinder
                 Node newNode;
                 newNode = new Node();
 
-                int newX = s_direction[i, 0];
-                int newY = s_direction[i, 1];
+                int stepX = s_direction[i, 0];
+                int stepY = s_direction[i, 1];
                     
-                newNode.X = (parentNode.X + newX);
-                newNode.Y = (parentNode.Y + newY);
+                newNode.X = (parentNode.X + stepX);
+                newNode.Y = (parentNode.Y + stepY);
                 
                 if (newNode.X < 0 ||
                     newNode.Y < 0 ||
@@ -261,7 +261,7 @@ public class Pathfinder
 
                 // Determine if this is a diagonal move, if so, we need to check against
                 // permanent obstructions when moving to ensure this is a valid move
-                bool isDiagonal = (newX != 0 && newY != 0);
+                bool isDiagonal = (stepX != 0 && stepY != 0);
                          
                 if (isDiagonal)
                 {
