@@ -577,7 +577,7 @@ public class Level : MonoBehaviour
         MapBase mapInstance = MapBase.Instance;
         MapBase mapToWrite = null;
         if (mapInstance != null &&
-            mapInstance.Id == this.MapId)
+            mapInstance.Id == MapId)
         {
             mapToWrite = mapInstance;
         }

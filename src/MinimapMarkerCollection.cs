@@ -76,7 +76,7 @@ public class MinimapMarkerCollection : MonoBehaviour, IFadable
 		// taken from the placed position.
 		markerInst.SetLocation( cell, m_minimap );
 
-		Vector3 minimapLocalPos = this.transform.localPosition;
+		Vector3 minimapLocalPos = transform.localPosition;
 		// A marker added partway through a fade starts at the collection's current alpha instead
 		// of full opacity.
 		markerInst.UpdateAlpha( m_minimap, minimapLocalPos, m_alpha );
@@ -122,7 +122,7 @@ public class MinimapMarkerCollection : MonoBehaviour, IFadable
 
 	public void UpdateMarkerAlphas()
 	{
-		Vector3 minimapLocalPos = this.transform.localPosition;
+		Vector3 minimapLocalPos = transform.localPosition;
 
 		if( m_markers != null )
 		{

@@ -13,11 +13,11 @@ public class PropertyIcon : MonoBehaviour, IFadable {
 	/// </summary>
 	public void FadableSetAlpha(float alpha)
 	{
-		this.Icon.FadableSetAlpha(alpha);
+		Icon.FadableSetAlpha(alpha);
 	}
 	
 	public float FadableGetAlpha()
 	{
-		return this.Icon.FadableGetAlpha();
+		return Icon.FadableGetAlpha();
 	}
 }
