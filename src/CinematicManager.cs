@@ -87,7 +87,7 @@ public class CinematicManager : MonoBehaviour, IInputController, IPrefabSystem
             return false;
         }
 
-        m_currentCinematic = GameObject.Instantiate(settings.Prefab) as Cinematic;
+        m_currentCinematic = GameObject.Instantiate(settings.Prefab);
 
         if (m_currentCinematic == null)
         {

@@ -66,7 +66,7 @@ public class MusicManager : MonoBehaviour
     /// </summary>
     public static MusicManager Instantiate(AudioManager audioManager, MusicManager prefab)
     {
-        MusicManager instance = MusicManager.Instantiate(prefab) as MusicManager;
+        MusicManager instance = MusicManager.Instantiate(prefab);
         if (instance != null)
         {
             instance.transform.parent = audioManager.transform;

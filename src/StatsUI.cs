@@ -75,7 +75,7 @@ public class StatsUI : MonoBehaviour, IPropertyHierarchyListener, IPropertyListe
     // The strip is created once, then reused for every later subject.
     if(m_combatStrip == null)
     {
-      m_combatStrip = Instantiate(CombatStripPrefab, CombatStripLocation.position, Quaternion.identity) as CombatStrip;
+      m_combatStrip = Instantiate(CombatStripPrefab, CombatStripLocation.position, Quaternion.identity);
       if(m_combatStrip == null)
       {
         Debug.LogError("Unable to instance combat strip from prefab " + CombatStripPrefab);

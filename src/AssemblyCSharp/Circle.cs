@@ -320,7 +320,7 @@ public class CircleTest : MonoBehaviour
     private void drawPixel(int x, int y, int count, bool colored = false)
     {
         Vector3 position = new Vector3(x, y, 0);
-        SpriteTextEx instance = Instantiate(Prefab, position, Quaternion.identity) as SpriteTextEx;
+        SpriteTextEx instance = Instantiate(Prefab, position, Quaternion.identity);
         instance.transform.parent = transform;
         instance.Text = Numbers ? count.ToString() : "X";
         float a = 0.5f;
