@@ -37,9 +37,9 @@ namespace AssemblyCSharp
         {
             get
             {
-                Game gameMode = Game.Instance;
+                Game game = Game.Instance;
                 // Null when no Game exists, so callers must check before use.
-                return (gameMode != null) ? gameMode.Settings : null;
+                return (game != null) ? game.Settings : null;
             }
         }
 
