@@ -41,8 +41,7 @@ namespace AssemblyCSharp
 			response.Close();
 			resultCode = response.StatusCode;
 			// Any 2xx reply counts as success: CommandOK is 200, so codes 200 to 299 pass.
-			bool success = resultCode >= FtpStatusCode.CommandOK && (int)resultCode < 300;
-			return success;
+			return resultCode >= FtpStatusCode.CommandOK && (int)resultCode < 300;
 		}
 	}
 }
