@@ -49,8 +49,7 @@ namespace AssemblyCSharp
         public static Bounds ScreenWorldBounds(Camera camera)
         {
             var rect = ScreenWorldRect(camera);
-            var bounds = new Bounds(rect.center, rect.size);
-            return bounds;
+            return new Bounds(rect.center, rect.size);
         }
 
 
@@ -60,7 +59,7 @@ namespace AssemblyCSharp
         /// </summary>
         public static Bounds ScreenBounds()
         {
-            var screenSize = new Vector3(Screen.width, Screen.height, 0); ;
+            var screenSize = new Vector3(Screen.width, Screen.height, 0);
             return new Bounds(screenSize / 2.0f, screenSize);
         }
 
