@@ -7,8 +7,7 @@ namespace AssemblyCSharp
 		public static Vector2 ToVector2 (this Vector3 vector)
 		{
 			// Drops z and keeps x and y as they are.
-			Vector2 vector2 = new Vector2(vector.x, vector.y);
-			return vector2;
+			return new Vector2(vector.x, vector.y);
 		}
 
 		public static Vector3 Abs (this Vector3 vector)
