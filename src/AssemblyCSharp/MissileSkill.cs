@@ -264,10 +264,10 @@ namespace AssemblyCSharp
 			// Each missile deals an equal share, e.g. 4 missiles deal 0.25 each.
 			if (m_missileSkillPrototype.SplitDamageEvenlyAmongMissiles)
 			{
-				var num = VolleyMissileCount;
-				if (num > 0)
+				var missileCount = VolleyMissileCount;
+				if (missileCount > 0)
 				{
-					return 1f / (float)num;
+					return 1f / (float)missileCount;
 				}
 			}
 			
@@ -478,11 +478,11 @@ namespace AssemblyCSharp
 		/// </summary>
 		public Inventory GetRequiredTrackingInventory()
 		{
-			var allocator = CombatManager.Instance;
+			var combatManager = CombatManager.Instance;
 
 			if (m_missileSkillPrototype.EnterCellOnReachTarget)
 			{
-				var inventory = Owner.GetInventoryByPrototype(allocator.SummonInventoryPrototype, true);
+				var inventory = Owner.GetInventoryByPrototype(combatManager.SummonInventoryPrototype, true);
 				if (inventory == null)
 				{
 					Debug.LogErrorFormat("Unable to find or add summon inventory for skill {0}", this);
