@@ -591,11 +591,11 @@ namespace AssemblyCSharp
 			// Hallucinations kill the user on execute now. Not part of the skill logic, which we avoid due to possible skill
 			// effects in prototypes. There's probably a better way to handle this, at which we should avoid dispatching any
 			// action events for their skills as to prevent effects and modifier reactions.
-			if (this.Actor.IsHallucination())
+			if (Actor.IsHallucination())
 			{
 				// The hallucination dies and reports Completed without DoSkill, so the target is
 				// untouched. Costs were already paid in startSkillActionLogic.
-				this.Actor.Kill(null, Combat.ChangeHealthFlags.None);
+				Actor.Kill(null, Combat.ChangeHealthFlags.None);
 				status = Status.Completed;
 			}
 			else

@@ -225,9 +225,9 @@ namespace AssemblyCSharp
         private void floodFill(int opStamp, Cell cell)
         {
             m_cellsToProcess.Clear();
-            this.tryAddCell(cell.Coord.X, cell.Coord.Y, opStamp);
+            tryAddCell(cell.Coord.X, cell.Coord.Y, opStamp);
 
-            this.processStep(1, opStamp);
+            processStep(1, opStamp);
         }
 
         private void processStep(int step, int opStamp)
@@ -281,10 +281,10 @@ namespace AssemblyCSharp
                 }
             }
 
-            this.tryAddCell(cell.Coord.X + 1, cell.Coord.Y, opStamp);
-            this.tryAddCell(cell.Coord.X - 1, cell.Coord.Y, opStamp);
-            this.tryAddCell(cell.Coord.X, cell.Coord.Y + 1, opStamp);
-            this.tryAddCell(cell.Coord.X, cell.Coord.Y - 1, opStamp);
+            tryAddCell(cell.Coord.X + 1, cell.Coord.Y, opStamp);
+            tryAddCell(cell.Coord.X - 1, cell.Coord.Y, opStamp);
+            tryAddCell(cell.Coord.X, cell.Coord.Y + 1, opStamp);
+            tryAddCell(cell.Coord.X, cell.Coord.Y - 1, opStamp);
         }
 
         private void tryAddCell(int x, int y, int opStamp)
