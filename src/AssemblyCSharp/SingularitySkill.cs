@@ -130,9 +130,9 @@ namespace AssemblyCSharp
 			if (this.m_gravityEntries.Count > 0)
 			{
 				Debug.LogError("Attempting to correct for left over ropes during singularity complete");
-				for (int j = 0; j < this.m_gravityEntries.Count; j++)
+				for (int i = 0; i < this.m_gravityEntries.Count; i++)
 				{
-					Rope rope = this.m_gravityEntries[j].Rope;
+					Rope rope = this.m_gravityEntries[i].Rope;
 					if (rope != null)
 					{
 						rope.Complete();
@@ -273,23 +273,23 @@ namespace AssemblyCSharp
 			this.warpFloors(this.m_singularity, false, SingularitySkill.s_singularityTransitionTimeInSeconds);
 			this.m_singularity.AudioStop();
 			this.m_singularity.VacuumParticles.gameObject.SetActive(false);
-			ScaleTween.ScaleSettings scaleSettings2 = new ScaleTween.ScaleSettings();
-			scaleSettings2.Transform = this.m_singularity.Trans;
-			scaleSettings2.TargetScale = Vector3.zero;
-			scaleSettings2.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-			scaleSettings2.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
-			scaleSettings2.TweenSettings.OnComplete = this.m_onSingularityHidden;
-			TweenManager.Instance.StartScaleTween(scaleSettings2);
+			ScaleTween.ScaleSettings hideScaleSettings = new ScaleTween.ScaleSettings();
+			hideScaleSettings.Transform = this.m_singularity.Trans;
+			hideScaleSettings.TargetScale = Vector3.zero;
+			hideScaleSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
+			hideScaleSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
+			hideScaleSettings.TweenSettings.OnComplete = this.m_onSingularityHidden;
+			TweenManager.Instance.StartScaleTween(hideScaleSettings);
 			// The singularity drifts by the exit offset while it shrinks to zero. It is destroyed
 			// only after the floor has been restored too.
 			Vector3 destination = this.m_singularity.Trans.localPosition + SingularitySkill.s_singulartiyExitOffset;
-			PositionTween.PositionSettings positionSettings2 = new PositionTween.PositionSettings();
-			positionSettings2.Transform = this.m_singularity.Trans;
-			positionSettings2.Space = PositionTween.Space.Local;
-			positionSettings2.Destination = destination;
-			positionSettings2.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-			positionSettings2.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
-			TweenManager.Instance.StartPositionTween(positionSettings2);
+			PositionTween.PositionSettings hidePositionSettings = new PositionTween.PositionSettings();
+			hidePositionSettings.Transform = this.m_singularity.Trans;
+			hidePositionSettings.Space = PositionTween.Space.Local;
+			hidePositionSettings.Destination = destination;
+			hidePositionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
+			hidePositionSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
+			TweenManager.Instance.StartPositionTween(hidePositionSettings);
 		}
 		private void warpFloors(Singularity singularity, bool warp, float timeInSeconds)
 		{
@@ -299,9 +299,9 @@ namespace AssemblyCSharp
 			{
 				this.m_warpedCells.Clear();
 				int gravityRadius = this.getGravityRadius();
-				foreach (IVector2 current in Circle.FillEnumerate(singularity.Coord.X, singularity.Coord.Y, gravityRadius))
+				foreach (IVector2 position in Circle.FillEnumerate(singularity.Coord.X, singularity.Coord.Y, gravityRadius))
 				{
-					MapCoord coord = new MapCoord(current.X, current.Y);
+					MapCoord coord = new MapCoord(position.X, position.Y);
 					Cell cell = map.GetCell(coord);
 					if (!(cell == null))
 					{
@@ -312,20 +312,20 @@ namespace AssemblyCSharp
 						// exactly this list.
 						if (cell.CurrentRevealState == Cell.RevealState.Revealed)
 						{
-							float b = cell.TileRealDistanceTo(singularity.Cell);
+							float distance = cell.TileRealDistanceTo(singularity.Cell);
 							// t runs from 1 at the center down to 0.1. The floor keeps the edge
 							// cells slightly warped. For example, with radius 4 and distance 2, t
 							// = 0.5.
-							float t = Mathf.Max(1f - b / (float)gravityRadius, 0.1f);
+							float t = Mathf.Max(1f - distance / (float)gravityRadius, 0.1f);
 							// Cells closer to the center sink further. The drop is sin(t/2)/(t+1)
 							// times GravityWarpMagnitude: about 0.240 at the center (t=1), about
 							// 0.165 at t=0.5, and about 0.045 at the 0.1 floor. The cell's
 							// RandomVerticalOffset is also taken off, and the restore pass tweens
 							// back to RevealPosition.
-							Vector3 vector = cell.RevealPosition + new Vector3(0f, -cell.RandomVerticalOffset, 0f) + new Vector3(0f, -(Mathf.Sin(t / 2f) / (t + 1f)) * this.SingularityPrototype.GravityWarpMagnitude, 0f);
+							Vector3 warpedPosition = cell.RevealPosition + new Vector3(0f, -cell.RandomVerticalOffset, 0f) + new Vector3(0f, -(Mathf.Sin(t / 2f) / (t + 1f)) * this.SingularityPrototype.GravityWarpMagnitude, 0f);
 							PositionTween.PositionSettings positionSettings = new PositionTween.PositionSettings();
 							positionSettings.Transform = cell.Trans;
-							positionSettings.Destination = vector;
+							positionSettings.Destination = warpedPosition;
 							positionSettings.Space = PositionTween.Space.Global;
 							positionSettings.TweenSettings.DurationInSeconds = timeInSeconds;
 							positionSettings.TweenSettings.Ease = ease;
@@ -345,18 +345,18 @@ namespace AssemblyCSharp
 			this.m_isRestoringWarpedFloor = true;
 			for (int i = 0; i < this.m_warpedCells.Count; i++)
 			{
-				SingularitySkill.WarpedCell value = this.m_warpedCells[i];
-				PositionTween.PositionSettings positionSettings2 = new PositionTween.PositionSettings();
-				positionSettings2.Transform = value.Cell.Trans;
-				positionSettings2.Destination = value.Cell.RevealPosition;
-				positionSettings2.Space = PositionTween.Space.Global;
-				positionSettings2.TweenSettings.DurationInSeconds = timeInSeconds;
-				positionSettings2.TweenSettings.Ease = ease;
-				positionSettings2.TweenSettings.OnComplete = this.m_onWarpCompleted;
+				SingularitySkill.WarpedCell warpedCell = this.m_warpedCells[i];
+				PositionTween.PositionSettings restoreSettings = new PositionTween.PositionSettings();
+				restoreSettings.Transform = warpedCell.Cell.Trans;
+				restoreSettings.Destination = warpedCell.Cell.RevealPosition;
+				restoreSettings.Space = PositionTween.Space.Global;
+				restoreSettings.TweenSettings.DurationInSeconds = timeInSeconds;
+				restoreSettings.TweenSettings.Ease = ease;
+				restoreSettings.TweenSettings.OnComplete = this.m_onWarpCompleted;
 				// Fresh tween ids replace the warp ids, so isAllWarpCompleted waits for the
 				// restore tweens.
-				value.TweenId = TweenManager.Instance.StartPositionTween(positionSettings2);
-				this.m_warpedCells[i] = value;
+				warpedCell.TweenId = TweenManager.Instance.StartPositionTween(restoreSettings);
+				this.m_warpedCells[i] = warpedCell;
 			}
 		}
 		private void onSingularityShown(Tween tween, object param)
@@ -368,11 +368,11 @@ namespace AssemblyCSharp
 			this.m_targets.Clear();
 			Picker<Cell> picker = PickerManager.Instance.NewPicker<Cell>(Game.Instance.Random, null, true);
 			int gravityRadius = this.getGravityRadius();
-			int num = 0;
+			int occupiedCellCount = 0;
 			Map targetMap = this.m_eventHorizon.TargetMap;
-			foreach (IVector2 current in Circle.FillEnumerate(this.m_eventHorizon.TargetCoord.X, this.m_eventHorizon.TargetCoord.Y, gravityRadius))
+			foreach (IVector2 position in Circle.FillEnumerate(this.m_eventHorizon.TargetCoord.X, this.m_eventHorizon.TargetCoord.Y, gravityRadius))
 			{
-				MapCoord coord = new MapCoord(current.X, current.Y);
+				MapCoord coord = new MapCoord(position.X, position.Y);
 				Cell cell = targetMap.GetCell(coord);
 				if (!(cell == null) && cell.CellKind == Cell.Kind.Floor)
 				{
@@ -384,24 +384,24 @@ namespace AssemblyCSharp
 						{
 							continue;
 						}
-						bool flag = false;
-						foreach (Actor current2 in cell.EnumerateActors(EnumDirection.Forward, null))
+						bool cellHasTarget = false;
+						foreach (Actor actor in cell.EnumerateActors(EnumDirection.Forward, null))
 						{
-							if (current2.IsForcedMovementAllowed())
+							if (actor.IsForcedMovementAllowed())
 							{
-								CombatTarget target = new CombatTarget(current2);
+								CombatTarget target = new CombatTarget(actor);
 								Skill.TargetQuery targetQ = new Skill.TargetQuery(target);
 								// Items always count as targets. Other actors are checked with
 								// CanTarget only if they have a Combat, and line of sight and
 								// costs are ignored because sight to the center was already
 								// checked for the cell.
-								if (current2 is Item)
+								if (actor is Item)
 								{
 									targetQ.Result = new Skill.CanTargetResult(target, this, Skill.CanTargetResult.Flag.Success);
 								}
 								if (!targetQ.Result.IsSuccess())
 								{
-									Combat combat = current2.Combat;
+									Combat combat = actor.Combat;
 									if (combat != null)
 									{
 										targetQ.SetFlag(Skill.CanTargetFlags.IgnoreLineOfSight | Skill.CanTargetFlags.IgnoreMaterialCost | Skill.CanTargetFlags.IgnoreActionPointCost, true);
@@ -410,34 +410,34 @@ namespace AssemblyCSharp
 								}
 								if (targetQ.Result.IsSuccess())
 								{
-									SingularitySkill.TargetEntry item = new SingularitySkill.TargetEntry
+									SingularitySkill.TargetEntry targetEntry = new SingularitySkill.TargetEntry
 									{
 										Target = targetQ.Result.Target,
-										OriginalCoord = current2.Coord
+										OriginalCoord = actor.Coord
 									};
 									// A hallucination is killed here. Its entry becomes a plain
 									// floor target on its cell with no original coord, so it still
 									// draws a rope.
-									if (current2.IsHallucination())
+									if (actor.IsHallucination())
 									{
-										current2.Kill(null, Combat.ChangeHealthFlags.None);
-										item.Target = new CombatTarget(targetMap, cell.Coord);
-										item.OriginalCoord = MapCoord.Invalid;
+										actor.Kill(null, Combat.ChangeHealthFlags.None);
+										targetEntry.Target = new CombatTarget(targetMap, cell.Coord);
+										targetEntry.OriginalCoord = MapCoord.Invalid;
 									}
-									this.m_targets.Add(item);
-									// num counts cells, not actors, so a cell with several targets
+									this.m_targets.Add(targetEntry);
+									// occupiedCellCount counts cells, not actors, so a cell with several targets
 									// uses up only one of the 5 slots.
-									if (!flag)
+									if (!cellHasTarget)
 									{
-										num++;
+										occupiedCellCount++;
 									}
-									flag = true;
+									cellHasTarget = true;
 								}
 							}
 						}
 						// Empty floor on the center or next to it is never picked. A cell that
 						// already yielded a target is never picked either.
-						if (!flag && cell.Coord != this.m_eventHorizon.TargetCoord && cell.TileDistanceTo(this.m_eventHorizon.TargetCoord) > 1)
+						if (!cellHasTarget && cell.Coord != this.m_eventHorizon.TargetCoord && cell.TileDistanceTo(this.m_eventHorizon.TargetCoord) > 1)
 						{
 							picker.Add(cell, 1);
 						}
@@ -448,20 +448,20 @@ namespace AssemblyCSharp
 			// are counted once, and random empty floor cells fill the rest. For example, 2
 			// occupied cells give 3 random picks. With 5 or more, the loop never runs. An
 			// exhausted picker gives fewer.
-			int count = 5;
-			int num2 = count - num;
-			while (num2-- > 0)
+			int targetCellCount = 5;
+			int randomCellCount = targetCellCount - occupiedCellCount;
+			while (randomCellCount-- > 0)
 			{
-				Cell cell2;
-				if (picker.Choose(out cell2, true))
+				Cell randomCell;
+				if (picker.Choose(out randomCell, true))
 				{
-					CombatTarget target2 = new CombatTarget(targetMap, cell2.Coord);
-					SingularitySkill.TargetEntry item2 = new SingularitySkill.TargetEntry
+					CombatTarget floorTarget = new CombatTarget(targetMap, randomCell.Coord);
+					SingularitySkill.TargetEntry floorEntry = new SingularitySkill.TargetEntry
 					{
-						Target = target2,
+						Target = floorTarget,
 						OriginalCoord = MapCoord.Invalid
 					};
-					this.m_targets.Add(item2);
+					this.m_targets.Add(floorEntry);
 				}
 			}
 			picker.Free();
@@ -475,9 +475,9 @@ namespace AssemblyCSharp
 				this.onError("Invalid params to create ropes for " + this);
 				return false;
 			}
-			Map instance = Map.Instance;
-			Cell cell = instance.GetCell(this.m_eventHorizon.TargetCoord);
-			float num = (float)this.getGravityRadius();
+			Map map = Map.Instance;
+			Cell horizonCell = map.GetCell(this.m_eventHorizon.TargetCoord);
+			float gravityRadius = (float)this.getGravityRadius();
 			for (int i = 0; i < targets.Count; i++)
 			{
 				CombatTarget target = targets[i].Target;
@@ -485,28 +485,28 @@ namespace AssemblyCSharp
 				// stay in m_targets, so they are still moved, damaged and thrown out.
 				if (target.TargetCoord != this.m_eventHorizon.TargetCoord)
 				{
-					bool flag = false;
+					bool coordHasRope = false;
 					// Only the first target on a coord gets a rope. Later targets on the same
 					// coord get an entry with a null rope, which allRopesReachedTargets ignores
 					// and the pull moves by their actor.
 					for (int j = 0; j < i; j++)
 					{
-						CombatTarget target2 = targets[j].Target;
-						if (target2.TargetCoord == target.TargetCoord)
+						CombatTarget earlierTarget = targets[j].Target;
+						if (earlierTarget.TargetCoord == target.TargetCoord)
 						{
-							flag = true;
+							coordHasRope = true;
 							break;
 						}
 					}
 					Rope rope = null;
-					if (!flag)
+					if (!coordHasRope)
 					{
-						Cell cell2 = instance.GetCell(target.TargetCoord);
-						float num2 = cell2.TileRealDistanceTo(cell);
+						Cell targetCell = map.GetCell(target.TargetCoord);
+						float distance = targetCell.TileRealDistanceTo(horizonCell);
 						// Farther ropes travel slower: the multiplier runs from 2 at distance 0 to
 						// 0.5 at the full radius. For example, with radius 4 and distance 2, it is
 						// 1 / (0.75 + 0.5) = 0.8.
-						float speedMultiplier = 1f / (num2 / num * 1.5f + 0.5f);
+						float speedMultiplier = 1f / (distance / gravityRadius * 1.5f + 0.5f);
 						Rope.CreateSettings createSettings = new Rope.CreateSettings();
 						createSettings.Source = singularity;
 						createSettings.SourceAnchorPosition = Rope.AnchorPosition.ActorMissilePoint;
@@ -516,13 +516,13 @@ namespace AssemblyCSharp
 						createSettings.DisableReveal = true;
 						rope = this.createRope(createSettings);
 					}
-					SingularitySkill.GravityEntry item = new SingularitySkill.GravityEntry
+					SingularitySkill.GravityEntry gravityEntry = new SingularitySkill.GravityEntry
 					{
 						Rope = rope,
 						Target = target,
 						RopeReachedTarget = false
 					};
-					this.m_gravityEntries.Add(item);
+					this.m_gravityEntries.Add(gravityEntry);
 				}
 			}
 			// With no entries, no rope will ever report reaching its target, so the pull starts at
@@ -577,12 +577,12 @@ namespace AssemblyCSharp
 		}
 		protected override void onReachedTarget(Rope rope, object userParam)
 		{
-			int num = this.findGravityEntryIndexByRope(rope);
-			if (num >= 0)
+			int entryIndex = this.findGravityEntryIndexByRope(rope);
+			if (entryIndex >= 0)
 			{
-				SingularitySkill.GravityEntry value = this.m_gravityEntries[num];
-				value.RopeReachedTarget = true;
-				this.m_gravityEntries[num] = value;
+				SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[entryIndex];
+				gravityEntry.RopeReachedTarget = true;
+				this.m_gravityEntries[entryIndex] = gravityEntry;
 				base.CreateEffect(Skill.Effect.OnHit, rope.AnchorEnd);
 				// The pull is scheduled once, when the last rope-bearing entry reports in, after
 				// the singularity's lifetime.
@@ -613,13 +613,13 @@ namespace AssemblyCSharp
 			Vector3 missilePointWorld = this.m_singularity.GetMissilePointWorld();
 			for (int i = 0; i < this.m_gravityEntries.Count; i++)
 			{
-				SingularitySkill.GravityEntry value = this.m_gravityEntries[i];
-				Actor targetActor = value.Target.TargetActor;
-				Rope rope = value.Rope;
+				SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[i];
+				Actor targetActor = gravityEntry.Target.TargetActor;
+				Rope rope = gravityEntry.Rope;
 				// The destination puts the target's center of gravity on the singularity's missile
 				// point. Floor targets have no actor, so the rope's end anchor is pulled with no
 				// offset.
-				Vector3 anchorPointMax = (targetActor == null) ? Vector3.zero : targetActor.CenterOfGravityLocal();
+				Vector3 centerOfGravity = (targetActor == null) ? Vector3.zero : targetActor.CenterOfGravityLocal();
 				Transform transform = (targetActor != null) ? targetActor.Trans : null;
 				if (transform == null)
 				{
@@ -634,7 +634,7 @@ namespace AssemblyCSharp
 				}
 				if (transform != null)
 				{
-					Vector3 destination = missilePointWorld - anchorPointMax;
+					Vector3 destination = missilePointWorld - centerOfGravity;
 					PositionTween.PositionSettings positionSettings = new PositionTween.PositionSettings();
 					positionSettings.Transform = transform;
 					positionSettings.Space = PositionTween.Space.Global;
@@ -642,8 +642,8 @@ namespace AssemblyCSharp
 					positionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_gravityPullTimeInSeconds;
 					positionSettings.TweenSettings.Ease = SingularitySkill.s_gravityPullEase;
 					positionSettings.TweenSettings.OnComplete = this.m_onGravityPullComplete;
-					value.GravityTweenId = TweenManager.Instance.StartPositionTween(positionSettings);
-					this.m_gravityEntries[i] = value;
+					gravityEntry.GravityTweenId = TweenManager.Instance.StartPositionTween(positionSettings);
+					this.m_gravityEntries[i] = gravityEntry;
 					if (targetActor != null)
 					{
 						// Motion animators stay paused until the push back out completes.
@@ -665,14 +665,14 @@ namespace AssemblyCSharp
 		}
 		private void damageAllTargets()
 		{
-			bool flag = false;
+			bool didCombat = false;
 			for (int i = 0; i < this.m_targets.Count; i++)
 			{
 				CombatTarget target = this.m_targets[i].Target;
 				Actor targetActor = target.TargetActor;
 				if (!(targetActor == null) && !(targetActor.Combat == null))
 				{
-					flag = true;
+					didCombat = true;
 					Combat.Result result = this.DoCombat(target, 1f, Combat.CombatFlag.None);
 					if (Combat.TestResult(result, Combat.Result.Died))
 					{
@@ -688,7 +688,7 @@ namespace AssemblyCSharp
 				}
 			}
 			// The combat effect plays only if at least one target had a Combat to damage.
-			if (flag)
+			if (didCombat)
 			{
 				this.CreateEffect(Skill.Effect.OnCombat, this.m_singularity);
 			}
@@ -705,9 +705,9 @@ namespace AssemblyCSharp
 				}
 			}
 			this.m_gravityEntries.Clear();
-			for (int j = 0; j < this.m_targets.Count; j++)
+			for (int i = 0; i < this.m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[j];
+				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null)
 				{
@@ -721,60 +721,60 @@ namespace AssemblyCSharp
 			this.damageAllTargets();
 			// Every survivor is taken off the map before any is placed. This way the cells the
 			// targets vacated count as open when FindCellAround looks for resting spots.
-			for (int k = 0; k < this.m_targets.Count; k++)
+			for (int i = 0; i < this.m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry2 = this.m_targets[k];
-				Actor targetActor2 = targetEntry2.Target.TargetActor;
-				if (targetActor2 != null)
+				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				Actor targetActor = targetEntry.Target.TargetActor;
+				if (targetActor != null)
 				{
-					targetActor2.ChangeLocation(MapCoord.Invalid, Actor.ChangeLocationFlag.None);
+					targetActor.ChangeLocation(MapCoord.Invalid, Actor.ChangeLocationFlag.None);
 				}
 			}
-			Map instance = Map.Instance;
+			Map map = Map.Instance;
 			int gravityRadius = this.getGravityRadius();
 			Vector3 missilePointWorld = this.m_singularity.GetMissilePointWorld();
 			Map.FindCellFlag flags = Map.FindCellFlag.IsOpen | Map.FindCellFlag.IgnoreCenter;
-			for (int l = 0; l < this.m_targets.Count; l++)
+			for (int i = 0; i < this.m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry3 = this.m_targets[l];
-				Actor targetActor3 = targetEntry3.Target.TargetActor;
-				if (!(targetActor3 == null) && !targetActor3.IsInWorld())
+				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				Actor targetActor = targetEntry.Target.TargetActor;
+				if (!(targetActor == null) && !targetActor.IsInWorld())
 				{
 					Cell cell = null;
-					if (targetActor3 is Item)
+					if (targetActor is Item)
 					{
 						// Items land within one tile of the center with no bias. Everything else
 						// takes the closest open cell within the gravity radius.
-						cell = instance.FindCellAround(this.m_eventHorizon.TargetCoord, 1, flags, Map.FindCellBias.None);
+						cell = map.FindCellAround(this.m_eventHorizon.TargetCoord, 1, flags, Map.FindCellBias.None);
 					}
 					else
 					{
-						cell = instance.FindCellAround(this.m_eventHorizon.TargetCoord, gravityRadius, flags, Map.FindCellBias.Closest);
+						cell = map.FindCellAround(this.m_eventHorizon.TargetCoord, gravityRadius, flags, Map.FindCellBias.Closest);
 					}
 					if (cell == null)
 					{
-						Debug.LogError(string.Format("Unable to find resting position for {0} after gravity pull", targetActor3));
+						Debug.LogError(string.Format("Unable to find resting position for {0} after gravity pull", targetActor));
 						// With no open cell, the actor goes back to where it stood when targeted.
-						targetActor3.ChangeLocation(targetEntry3.OriginalCoord, Actor.ChangeLocationFlag.None);
+						targetActor.ChangeLocation(targetEntry.OriginalCoord, Actor.ChangeLocationFlag.None);
 					}
 					else
 					{
-						targetActor3.ChangeLocation(cell.Coord, Actor.ChangeLocationFlag.None);
+						targetActor.ChangeLocation(cell.Coord, Actor.ChangeLocationFlag.None);
 					}
 				}
 			}
-			for (int m = 0; m < this.m_targets.Count; m++)
+			for (int i = 0; i < this.m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry4 = this.m_targets[m];
-				Actor targetActor4 = targetEntry4.Target.TargetActor;
-				if (!(targetActor4 == null) && targetActor4.IsInWorld() && targetActor4.gameObject.activeInHierarchy)
+				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				Actor targetActor = targetEntry.Target.TargetActor;
+				if (!(targetActor == null) && targetActor.IsInWorld() && targetActor.gameObject.activeInHierarchy)
 				{
 					// This is the landing position just set by ChangeLocation. The actor is
 					// snapped to the singularity's missile point and tweened back out to it.
-					Vector3 localPosition = targetActor4.Trans.localPosition;
-					targetActor4.Trans.position = missilePointWorld - targetActor4.CenterOfGravityLocal();
+					Vector3 localPosition = targetActor.Trans.localPosition;
+					targetActor.Trans.position = missilePointWorld - targetActor.CenterOfGravityLocal();
 					PositionTween.PositionSettings positionSettings = new PositionTween.PositionSettings();
-					positionSettings.Transform = targetActor4.Trans;
+					positionSettings.Transform = targetActor.Trans;
 					positionSettings.Destination = localPosition;
 					positionSettings.Space = PositionTween.Space.Local;
 					positionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_gravityPushTimeInSeconds;
@@ -782,7 +782,7 @@ namespace AssemblyCSharp
 					positionSettings.TweenSettings.OnComplete = this.m_onGravityPushComplete;
 					// The actor is handed to the push callback so it can resume the motion
 					// animators paused during the pull.
-					positionSettings.TweenSettings.OnCompleteParam = targetActor4;
+					positionSettings.TweenSettings.OnCompleteParam = targetActor;
 					TweenManager.Instance.StartPositionTween(positionSettings);
 				}
 			}
@@ -796,17 +796,17 @@ namespace AssemblyCSharp
 		}
 		private void onGravityPullComplete(Tween tween, object param)
 		{
-			int num = this.findGravityEntryIndexByTween(tween.Id);
-			if (num == -1)
+			int entryIndex = this.findGravityEntryIndexByTween(tween.Id);
+			if (entryIndex == -1)
 			{
 				this.onError("Unable to find rope by tween id after gravity pull");
 				return;
 			}
-			SingularitySkill.GravityEntry value = this.m_gravityEntries[num];
+			SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[entryIndex];
 			// Pull tweens are marked done by resetting their id. The last one to finish triggers
 			// enterSingularity exactly once.
-			value.GravityTweenId = Tween.IID.Invalid;
-			this.m_gravityEntries[num] = value;
+			gravityEntry.GravityTweenId = Tween.IID.Invalid;
+			this.m_gravityEntries[entryIndex] = gravityEntry;
 			if (this.allGravityPullsComplete())
 			{
 				this.enterSingularity();
@@ -838,11 +838,11 @@ namespace AssemblyCSharp
 		{
 			for (int i = 0; i < this.m_warpedCells.Count; i++)
 			{
-				SingularitySkill.WarpedCell value = this.m_warpedCells[i];
-				if (value.TweenId == tween.Id)
+				SingularitySkill.WarpedCell warpedCell = this.m_warpedCells[i];
+				if (warpedCell.TweenId == tween.Id)
 				{
-					value.TweenId = Tween.IID.Invalid;
-					this.m_warpedCells[i] = value;
+					warpedCell.TweenId = Tween.IID.Invalid;
+					this.m_warpedCells[i] = warpedCell;
 				}
 			}
 			// Teardown needs both the singularity fully hidden and every restore tween finished.
@@ -892,27 +892,27 @@ namespace AssemblyCSharp
 		private int getGravityRadius()
 		{
 			int rank = base.Owner.GetRank();
-			float num = ProgressionManager.RankRatioToMax(rank, ProgressionManager.RankMaxContext.Effect);
+			float rankRatio = ProgressionManager.RankRatioToMax(rank, ProgressionManager.RankMaxContext.Effect);
 			int gravityRadiusMin = this.SingularityPrototype.GravityRadiusMin;
 			int gravityRadiusMax = this.SingularityPrototype.GravityRadiusMax;
-			int num2 = gravityRadiusMax - gravityRadiusMin;
-			int num3 = (int)((float)num2 * num);
+			int range = gravityRadiusMax - gravityRadiusMin;
+			int offset = (int)((float)range * rankRatio);
 			// Worked example: with min 2, max 6 and rank ratio 0.5, the radius is 2 + (int)(4 ×
 			// 0.5) = 4. The cast truncates, so a ratio of 0.9 gives 5. The clamp covers ratios
 			// outside 0 to 1.
-			return Mathf.Clamp(gravityRadiusMin + num3, gravityRadiusMin, gravityRadiusMax);
+			return Mathf.Clamp(gravityRadiusMin + offset, gravityRadiusMin, gravityRadiusMax);
 		}
 		public override string DetailedDescription(Color color)
 		{
-			TooltipManager instance = TooltipManager.Instance;
-			Color colorDamageValue = instance.ColorDamageValue;
-			Color colorCountValue = instance.ColorCountValue;
-			float num = 0f;
+			TooltipManager tooltipManager = TooltipManager.Instance;
+			Color colorDamageValue = tooltipManager.ColorDamageValue;
+			Color colorCountValue = tooltipManager.ColorCountValue;
+			float damageTotal = 0f;
 			// The payload is only read for its total and then freed.
 			DamagePayload damagePayload = base.InstanceDamagePayload(1f, Skill.PayloadPropertySource.SkillOwner, false);
 			if (damagePayload != null)
 			{
-				num = damagePayload.GetDamageTotal();
+				damageTotal = damagePayload.GetDamageTotal();
 				damagePayload.Free();
 			}
 			else
@@ -921,7 +921,7 @@ namespace AssemblyCSharp
 			}
 			int gravityRadius = this.getGravityRadius();
 			string text = this.Prototype.DisplayDescription.Translate(LocalizedText.TranslateFlag.None);
-			text = StringConstruction.Replace(StringConstruction.Token.Damage, num.ToFloatDisplayString(NumberExtensions.DisplayOption.None), text, colorDamageValue, color);
+			text = StringConstruction.Replace(StringConstruction.Token.Damage, damageTotal.ToFloatDisplayString(NumberExtensions.DisplayOption.None), text, colorDamageValue, color);
 			// The Count token in the description shows the gravity radius in tiles.
 			return StringConstruction.Replace(StringConstruction.Token.Count, gravityRadius.ToIntDisplayString(NumberExtensions.DisplayOption.None), text, colorCountValue, color);
 		}
