@@ -93,8 +93,7 @@ namespace AssemblyCSharp
 			// completeSingularitySkill destroys it.
 			ActorSpec spec = new ActorSpec(this.SingularityPrototype.DynamicRevealerPrefab);
 			spec.RevealRadiusInTilesOverride = this.getGravityRadius();
-			MapBase.CreateActorFlags createActorFlags = MapBase.CreateActorFlags.ObstructionTrigger;
-			this.m_dynamicRevealer = target.TargetMap.CreateActorAtCoord(spec, target.TargetCoord, createActorFlags);
+			this.m_dynamicRevealer = target.TargetMap.CreateActorAtCoord(spec, target.TargetCoord, MapBase.CreateActorFlags.ObstructionTrigger);
 			return TurnAction.Status.Running;
 		}
 		private void onError(string message)
@@ -203,7 +202,7 @@ namespace AssemblyCSharp
 				else
 				{
 					Portal.OpenCloseSettings openCloseSettings = new Portal.OpenCloseSettings();
-					openCloseSettings.OpenSustainTime = System.TimeSpan.FromSeconds((double)SingularitySkill.s_singularityTransitionTimeInSeconds);
+					openCloseSettings.OpenSustainTime = System.TimeSpan.FromSeconds(SingularitySkill.s_singularityTransitionTimeInSeconds);
 					openCloseSettings.OnOpened = this.m_onPortalOpened;
 					openCloseSettings.OnClosed = this.m_onPortalClosed;
 					openCloseSettings.OpenSoundLoopEnabled = true;
@@ -234,8 +233,7 @@ namespace AssemblyCSharp
 					this.onError(string.Format("Expected null singularity for {0}", this));
 					return;
 				}
-				Map instance = Map.Instance;
-				this.m_singularity = instance.CreateActorAtCoord<Singularity>(new ActorSpec(this.SingularityPrototype.SingularityPrefab), this.m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
+				this.m_singularity = Map.Instance.CreateActorAtCoord<Singularity>(new ActorSpec(this.SingularityPrototype.SingularityPrefab), this.m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
 				if (this.m_singularity == null)
 				{
 					this.onError(string.Format("Error creating singularity actor for {0}", this));
@@ -316,7 +314,7 @@ namespace AssemblyCSharp
 							// t runs from 1 at the center down to 0.1. The floor keeps the edge
 							// cells slightly warped. For example, with radius 4 and distance 2, t
 							// = 0.5.
-							float t = Mathf.Max(1f - distance / (float)gravityRadius, 0.1f);
+							float t = Mathf.Max(1f - distance / gravityRadius, 0.1f);
 							// Cells closer to the center sink further. The drop is sin(t/2)/(t+1)
 							// times GravityWarpMagnitude: about 0.240 at the center (t=1), about
 							// 0.165 at t=0.5, and about 0.045 at the 0.1 floor. The cell's
@@ -477,7 +475,7 @@ namespace AssemblyCSharp
 			}
 			Map map = Map.Instance;
 			Cell horizonCell = map.GetCell(this.m_eventHorizon.TargetCoord);
-			float gravityRadius = (float)this.getGravityRadius();
+			float gravityRadius = this.getGravityRadius();
 			for (int i = 0; i < targets.Count; i++)
 			{
 				CombatTarget target = targets[i].Target;
@@ -588,7 +586,7 @@ namespace AssemblyCSharp
 				// the singularity's lifetime.
 				if (this.allRopesReachedTargets())
 				{
-					System.TimeSpan deltaTime = System.TimeSpan.FromSeconds((double)this.SingularityPrototype.LifetimeInSeconds);
+					System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(this.SingularityPrototype.LifetimeInSeconds);
 					EventScheduler.Instance.AddEvent(deltaTime, null, this.m_onBeginGravityPull, null, false);
 				}
 			}
@@ -787,7 +785,7 @@ namespace AssemblyCSharp
 				}
 			}
 			// The second portal cycle waits for the push tweens to finish.
-			System.TimeSpan deltaTime = System.TimeSpan.FromSeconds((double)SingularitySkill.s_gravityPushTimeInSeconds);
+			System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(SingularitySkill.s_gravityPushTimeInSeconds);
 			EventScheduler.Instance.AddEvent(deltaTime, null, this.m_onDelayedPortalSequence, null, false);
 		}
 		private void onDelayedPortalSequence(object param)
@@ -896,7 +894,7 @@ namespace AssemblyCSharp
 			int gravityRadiusMin = this.SingularityPrototype.GravityRadiusMin;
 			int gravityRadiusMax = this.SingularityPrototype.GravityRadiusMax;
 			int range = gravityRadiusMax - gravityRadiusMin;
-			int offset = (int)((float)range * rankRatio);
+			int offset = (int)(range * rankRatio);
 			// Worked example: with min 2, max 6 and rank ratio 0.5, the radius is 2 + (int)(4 ×
 			// 0.5) = 4. The cast truncates, so a ratio of 0.9 gives 5. The clamp covers ratios
 			// outside 0 to 1.
