@@ -61,15 +61,15 @@ namespace AssemblyCSharp
 		public SingularitySkill(SingularitySkillPrototype prototype, Actor owner) : base(prototype, owner)
 		{
 			this.SingularityPrototype = prototype;
-			this.m_onPortalOpened = new Portal.Callback(this.onPortalOpened);
-			this.m_onPortalClosed = new Portal.Callback(this.onPortalClosed);
-			this.m_onSingularityShown = new Tween.TweenCallback(this.onSingularityShown);
-			this.m_onSingularityHidden = new Tween.TweenCallback(this.onSingularityHidden);
-			this.m_onGravityPullComplete = new Tween.TweenCallback(this.onGravityPullComplete);
-			this.m_onGravityPushComplete = new Tween.TweenCallback(this.onGravityPushComplete);
-			this.m_onBeginGravityPull = new EventScheduler.EventCallback(this.onBeginGravityPull);
-			this.m_onDelayedPortalSequence = new EventScheduler.EventCallback(this.onDelayedPortalSequence);
-			this.m_onWarpCompleted = new Tween.TweenCallback(this.onWarpCompleted);
+			this.m_onPortalOpened = this.onPortalOpened;
+			this.m_onPortalClosed = this.onPortalClosed;
+			this.m_onSingularityShown = this.onSingularityShown;
+			this.m_onSingularityHidden = this.onSingularityHidden;
+			this.m_onGravityPullComplete = this.onGravityPullComplete;
+			this.m_onGravityPushComplete = this.onGravityPushComplete;
+			this.m_onBeginGravityPull = this.onBeginGravityPull;
+			this.m_onDelayedPortalSequence = this.onDelayedPortalSequence;
+			this.m_onWarpCompleted = this.onWarpCompleted;
 			this.m_targets = new List<SingularitySkill.TargetEntry>(16);
 			this.m_gravityEntries = new List<SingularitySkill.GravityEntry>(16);
 			this.m_warpedCells = new List<SingularitySkill.WarpedCell>(64);
@@ -162,42 +162,28 @@ namespace AssemblyCSharp
 		{
 			if (this.m_portal != null)
 			{
-				Debug.LogErrorFormat("Expected no portal for skill {0}, destroying", new object[]
-				{
-					this
-				});
+				Debug.LogErrorFormat("Expected no portal for skill {0}, destroying", this);
 				if (this.m_portal.Actor != null)
 				{
 					this.m_portal.Actor.Destroy();
 				}
 				else
 				{
-					Debug.LogErrorFormat("Portal {0} has no actor to destroy for skill {1}", new object[]
-					{
-						this.m_portal,
-						this
-					});
+					Debug.LogErrorFormat("Portal {0} has no actor to destroy for skill {1}", this.m_portal, this);
 				}
 				this.m_portal = null;
 			}
 			Map targetMap = this.m_eventHorizon.TargetMap;
 			if (targetMap == null)
 			{
-				Debug.LogErrorFormat("No map for singular portal event horizon {0}", new object[]
-				{
-					this.m_eventHorizon
-				});
+				Debug.LogErrorFormat("No map for singular portal event horizon {0}", this.m_eventHorizon);
 			}
 			else
 			{
 				this.m_portal = targetMap.CreateActorAtCoord<Portal>(new ActorSpec(this.SingularityPrototype.PortalPrefab), this.m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
 				if (this.m_portal == null)
 				{
-					Debug.LogErrorFormat("Unable to create portal for {0} at {1}", new object[]
-					{
-						this,
-						this.m_eventHorizon
-					});
+					Debug.LogErrorFormat("Unable to create portal for {0} at {1}", this, this.m_eventHorizon);
 				}
 				else
 				{
@@ -301,7 +287,7 @@ namespace AssemblyCSharp
 				{
 					MapCoord coord = new MapCoord(position.X, position.Y);
 					Cell cell = map.GetCell(coord);
-					if (!(cell == null))
+					if (cell != null)
 					{
 						// Running reveal tweens are finished first, so the reveal state read below
 						// is final.
@@ -372,7 +358,7 @@ namespace AssemblyCSharp
 			{
 				MapCoord coord = new MapCoord(position.X, position.Y);
 				Cell cell = targetMap.GetCell(coord);
-				if (!(cell == null) && cell.CellKind == Cell.Kind.Floor)
+				if (cell != null && cell.CellKind == Cell.Kind.Floor)
 				{
 					if (cell.CurrentRevealState == Cell.RevealState.Revealed)
 					{
@@ -565,7 +551,7 @@ namespace AssemblyCSharp
 			{
 				for (int i = 0; i < this.m_gravityEntries.Count; i++)
 				{
-					if (!(this.m_gravityEntries[i].Rope == null) && !this.m_gravityEntries[i].RopeReachedTarget)
+					if (this.m_gravityEntries[i].Rope != null && !this.m_gravityEntries[i].RopeReachedTarget)
 					{
 						return false;
 					}
@@ -627,7 +613,7 @@ namespace AssemblyCSharp
 					}
 					else
 					{
-						Debug.LogErrorFormat("No rope AND targetActor found for gravity pull index", new object[0]);
+						Debug.LogErrorFormat("No rope AND targetActor found for gravity pull index");
 					}
 				}
 				if (transform != null)
@@ -668,7 +654,7 @@ namespace AssemblyCSharp
 			{
 				CombatTarget target = this.m_targets[i].Target;
 				Actor targetActor = target.TargetActor;
-				if (!(targetActor == null) && !(targetActor.Combat == null))
+				if (targetActor != null && targetActor.Combat != null)
 				{
 					didCombat = true;
 					Combat.Result result = this.DoCombat(target, 1f, Combat.CombatFlag.None);
@@ -736,7 +722,7 @@ namespace AssemblyCSharp
 			{
 				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
-				if (!(targetActor == null) && !targetActor.IsInWorld())
+				if (targetActor != null && !targetActor.IsInWorld())
 				{
 					Cell cell = null;
 					if (targetActor is Item)
@@ -765,7 +751,7 @@ namespace AssemblyCSharp
 			{
 				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
-				if (!(targetActor == null) && targetActor.IsInWorld() && targetActor.gameObject.activeInHierarchy)
+				if (targetActor != null && targetActor.IsInWorld() && targetActor.gameObject.activeInHierarchy)
 				{
 					// This is the landing position just set by ChangeLocation. The actor is
 					// snapped to the singularity's missile point and tweened back out to it.
