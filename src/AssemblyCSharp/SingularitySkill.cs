@@ -70,8 +70,8 @@ namespace AssemblyCSharp
 			this.m_onBeginGravityPull = this.onBeginGravityPull;
 			this.m_onDelayedPortalSequence = this.onDelayedPortalSequence;
 			this.m_onWarpCompleted = this.onWarpCompleted;
-			this.m_targets = new List<SingularitySkill.TargetEntry>(16);
-			this.m_gravityEntries = new List<SingularitySkill.GravityEntry>(16);
+			this.m_targets = new List<SingularitySkill.TargetEntry>(c_maxTargets);
+			this.m_gravityEntries = new List<SingularitySkill.GravityEntry>(c_maxTargets);
 			this.m_warpedCells = new List<SingularitySkill.WarpedCell>(64);
 		}
 		public override TurnAction.Status DoSkill(TurnAction action, CombatTarget target, Interact.Method interactMethod)
