@@ -55,62 +55,62 @@ namespace AssemblyCSharp
 		private bool m_isRestoringWarpedFloor;
 		private bool m_singularityHidden;
 		private Actor m_dynamicRevealer;
-		private List<SingularitySkill.TargetEntry> m_targets;
-		private List<SingularitySkill.GravityEntry> m_gravityEntries;
-		private List<SingularitySkill.WarpedCell> m_warpedCells;
+		private List<TargetEntry> m_targets;
+		private List<GravityEntry> m_gravityEntries;
+		private List<WarpedCell> m_warpedCells;
 		public SingularitySkill(SingularitySkillPrototype prototype, Actor owner) : base(prototype, owner)
 		{
-			this.SingularityPrototype = prototype;
-			this.m_onPortalOpened = this.onPortalOpened;
-			this.m_onPortalClosed = this.onPortalClosed;
-			this.m_onSingularityShown = this.onSingularityShown;
-			this.m_onSingularityHidden = this.onSingularityHidden;
-			this.m_onGravityPullComplete = this.onGravityPullComplete;
-			this.m_onGravityPushComplete = this.onGravityPushComplete;
-			this.m_onBeginGravityPull = this.onBeginGravityPull;
-			this.m_onDelayedPortalSequence = this.onDelayedPortalSequence;
-			this.m_onWarpCompleted = this.onWarpCompleted;
-			this.m_targets = new List<SingularitySkill.TargetEntry>(c_maxTargets);
-			this.m_gravityEntries = new List<SingularitySkill.GravityEntry>(c_maxTargets);
-			this.m_warpedCells = new List<SingularitySkill.WarpedCell>(64);
+			SingularityPrototype = prototype;
+			m_onPortalOpened = onPortalOpened;
+			m_onPortalClosed = onPortalClosed;
+			m_onSingularityShown = onSingularityShown;
+			m_onSingularityHidden = onSingularityHidden;
+			m_onGravityPullComplete = onGravityPullComplete;
+			m_onGravityPushComplete = onGravityPushComplete;
+			m_onBeginGravityPull = onBeginGravityPull;
+			m_onDelayedPortalSequence = onDelayedPortalSequence;
+			m_onWarpCompleted = onWarpCompleted;
+			m_targets = new List<TargetEntry>(c_maxTargets);
+			m_gravityEntries = new List<GravityEntry>(c_maxTargets);
+			m_warpedCells = new List<WarpedCell>(64);
 		}
 		public override TurnAction.Status DoSkill(TurnAction action, CombatTarget target, Interact.Method interactMethod)
 		{
 			base.DoSkill(action, target, interactMethod);
-			this.m_eventHorizon = target;
-			this.m_actionId = action.Id;
+			m_eventHorizon = target;
+			m_actionId = action.Id;
 			// Per-cast state is reset because the same skill instance is reused between casts.
-			this.m_isRestoringWarpedFloor = false;
-			this.m_singularityHidden = false;
-			this.m_openedCount = 0;
-			this.m_closedCount = 0;
-			if (!this.startPortalSequence(false))
+			m_isRestoringWarpedFloor = false;
+			m_singularityHidden = false;
+			m_openedCount = 0;
+			m_closedCount = 0;
+			if (!startPortalSequence(false))
 			{
 				return TurnAction.Status.Completed;
 			}
 			// The revealer is created only once the portal has started, so a failed start leaves
 			// nothing to destroy. It reveals the gravity radius around the target, and
 			// completeSingularitySkill destroys it.
-			ActorSpec spec = new ActorSpec(this.SingularityPrototype.DynamicRevealerPrefab);
-			spec.RevealRadiusInTilesOverride = this.getGravityRadius();
-			this.m_dynamicRevealer = target.TargetMap.CreateActorAtCoord(spec, target.TargetCoord, MapBase.CreateActorFlags.ObstructionTrigger);
+			ActorSpec spec = new ActorSpec(SingularityPrototype.DynamicRevealerPrefab);
+			spec.RevealRadiusInTilesOverride = getGravityRadius();
+			m_dynamicRevealer = target.TargetMap.CreateActorAtCoord(spec, target.TargetCoord, MapBase.CreateActorFlags.ObstructionTrigger);
 			return TurnAction.Status.Running;
 		}
 		private void onError(string message)
 		{
 			Debug.LogError(message);
-			this.completeSingularitySkill();
+			completeSingularitySkill();
 		}
 		private void completeSingularitySkill()
 		{
-			if (this.m_dynamicRevealer != null)
+			if (m_dynamicRevealer != null)
 			{
-				this.m_dynamicRevealer.Destroy();
-				this.m_dynamicRevealer = null;
+				m_dynamicRevealer.Destroy();
+				m_dynamicRevealer = null;
 			}
-			for (int i = 0; i < this.m_targets.Count; i++)
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				TargetEntry targetEntry = m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null)
 				{
@@ -122,32 +122,32 @@ namespace AssemblyCSharp
 					}
 				}
 			}
-			this.m_targets.Clear();
-			this.User.RefreshReveal();
+			m_targets.Clear();
+			User.RefreshReveal();
 			// Entries normally are already cleared by enterSingularity. Any left here still have
 			// live ropes to close.
-			if (this.m_gravityEntries.Count > 0)
+			if (m_gravityEntries.Count > 0)
 			{
 				Debug.LogError("Attempting to correct for left over ropes during singularity complete");
-				for (int i = 0; i < this.m_gravityEntries.Count; i++)
+				for (int i = 0; i < m_gravityEntries.Count; i++)
 				{
-					Rope rope = this.m_gravityEntries[i].Rope;
+					Rope rope = m_gravityEntries[i].Rope;
 					if (rope != null)
 					{
 						rope.Complete();
 					}
 				}
 			}
-			this.m_gravityEntries.Clear();
-			if (this.m_actionId == TurnAction.IID.Invalid)
+			m_gravityEntries.Clear();
+			if (m_actionId == TurnAction.IID.Invalid)
 			{
 				Debug.LogError("No turn action id to complete " + this);
 				return;
 			}
-			TurnAction action = ActionManager.Instance.GetAction(this.m_actionId);
+			TurnAction action = ActionManager.Instance.GetAction(m_actionId);
 			if (action == null)
 			{
-				Debug.LogError(string.Format("Cannot find action from id to complete skill{0}, id={1}", this, this.m_actionId));
+				Debug.LogError(string.Format("Cannot find action from id to complete skill{0}, id={1}", this, m_actionId));
 			}
 			else
 			{
@@ -156,43 +156,43 @@ namespace AssemblyCSharp
 			}
 			// The id is cleared, so a second completion logs an error and returns without touching
 			// the action.
-			this.m_actionId = TurnAction.IID.Invalid;
+			m_actionId = TurnAction.IID.Invalid;
 		}
 		private bool startPortalSequence(bool completActionOnFailure)
 		{
-			if (this.m_portal != null)
+			if (m_portal != null)
 			{
 				Debug.LogErrorFormat("Expected no portal for skill {0}, destroying", this);
-				if (this.m_portal.Actor != null)
+				if (m_portal.Actor != null)
 				{
-					this.m_portal.Actor.Destroy();
+					m_portal.Actor.Destroy();
 				}
 				else
 				{
-					Debug.LogErrorFormat("Portal {0} has no actor to destroy for skill {1}", this.m_portal, this);
+					Debug.LogErrorFormat("Portal {0} has no actor to destroy for skill {1}", m_portal, this);
 				}
-				this.m_portal = null;
+				m_portal = null;
 			}
-			Map targetMap = this.m_eventHorizon.TargetMap;
+			Map targetMap = m_eventHorizon.TargetMap;
 			if (targetMap == null)
 			{
-				Debug.LogErrorFormat("No map for singular portal event horizon {0}", this.m_eventHorizon);
+				Debug.LogErrorFormat("No map for singular portal event horizon {0}", m_eventHorizon);
 			}
 			else
 			{
-				this.m_portal = targetMap.CreateActorAtCoord<Portal>(new ActorSpec(this.SingularityPrototype.PortalPrefab), this.m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
-				if (this.m_portal == null)
+				m_portal = targetMap.CreateActorAtCoord<Portal>(new ActorSpec(SingularityPrototype.PortalPrefab), m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
+				if (m_portal == null)
 				{
-					Debug.LogErrorFormat("Unable to create portal for {0} at {1}", this, this.m_eventHorizon);
+					Debug.LogErrorFormat("Unable to create portal for {0} at {1}", this, m_eventHorizon);
 				}
 				else
 				{
 					Portal.OpenCloseSettings openCloseSettings = new Portal.OpenCloseSettings();
-					openCloseSettings.OpenSustainTime = System.TimeSpan.FromSeconds(SingularitySkill.s_singularityTransitionTimeInSeconds);
-					openCloseSettings.OnOpened = this.m_onPortalOpened;
-					openCloseSettings.OnClosed = this.m_onPortalClosed;
+					openCloseSettings.OpenSustainTime = System.TimeSpan.FromSeconds(s_singularityTransitionTimeInSeconds);
+					openCloseSettings.OnOpened = m_onPortalOpened;
+					openCloseSettings.OnClosed = m_onPortalClosed;
 					openCloseSettings.OpenSoundLoopEnabled = true;
-					this.m_portal.OpenClose(openCloseSettings);
+					m_portal.OpenClose(openCloseSettings);
 					return true;
 				}
 			}
@@ -200,7 +200,7 @@ namespace AssemblyCSharp
 			// by then the action is already Running.
 			if (completActionOnFailure)
 			{
-				this.completeSingularitySkill();
+				completeSingularitySkill();
 			}
 			// Each successful call opens the portal and closes it after OpenSustainTime, so a cast
 			// calls this twice. The open and close counters tell the first cycle (show
@@ -209,80 +209,80 @@ namespace AssemblyCSharp
 		}
 		private void onPortalOpened(Portal portal, object userParam)
 		{
-			this.m_openedCount++;
+			m_openedCount++;
 			// The first open shows the singularity and warps the floor. Any later open shrinks it
 			// away and restores the floor.
-			if (this.m_openedCount == 1)
+			if (m_openedCount == 1)
 			{
-				if (this.m_singularity != null)
+				if (m_singularity != null)
 				{
-					this.onError(string.Format("Expected null singularity for {0}", this));
+					onError(string.Format("Expected null singularity for {0}", this));
 					return;
 				}
-				this.m_singularity = Map.Instance.CreateActorAtCoord<Singularity>(new ActorSpec(this.SingularityPrototype.SingularityPrefab), this.m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
-				if (this.m_singularity == null)
+				m_singularity = Map.Instance.CreateActorAtCoord<Singularity>(new ActorSpec(SingularityPrototype.SingularityPrefab), m_eventHorizon.TargetCoord, MapBase.CreateActorFlags.None);
+				if (m_singularity == null)
 				{
-					this.onError(string.Format("Error creating singularity actor for {0}", this));
+					onError(string.Format("Error creating singularity actor for {0}", this));
 					return;
 				}
 				// The singularity is centered on the portal's visual bounds rather than the cell
 				// origin.
-				Bounds worldBounds = this.m_portal.Actor.WorldBounds();
-				this.m_singularity.Trans.SetWorldXY(worldBounds.center);
+				Bounds worldBounds = m_portal.Actor.WorldBounds();
+				m_singularity.Trans.SetWorldXY(worldBounds.center);
 				// Vacuum particles stay off until the scale-in tween completes.
-				this.m_singularity.VacuumParticles.gameObject.SetActive(false);
-				this.m_singularity.Trans.localScale = Vector3.zero;
+				m_singularity.VacuumParticles.gameObject.SetActive(false);
+				m_singularity.Trans.localScale = Vector3.zero;
 				ScaleTween.ScaleSettings scaleSettings = new ScaleTween.ScaleSettings();
-				scaleSettings.Transform = this.m_singularity.Trans;
+				scaleSettings.Transform = m_singularity.Trans;
 				scaleSettings.TargetScale = Vector3.one;
-				scaleSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-				scaleSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionInEase;
-				scaleSettings.TweenSettings.OnComplete = this.m_onSingularityShown;
+				scaleSettings.TweenSettings.DurationInSeconds = s_singularityTransitionTimeInSeconds;
+				scaleSettings.TweenSettings.Ease = s_singularityTransitionInEase;
+				scaleSettings.TweenSettings.OnComplete = m_onSingularityShown;
 				TweenManager.Instance.StartScaleTween(scaleSettings);
-				Vector3 localPosition = this.m_singularity.Trans.localPosition;
+				Vector3 localPosition = m_singularity.Trans.localPosition;
 				// The singularity starts offset and slides back to its spawn position while
 				// scaling up from zero.
-				this.m_singularity.Trans.localPosition = localPosition + SingularitySkill.s_singulartiyEntranceOffset;
+				m_singularity.Trans.localPosition = localPosition + s_singulartiyEntranceOffset;
 				PositionTween.PositionSettings positionSettings = new PositionTween.PositionSettings();
-				positionSettings.Transform = this.m_singularity.Trans;
+				positionSettings.Transform = m_singularity.Trans;
 				positionSettings.Space = PositionTween.Space.Local;
 				positionSettings.Destination = localPosition;
-				positionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-				positionSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionInEase;
+				positionSettings.TweenSettings.DurationInSeconds = s_singularityTransitionTimeInSeconds;
+				positionSettings.TweenSettings.Ease = s_singularityTransitionInEase;
 				TweenManager.Instance.StartPositionTween(positionSettings);
-				this.warpFloors(this.m_singularity, true, SingularitySkill.s_singularityTransitionTimeInSeconds);
-				this.m_singularity.AudioStart();
+				warpFloors(m_singularity, true, s_singularityTransitionTimeInSeconds);
+				m_singularity.AudioStart();
 				return;
 			}
-			this.warpFloors(this.m_singularity, false, SingularitySkill.s_singularityTransitionTimeInSeconds);
-			this.m_singularity.AudioStop();
-			this.m_singularity.VacuumParticles.gameObject.SetActive(false);
+			warpFloors(m_singularity, false, s_singularityTransitionTimeInSeconds);
+			m_singularity.AudioStop();
+			m_singularity.VacuumParticles.gameObject.SetActive(false);
 			ScaleTween.ScaleSettings hideScaleSettings = new ScaleTween.ScaleSettings();
-			hideScaleSettings.Transform = this.m_singularity.Trans;
+			hideScaleSettings.Transform = m_singularity.Trans;
 			hideScaleSettings.TargetScale = Vector3.zero;
-			hideScaleSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-			hideScaleSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
-			hideScaleSettings.TweenSettings.OnComplete = this.m_onSingularityHidden;
+			hideScaleSettings.TweenSettings.DurationInSeconds = s_singularityTransitionTimeInSeconds;
+			hideScaleSettings.TweenSettings.Ease = s_singularityTransitionOutEase;
+			hideScaleSettings.TweenSettings.OnComplete = m_onSingularityHidden;
 			TweenManager.Instance.StartScaleTween(hideScaleSettings);
 			// The singularity drifts by the exit offset while it shrinks to zero. It is destroyed
 			// only after the floor has been restored too.
-			Vector3 destination = this.m_singularity.Trans.localPosition + SingularitySkill.s_singulartiyExitOffset;
+			Vector3 destination = m_singularity.Trans.localPosition + s_singulartiyExitOffset;
 			PositionTween.PositionSettings hidePositionSettings = new PositionTween.PositionSettings();
-			hidePositionSettings.Transform = this.m_singularity.Trans;
+			hidePositionSettings.Transform = m_singularity.Trans;
 			hidePositionSettings.Space = PositionTween.Space.Local;
 			hidePositionSettings.Destination = destination;
-			hidePositionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_singularityTransitionTimeInSeconds;
-			hidePositionSettings.TweenSettings.Ease = SingularitySkill.s_singularityTransitionOutEase;
+			hidePositionSettings.TweenSettings.DurationInSeconds = s_singularityTransitionTimeInSeconds;
+			hidePositionSettings.TweenSettings.Ease = s_singularityTransitionOutEase;
 			TweenManager.Instance.StartPositionTween(hidePositionSettings);
 		}
 		private void warpFloors(Singularity singularity, bool warp, float timeInSeconds)
 		{
 			Map map = singularity.Map;
-			Tween.Ease ease = SingularitySkill.s_cellWarpEase;
+			Tween.Ease ease = s_cellWarpEase;
 			if (warp)
 			{
-				this.m_warpedCells.Clear();
-				int gravityRadius = this.getGravityRadius();
+				m_warpedCells.Clear();
+				int gravityRadius = getGravityRadius();
 				foreach (IVector2 position in Circle.FillEnumerate(singularity.Coord.X, singularity.Coord.Y, gravityRadius))
 				{
 					MapCoord coord = new MapCoord(position.X, position.Y);
@@ -306,55 +306,55 @@ namespace AssemblyCSharp
 							// 0.165 at t=0.5, and about 0.045 at the 0.1 floor. The cell's
 							// RandomVerticalOffset is also taken off, and the restore pass tweens
 							// back to RevealPosition.
-							Vector3 warpedPosition = cell.RevealPosition + new Vector3(0f, -cell.RandomVerticalOffset, 0f) + new Vector3(0f, -(Mathf.Sin(t / 2f) / (t + 1f)) * this.SingularityPrototype.GravityWarpMagnitude, 0f);
+							Vector3 warpedPosition = cell.RevealPosition + new Vector3(0f, -cell.RandomVerticalOffset, 0f) + new Vector3(0f, -(Mathf.Sin(t / 2f) / (t + 1f)) * SingularityPrototype.GravityWarpMagnitude, 0f);
 							PositionTween.PositionSettings positionSettings = new PositionTween.PositionSettings();
 							positionSettings.Transform = cell.Trans;
 							positionSettings.Destination = warpedPosition;
 							positionSettings.Space = PositionTween.Space.Global;
 							positionSettings.TweenSettings.DurationInSeconds = timeInSeconds;
 							positionSettings.TweenSettings.Ease = ease;
-							positionSettings.TweenSettings.OnComplete = this.m_onWarpCompleted;
+							positionSettings.TweenSettings.OnComplete = m_onWarpCompleted;
 							Tween.IID tweenId = TweenManager.Instance.StartPositionTween(positionSettings);
-							SingularitySkill.WarpedCell warpedCell = new SingularitySkill.WarpedCell
+							WarpedCell warpedCell = new WarpedCell
 							{
 								Cell = cell,
 								TweenId = tweenId
 							};
-							this.m_warpedCells.Add(warpedCell);
+							m_warpedCells.Add(warpedCell);
 						}
 					}
 				}
 				return;
 			}
-			this.m_isRestoringWarpedFloor = true;
-			for (int i = 0; i < this.m_warpedCells.Count; i++)
+			m_isRestoringWarpedFloor = true;
+			for (int i = 0; i < m_warpedCells.Count; i++)
 			{
-				SingularitySkill.WarpedCell warpedCell = this.m_warpedCells[i];
+				WarpedCell warpedCell = m_warpedCells[i];
 				PositionTween.PositionSettings restoreSettings = new PositionTween.PositionSettings();
 				restoreSettings.Transform = warpedCell.Cell.Trans;
 				restoreSettings.Destination = warpedCell.Cell.RevealPosition;
 				restoreSettings.Space = PositionTween.Space.Global;
 				restoreSettings.TweenSettings.DurationInSeconds = timeInSeconds;
 				restoreSettings.TweenSettings.Ease = ease;
-				restoreSettings.TweenSettings.OnComplete = this.m_onWarpCompleted;
+				restoreSettings.TweenSettings.OnComplete = m_onWarpCompleted;
 				// Fresh tween ids replace the warp ids, so isAllWarpCompleted waits for the
 				// restore tweens.
 				warpedCell.TweenId = TweenManager.Instance.StartPositionTween(restoreSettings);
-				this.m_warpedCells[i] = warpedCell;
+				m_warpedCells[i] = warpedCell;
 			}
 		}
 		private void onSingularityShown(Tween tween, object param)
 		{
-			this.m_singularity.VacuumParticles.gameObject.SetActive(true);
+			m_singularity.VacuumParticles.gameObject.SetActive(true);
 		}
-		private List<SingularitySkill.TargetEntry> getTargets()
+		private List<TargetEntry> getTargets()
 		{
-			this.m_targets.Clear();
+			m_targets.Clear();
 			Picker<Cell> picker = PickerManager.Instance.NewPicker<Cell>(Game.Instance.Random, null, true);
-			int gravityRadius = this.getGravityRadius();
+			int gravityRadius = getGravityRadius();
 			int occupiedCellCount = 0;
-			Map targetMap = this.m_eventHorizon.TargetMap;
-			foreach (IVector2 position in Circle.FillEnumerate(this.m_eventHorizon.TargetCoord.X, this.m_eventHorizon.TargetCoord.Y, gravityRadius))
+			Map targetMap = m_eventHorizon.TargetMap;
+			foreach (IVector2 position in Circle.FillEnumerate(m_eventHorizon.TargetCoord.X, m_eventHorizon.TargetCoord.Y, gravityRadius))
 			{
 				MapCoord coord = new MapCoord(position.X, position.Y);
 				Cell cell = targetMap.GetCell(coord);
@@ -364,7 +364,7 @@ namespace AssemblyCSharp
 					{
 						// Cells hidden from the center by line of sight give neither actor nor
 						// floor targets.
-						if (!targetMap.ClearLineOfSightTo(this.m_eventHorizon.TargetCoord, cell.Coord, true))
+						if (!targetMap.ClearLineOfSightTo(m_eventHorizon.TargetCoord, cell.Coord, true))
 						{
 							continue;
 						}
@@ -389,12 +389,12 @@ namespace AssemblyCSharp
 									if (combat != null)
 									{
 										targetQ.SetFlag(Skill.CanTargetFlags.IgnoreLineOfSight | Skill.CanTargetFlags.IgnoreMaterialCost | Skill.CanTargetFlags.IgnoreActionPointCost, true);
-										this.CanTarget(ref targetQ);
+										CanTarget(ref targetQ);
 									}
 								}
 								if (targetQ.Result.IsSuccess())
 								{
-									SingularitySkill.TargetEntry targetEntry = new SingularitySkill.TargetEntry
+									TargetEntry targetEntry = new TargetEntry
 									{
 										Target = targetQ.Result.Target,
 										OriginalCoord = actor.Coord
@@ -408,7 +408,7 @@ namespace AssemblyCSharp
 										targetEntry.Target = new CombatTarget(targetMap, cell.Coord);
 										targetEntry.OriginalCoord = MapCoord.Invalid;
 									}
-									this.m_targets.Add(targetEntry);
+									m_targets.Add(targetEntry);
 									// occupiedCellCount counts cells, not actors, so a cell with several targets
 									// uses up only one of the 5 slots.
 									if (!cellHasTarget)
@@ -421,7 +421,7 @@ namespace AssemblyCSharp
 						}
 						// Empty floor on the center or next to it is never picked. A cell that
 						// already yielded a target is never picked either.
-						if (!cellHasTarget && cell.Coord != this.m_eventHorizon.TargetCoord && cell.TileDistanceTo(this.m_eventHorizon.TargetCoord) > 1)
+						if (!cellHasTarget && cell.Coord != m_eventHorizon.TargetCoord && cell.TileDistanceTo(m_eventHorizon.TargetCoord) > 1)
 						{
 							picker.Add(cell, 1);
 						}
@@ -440,34 +440,34 @@ namespace AssemblyCSharp
 				if (picker.Choose(out randomCell, true))
 				{
 					CombatTarget floorTarget = new CombatTarget(targetMap, randomCell.Coord);
-					SingularitySkill.TargetEntry floorEntry = new SingularitySkill.TargetEntry
+					TargetEntry floorEntry = new TargetEntry
 					{
 						Target = floorTarget,
 						OriginalCoord = MapCoord.Invalid
 					};
-					this.m_targets.Add(floorEntry);
+					m_targets.Add(floorEntry);
 				}
 			}
 			picker.Free();
 			picker = null;
-			return this.m_targets;
+			return m_targets;
 		}
-		private bool createRopes(Singularity singularity, List<SingularitySkill.TargetEntry> targets)
+		private bool createRopes(Singularity singularity, List<TargetEntry> targets)
 		{
 			if (singularity == null || targets == null)
 			{
-				this.onError("Invalid params to create ropes for " + this);
+				onError("Invalid params to create ropes for " + this);
 				return false;
 			}
 			Map map = Map.Instance;
-			Cell horizonCell = map.GetCell(this.m_eventHorizon.TargetCoord);
-			float gravityRadius = this.getGravityRadius();
+			Cell horizonCell = map.GetCell(m_eventHorizon.TargetCoord);
+			float gravityRadius = getGravityRadius();
 			for (int i = 0; i < targets.Count; i++)
 			{
 				CombatTarget target = targets[i].Target;
 				// Targets on the event horizon itself get no gravity entry and no rope, but they
 				// stay in m_targets, so they are still moved, damaged and thrown out.
-				if (target.TargetCoord != this.m_eventHorizon.TargetCoord)
+				if (target.TargetCoord != m_eventHorizon.TargetCoord)
 				{
 					bool coordHasRope = false;
 					// Only the first target on a coord gets a rope. Later targets on the same
@@ -498,32 +498,32 @@ namespace AssemblyCSharp
 						createSettings.SpeedMultiplier = speedMultiplier;
 						createSettings.MultiRopes = true;
 						createSettings.DisableReveal = true;
-						rope = this.createRope(createSettings);
+						rope = createRope(createSettings);
 					}
-					SingularitySkill.GravityEntry gravityEntry = new SingularitySkill.GravityEntry
+					GravityEntry gravityEntry = new GravityEntry
 					{
 						Rope = rope,
 						Target = target,
 						RopeReachedTarget = false
 					};
-					this.m_gravityEntries.Add(gravityEntry);
+					m_gravityEntries.Add(gravityEntry);
 				}
 			}
 			// With no entries, no rope will ever report reaching its target, so the pull starts at
 			// once. With targets present, it goes straight to enterSingularity.
-			if (this.m_gravityEntries.Count == 0)
+			if (m_gravityEntries.Count == 0)
 			{
-				this.beginGravityPull();
+				beginGravityPull();
 			}
 			return true;
 		}
 		private int findGravityEntryIndexByRope(Rope rope)
 		{
-			if (this.m_gravityEntries != null && rope != null)
+			if (m_gravityEntries != null && rope != null)
 			{
-				for (int i = 0; i < this.m_gravityEntries.Count; i++)
+				for (int i = 0; i < m_gravityEntries.Count; i++)
 				{
-					if (this.m_gravityEntries[i].Rope == rope)
+					if (m_gravityEntries[i].Rope == rope)
 					{
 						return i;
 					}
@@ -533,11 +533,11 @@ namespace AssemblyCSharp
 		}
 		private int findGravityEntryIndexByTween(Tween.IID tweenId)
 		{
-			if (this.m_gravityEntries != null)
+			if (m_gravityEntries != null)
 			{
-				for (int i = 0; i < this.m_gravityEntries.Count; i++)
+				for (int i = 0; i < m_gravityEntries.Count; i++)
 				{
-					if (this.m_gravityEntries[i].GravityTweenId == tweenId)
+					if (m_gravityEntries[i].GravityTweenId == tweenId)
 					{
 						return i;
 					}
@@ -547,11 +547,11 @@ namespace AssemblyCSharp
 		}
 		private bool allRopesReachedTargets()
 		{
-			if (this.m_gravityEntries != null)
+			if (m_gravityEntries != null)
 			{
-				for (int i = 0; i < this.m_gravityEntries.Count; i++)
+				for (int i = 0; i < m_gravityEntries.Count; i++)
 				{
-					if (this.m_gravityEntries[i].Rope != null && !this.m_gravityEntries[i].RopeReachedTarget)
+					if (m_gravityEntries[i].Rope != null && !m_gravityEntries[i].RopeReachedTarget)
 					{
 						return false;
 					}
@@ -561,43 +561,43 @@ namespace AssemblyCSharp
 		}
 		protected override void onReachedTarget(Rope rope, object userParam)
 		{
-			int entryIndex = this.findGravityEntryIndexByRope(rope);
+			int entryIndex = findGravityEntryIndexByRope(rope);
 			if (entryIndex >= 0)
 			{
-				SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[entryIndex];
+				GravityEntry gravityEntry = m_gravityEntries[entryIndex];
 				gravityEntry.RopeReachedTarget = true;
-				this.m_gravityEntries[entryIndex] = gravityEntry;
+				m_gravityEntries[entryIndex] = gravityEntry;
 				base.CreateEffect(Skill.Effect.OnHit, rope.AnchorEnd);
 				// The pull is scheduled once, when the last rope-bearing entry reports in, after
 				// the singularity's lifetime.
-				if (this.allRopesReachedTargets())
+				if (allRopesReachedTargets())
 				{
-					System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(this.SingularityPrototype.LifetimeInSeconds);
-					EventScheduler.Instance.AddEvent(deltaTime, null, this.m_onBeginGravityPull, null, false);
+					System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(SingularityPrototype.LifetimeInSeconds);
+					EventScheduler.Instance.AddEvent(deltaTime, null, m_onBeginGravityPull, null, false);
 				}
 			}
 		}
 		private void onBeginGravityPull(object param)
 		{
-			this.beginGravityPull();
+			beginGravityPull();
 		}
 		private void beginGravityPull()
 		{
-			if (this.m_targets.Count == 0)
+			if (m_targets.Count == 0)
 			{
 				Debug.LogError("Expected targets for gravity pull");
-				this.startPortalSequence(true);
+				startPortalSequence(true);
 				return;
 			}
-			if (this.m_gravityEntries.Count == 0)
+			if (m_gravityEntries.Count == 0)
 			{
-				this.enterSingularity();
+				enterSingularity();
 				return;
 			}
-			Vector3 missilePointWorld = this.m_singularity.GetMissilePointWorld();
-			for (int i = 0; i < this.m_gravityEntries.Count; i++)
+			Vector3 missilePointWorld = m_singularity.GetMissilePointWorld();
+			for (int i = 0; i < m_gravityEntries.Count; i++)
 			{
-				SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[i];
+				GravityEntry gravityEntry = m_gravityEntries[i];
 				Actor targetActor = gravityEntry.Target.TargetActor;
 				Rope rope = gravityEntry.Rope;
 				// The destination puts the target's center of gravity on the singularity's missile
@@ -623,11 +623,11 @@ namespace AssemblyCSharp
 					positionSettings.Transform = transform;
 					positionSettings.Space = PositionTween.Space.Global;
 					positionSettings.Destination = destination;
-					positionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_gravityPullTimeInSeconds;
-					positionSettings.TweenSettings.Ease = SingularitySkill.s_gravityPullEase;
-					positionSettings.TweenSettings.OnComplete = this.m_onGravityPullComplete;
+					positionSettings.TweenSettings.DurationInSeconds = s_gravityPullTimeInSeconds;
+					positionSettings.TweenSettings.Ease = s_gravityPullEase;
+					positionSettings.TweenSettings.OnComplete = m_onGravityPullComplete;
 					gravityEntry.GravityTweenId = TweenManager.Instance.StartPositionTween(positionSettings);
-					this.m_gravityEntries[i] = gravityEntry;
+					m_gravityEntries[i] = gravityEntry;
 					if (targetActor != null)
 					{
 						// Motion animators stay paused until the push back out completes.
@@ -638,9 +638,9 @@ namespace AssemblyCSharp
 		}
 		private bool allGravityPullsComplete()
 		{
-			for (int i = 0; i < this.m_gravityEntries.Count; i++)
+			for (int i = 0; i < m_gravityEntries.Count; i++)
 			{
-				if (this.m_gravityEntries[i].GravityTweenId != Tween.IID.Invalid)
+				if (m_gravityEntries[i].GravityTweenId != Tween.IID.Invalid)
 				{
 					return false;
 				}
@@ -650,48 +650,48 @@ namespace AssemblyCSharp
 		private void damageAllTargets()
 		{
 			bool didCombat = false;
-			for (int i = 0; i < this.m_targets.Count; i++)
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				CombatTarget target = this.m_targets[i].Target;
+				CombatTarget target = m_targets[i].Target;
 				Actor targetActor = target.TargetActor;
 				if (targetActor != null && targetActor.Combat != null)
 				{
 					didCombat = true;
-					Combat.Result result = this.DoCombat(target, 1f, Combat.CombatFlag.None);
+					Combat.Result result = DoCombat(target, 1f, Combat.CombatFlag.None);
 					if (Combat.TestResult(result, Combat.Result.Died))
 					{
 						// Dead targets are removed so later passes skip them. Stepping i back
 						// keeps the next entry from being skipped.
-						this.m_targets.RemoveAt(i);
+						m_targets.RemoveAt(i);
 						i--;
 					}
 					else
 					{
-						this.applyOnHitModifiers(targetActor);
+						applyOnHitModifiers(targetActor);
 					}
 				}
 			}
 			// The combat effect plays only if at least one target had a Combat to damage.
 			if (didCombat)
 			{
-				this.CreateEffect(Skill.Effect.OnCombat, this.m_singularity);
+				CreateEffect(Skill.Effect.OnCombat, m_singularity);
 			}
 		}
 		private void enterSingularity()
 		{
-			this.CreateEffect(Skill.Effect.OnCustom01, this.m_singularity);
-			for (int i = 0; i < this.m_gravityEntries.Count; i++)
+			CreateEffect(Skill.Effect.OnCustom01, m_singularity);
+			for (int i = 0; i < m_gravityEntries.Count; i++)
 			{
-				Rope rope = this.m_gravityEntries[i].Rope;
+				Rope rope = m_gravityEntries[i].Rope;
 				if (rope != null)
 				{
 					rope.Complete();
 				}
 			}
-			this.m_gravityEntries.Clear();
-			for (int i = 0; i < this.m_targets.Count; i++)
+			m_gravityEntries.Clear();
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				TargetEntry targetEntry = m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null)
 				{
@@ -699,15 +699,15 @@ namespace AssemblyCSharp
 					// before damage is dealt. Revealing is turned back on in
 					// completeSingularitySkill.
 					targetActor.SetStatus(Actor.Status.DisableRevealing, true);
-					targetActor.ChangeLocation(this.m_singularity.Coord, Actor.ChangeLocationFlag.None);
+					targetActor.ChangeLocation(m_singularity.Coord, Actor.ChangeLocationFlag.None);
 				}
 			}
-			this.damageAllTargets();
+			damageAllTargets();
 			// Every survivor is taken off the map before any is placed. This way the cells the
 			// targets vacated count as open when FindCellAround looks for resting spots.
-			for (int i = 0; i < this.m_targets.Count; i++)
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				TargetEntry targetEntry = m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null)
 				{
@@ -715,12 +715,12 @@ namespace AssemblyCSharp
 				}
 			}
 			Map map = Map.Instance;
-			int gravityRadius = this.getGravityRadius();
-			Vector3 missilePointWorld = this.m_singularity.GetMissilePointWorld();
+			int gravityRadius = getGravityRadius();
+			Vector3 missilePointWorld = m_singularity.GetMissilePointWorld();
 			Map.FindCellFlag flags = Map.FindCellFlag.IsOpen | Map.FindCellFlag.IgnoreCenter;
-			for (int i = 0; i < this.m_targets.Count; i++)
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				TargetEntry targetEntry = m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null && !targetActor.IsInWorld())
 				{
@@ -729,11 +729,11 @@ namespace AssemblyCSharp
 					{
 						// Items land within one tile of the center with no bias. Everything else
 						// takes the closest open cell within the gravity radius.
-						cell = map.FindCellAround(this.m_eventHorizon.TargetCoord, 1, flags, Map.FindCellBias.None);
+						cell = map.FindCellAround(m_eventHorizon.TargetCoord, 1, flags, Map.FindCellBias.None);
 					}
 					else
 					{
-						cell = map.FindCellAround(this.m_eventHorizon.TargetCoord, gravityRadius, flags, Map.FindCellBias.Closest);
+						cell = map.FindCellAround(m_eventHorizon.TargetCoord, gravityRadius, flags, Map.FindCellBias.Closest);
 					}
 					if (cell == null)
 					{
@@ -747,9 +747,9 @@ namespace AssemblyCSharp
 					}
 				}
 			}
-			for (int i = 0; i < this.m_targets.Count; i++)
+			for (int i = 0; i < m_targets.Count; i++)
 			{
-				SingularitySkill.TargetEntry targetEntry = this.m_targets[i];
+				TargetEntry targetEntry = m_targets[i];
 				Actor targetActor = targetEntry.Target.TargetActor;
 				if (targetActor != null && targetActor.IsInWorld() && targetActor.gameObject.activeInHierarchy)
 				{
@@ -761,9 +761,9 @@ namespace AssemblyCSharp
 					positionSettings.Transform = targetActor.Trans;
 					positionSettings.Destination = localPosition;
 					positionSettings.Space = PositionTween.Space.Local;
-					positionSettings.TweenSettings.DurationInSeconds = SingularitySkill.s_gravityPushTimeInSeconds;
-					positionSettings.TweenSettings.Ease = SingularitySkill.s_gravityPushEase;
-					positionSettings.TweenSettings.OnComplete = this.m_onGravityPushComplete;
+					positionSettings.TweenSettings.DurationInSeconds = s_gravityPushTimeInSeconds;
+					positionSettings.TweenSettings.Ease = s_gravityPushEase;
+					positionSettings.TweenSettings.OnComplete = m_onGravityPushComplete;
 					// The actor is handed to the push callback so it can resume the motion
 					// animators paused during the pull.
 					positionSettings.TweenSettings.OnCompleteParam = targetActor;
@@ -771,29 +771,29 @@ namespace AssemblyCSharp
 				}
 			}
 			// The second portal cycle waits for the push tweens to finish.
-			System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(SingularitySkill.s_gravityPushTimeInSeconds);
-			EventScheduler.Instance.AddEvent(deltaTime, null, this.m_onDelayedPortalSequence, null, false);
+			System.TimeSpan deltaTime = System.TimeSpan.FromSeconds(s_gravityPushTimeInSeconds);
+			EventScheduler.Instance.AddEvent(deltaTime, null, m_onDelayedPortalSequence, null, false);
 		}
 		private void onDelayedPortalSequence(object param)
 		{
-			this.startPortalSequence(true);
+			startPortalSequence(true);
 		}
 		private void onGravityPullComplete(Tween tween, object param)
 		{
-			int entryIndex = this.findGravityEntryIndexByTween(tween.Id);
+			int entryIndex = findGravityEntryIndexByTween(tween.Id);
 			if (entryIndex == -1)
 			{
-				this.onError("Unable to find rope by tween id after gravity pull");
+				onError("Unable to find rope by tween id after gravity pull");
 				return;
 			}
-			SingularitySkill.GravityEntry gravityEntry = this.m_gravityEntries[entryIndex];
+			GravityEntry gravityEntry = m_gravityEntries[entryIndex];
 			// Pull tweens are marked done by resetting their id. The last one to finish triggers
 			// enterSingularity exactly once.
 			gravityEntry.GravityTweenId = Tween.IID.Invalid;
-			this.m_gravityEntries[entryIndex] = gravityEntry;
-			if (this.allGravityPullsComplete())
+			m_gravityEntries[entryIndex] = gravityEntry;
+			if (allGravityPullsComplete())
 			{
-				this.enterSingularity();
+				enterSingularity();
 			}
 		}
 		private void onGravityPushComplete(Tween tween, object param)
@@ -803,9 +803,9 @@ namespace AssemblyCSharp
 		}
 		private bool isAllWarpCompleted()
 		{
-			for (int i = 0; i < this.m_warpedCells.Count; i++)
+			for (int i = 0; i < m_warpedCells.Count; i++)
 			{
-				if (this.m_warpedCells[i].TweenId != Tween.IID.Invalid)
+				if (m_warpedCells[i].TweenId != Tween.IID.Invalid)
 				{
 					return false;
 				}
@@ -814,71 +814,71 @@ namespace AssemblyCSharp
 		}
 		private void onSingularityHiddenAndWarpCompleted()
 		{
-			this.m_singularity.Destroy();
-			this.m_singularity = null;
-			this.m_warpedCells.Clear();
+			m_singularity.Destroy();
+			m_singularity = null;
+			m_warpedCells.Clear();
 		}
 		private void onWarpCompleted(Tween tween, object param)
 		{
-			for (int i = 0; i < this.m_warpedCells.Count; i++)
+			for (int i = 0; i < m_warpedCells.Count; i++)
 			{
-				SingularitySkill.WarpedCell warpedCell = this.m_warpedCells[i];
+				WarpedCell warpedCell = m_warpedCells[i];
 				if (warpedCell.TweenId == tween.Id)
 				{
 					warpedCell.TweenId = Tween.IID.Invalid;
-					this.m_warpedCells[i] = warpedCell;
+					m_warpedCells[i] = warpedCell;
 				}
 			}
 			// Teardown needs both the singularity fully hidden and every restore tween finished.
 			// Either callback may come last, so both check. The flag ignores completions from the
 			// first warp.
-			if (this.m_isRestoringWarpedFloor && this.m_singularityHidden && this.isAllWarpCompleted())
+			if (m_isRestoringWarpedFloor && m_singularityHidden && isAllWarpCompleted())
 			{
-				this.onSingularityHiddenAndWarpCompleted();
+				onSingularityHiddenAndWarpCompleted();
 			}
 		}
 		private void onSingularityHidden(Tween tween, object param)
 		{
-			this.m_singularityHidden = true;
+			m_singularityHidden = true;
 			// With no warped cells, isAllWarpCompleted is already true, so teardown happens here.
-			if (this.m_isRestoringWarpedFloor && this.isAllWarpCompleted())
+			if (m_isRestoringWarpedFloor && isAllWarpCompleted())
 			{
-				this.onSingularityHiddenAndWarpCompleted();
+				onSingularityHiddenAndWarpCompleted();
 			}
 		}
 		private void onPortalClosed(Portal portal, object userParam)
 		{
-			this.m_closedCount++;
+			m_closedCount++;
 			// The portal is destroyed before any new sequence starts. Otherwise
 			// startPortalSequence would find a leftover portal and log an error.
-			this.m_portal.Actor.Destroy();
-			this.m_portal = null;
-			if (this.m_closedCount == 1)
+			m_portal.Actor.Destroy();
+			m_portal = null;
+			if (m_closedCount == 1)
 			{
-				List<SingularitySkill.TargetEntry> targets = this.getTargets();
+				List<TargetEntry> targets = getTargets();
 				// Nothing to grab, so the second portal cycle runs at once. Its open hides the
 				// singularity and its close completes the skill.
 				if (targets.Count == 0)
 				{
-					this.startPortalSequence(true);
+					startPortalSequence(true);
 					return;
 				}
-				if (!this.createRopes(this.m_singularity, targets))
+				if (!createRopes(m_singularity, targets))
 				{
 					return;
 				}
 			}
-			else if (this.m_closedCount == 2)
+			else if (m_closedCount == 2)
 			{
-				this.completeSingularitySkill();
+				completeSingularitySkill();
 			}
 		}
 		private int getGravityRadius()
 		{
 			int rank = base.Owner.GetRank();
 			float rankRatio = ProgressionManager.RankRatioToMax(rank, ProgressionManager.RankMaxContext.Effect);
-			int gravityRadiusMin = this.SingularityPrototype.GravityRadiusMin;
-			int gravityRadiusMax = this.SingularityPrototype.GravityRadiusMax;
+			int gravityRadiusMin = SingularityPrototype.GravityRadiusMin;
+			int gravityRadiusMax = SingularityPrototype.GravityRadiusMax;
 			int range = gravityRadiusMax - gravityRadiusMin;
 			int offset = (int)(range * rankRatio);
 			// Worked example: with min 2, max 6 and rank ratio 0.5, the radius is 2 + (int)(4 ×
@@ -903,8 +903,8 @@ namespace AssemblyCSharp
 			{
 				Debug.LogError("Unable to instance damage payload or has no damage for skill" + this);
 			}
-			int gravityRadius = this.getGravityRadius();
-			string text = this.Prototype.DisplayDescription.Translate(LocalizedText.TranslateFlag.None);
+			int gravityRadius = getGravityRadius();
+			string text = Prototype.DisplayDescription.Translate(LocalizedText.TranslateFlag.None);
 			text = StringConstruction.Replace(StringConstruction.Token.Damage, damageTotal.ToFloatDisplayString(NumberExtensions.DisplayOption.None), text, colorDamageValue, color);
 			// The Count token in the description shows the gravity radius in tiles.
 			return StringConstruction.Replace(StringConstruction.Token.Count, gravityRadius.ToIntDisplayString(NumberExtensions.DisplayOption.None), text, colorCountValue, color);
