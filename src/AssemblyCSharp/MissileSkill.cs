@@ -267,7 +267,7 @@ namespace AssemblyCSharp
 				var missileCount = VolleyMissileCount;
 				if (missileCount > 0)
 				{
-					return 1f / (float)missileCount;
+					return 1f / missileCount;
 				}
 			}
 			
