@@ -567,7 +567,7 @@ namespace AssemblyCSharp
 				GravityEntry gravityEntry = m_gravityEntries[entryIndex];
 				gravityEntry.RopeReachedTarget = true;
 				m_gravityEntries[entryIndex] = gravityEntry;
-				base.CreateEffect(Skill.Effect.OnHit, rope.AnchorEnd);
+				CreateEffect(Skill.Effect.OnHit, rope.AnchorEnd);
 				// The pull is scheduled once, when the last rope-bearing entry reports in, after
 				// the singularity's lifetime.
 				if (allRopesReachedTargets())
@@ -875,7 +875,7 @@ namespace AssemblyCSharp
 		}
 		private int getGravityRadius()
 		{
-			int rank = base.Owner.GetRank();
+			int rank = Owner.GetRank();
 			float rankRatio = ProgressionManager.RankRatioToMax(rank, ProgressionManager.RankMaxContext.Effect);
 			int gravityRadiusMin = SingularityPrototype.GravityRadiusMin;
 			int gravityRadiusMax = SingularityPrototype.GravityRadiusMax;
@@ -893,7 +893,7 @@ namespace AssemblyCSharp
 			Color colorCountValue = tooltipManager.ColorCountValue;
 			float damageTotal = 0f;
 			// The payload is only read for its total and then freed.
-			DamagePayload damagePayload = base.InstanceDamagePayload(1f, Skill.PayloadPropertySource.SkillOwner, false);
+			DamagePayload damagePayload = InstanceDamagePayload(1f, Skill.PayloadPropertySource.SkillOwner, false);
 			if (damagePayload != null)
 			{
 				damageTotal = damagePayload.GetDamageTotal();
