@@ -467,7 +467,7 @@ public class Follower : Agent
 				QuestPrototype questPrototype = questManager.AllQuestPrototypes[i];
 				// True if any quest lists this follower's parent prefab as a cast member; false
 				// when there is no QuestManager.
-				if (!(questPrototype == null) && !(questPrototype.FindCastMemberPrefab(ParentPrefab) == null))
+				if (questPrototype != null && questPrototype.FindCastMemberPrefab(ParentPrefab) != null)
 				{
 					return true;
 				}
@@ -513,7 +513,7 @@ public class Follower : Agent
 			SavedLocalizedText savedName = names[i];
 			// Names already used by the player's followers are excluded; each remaining name has
 			// weight 1.
-			if (!(savedName == null) && !player.FollowerHasName(savedName))
+			if (savedName != null && !player.FollowerHasName(savedName))
 			{
 				picker.Add(savedName, 1);
 			}
