@@ -109,7 +109,7 @@ public class EffectManager : MonoBehaviour
     /// </summary>
     private GameObject showOnCell(GameObject prefab, MapCoord coord, string what)
     {
-        Map map = Map.Instance as Map;
+        Map map = Map.Instance;
         if (map == null || prefab == null)
         {
             Debug.LogError("No map or no " + what + " to show at " + coord);

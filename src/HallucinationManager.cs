@@ -24,7 +24,7 @@ public class HallucinationManager : MonoBehaviour
     /// </summary>
     public void CreateHallucinations(Actor hallucinator)
     {
-        Map map = hallucinator.Map as Map;
+        Map map = hallucinator.Map;
         foreach (Actor prefab in map.GeneratorPopulatedEnemyPrefabs)
         {
             Cell cell = map.FindCellAround(hallucinator.Coord, 2, Map.FindCellFlag.IsOpen | Map.FindCellFlag.ClearLOSToCenter, Map.FindCellBias.None);

@@ -141,7 +141,7 @@ public class PropertyComparer : MonoBehaviour
 	{
 		if ((flags & CompareFlag.RoundFloatsToInt) != CompareFlag.None)
 		{
-			floatValue = (float)Mathf.RoundToInt(floatValue);
+			floatValue = Mathf.RoundToInt(floatValue);
 		}
 	}
 

@@ -101,7 +101,7 @@ public class PropertyDefinition : MonoBehaviour
 	{
 		get
 		{
-			return TimeSpan.FromSeconds((double)DefaultFloatValue);
+			return TimeSpan.FromSeconds(DefaultFloatValue);
 		}
 		set
 		{

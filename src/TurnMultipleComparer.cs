@@ -36,7 +36,7 @@ public class TurnMultipleComparer : PropertyComparer
 				// multiple of 3 compares as 4.
 				if (turnMultiple != 0)
 				{
-					floatValue = floatValue / (float)turnMultiple;
+					floatValue = floatValue / turnMultiple;
 				}
 			}
 		}
